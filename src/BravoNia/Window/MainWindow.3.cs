@@ -1,0 +1,521 @@
+using System;
+using System.Collections.Generic;
+using System.IO.Ports;
+using System.Linq;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Threading;
+using BravoNia.Model;
+
+namespace BravoNia.Window
+{
+    /// <summary>
+    /// 程序主界面
+    /// </summary>
+    public partial class MainWindow : System.Windows.Window
+    {
+        /// <summary>
+        /// 程序主界面初始化
+        /// </summary>
+        public MainWindow()
+        {
+            OnlineIconModel = new AboutWindow();
+            HoldOutputPopup = new CheckWindow();
+            GetFirmWarePopup = new FirmWareWindow();
+            ViewPopup = new InformationWindow();
+            LanguagePopup = new LanguageWindow();
+            LogoPopup = new LogoUpgradeWindow();
+            MemoryPopup = new SoftWindow();
+            SPopup = new ShortcutArrayWindow();
+            VoltagePopup = new ImageProcessWindow();
+            DpsWindow = new WindowDPS.MainWindowDPS();
+            StartupWindow = new WindowDPS.StartWindow();
+            infoPopup = new PortInfoWindow();
+            GetCommPortPopup = new WifiNetWorkWindow();
+            OnlineButtonIsChecked = true;
+            timeSeriesDataIsChecked = false;
+            IsChecked = false;
+            sliderIsChecked = false;
+            maxBacklight = "100";
+            holdOutputIsChecked = false;
+            regualtorOutputIsChecked = false;
+            IsShowingDps = false;
+            allQuickStoreIsChecked = false;
+            SetProtectTypeText = -1;
+            QuickStoreValue = new List<string>();
+            maxMinuteTextLength = 0;
+            IsProductPopup = false;
+            IsAddressVerify = true;
+            RecoveryMemoryIsChecked = false;
+            ErrorPopup = 0;
+            true_string_b_flag = false;
+            testComBox = new List<TestDataModel>();
+            excelDataModels = new List<ExcelDataModel>();
+            BrowserProcess = new System.Diagnostics.Process();
+            DataDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            latestOfleftFirmVersion = new LatestFirmVersionModel();
+            latestOfRightFirmVersion = new LatestFirmVersionModel();
+            // Both upgrade buffers are fixed at 262144 bytes (256 KiB). Upgrade data longer than
+            // that does not fit.
+            upgrageBuffer = new byte[262144];
+            logoNum = 0;
+            logoIndex = 0;
+            IsRecLogoData = false;
+            IsHadSended = false;
+            upgradeFailureNum = 0;
+            readRightData = new byte[262144];
+            logoFailureNums = 0;
+            CommandState = 0;
+            currentDecimal = 3;
+            voltageDecimal = 2;
+            powerDecimal = 2;
+            maxCurrentValue0 = 6.1;
+            maxVoltageValue0 = 60;
+            maxTextVoltageValue = 60;
+            minCurrentValue0 = 0;
+            minVoltageValue0 = 0;
+            maxCurrentValue = 5;
+            maxVoltageValue = 10;
+            minCurrentValue = 0;
+            minVoltageValue = 0;
+            IOUT_Range = 1;
+            IOUT_Range_Group = 1;
+            currentDecimalGroup = 3;
+            SignificantDigits = 4;
+            groupIsChecked = false;
+            PSOutputIsChecked = false;
+            TestIsChecked = false;
+            GroupBuzzer = false;
+            voltageCompensation = 0;
+            VoltagePointCollection = new PointCollection();
+            CurrentPointCollection = new PointCollection();
+            VoltageSenseValue = 1;
+            judgingLanguages = "zh-CN.xaml";
+            INILanguage = "";
+            DecimalSeparator = "1000000";
+            IsExportData = true;
+            PointCount = 1;
+            PointOffset = 0;
+            TotalCount = -1;
+            hostName = System.Net.Dns.GetHostName();
+            IsWifiOver = false;
+            isDemoMode = false;
+            CommSend = new System.Threading.Thread(SendIpUdpData);
+            socketList = new List<System.Net.Sockets.Socket>();
+            IsUpgrade = false;
+            IsSearchComPort = false;
+            isScanRunning = false;
+            ComPort = new SerialPort();
+            SelectedPortName = "";
+            // The slave address defaults to 1 until a connection reads it from the address field.
+            DeviceAddress = int.Parse("1");
+            productModels = new List<ProductModel>();
+            batteryProduct = new ProductModel();
+            IsDeviceOpened = false;
+            headArray = new byte[13];
+            Now = 0;
+            FrameOne = 0;
+            isScanActive = true;
+            IsDpsOpened = false;
+            extendedTop = 0;
+            extendedLeft = 0;
+            scanTargetValue = 0;
+            scanStartValue = 0;
+            activeScanKind = -1;
+            scanStepIndex = 0;
+            scanDelaySeconds = 0;
+            centerDataTimer = new DispatcherTimer();
+            fiveMinutesTimer = new DispatcherTimer();
+            scanTimer = new DispatcherTimer();
+            upgradeTimer = new DispatcherTimer();
+            upgradeResultTimer = new DispatcherTimer();
+            logoTimer = new DispatcherTimer();
+            upTimerCount = 60;
+            comPortIndex = 0;
+            IsMultiPortRunning = false;
+            IsConnected = true;
+            IsCheck = false;
+            voltageBuffer = new byte[1];
+            batteryTimerCount = 0;
+            currentBuffer = new byte[1];
+            commPortIndex = 0;
+            addressIndex = -1;
+            SetAddressList = new List<int>();
+            grid2 = new System.Windows.Controls.Border();
+            PendingCommand = new byte[64];
+            comPortChooseNum = 0;
+            ModelConfig = "";
+            // A fixed 8-byte Modbus-style request template. The trailing two zero bytes are a
+            // placeholder left for a checksum.
+            mobdataArray = new byte[] { 0x00, 0x03, 0x00, 0x01, 0x00, 0x12, 0x00, 0x00 };
+            MultipleOutput = new List<int>();
+            mutipleChennal = 0;
+            IsPollingEnabled = true;
+            mutipleIsChecked_change = true;
+            PortModels = new List<MultiplePortModel>();
+            SlaveAddresses = new List<int>();
+            serialPortName = new List<MultiProductCategory>();
+            QuickDataItems = new List<MultiQuickData>();
+            groupGaleTimer = new DispatcherTimer();
+            groupAddTimer = new DispatcherTimer();
+            PollTimer = new DispatcherTimer();
+            pollingOctopusTimer = new DispatcherTimer();
+            IndicatorLabels = new List<Label>();
+            LampLabels = new List<Label>();
+            CheckBoxes = new List<CheckBox>();
+            RemarkBoxes = new List<System.Windows.Controls.TextBox>();
+            PreviousRow = -1;
+            IsSliderDragging = true;
+            _byte = new byte[11];
+            ep = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 18266);
+            // The socket is only created here. It is bound when the window finishes loading, not
+            // in the constructor.
+            skt = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork,
+                System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
+            // InitializeComponent runs last, after the popups and state exist, so any handlers
+            // that XAML raises during load can already use them.
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// 加载完成事件
+        /// </summary>
+        private void OnLoadedSetupTimers(object sender, System.Windows.RoutedEventArgs e)
+        {
+            try
+            {
+                IoutRangeButton.Visibility = Visibility.Hidden;
+                OutCurrentZero12AGrid.Visibility = Visibility.Hidden;
+                OutCurrentZero12ACanvas.Visibility = Visibility.Hidden;
+                OutCurrentScale12AGrid.Visibility = Visibility.Hidden;
+                OutCurrentScale12ACanvas.Visibility = Visibility.Hidden;
+                TestSerialPortName();
+                // Every timer here runs on the UI dispatcher, so its Tick handler can touch
+                // controls directly. The timers are configured here but not started.
+                fiveMinutesTimer.Interval = TimeSpan.FromSeconds(1);
+
+                fiveMinutesTimer.Tick += FiveMinutesTimerEvent;
+                scanTimer.Interval = new TimeSpan(0, 0, 0, 1);
+                scanTimer.Tick += OneSecTimerEvent;
+                upgradeTimer.Interval = new TimeSpan(0, 0, 0, 1);
+                upgradeTimer.Tick += UpGradeTimerEvent;
+                upgradeResultTimer.Interval = new TimeSpan(0, 0, 0, 1);
+                upgradeResultTimer.Tick += UpGradeResultTimerEvent;
+                // The logo timer ticks every 3 seconds. The group add and group timers tick every
+                // 300 ms. The rest tick every second.
+                logoTimer.Interval = new TimeSpan(0, 0, 0, 3);
+                logoTimer.Tick += LogoTimerEvent;
+                groupAddTimer.Interval = new TimeSpan(0, 0, 0, 0, 300);
+                groupAddTimer.Tick += GroupAddTimerEvent;
+                groupGaleTimer.Interval = new TimeSpan(0, 0, 0, 0, 300);
+                groupGaleTimer.Tick += GroupGaleTimerEvent;
+                PollTimer.Interval = new TimeSpan(0, 0, 0, 1);
+                PollTimer.Tick += GroupReadTimerEvent;
+                pollingOctopusTimer.Interval = new TimeSpan(0, 0, 0, 1);
+                pollingOctopusTimer.Tick += PollingOctopusTimerEvent;
+                // Binds the UDP socket to every local interface on port 18266. If another process
+                // holds the port, Bind throws. Control then jumps to the empty catch, and the
+                // address lookup and slider handlers below are never attached.
+                skt.Bind(ep);
+                ipHostEntry = System.Net.Dns.GetHostByName(hostName);
+                System.Net.IPAddress[] ipAddress = ipHostEntry.AddressList;
+                // Takes the last address the host name resolves to as the local IP shown in the
+                // Wi-Fi popup. The list order decides which adapter appears. An empty list throws
+                // here.
+                description = ipAddress[ipAddress.Length - 1].ToString();
+                GetCommPortPopup.LocalIpText.Text = description;
+                // Passing true for handledEventsToo makes these handlers fire even when the slider
+                // has already marked the mouse event handled.
+                BrightSlider.AddHandler(MouseLeftButtonUpEvent,
+                    new System.Windows.Input.MouseButtonEventHandler(BrightSlider_Change), true);
+                HorizontalSlider.AddHandler(MouseLeftButtonUpEvent,
+                    new System.Windows.Input.MouseButtonEventHandler(OnSliderMouseDown), true);
+                HorizontalSlider.AddHandler(MouseLeftButtonDownEvent,
+                    new System.Windows.Input.MouseButtonEventHandler(SetSlider_PreviewMouseLeftButtonDown), true);
+                VerticalSlider.AddHandler(MouseLeftButtonUpEvent,
+                    new System.Windows.Input.MouseButtonEventHandler(OnSliderMouseDown), true);
+                VerticalSlider.AddHandler(MouseLeftButtonDownEvent,
+                    new System.Windows.Input.MouseButtonEventHandler(SetSlider_PreviewMouseLeftButtonDown), true);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// 窗口位置变化时触发的事件
+        /// </summary>
+        private void OnWindowLocationChanged(object sender, System.EventArgs e)
+        {
+            try
+            {
+                // The window position is recorded on every location change. The setup calls below
+                // also run again on each move, so event subscription and language detection repeat
+                // every time.
+                extendedTop = Top;
+                extendedLeft = Left;
+                SubscribeWindowEvents();
+                DetectCultureAndLanguage();
+                // When the startup window is shown, the product and test tables are not refreshed
+                // in this pass.
+                if (ShowStartupWindow())
+                {
+                    return;
+                }
+
+                RefreshProductTables();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// 刷新产品和测试数据表
+        /// </summary>
+        private void RefreshProductTables()
+        {
+            WriteEventExtended("");
+            WriteEventExtended(this.FindResource("C_Header_Language").ToString());
+
+            productModels = BuildProductModels();
+            testComBox = LoadTestData();
+            TestDataGrid.ItemsSource = testComBox;
+            TestDataGrid.Items.Refresh();
+             // Setting the selected index to 0 assumes LoadTestData returned at least one row.
+             // With an empty list, WPF leaves the selection at -1.
+             TestDataGrid.SelectedIndex = 0;
+
+            // CheckSoftwareVersion runs only when not returning from the DPS view. Coming back
+            // from that view only clears the flag, so the next refresh does check again.
+            if (IsShowingDps == false)
+            {
+                CheckSoftwareVersion();
+            }
+            else
+            {
+                IsShowingDps = false;
+            }
+        }
+
+        /// <summary>
+        /// 获得当前的系统的语言，并根据语言选择设置下次打开要使用的语言包
+        /// </summary>
+        private void DetectCultureAndLanguage()
+        {
+            if (IsShowingDps == false)
+            {
+                #region 获得选择的语言并保存到文件中
+
+                INILanguage = System.Threading.Thread.CurrentThread.CurrentCulture.Name;
+                if (INILanguage == "zh-CN")
+                {
+                    // "中文（中国）"
+                    true_string_b_flag = false;
+                    judgingLanguages = "zh-CN.xaml";
+                    //修改语言界面的复选框的状态
+                    LanguagePopup.Chinese.IsChecked = true;
+                }
+                else if (INILanguage == "en-US" || INILanguage.Contains("zh"))
+                {
+                    true_string_b_flag = true;
+                    judgingLanguages = "en.xaml";
+                    LanguagePopup.English.IsChecked = true;
+                }
+                else if (INILanguage == "fr-FR" || INILanguage.Contains("Fr"))
+                {
+                    true_string_b_flag = false;
+                    judgingLanguages = "fr.xaml";
+                    LanguagePopup.French.IsChecked = true;
+                }
+                else if (INILanguage == "de-DE" || INILanguage.Contains("De"))
+                {
+                    true_string_b_flag = false;
+                    judgingLanguages = "de.xaml";
+                    LanguagePopup.German.IsChecked = true;
+                }
+                else
+                {
+                    true_string_b_flag = false;
+                    judgingLanguages = "en.xaml";
+                    LanguagePopup.English.IsChecked = true;
+                }
+
+
+                // The Chinese package is treated as the one already loaded, so only other packages
+                // trigger a switch.
+                if (judgingLanguages != null && judgingLanguages != "zh-CN.xaml")
+                {
+                    #region 设置语言类型
+                    ChangeLanguage(judgingLanguages);
+                    #endregion
+                }
+
+                #endregion
+            }
+
+            #region 第一次默认显示的电压电流值
+
+            // Formats a known fractional number with the current culture and checks whether the
+            // result contains a comma; that is how the decimal separator is detected. This runs on
+            // every call, even when the language block is skipped.
+            string s = 2.456.ToString();
+            if (s.Contains(","))
+            {
+                // This overwrites the flag set by the language branch above. Only the culture's
+                // number format decides the separator path below, not the chosen language.
+                true_string_b_flag = true;
+            }
+            else
+            {
+                true_string_b_flag = false;
+            }
+
+            if (true_string_b_flag == true)
+            {
+                // DecimalSeparator starts as "1000000" from the constructor. It only becomes ","
+                // on this branch, so on the other branch it keeps its constructor value unless the
+                // called method assigns it.
+                DecimalSeparator = ",";
+                ApplyDecimalComma();
+            }
+            else
+            {
+                setLimitVoltageCurrent(0, 10, 0, 5);
+            }
+
+            #endregion
+        }
+
+        /// <summary>
+        /// 重置界面显示的数值
+        /// </summary>
+        private void ResetDisplayText()
+        {
+            try
+            {
+                // The limits are reset before the range texts are built, so the texts use the
+                // refreshed values.
+                setLimitVoltageCurrent(0, 10, 0, 5);
+                // This is a zero string padded to SignificantDigits characters. With 4 digits it
+                // is "0000". Each field below inserts the separator at SignificantDigits minus
+                // that quantity's decimals.
+                string outvoltage = 0.ToString().PadLeft(SignificantDigits, '0');
+                CurrentMaxText.Text = GetJudgeValue("Size64电流：0-", maxCurrentValue0, minCurrentValue, currentDecimal, SignificantDigits);
+                VoltageMaxText.Text = GetJudgeValue("电压：0-", maxVoltageValue0, minVoltageValue, voltageDecimal, SignificantDigits);
+                // With SignificantDigits 4 and voltageDecimal 2, the separator goes at index 2,
+                // giving "00.00". Current with 3 decimals gives "0.000". Insert throws if the
+                // decimals exceed SignificantDigits, and the catch below then silently stops the
+                // remaining fields from updating.
+                VoltageSetText.Text = outvoltage.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
+                CurrentSetText.Text = outvoltage.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
+                BatteryVoltageText.Text = "0" + DecimalSeparator + "0";
+                BatteryWhText.Text = BatteryAhText.Text = "0" + DecimalSeparator + "0";
+                inVoltage.Text = outVoltage.Text = outvoltage.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
+                outCurrent.Text = outvoltage.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
+                outPower.Text = outvoltage.Insert(SignificantDigits - powerDecimal, DecimalSeparator);
+                VScanStartVoltageText.Text = VScanStopVoltageText.Text =
+                    outvoltage.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
+                VScanProgressVoltageText.Text = CScanOutVoltageText.Text =
+                    outvoltage.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
+                VScanOutCurrentText.Text = CScanStartCurrentText.Text =
+                    outvoltage.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
+                CScanStopCurrentText.Text = CScanProgressCurrentText.Text =
+                    outvoltage.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
+                SPopup.u_setText.Text = SPopup.s_ovpText.Text =
+                    outvoltage.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
+                SPopup.i_setText.Text = SPopup.s_ocpText.Text =
+                    outvoltage.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
+                SPopup.UsetDataTextW.Text = SPopup.SovpDataTextW.Text = outvoltage.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
+                SPopup.IsetDataTextW.Text = SPopup.SocpDataTextW.Text = outvoltage.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
+                MultipleSetVoltageText.Text = outvoltage.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
+                MultipleSetCurrentText.Text = outvoltage.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
+
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// USB连接模式
+        /// </summary>
+        private void OnSerialConnectClick(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // The same button toggles behaviour. Before a connection it starts the serial
+                // connect; once IsSearchComPort is set, it closes the loop instead.
+                if (!IsSearchComPort)
+                {
+                    USBSelect.IsEnabled = true;
+                    WifiSelect.IsEnabled = false;
+                    IsWifiOver = false;
+                    // int.Parse throws on a blank or non-numeric address. The empty catch then
+                    // leaves the port name and device state untouched, and nothing is sent.
+                    DeviceAddress = int.Parse(SlaveAddress.Text);
+                    SelectedPortName = portNamesCombobox.Text;
+                    GetInformation();
+                    IsAddressVerify = true;
+                    // This builds the first request frame with an empty payload. It is sent with
+                    // the address check enabled so that the reply can confirm the slave address.
+                    byte[] newdata = SendStingSource("");
+                    fiveMinutesTimer.Interval = TimeSpan.FromSeconds(1);
+                    SendPortData(newdata, true, false);
+                }
+                else
+                {
+                    CloseLoopStart();
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// 切换到连接状态，界面转换成非编辑模式
+        /// </summary>
+        private void UpdateOnlineState()
+        {
+            try
+            {
+                // The serial and Wi-Fi paths each lock only their own controls. IsWifiOver, which
+                // is false after a serial connect, picks the path.
+                if (!IsWifiOver)
+                {
+                    IsSearchComPort = true;
+                    AllCanvas.IsEnabled = false;
+                    portNamesCombobox.IsEnabled = false;
+                    baudRateCombobox.IsEnabled = false;
+                    SlaveAddress.IsEnabled = false;
+                    SlaveAddressAdd.IsEnabled = false;
+                    SlaveAddressReduce.IsEnabled = false;
+                    OnlineBorder.Background = ChangeSignalLamp("1");
+                    OnlineButton.Content = this.FindResource("C_Uart_Back").ToString();
+                    // Clamps the entered slave address to the range 1–255 with no decimals, padded
+                    // to three digits, for example "7" becomes "007".
+                    SlaveAddress.Text = GetJudgeValue(SlaveAddress.Text, 255, 1, 0, 3);
+                    BaueRateCombobox(baudRateCombobox.Text);
+                }
+                else
+                {
+                    AllCanvas.IsEnabled = false;
+                    GetCommPortPopup.WifiNameText.IsReadOnly = true;
+                    GetCommPortPopup.WifiPasswordText.IsReadOnly = true;
+                    WifiwifiConnectButton.IsEnabled = false;
+                    WifiSlaveAddress.IsEnabled = false;
+                    WifiSlaveAddressAdd.IsEnabled = false;
+                    WifiSlaveAddressReduce.IsEnabled = false;
+                    WifiConnectBorder.Background = ChangeSignalLamp("1");
+                    WifiConnectButton.Content = this.FindResource("C_Wifi_Back").ToString();
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,738 @@
+using System;
+using System.Web.Script.Serialization;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Windows.Shapes;
+using BravoNia.Model;
+using BravoNia.WindowDPS;
+using BravoNia.WindowRK;
+
+namespace BravoNia.Window
+{
+    /// <summary>
+    /// MainWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class MainWindow
+    {
+        /// <summary>
+        /// Fetches the newest release description and shows it in HefiZke2IP. The dialog opens
+        /// whether or not the fetch or parse succeeds, because ShowDialog sits outside the try
+        /// block.
+        /// </summary>
+        private void CheckLatestVersion(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // Cleared first so a failed check never shows the previous result. Whatever was
+                // set before an exception stays visible.
+                HefiZke2IP.versionData.Text = "";
+                HefiZke2IP.DownloadAddressText.Text = "";
+                string getJson = StringResources.StringTable.KYdFKtfv2M(5104);
+                // Set before the request, so this text remains if JDKdqahJbn or the
+                // deserialization throws.
+                HefiZke2IP.LatestSoftVersionText.Text = StringResources.StringTable.KYdFKtfv2M(1696);
+                string revertJson = JDKdqahJbn(getJson);
+                JavaScriptSerializer json = new JavaScriptSerializer();
+                latestSoftVersion = json.Deserialize<LatestFirmVersionModel>(revertJson);
+                // A null Version, DownloadUri or UpdateContent throws here and is caught, leaving
+                // the fields after it empty.
+                HefiZke2IP.LatestSoftVersionText.Text = StringResources.StringTable.KYdFKtfv2M(3954) + latestSoftVersion.Version.ToString();
+                HefiZke2IP.DownloadAddressText.Text = latestSoftVersion.DownloadUri.ToString();
+                HefiZke2IP.versionData.Text = latestSoftVersion.UpdateContent.ToString() + StringResources.StringTable.KYdFKtfv2M(5044);
+            }
+            catch (Exception ex)
+            {
+            }
+
+            // HefiZke2IP is reused on every call, so it must be hidden rather than closed between
+            // checks; WPF cannot show a closed window again.
+            HefiZke2IP.Owner = this;
+            HefiZke2IP.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            HefiZke2IP.ShowDialog();
+        }
+
+        /// <summary>
+        /// An empty string clears the box instead of appending. Any other value, null included, is
+        /// appended with the table separator and scrolled into view.
+        /// </summary>
+        private void AppendPatternText(string val)
+        {
+            try
+            {
+                if (val != "")
+                {
+                    PatternText.AppendText(val + StringResources.StringTable.KYdFKtfv2M(3534));
+                    PatternText.ScrollToEnd();
+                }
+                else
+                {
+                    PatternText.Text = "";
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        //产品信息显示
+        private void UpdateDeviceInfo(string val = "V0.00")
+        {
+            try
+            {
+                // showMessages picks the panel. False fills the main product panel and adjusts the
+                // controls; true only fills the Wi-Fi panel texts. val is "V0.00" when no version
+                // is passed.
+                if (!showMessages)
+                {
+                    
+                    ProductNameText.Text = selectedProduct.name;
+                    SerialNumberText.Text = powerText;
+                    FirmVersionNumberText.Text = val;
+                    CheckFirmwareUpdate();
+                    
+                    
+                    Style _style;
+                    // For this product code the method returns early. The Iout range controls keep
+                    // whatever visibility they had, and the upgrade buttons are only re-enabled
+                    // when timerStatus is -1.
+                    if (productCode == StringResources.StringTable.KYdFKtfv2M(4496))
+                    {
+                        //DPS设置盘修改
+                        zL2J4rk1Bu(this.FindResource(StringResources.StringTable.KYdFKtfv2M(4496)).ToString() + StringResources.StringTable.KYdFKtfv2M(3534) + this.FindResource(StringResources.StringTable.KYdFKtfv2M(5458)).ToString() + StringResources.StringTable.KYdFKtfv2M(3534));
+
+                        if (timerStatus == -1)
+                        {
+                            Style _UpdateButtonV2Style = new Style();
+                            _UpdateButtonV2Style = (Style)this.FindResource(StringResources.StringTable.KYdFKtfv2M(1794));
+                            FirmUpgradeButton.Style = _UpdateButtonV2Style;
+
+                            LogoUpgradeButton.Style = _UpdateButtonV2Style;
+
+                            FirmUpgradeButton.IsEnabled = true;
+
+                            LogoUpgradeButton.IsEnabled = true;
+                        }
+                        return;
+                    }
+                    else if (productCode == StringResources.StringTable.KYdFKtfv2M(4178))
+                    {
+                        // Only this product code shows the 12 A current range controls, both here
+                        // and in shortcutArrayWindow.
+                        IoutRangeButton.Visibility = System.Windows.Visibility.Visible;
+                        shortcutArrayWindow.GroupIoutRangeButtonBorder.Visibility = System.Windows.Visibility.Visible;
+                        OutCurrentZero12AGrid.Visibility = System.Windows.Visibility.Visible;
+                        OutCurrentZero12ACanvas.Visibility = System.Windows.Visibility.Visible;
+                        OutCurrentScale12AGrid.Visibility = System.Windows.Visibility.Visible;
+                        OutCurrentScale12ACanvas.Visibility = System.Windows.Visibility.Visible;
+                    }
+                    else
+                    {
+                        // Hidden rather than Collapsed, so these controls still reserve their
+                        // layout space and the surrounding layout does not shift between models.
+                        IoutRangeButton.Visibility = System.Windows.Visibility.Hidden;
+
+
+
+                        shortcutArrayWindow.GroupIoutRangeButtonBorder.Visibility = System.Windows.Visibility.Hidden;
+                        OutCurrentZero12AGrid.Visibility = System.Windows.Visibility.Hidden;
+                        OutCurrentZero12ACanvas.Visibility = System.Windows.Visibility.Hidden;
+                        OutCurrentScale12AGrid.Visibility = System.Windows.Visibility.Hidden;
+                        OutCurrentScale12ACanvas.Visibility = System.Windows.Visibility.Hidden;
+                    }
+                    // Every code except the early-return one reaches this point, so for those
+                    // codes the upgrade buttons are always re-enabled.
+                    _style = new Style();
+                    _style = (Style)this.FindResource(StringResources.StringTable.KYdFKtfv2M(1794));
+                    FirmUpgradeButton.Style = _style;
+                    LogoUpgradeButton.Style = _style;
+                    FirmUpgradeButton.IsEnabled = true;
+                    LogoUpgradeButton.IsEnabled = true;
+                }
+                else
+                {
+                    WifiProductNameText.Text = selectedProduct.name;
+                    WifiSerialNumberText.Text = powerText;
+                    WifiFirmVersionNumberText.Text = val;
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        //事件注册
+        private void SubscribeWindowEvents()
+        {
+            // Must run once, after every window field exists. Each += adds another handler, so a
+            // second call makes every event run its handler twice. If a window is null, the
+            // exception is caught and every subscription after it is skipped, so the order below
+            // decides which events still get wired.
+            try
+            {
+                firmWareWindow.changeButtonStyle += new FirmWareWindow.ChangeButtonStyle(ResetFirmUpgradeButton);
+                logoUpgradeWindow.changeButtonStyle += new LogoUpgradeWindow.ChangeButtonStyle(ResetLogoUpgradeButton);
+
+                informationWindow.setSure += new InformationWindow.SetSure(CheckRunningProcess);
+                informationWindow.ExitInfo += new InformationWindow.SetSure(ResetProcessCheckFlag);
+                firmWareWindow.startFirmwareUpdate += new FirmWareWindow.StartFirmwareUpdate(StartFirmwareUpgrade);
+                //开启升级logo弹窗
+                logoUpgradeWindow.openInfoWindow += new LogoUpgradeWindow.OpenInfoWindow(ivyJoAOhxp);
+
+                logoUpgradeWindow.logoUpdate += new LogoUpgradeWindow.LogoUpdate(y8oduIVJyJ);
+
+                logoUpgradeWindow.openImageProcessWindow += new LogoUpgradeWindow.OpenImageProcessWindow(ShowImageProcessWindow);
+
+                shortcutArrayWindow.setGroupIoutRange += new ShortcutArrayWindow.SetGroupIoutRange(G4Pmo9H6Ae);
+
+                shortcutArrayWindow.setQuickdData += new ShortcutArrayWindow.SetQuickdData(pEZmrHohEr);
+
+                shortcutArrayWindow.exitQuickdData += new ShortcutArrayWindow.ExitQuickdData(P9pm9Q14nW);
+
+                checkWindow.writeSure += new CheckWindow.WriteSure(MI1kaNZDuE);
+
+                languageWindow.changeWindowLanguage += new LanguageWindow.ChangeWindowLanguage(Gq6kQkbVQI);
+
+                imageProcessWindow.selectPicture += new ImageProcessWindow.SelectPicture(ShowSelectedPicture);
+                startWindow.changeRDwindow += new StartWindow.ChangeRDwindow(ShowModelSelection);
+                startWindow.changeDPSwindow += new StartWindow.ChangeDPSwindow(OpenDpsWindow);
+                startWindow.changeRKwindow += new StartWindow.ChangeRKwindow(OpenRkWindow);
+                startWindow.changeDPSSoftwindow += new StartWindow.ChangeDPSSoftwindow(ShowDpsWindow);
+                startWindow.changeRKSoftwindow += new StartWindow.ChangeRKSoftwindow(ShowRkWindow);
+
+                mainWindowDps.changLanguage += new MainWindowDPS.ChangLanguage(ApplyDpsLanguage);
+                mainWindowDps.changewindowrd += new MainWindowDPS.Changewindowrd(ShowModelSelection);
+                mainWindowDps.changewindowrk += new MainWindowDPS.Changewindowrk(OpenRkWindow);
+                mainWindowDps.showLanguagePage += new MainWindowDPS.ChangLanguage(ShowLanguageDialog);
+
+                rkWindow.changLanguage += new RKWindow.ChangLanguage(ApplyRkLanguage);
+                rkWindow.changewindowrd += new RKWindow.Changewindowrd(ShowModelSelection);
+                rkWindow.changewindowdps += new RKWindow.Changewindowdps(OpenDpsWindow);
+                rkWindow.showLanguagePage += new RKWindow.ChangLanguage(ShowLanguageDialog);
+
+                shortcutArrayWindow.sureWriteData += new ShortcutArrayWindow.SureWriteData(SpWm4nIHZ9);
+
+                shortcutArrayWindow.getShortJudgeValue += new ShortcutArrayWindow.GetShortJudgeValue(xVEmRIsjtX);
+
+                shortcutArrayWindow.shortcProcessingDataValue += new ShortcutArrayWindow.ShortcProcessingDataValue(W0ZmTJ315r);
+                portInfoWindow.yesCloseProcess += new PortInfoWindow.YesCloseProcess(E8WkNVKGUw);
+                portInfoWindow.noCloseProcess += new PortInfoWindow.NoCloseProcess(BvSk0xtMPO);
+
+                wifiNetworkWindow.sendLocalIp += new WifiNetWorkWindow.SendLocalIp(g9IiV0GoWA);
+                wifiNetworkWindow.sendWifiMsg += new WifiNetWorkWindow.SendWifiMsg(TewiCq8RIa);
+                wifiNetworkWindow.unConfigure += new WifiNetWorkWindow.UnConfigure(qMliEBJaIO);
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        private void ShowSelectedPicture(string pathFileName)
+        {
+            try
+            {
+                // The bitmap is loaded only to read its pixel size. The preview is placed at (35,
+                // 183) on the logo canvas and drawn 1:1 at that size.
+                System.Drawing.Bitmap bp = new System.Drawing.Bitmap(pathFileName);
+                logoUpgradeWindow.imageImage.SetValue(Canvas.LeftProperty, 35.0);
+                logoUpgradeWindow.imageImage.SetValue(Canvas.TopProperty, 183.0);
+                logoUpgradeWindow.imageImage.Width = bp.Width;
+                logoUpgradeWindow.imageImage.Height = bp.Height;
+                // new Uri needs an absolute path. A relative one throws and is caught, and the
+                // picker window then stays open.
+                System.Uri uri = new Uri(pathFileName);
+                logoUpgradeWindow.imageImage.Source = (new BitmapImage(uri));
+                logoUpgradeWindow.SelectFileName.Text = pathFileName.ToString();
+                imageProcessWindow.Hide();
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        #region 界面信息
+
+        /// <summary>
+        /// Puts every display back to zero for the current model. RedrawMeters runs first because
+        /// it stores maxVoltageValue and maxCurrentValue, which the knob drag handlers scale
+        /// against.
+        /// </summary>
+        private void ResetDisplayValues()
+        {
+            try
+            {
+                siZJR3hlJk(currentFirmwareVersion);
+                // "0" is padded to InputMode digits, and the unit suffix is then inserted at
+                // InputMode minus the decimal count. Example: InputMode 4 and two decimals give
+                // "00" + UnitSuffix + "00". A decimal count above InputMode or below zero makes
+                // Insert throw, and the rest of the reset is skipped.
+                string _str = 0.ToString().PadLeft(InputMode, '0');
+                RedrawMeters(0, maxVoltageValue0, 0, maxCurrentValue0);
+                CurrentMaxText.Text = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue, currentDecimal, InputMode);
+                VoltageMaxText.Text = GetJudgeValue(maxVoltageValue0.ToString(), maxVoltageValue0, minVoltageValue, voltageDecimal, InputMode);
+                VoltageSetText.Text = _str.Insert(InputMode - voltageDecimal, UnitSuffix);
+                CurrentSetText.Text = _str.Insert(InputMode - currentDecimal, UnitSuffix);
+                BatteryVoltageText.Text = StringResources.StringTable.KYdFKtfv2M(1442) + UnitSuffix + StringResources.StringTable.KYdFKtfv2M(1442);
+                // 40 degrees is the needle's rest position, the low end of the 40 to 320 sweep
+                // used by the drag handlers.
+                voltageNeedleRotate.Angle = 40;
+                currentNeedleRotate.Angle = 40;
+                BrightSlider.Value = 0;
+                VScanStartVoltageText.Text = VScanStopVoltageText.Text = VScanProgressVoltageText.Text = CScanOutVoltageText.Text = _str.Insert(InputMode - voltageDecimal, UnitSuffix);
+                VScanOutCurrentText.Text = CScanStartCurrentText.Text = CScanStopCurrentText.Text = CScanProgressCurrentText.Text = _str.Insert(InputMode - currentDecimal, UnitSuffix);
+                inVoltage.Text = outVoltage.Text = _str.Insert(InputMode - voltageDecimal, UnitSuffix);
+                outCurrent.Text = _str.Insert(InputMode - currentDecimal, UnitSuffix);
+                shortcutArrayWindow.u_setText.Text = shortcutArrayWindow.UsetDataTextW.Text = shortcutArrayWindow.s_ovpText.Text = shortcutArrayWindow.SovpDataTextW.Text = _str.Insert(InputMode - voltageDecimal, UnitSuffix);
+                shortcutArrayWindow.i_setText.Text = shortcutArrayWindow.IsetDataTextW.Text = shortcutArrayWindow.s_ocpText.Text = shortcutArrayWindow.SocpDataTextW.Text = _str.Insert(InputMode - currentDecimal, UnitSuffix);
+                MultipleSetVoltageText.Text = _str.Insert(InputMode - voltageDecimal, UnitSuffix);
+                MultipleSetCurrentText.Text = _str.Insert(InputMode - currentDecimal, UnitSuffix);
+                for (int i = 0; i < testData.Count; i++)
+                {
+                    // Stored rows are run again through GetJudgeValue with this model's limits and
+                    // decimal layout.
+                    testData[i].Voltage = GetJudgeValue(testData[i].Voltage, maxVoltageValue0, minVoltageValue0, voltageDecimal, InputMode);
+                    testData[i].Current = GetJudgeValue(testData[i].Current, maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+                }
+                // Items.Refresh regenerates the rows so the rewritten values appear.
+                TestDataGrid.Items.Refresh();
+                TestDataGrid.SelectedIndex = 0;
+
+                Point _pt = new Point(0, 0);
+                voltagePoints.Add(_pt);
+                // Both voltage chart lines share one collection, so a point added to it shows on
+                // both. The same holds for the current lines below.
+                chartVLine.Points = voltagePoints;
+                chartVLine1.Points = voltagePoints;
+
+                Point _pt2 = new Point(0, 0);
+                currentPoints.Add(_pt2);
+                chartALine.Points = currentPoints;
+                chartALine1.Points = currentPoints;
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        /// <summary>
+        /// One flag drives all three firmware dialog buttons. Passing false also disables its Exit
+        /// button.
+        /// </summary>
+        private void SetFirmwareButtonsEnabled(bool again)
+        {
+            try
+            {
+                firmWareWindow.NowButton.IsEnabled = again;
+                firmWareWindow.NextButton.IsEnabled = again;
+                firmWareWindow.ExitButton.IsEnabled = again;
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Same rule for the logo dialog: file selection, import, processing, cancel and exit
+        /// change together.
+        /// </summary>
+        private void SetLogoButtonsEnabled(bool again)
+        {
+            try
+            {
+                logoUpgradeWindow.SelectFileButton.IsEnabled = again;
+                logoUpgradeWindow.LogoImportButton.IsEnabled = again;
+                logoUpgradeWindow.ImageProcessingButton.IsEnabled = again;
+                logoUpgradeWindow.CancelButton.IsEnabled = again;
+                logoUpgradeWindow.ExitButton.IsEnabled = again;
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        //升级进度
+        private void UpdateUpgradeProgress(double again, string operationType)
+        {
+            // operationType selects the firmware or the logo dialog; any other value changes
+            // nothing. again is a percentage. Exactly 100 shows the completion text, exactly 0
+            // clears the status, and a negative value shows 0 percent with an empty status.
+            // Everything else, including values above 100, shows the in-progress text. The test is
+            // exact, so 99.999 still counts as in progress.
+            try
+            {
+                if (operationType== StringResources.StringTable.KYdFKtfv2M(1846))
+                {
+                    // ProgressBar coerces Value into its Minimum to Maximum range, so an
+                    // out-of-range value only moves the bar to the nearer end.
+                    firmWareWindow.UpProgressBar.Value = again;
+                    firmWareWindow.UpFirmUpPercent.Content = again.ToString(StringResources.StringTable.KYdFKtfv2M(1442)) + StringResources.StringTable.KYdFKtfv2M(5480);
+                    if (again == 100)
+                    {
+                        firmWareWindow.UpStateLable.Content = (this.FindResource(StringResources.StringTable.KYdFKtfv2M(5486)));
+                    }
+                    else if (again == 0)
+                    {
+                        firmWareWindow.UpStateLable.Content = "";
+                    }
+                    else if (again < 0)
+                    {
+                        firmWareWindow.UpFirmUpPercent.Content = (0.ToString(StringResources.StringTable.KYdFKtfv2M(1442)) + StringResources.StringTable.KYdFKtfv2M(5480));
+
+                        firmWareWindow.UpStateLable.Content = "";
+                    }
+                    else
+                    {
+                        firmWareWindow.UpStateLable.Content = (this.FindResource(StringResources.StringTable.KYdFKtfv2M(5500)));
+                    }
+                }
+                else if (operationType == StringResources.StringTable.KYdFKtfv2M(1858))
+                {
+                    logoUpgradeWindow.UpProgressBar.Value = again;
+                    logoUpgradeWindow.UpFirmUpPercent.Content = again.ToString(StringResources.StringTable.KYdFKtfv2M(1442)) + StringResources.StringTable.KYdFKtfv2M(5480);
+                    if (again == 100)
+                    {
+                        logoUpgradeWindow.UpStateLable.Content = (this.FindResource(StringResources.StringTable.KYdFKtfv2M(5486)));
+                    }
+                    else if (again == 0)
+                    {
+                        logoUpgradeWindow.UpStateLable.Content = "";
+                    }
+                    else if(again<0)
+                    {
+                        logoUpgradeWindow.UpFirmUpPercent.Content = (0.ToString(StringResources.StringTable.KYdFKtfv2M(1442)) + StringResources.StringTable.KYdFKtfv2M(5480));
+
+                        logoUpgradeWindow.UpStateLable.Content = "";
+                    }
+                    else
+                    {
+                        logoUpgradeWindow.UpStateLable.Content = (this.FindResource(StringResources.StringTable.KYdFKtfv2M(5500)));
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+            
+            
+        }
+
+        /// <summary>
+        /// The four fields are filled before ShowDialog, which blocks until the dialog closes.
+        /// </summary>
+        private void ShowShortcutDialog(string joltage, string cat, string fanTo, string suret)
+        {
+            try
+            {
+                shortcutArrayWindow.u_setText.Text = joltage;
+                shortcutArrayWindow.i_setText.Text = cat;
+                shortcutArrayWindow.s_ovpText.Text = fanTo;
+                shortcutArrayWindow.s_ocpText.Text = suret;
+                shortcutArrayWindow.ShowDialog();
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Draws 51 ticks over a 270-degree arc, with i running -45, -39.6, ... 225. The bound of
+        /// 230 leaves slack so drift from repeated += 5.4 cannot drop the last tick. Angle 0 points
+        /// left of the pivot and 90 points straight up, so the arc sweeps from lower left over the
+        /// top to lower right.
+        /// </summary>
+        private void DrawVoltmeterScale(double jolt_start, double jolt_stop)
+        {
+            try
+            {
+                int number = 0;
+                for (double i = -45.0; i <= 230.0; i += 5.4)
+                {
+                    Line line = new Line();
+                    line.Stroke = new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 255, 255));
+                    // Rounding recovers the tick index despite drift in i. Every fifth tick (0, 5,
+                    // ... 50) is a labelled major tick, giving 11 labels.
+                    double number1 = Math.Round((i + 45) / 5.4);
+                    if (number1 % 5 == 0)
+                    {
+                        line.StrokeThickness = 1;
+                        // The pivot is at (116, 100). Minor ticks run from radius 60 to 70 and
+                        // major ticks to 73. Labels sit at radius 90 around a point shifted left
+                        // and up, so the text box lands near the tick end.
+                        line.X2 = 50 - 73 * Math.Cos(i * Math.PI / 180.0) + 66;
+                        line.Y2 = 50 - 73 * Math.Sin(i * Math.PI / 180.0) + 50;
+                        line.Stroke = new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 255, 255));
+                        line.StrokeThickness = 1;
+
+
+                        TextBlock text = new TextBlock();
+                        // Eleven labels split the range into ten steps. Example: 0 to 30 gives 3
+                        // per step, so the labels read 0, 3, ... 30.
+                        double v_difference = (jolt_stop - jolt_start) / 50 * 5;
+                        // The decimal count is appended to the format prefix, so labels show
+                        // voltageDecimal places.
+                        text.Text = (jolt_start + number * v_difference).ToString(StringResources.StringTable.KYdFKtfv2M(3642) + voltageDecimal.ToString());
+                        text.FontSize = 10;
+                        text.Foreground = ChangeSignalLamp(StringResources.StringTable.KYdFKtfv2M(586));
+                        VoltmeterCanvas.Children.Add(text);
+                        Canvas.SetLeft(text, 40 - 90 * Math.Cos(i * Math.PI / 180.0) + 66 - 3);
+                        Canvas.SetTop(text, 40 - 90 * Math.Sin(i * Math.PI / 180.0) + 50 + 5);
+                        number++;
+                    }
+                    else
+                    {
+                        line.StrokeThickness = 1;
+                        line.X2 = 50 - 70 * Math.Cos(i * Math.PI / 180.0) + 66;
+                        line.Y2 = 50 - 70 * Math.Sin(i * Math.PI / 180.0) + 50;
+                    }
+                    line.X1 = 50 - 60 * Math.Cos(i * Math.PI / 180.0) + 66;
+                    line.Y1 = 50 - 60 * Math.Sin(i * Math.PI / 180.0) + 50;
+                    VoltmeterCanvas.Children.Add(line);
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Same layout as DrawVoltmeterScale, with the pivot one unit further right at (117, 100)
+        /// on CurrenterCanvas.
+        /// </summary>
+        private void DrawCurrentScale(double cur_start, double cur_stop)
+        {
+            try
+            {
+                int number = 0;
+                for (double i = -45.0; i <= 230.0; i += 5.4)
+                {
+                    Line line = new Line();
+                    line.Stroke = new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 255, 255));
+                    double number1 = Math.Round((i + 45) / 5.4);
+                    if (number1 % 5 == 0)
+                    {
+                        line.StrokeThickness = 1;
+                        line.X2 = 50 - 73 * Math.Cos(i * Math.PI / 180.0) + 67;
+                        line.Y2 = 50 - 73 * Math.Sin(i * Math.PI / 180.0) + 50;
+                        line.Stroke = new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 255, 255));
+                        line.StrokeThickness = 1;
+
+                        TextBlock text = new TextBlock();
+                        double v_difference = (cur_stop - cur_start) / 50 * 5;
+                        text.Text = (number * v_difference).ToString(StringResources.StringTable.KYdFKtfv2M(3642) + currentDecimal.ToString());
+                        text.FontSize = 10;
+                        text.Foreground = ChangeSignalLamp(StringResources.StringTable.KYdFKtfv2M(586));
+                        Canvas.SetLeft(text, 40 - 90 * Math.Cos(i * Math.PI / 180.0) + 67 - 3);
+                        Canvas.SetTop(text, 40 - 90 * Math.Sin(i * Math.PI / 180.0) + 50 + 5);
+                        CurrenterCanvas.Children.Add(text);
+                        number++;
+                    }
+                    else
+                    {
+                        line.StrokeThickness = 1;
+                        line.X2 = 50 - 70 * Math.Cos(i * Math.PI / 180.0) + 67;
+                        line.Y2 = 50 - 70 * Math.Sin(i * Math.PI / 180.0) + 50;
+                    }
+                    line.X1 = 50 - 60 * Math.Cos(i * Math.PI / 180.0) + 67;
+                    line.Y1 = 50 - 60 * Math.Sin(i * Math.PI / 180.0) + 50;
+                    CurrenterCanvas.Children.Add(line);
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Both canvases are cleared first, because the draw methods only add children; without
+        /// Clear a second scale would stack over the old one. Only the maxima are stored here, and
+        /// minVoltageValue and minCurrentValue keep their values.
+        /// </summary>
+        private void RedrawMeters(double stratVoltage, double endVoltage, double stratEleCurrent, double endEleCurrent)
+        {
+            try
+            {
+                maxCurrentValue = endEleCurrent;
+                maxVoltageValue = endVoltage;
+                VoltmeterCanvas.Children.Clear();
+                DrawVoltmeterScale(stratVoltage, endVoltage);
+                CurrenterCanvas.Children.Clear();
+                DrawCurrentScale(stratEleCurrent, endEleCurrent);
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+        #endregion
+
+        #region 鼠标拖动事件
+        private void OnVoltageKnobDrag(object sender, MouseEventArgs e)
+        {
+            try
+            {
+                if (e.LeftButton == MouseButtonState.Pressed)
+                {
+                    voltageSetPending = true;
+                    double _maxvoltage = maxVoltageValue;
+                    // When the input voltage is above 1.01, the set point is capped 1.01 below it,
+                    // unless the product name matches the table entry; that product may go up to
+                    // maxVoltageValue0. Example: an input of 12.00 on a 30 V gauge caps the
+                    // setting at 10.99. If the text fails double.Parse, the exception is caught
+                    // and the whole drag step is ignored.
+                    if ((double.Parse(inVoltage.Text) - 1.01) > 0)
+                    {
+                        if (selectedProduct.name.Equals(StringResources.StringTable.KYdFKtfv2M(4138)))
+                        {
+                            _maxvoltage = maxVoltageValue0;
+                        }
+                        else
+                        {
+                            if (_maxvoltage > (double.Parse(inVoltage.Text) - 1.01))
+                            {
+                                _maxvoltage = (double.Parse(inVoltage.Text) - 1.01);
+                            }
+                            else
+                            {
+                                _maxvoltage = maxVoltageValue;
+                            }
+                        }
+                    }
+                    System.Windows.Point _postion = Mouse.GetPosition(VoltmeterCanvas);
+                    // The ellipse's top-left corner plus 45 on each axis is taken as the pivot.
+                    System.Windows.Point _center = VoltageEllipse.TranslatePoint(new System.Windows.Point(), VoltmeterCanvas);
+                    double _currentAngle = Math.Atan2(_center.Y + 45 - _postion.Y, _center.X + 45 - _postion.X) * 180 / Math.PI;
+                    double _oldAngle = voltageNeedleRotate.Angle;
+                    double _newAngle = _currentAngle;
+                    // Atan2 returns (-180, 180]. Adding 450 or 90 turns it into a clockwise needle
+                    // angle in (0, 360]: pointer left of the pivot gives 90, above gives 180,
+                    // right gives 270 and straight below gives 360. The needle uses 40 to 320,
+                    // leaving an 80-degree gap at the bottom.
+                    if (_currentAngle <= -90)
+                    {
+                        _newAngle = _currentAngle + 180 + 270;           
+                    }
+                    else
+                    {
+                        _newAngle = _currentAngle + 90;
+                    }
+                    if (_newAngle <= 40)
+                    {
+                        voltageNeedleRotate.Angle = 40;
+                    }
+                    else if (_newAngle >= 320)
+                    {
+                        voltageNeedleRotate.Angle = 320;
+                    }
+                    // 280 degrees of travel span the full range. Example: 0 to 30 V gives about
+                    // 0.107 V per degree, so 180 degrees (straight up) means 15 V. Scaling uses
+                    // maxVoltageValue, not the cap, so capped positions still read on the full
+                    // scale.
+                    double unit = (maxVoltageValue - minVoltageValue) / 280;
+                    double _currentValue = minVoltageValue + (_newAngle - 40) * unit;
+                    if (_currentValue <= minVoltageValue)
+                    {
+                        _newAngle = 40;
+                        voltageNeedleRotate.Angle = _newAngle;
+                        _currentValue = minVoltageValue;
+                        VoltageSetText.Text = js9dAS0XXS(_currentValue, voltageDecimal, InputMode);
+                    }
+                    if (_currentValue >= _maxvoltage)
+                    {
+                        // Above the cap, the needle is parked at the angle F3RdhPMHmE returns for
+                        // _maxvoltage, and the value is held at the cap.
+                        _newAngle = F3RdhPMHmE(maxVoltageValue, minVoltageValue, _maxvoltage);
+                        voltageNeedleRotate.Angle = _newAngle;
+                        _currentValue = _maxvoltage;
+                        VoltageSetText.Text = js9dAS0XXS(_currentValue, voltageDecimal, InputMode);
+                    }
+                    // A move of 140 degrees or more upward in one step is treated as the pointer
+                    // crossing the bottom gap from the low end, so the needle stays where it was.
+                    // Example: a jump from 45 to 315 is held.
+                    if (_oldAngle - _newAngle <= -140)
+                    {
+                        voltageNeedleRotate.Angle = _oldAngle;
+                        _currentValue = minVoltageValue + (_oldAngle - 40) * unit;
+                    }
+                    else
+                    {
+                        voltageNeedleRotate.Angle = _newAngle;
+                    }
+                    VoltageSetText.Text = js9dAS0XXS(_currentValue, voltageDecimal, InputMode);
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Follows the same mapping as the voltage knob, but the ceiling is always maxCurrentValue,
+        /// reached at 320 degrees, with no input-voltage cap.
+        /// </summary>
+        private void OnCurrentKnobDrag(object sender, MouseEventArgs e)
+        {
+            try
+            {
+                if (e.LeftButton == MouseButtonState.Pressed)
+                {
+                    currentSetPending = true;
+                    System.Windows.Point _postion = Mouse.GetPosition(CurrenterCanvas);
+                    System.Windows.Point _center = CurrentEllipse.TranslatePoint(new System.Windows.Point(), CurrenterCanvas);
+                    double _currentAngle = Math.Atan2(_center.Y + 45 - _postion.Y, _center.X + 45 - _postion.X) * 180 / Math.PI;
+                    double _oldAngle = currentNeedleRotate.Angle;
+                    double _newAngle = _currentAngle;
+                    if (_currentAngle <= -90)
+                    {
+                        _newAngle = _currentAngle + 180 + 270;
+                    }
+                    else
+                    {
+                        _newAngle = _currentAngle + 90;
+                    }
+                    if (_newAngle <= 40)
+                    {
+                        currentNeedleRotate.Angle = 40;
+                    }
+                    else if (_newAngle >= 320)
+                    {
+                        currentNeedleRotate.Angle = 320;
+                    }
+                    double unit = (maxCurrentValue - minCurrentValue) / 280;
+                    double _currentValue = minCurrentValue + (_newAngle - 40) * unit;
+                    if (_currentValue <= minCurrentValue)
+                    {
+                        _newAngle = 40;
+                        _currentValue = minCurrentValue;
+                        currentNeedleRotate.Angle = _newAngle;
+                        CurrentSetText.Text = js9dAS0XXS(_currentValue, currentDecimal, InputMode);
+                    }
+                    if (_currentValue >= maxCurrentValue)
+                    {
+                        _newAngle = 320;
+                        _currentValue = maxCurrentValue;
+                        currentNeedleRotate.Angle = 320;
+                        CurrentSetText.Text = js9dAS0XXS(_currentValue, currentDecimal, InputMode);
+                    }
+                    // Same guard as the voltage knob: an upward jump of 140 degrees or more keeps
+                    // the old angle and value.
+                    if (_oldAngle - _newAngle <= -140)
+                    {
+                        currentNeedleRotate.Angle = _oldAngle;
+                        _currentValue = minCurrentValue + (_oldAngle - 40) * unit;
+                    }
+                    else
+                    {
+                        currentNeedleRotate.Angle = _newAngle;
+                    }
+                    CurrentSetText.Text = js9dAS0XXS(_currentValue, currentDecimal, InputMode);
+
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+        #endregion
+    }
+}

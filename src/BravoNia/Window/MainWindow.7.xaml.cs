@@ -1,0 +1,1116 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Threading;
+using System.IO;
+using BravoNia.WindowDPS;
+using BravoNia.Model;
+using System.IO.Ports;
+using InteractiveDataDisplay.WPF;
+using BravoNia.Common;
+using BravoNia.WindowRK;
+
+namespace BravoNia.Window
+{
+    /// <summary>
+    /// MainWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class MainWindow : System.Windows.Window
+    {
+        /// <summary>
+        /// Starts output on every device with saved settings. It acts only when the port is open
+        /// and polling is running; otherwise it shows a message. Any exception is swallowed, so a
+        /// failure here does nothing visible.
+        /// </summary>
+        private void EnableOutput(object sender, RoutedEventArgs e)
+        {
+            //扫描启动
+            try
+            {
+                if (serialPort.IsOpen && IsPolling)
+                {
+                    // The target addresses and the frame are kept in fields because
+                    // StartMultipleOperation takes only an int. Both must be assigned before that
+                    // call.
+                    PendingSetAddresses = GetSetSlaveAddresses();
+                    if (PendingSetAddresses.Count>0)
+                    {
+                        // This frame differs from the one in DisableOutput only in the sixth byte:
+                        // 0x01 here, 0x00 there.
+                        byte[] arr = { 0x00, 0x06,0x00,0x12,0x00,0x01,0x00, 0x00 };
+                        PendingFrame = arr;
+                        // Enable passes 2 and disable passes 6. Keep each value paired with its
+                        // frame.
+                        StartMultipleOperation(2);
+                    }
+                    else
+                    {
+                        // An empty address list means no device has saved settings, so no frame is
+                        // queued.
+                        ShowMessage("未设置任何参数","未设置任何参数");
+                    }              
+                }
+                else
+                {
+                    ShowMessage("未连接设备", "未连接设备");
+                }
+            }
+            catch (Exception)
+            { 
+
+            }
+        }
+
+        /// <summary>
+        /// Mirror of EnableOutput. The same checks and the same silent catch apply, but the frame
+        /// value and the operation argument differ.
+        /// </summary>
+        private void DisableOutput(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                //扫描停止
+                if (serialPort.IsOpen && IsPolling)
+                {
+                    // Read again on every click so that addresses set since the last click are
+                    // included.
+                    PendingSetAddresses = GetSetSlaveAddresses();
+                    if (PendingSetAddresses.Count > 0)
+                    {
+                        byte[] arr = {0x00, 0x06,0x00,0x12,0x00,0x00, 0x00, 0x00 };
+                        PendingFrame = arr;
+                        StartMultipleOperation(6);
+                    }
+                    else
+                    {
+                        ShowMessage("未设置任何参数", "未设置任何参数");
+                    }
+                }
+                else
+                {
+                    ShowMessage("未连接设备", "未连接设备");
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Keeps the two side scroll views and both sliders in step with whichever view scrolled.
+        /// Horizontal offset goes only to MultScrollViewer1 and vertical offset only to
+        /// MultScrollViewer2.
+        /// </summary>
+        private void SyncScrollViewers(object sender, ScrollChangedEventArgs e)
+        {
+            try
+            {
+                // OriginalSource can be a nested ScrollViewer inside the one that raised the
+                // event. Any other source is ignored.
+                ScrollViewer scrollViewer = e.OriginalSource as ScrollViewer;
+                if (scrollViewer != null)
+                {
+                    MultScrollViewer1.ScrollToHorizontalOffset(scrollViewer.HorizontalOffset);
+                    MultScrollViewer2.ScrollToVerticalOffset(scrollViewer.VerticalOffset);
+                    // Offsets map to slider units by dividing by 799 (vertical) or 324
+                    // (horizontal) and multiplying by 20. For example, a vertical offset of 399.5
+                    // gives 10, and a horizontal offset of 162 gives 10. The step handlers below
+                    // use the inverse, so change both together.
+                    VerticalSlider.Value = 20 * (scrollViewer.VerticalOffset / 799);
+                    HorizontalSlider.Value = 20 * (scrollViewer.HorizontalOffset / 324);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+        /// <summary>
+        /// Moves the horizontal slider by one unit and scrolls to match. The WPF Slider coerces
+        /// Value into its Minimum to Maximum range, so repeated clicks stop at the ends.
+        /// </summary>
+        private void IncreaseHorizontalScroll(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                //向左
+                HorizontalSlider.Value += 1;
+                double temp = (double)HorizontalSlider.Value / 20;
+                // Slider units back to pixels: a value of 5 gives 324 * 5 / 20 = 81.
+                MultScrollViewer.ScrollToHorizontalOffset(324 * temp);
+            }
+            catch (Exception)
+            {
+
+            }
+
+        }
+
+        private void DecreaseHorizontalScroll(object sender, RoutedEventArgs e)
+        {
+            //向右
+            try
+            {
+                HorizontalSlider.Value -= 1;
+                double temp = (double)HorizontalSlider.Value / 20;
+                MultScrollViewer.ScrollToHorizontalOffset(324 * temp);
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        private void DecreaseVerticalScroll(object sender, RoutedEventArgs e)
+        {
+            //向上
+            try
+            {
+                VerticalSlider.Value -= 1;
+                double temp = (double)VerticalSlider.Value / 20;
+                // A slider value of 5 gives 799 * 5 / 20 = 199.75.
+                MultScrollViewer.ScrollToVerticalOffset(799 * temp);
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        private void IncreaseVerticalScroll(object sender, RoutedEventArgs e)
+        {
+            //向下
+            try
+            {
+                VerticalSlider.Value += 1;
+                double temp = (double)VerticalSlider.Value / 20;
+                MultScrollViewer.ScrollToVerticalOffset(799 * temp);
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        /// <summary>
+        /// Scrolls to the current slider value without changing it. The same 20-unit scale applies.
+        /// </summary>
+        private void ScrollHorizontalToSlider(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                double temp = (double)HorizontalSlider.Value / 20;
+                MultScrollViewer.ScrollToHorizontalOffset(324 * temp);
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        private void ScrollVerticalToSlider(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                double temp = (double)VerticalSlider.Value / 20;
+                MultScrollViewer.ScrollToVerticalOffset(799 * temp);
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        /// <summary>
+        /// Hover colour. If the sender is not a Slider, the null dereference is caught and nothing
+        /// changes.
+        /// </summary>
+        private void HighlightSliderOnEnter(object sender, MouseEventArgs e)
+        {
+            try
+            {
+                Slider slider= sender as Slider;
+                slider.Background = ChangeSignalLamp("#FF008FF3");
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        private void ResetSliderOnLeave(object sender, MouseEventArgs e)
+        {
+            try
+            {
+                Slider slider = sender as Slider;
+                slider.Background = ChangeSignalLamp("#FF005788");
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        /// <summary>
+        /// Clears AutoScrollEnabled when the mouse button is released over the slider. PressSlider
+        /// sets it.
+        /// </summary>
+        private void ReleaseSlider(object sender, MouseButtonEventArgs e)
+        {
+            try
+            {
+                Slider slider = sender as Slider;
+                AutoScrollEnabled = false;
+                slider.Background = ChangeSignalLamp("#FF006EC7");
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        /// <summary>
+        /// Sets AutoScrollEnabled while the slider is pressed. The matching release handler clears
+        /// it.
+        /// </summary>
+        private void PressSlider(object sender, MouseButtonEventArgs e)
+        {
+            try
+            {
+                AutoScrollEnabled = true;
+                Slider slider = sender as Slider;
+                slider.Background = ChangeSignalLamp("#FF005788");
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        //启动与显示
+        private bool ShowStartupWindow()
+        {
+            // Picks the startup window from the saved model file. Matching uses Contains, so the
+            // name can sit anywhere in the text. If more than one name is present, the first
+            // branch in this order wins.
+            try
+            {
+                // Plain concatenation, so dataFolder must already end with a path separator.
+                string fileName = dataFolder + "overview.max_cfg";
+                if (File.Exists(fileName))
+                {
+                    string temp = File.ReadAllText(fileName);
+                    if (temp.Contains("IPS-3203D"))
+                    {
+                        // Only this branch sets hasModelLoaded to true. The IPS-3204C branch also
+                        // hides this window and opens a child, but it sets the flag to false.
+                        Hide();
+                        hasModelLoaded = true;
+                        ModelLabel.Content = "IPS-3203D";
+                        mainWindowDps.Owner = this;
+                        mainWindowDps.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                        mainWindowDps.Show();
+                        CheckSoftwareUpdate();
+                    }
+                    else if (temp.Contains("IPS-3202D"))
+                    {
+                        // These models only set the label. This window stays visible and no child
+                        // window opens.
+                        hasModelLoaded = false;
+                        ModelLabel.Content = "IPS-3202D";
+                    }
+                    else if (temp.Contains("IPS-3203CAN"))
+                    {
+                        hasModelLoaded = false;
+                        ModelLabel.Content = "IPS-3203CAN";
+                    }
+                    else if (temp.Contains("IPS-2204C"))
+                    {
+                        hasModelLoaded = false;
+                        ModelLabel.Content = "IPS-2204C";
+                    }
+                    else if (temp.Contains("IPS-3204C"))
+                    {
+                        Hide();
+                        hasModelLoaded = false;
+                        ModelLabel.Content = "IPS-3204C";
+                        rkWindow.Owner = this;
+                        rkWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                        rkWindow.Show();
+                        CheckSoftwareUpdate();
+                    }
+                    else
+                    {
+                        // An unknown model or a missing file opens the modal start window. The
+                        // call blocks until that window closes.
+                        startWindow.Owner = this;
+                        startWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                        startWindow.ShowDialog();
+                    }
+                }
+                else
+                {
+                    startWindow.Owner = this;
+                    startWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                    startWindow.ShowDialog();
+                }
+            }
+            catch (Exception)
+            {
+            }
+            // In the dialog branches, or after an exception, this returns whatever hasModelLoaded
+            // holds at that point. Code run while the dialog was open may have changed it.
+            return hasModelLoaded;
+        }
+
+        //显示主窗口
+        private void ShowModelSelection()
+        {
+            // Unlike ShowStartupWindow, this reads the file without checking that it exists. A
+            // missing file throws before ShowDialog, so the window is not shown.
+            try
+            {
+                isChildWindowActive = true;
+                RefreshTestDataGrid();
+                string fileName = dataFolder + "overview.max_cfg";
+                string temp = File.ReadAllText(fileName);
+                // These two checks are independent. If both names appear, IPS-2204C wins. Any
+                // other model leaves the label unchanged.
+                if (temp.Contains("IPS-3203CAN"))
+                {
+                    ModelLabel.Content = "IPS-3203CAN";
+                }
+                if (temp.Contains("IPS-2204C"))
+                {
+                    ModelLabel.Content = "IPS-2204C";
+                }
+                // Modal, so this method does not return until this window closes.
+                ShowDialog();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        //此窗口显示儿子窗口
+        private void OpenDpsWindow()
+        {
+            // Modal variant. It blocks until the DPS window closes and, unlike ShowDpsWindow,
+            // neither sets hasModelLoaded nor checks for updates.
+            try
+            {
+                isChildWindowActive = true;
+                Hide();
+                startWindow.Hide();
+                OtherWindowColor();
+                // Owner must be set before showing, or CenterOwner has nothing to centre on.
+                mainWindowDps.Owner = this;
+                mainWindowDps.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                mainWindowDps.ShowDialog();
+            }
+            catch (Exception)
+            {
+            }
+        }
+        /// <summary>
+        /// Modal variant for the RK window, with the same differences from ShowRkWindow.
+        /// </summary>
+        private void OpenRkWindow()
+        {
+            try
+            {
+                isChildWindowActive = true;
+                Hide();
+                startWindow.Hide();
+                OtherWindowColor();
+                rkWindow.Owner = this;
+                rkWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                rkWindow.ShowDialog();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        //主窗口显示儿子窗口
+        private void ShowDpsWindow()
+        {
+            // Modeless variant. Show returns at once, so CheckSoftwareUpdate runs while the DPS
+            // window is already open.
+            try
+            {
+                hasModelLoaded = true;
+                isChildWindowActive = true;
+                Hide();
+                startWindow.Hide();
+                mainWindowDps.Owner = this;
+                mainWindowDps.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                mainWindowDps.Show();
+                CheckSoftwareUpdate();
+            }
+            catch (Exception)
+            {
+            }
+        }
+        private void ShowRkWindow()
+        {
+            // Modeless variant for the RK window. The update check runs right after it appears.
+            try
+            {
+                hasModelLoaded = true;
+                isChildWindowActive = true;
+                Hide();
+                startWindow.Hide();
+                rkWindow.Owner = this;
+                rkWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                rkWindow.Show();
+                CheckSoftwareUpdate();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        //获取语言
+        private void ApplyDpsLanguage()
+        {
+            // Reduces the DPS window's language string to a bare culture name when it contains one
+            // of the four known names. For example, any text containing "de-DE" becomes exactly
+            // "de-DE". Other text is passed through unchanged.
+            try
+            {
+                string tempLang = mainWindowDps.currentLang;
+                // The checks run in this order, so a string containing both en-US and another name
+                // resolves to en-US.
+                if (tempLang.Contains("en-US"))
+                {
+                    tempLang = "en-US";
+                }
+                else if (tempLang.Contains("zh-CN"))
+                {
+                    tempLang = "zh-CN";
+                }
+                else if (tempLang.Contains("de-DE"))
+                {
+                    tempLang = "de-DE";
+                }
+                else if (tempLang.Contains("ru-RU"))
+                {
+                    tempLang = "ru-RU";
+                }
+                // If currentLang is null, Contains throws before this call and the language is
+                // left as it was.
+                MyUIConsole(tempLang);
+            }
+            catch (Exception)
+            {
+            }
+        }
+        private void ApplyRkLanguage()
+        {
+            // Same rules as ApplyDpsLanguage, applied to the RK window's language.
+            try
+            {
+                string tempLang = rkWindow.currentLang;
+                if (tempLang.Contains("en-US"))
+                {
+                    tempLang = "en-US";
+                }
+                else if (tempLang.Contains("zh-CN"))
+                {
+                    tempLang = "zh-CN";
+                }
+                else if (tempLang.Contains("de-DE"))
+                {
+                    tempLang = "de-DE";
+                }
+                else if (tempLang.Contains("ru-RU"))
+                {
+                    tempLang = "ru-RU";
+                }
+                MyUIConsole(tempLang);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        //扫描设置文本框
+        private void IncreaseOutCurrent(object sender, RoutedEventArgs e)
+        {
+            // Steps the digit at the caret up by one, within the current limits and decimal
+            // places. The caret is then restored so it stays on the same digit.
+            try
+            {
+                int len = VScanOutCurrentText.Text.Length;
+                int index = VScanOutCurrentText.SelectionStart;
+                string str = GetStepValue(VScanOutCurrentText.Text.ToString(), index, currentDecimal,
+                maxCurrentValue0, minCurrentValue0, 1, InputMode);
+                VScanOutCurrentText.Text = str;
+                // If stepping adds a character (for example, a carry that turns four characters
+                // into five), the digit under the caret has moved one place right. The decrease
+                // handlers move one place left when a character is lost.
+                if (len != VScanOutCurrentText.Text.Length)
+                {
+                    VScanOutCurrentText.SelectionStart = index + 1;
+                }
+                else
+                {
+                    VScanOutCurrentText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void DecreaseOutCurrent(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                int len = VScanOutCurrentText.Text.Length;
+                int index = VScanOutCurrentText.SelectionStart;
+                string str = GetStepValue(VScanOutCurrentText.Text.ToString(), index, currentDecimal,
+                maxCurrentValue0, minCurrentValue0, -1, InputMode);
+                VScanOutCurrentText.Text = str;
+                if (len != VScanOutCurrentText.Text.Length)
+                {
+                    VScanOutCurrentText.SelectionStart = index - 1;
+                }
+                else
+                {
+                    VScanOutCurrentText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void IncreaseStartVoltage(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // The step-up ceiling for voltage. Above a 6 V input, every model except IPS-3201N
+                // is capped at 1.01 below the input voltage. For example, with an input of 12 and
+                // a model maximum of 30, the cap is 10.99. With an input of 6 or less, the model
+                // maximum applies.
+                double tempMax = maxVoltageValue0;
+                // double.Parse uses the current culture. A non-numeric input voltage throws, and
+                // the click does nothing.
+                if (double.Parse(inVoltage.Text) > 6)
+                {
+                    if (selectedProduct.name.Equals("IPS-3201N"))
+                    {
+                        tempMax = maxVoltageValue0;
+                    }
+                    else
+                    {
+                        // The cap only ever lowers the ceiling. With an input of 40 and a maximum
+                        // of 30, 38.99 is above 30, so 30 stays.
+                        if (tempMax > double.Parse(inVoltage.Text) - 1.01)
+                        {
+                            tempMax = double.Parse(inVoltage.Text) - 1.01;
+                            if (tempMax > maxVoltageValue0)
+                            {
+                                tempMax = maxVoltageValue0;
+                            }
+                        }
+                    }
+                }
+                int len = VScanStartVoltageText.Text.Length;
+                int index = VScanStartVoltageText.SelectionStart;
+                string str = GetStepValue(VScanStartVoltageText.Text.ToString(), index, voltageDecimal,
+                tempMax, minVoltageValue0, 1, InputMode);
+                VScanStartVoltageText.Text = str;
+                if (len != VScanStartVoltageText.Text.Length)
+                {
+                    VScanStartVoltageText.SelectionStart = index + 1;
+                }
+                else
+                {
+                    VScanStartVoltageText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void DecreaseStartVoltage(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // Stepping down passes the full model maximum. Only the step-up handlers apply the
+                // input-voltage cap.
+                int len = VScanStartVoltageText.Text.Length;
+                int index = VScanStartVoltageText.SelectionStart;
+                string str = GetStepValue(VScanStartVoltageText.Text.ToString(), index, voltageDecimal,
+                maxVoltageValue0, minVoltageValue0, -1, InputMode);
+                VScanStartVoltageText.Text = str;
+                if (len != VScanStartVoltageText.Text.Length)
+                {
+                    VScanStartVoltageText.SelectionStart = index - 1;
+                }
+                else
+                {
+                    VScanStartVoltageText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void IncreaseStopVoltage(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                double tempMax = maxVoltageValue0;
+                // Same input-voltage cap as IncreaseStartVoltage.
+                if (double.Parse(inVoltage.Text) > 6)
+                {
+                    if (selectedProduct.name.Equals("IPS-3201N"))
+                    {
+                        tempMax = maxVoltageValue0;
+                    }
+                    else
+                    {
+                        if (tempMax > double.Parse(inVoltage.Text) - 1.01)
+                        {
+                            tempMax = double.Parse(inVoltage.Text) - 1.01;
+                            if (tempMax > maxVoltageValue0)
+                            {
+                                tempMax = maxVoltageValue0;
+                            }
+                        }
+                    }
+                }
+                int len = VScanStopVoltageText.Text.Length;
+                int index = VScanStopVoltageText.SelectionStart;
+                string str = GetStepValue(VScanStopVoltageText.Text.ToString(), index, voltageDecimal,
+                tempMax, minVoltageValue0, 1, InputMode);
+                VScanStopVoltageText.Text = str;
+                if (len != VScanStopVoltageText.Text.Length)
+                {
+                    VScanStopVoltageText.SelectionStart = index + 1;
+                }
+                else
+                {
+                    VScanStopVoltageText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void DecreaseStopVoltage(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                int len = VScanStopVoltageText.Text.Length;
+                int index = VScanStopVoltageText.SelectionStart;
+                string str = GetStepValue(VScanStopVoltageText.Text.ToString(), index, voltageDecimal,
+                maxVoltageValue0, minVoltageValue0, -1, InputMode);
+                VScanStopVoltageText.Text = str;
+                if (len != VScanStopVoltageText.Text.Length)
+                {
+                    VScanStopVoltageText.SelectionStart = index - 1;
+                }
+                else
+                {
+                    VScanStopVoltageText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void IncreaseProgressVoltage(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                double tempMax = maxVoltageValue0;
+                // Same input-voltage cap as IncreaseStartVoltage.
+                if (double.Parse(inVoltage.Text) > 6)
+                {
+                    if (selectedProduct.name.Equals("IPS-3201N"))
+                    {
+                        tempMax = maxVoltageValue0;
+                    }
+                    else
+                    {
+                        if (tempMax > double.Parse(inVoltage.Text) - 1.01)
+                        {
+                            tempMax = double.Parse(inVoltage.Text) - 1.01;
+                            if (tempMax > maxVoltageValue0)
+                            {
+                                tempMax = maxVoltageValue0;
+                            }
+                        }
+                    }
+                }
+                int len = VScanProgressVoltageText.Text.Length;
+                int index = VScanProgressVoltageText.SelectionStart;
+                string str = GetStepValue(VScanProgressVoltageText.Text.ToString(), index, voltageDecimal,
+                tempMax, minVoltageValue0, 1, InputMode);
+                VScanProgressVoltageText.Text = str;
+                if (len != VScanProgressVoltageText.Text.Length)
+                {
+                    VScanProgressVoltageText.SelectionStart = index + 1;
+                }
+                else
+                {
+                    VScanProgressVoltageText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void DecreaseProgressVoltage(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                int len = VScanProgressVoltageText.Text.Length;
+                int index = VScanProgressVoltageText.SelectionStart;
+                string str = GetStepValue(VScanProgressVoltageText.Text.ToString(), index, voltageDecimal,
+                maxVoltageValue0, minVoltageValue0, -1, InputMode);
+                VScanProgressVoltageText.Text = str;
+                if (len != VScanProgressVoltageText.Text.Length)
+                {
+                    VScanProgressVoltageText.SelectionStart = index - 1;
+                }
+                else
+                {
+                    VScanProgressVoltageText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void IncreaseVScanDelay(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                int len = VScanDelayText.Text.Length;
+                int index = VScanDelayText.SelectionStart;
+                // Delay is a whole number, no decimal places, kept between 1 and 9999.
+                string str = GetStepValue(VScanDelayText.Text.ToString(), index, 0,
+                9999, 1, 1, InputMode);
+                VScanDelayText.Text = str;
+                if (len != VScanDelayText.Text.Length)
+                {
+                    VScanDelayText.SelectionStart = index + 1;
+                }
+                else
+                {
+                    VScanDelayText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void DecreaseVScanDelay(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                int len = VScanDelayText.Text.Length;
+                int index = VScanDelayText.SelectionStart;
+                string str = GetStepValue(VScanDelayText.Text.ToString(), index, 0,
+                  9999, 1, -1, InputMode);
+                VScanDelayText.Text = str;
+                if (len != VScanDelayText.Text.Length)
+                {
+                    VScanDelayText.SelectionStart = index - 1;
+                }
+                else
+                {
+                    VScanDelayText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+        private void IncreaseCScanOutVoltage(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                double tempMax = maxVoltageValue0;
+                // Same input-voltage cap as IncreaseStartVoltage.
+                if (double.Parse(inVoltage.Text) > 6)
+                {
+                    if (selectedProduct.name.Equals("IPS-3201N"))
+                    {
+                        tempMax = maxVoltageValue0;
+                    }
+                    else
+                    {
+                        if (tempMax > double.Parse(inVoltage.Text) - 1.01)
+                        {
+                            tempMax = double.Parse(inVoltage.Text) - 1.01;
+                            if (tempMax > maxVoltageValue0)
+                            {
+                                tempMax = maxVoltageValue0;
+                            }
+                        }
+                    }
+                }
+                int len = CScanOutVoltageText.Text.Length;
+                int index = CScanOutVoltageText.SelectionStart;
+                string str = GetStepValue(CScanOutVoltageText.Text.ToString(), index, voltageDecimal,
+                tempMax, minVoltageValue0, 1, InputMode);
+                CScanOutVoltageText.Text = str;
+                if (len != CScanOutVoltageText.Text.Length)
+                {
+                    CScanOutVoltageText.SelectionStart = index + 1;
+                }
+                else
+                {
+                    CScanOutVoltageText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void DecreaseCScanOutVoltage(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                int len = CScanOutVoltageText.Text.Length;
+                int index = CScanOutVoltageText.SelectionStart;
+                string str = GetStepValue(CScanOutVoltageText.Text.ToString(), index, voltageDecimal,
+                maxVoltageValue0, minVoltageValue0, -1, InputMode);
+                CScanOutVoltageText.Text = str;
+                if (len != CScanOutVoltageText.Text.Length)
+                {
+                    CScanOutVoltageText.SelectionStart = index - 1;
+                }
+                else
+                {
+                    CScanOutVoltageText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void IncreaseCScanStartCurrent(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                int len = CScanStartCurrentText.Text.Length;
+                int index = CScanStartCurrentText.SelectionStart;
+                // Current fields use currentDecimal and the model's current limits. There is no
+                // input-dependent cap.
+                string str = GetStepValue(CScanStartCurrentText.Text.ToString(), index, currentDecimal,
+                maxCurrentValue0, minCurrentValue0, 1, InputMode);
+                CScanStartCurrentText.Text = str;
+                if (len != CScanStartCurrentText.Text.Length)
+                {
+                    CScanStartCurrentText.SelectionStart = index + 1;
+                }
+                else
+                {
+                    CScanStartCurrentText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void DecreaseCScanStartCurrent(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                int len = CScanStartCurrentText.Text.Length;
+                int index = CScanStartCurrentText.SelectionStart;
+                string str = GetStepValue(CScanStartCurrentText.Text.ToString(), index, currentDecimal,
+                maxCurrentValue0, minCurrentValue0, -1, InputMode);
+                CScanStartCurrentText.Text = str;
+                if (len != CScanStartCurrentText.Text.Length)
+                {
+                    CScanStartCurrentText.SelectionStart = index - 1;
+                }
+                else
+                {
+                    CScanStartCurrentText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void IncreaseCScanStopCurrent(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                int len = CScanStopCurrentText.Text.Length;
+                int index = CScanStopCurrentText.SelectionStart;
+                string str = GetStepValue(CScanStopCurrentText.Text.ToString(), index, currentDecimal,
+                maxCurrentValue0, minCurrentValue0, 1, InputMode);
+                CScanStopCurrentText.Text = str;
+                if (len != CScanStopCurrentText.Text.Length)
+                {
+                    CScanStopCurrentText.SelectionStart = index + 1;
+                }
+                else
+                {
+                    CScanStopCurrentText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void DecreaseCScanStopCurrent(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                int len = CScanStopCurrentText.Text.Length;
+                int index = CScanStopCurrentText.SelectionStart;
+                string str = GetStepValue(CScanStopCurrentText.Text.ToString(), index, currentDecimal,
+                maxCurrentValue0, minCurrentValue0, -1, InputMode);
+                CScanStopCurrentText.Text = str;
+                if (len != CScanStopCurrentText.Text.Length)
+                {
+                    CScanStopCurrentText.SelectionStart = index - 1;
+                }
+                else
+                {
+                    CScanStopCurrentText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void IncreaseCScanProgressCurrent(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                int len = CScanProgressCurrentText.Text.Length;
+                int index = CScanProgressCurrentText.SelectionStart;
+                string str = GetStepValue(CScanProgressCurrentText.Text.ToString(), index, currentDecimal,
+                maxCurrentValue0, minCurrentValue0, 1, InputMode);
+                CScanProgressCurrentText.Text = str;
+                if (len != CScanProgressCurrentText.Text.Length)
+                {
+                    CScanProgressCurrentText.SelectionStart = index + 1;
+                }
+                else
+                {
+                    CScanProgressCurrentText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void DecreaseCScanProgressCurrent(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                int len = CScanProgressCurrentText.Text.Length;
+                int index = CScanProgressCurrentText.SelectionStart;
+                string str = GetStepValue(CScanProgressCurrentText.Text.ToString(), index, currentDecimal,
+                maxCurrentValue0, minCurrentValue0, -1, InputMode);
+                CScanProgressCurrentText.Text = str;
+                if (len != CScanProgressCurrentText.Text.Length)
+                {
+                    CScanProgressCurrentText.SelectionStart = index - 1;
+                }
+                else
+                {
+                    CScanProgressCurrentText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void IncreaseCScanDelay(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                int len = CScanDelayText.Text.Length;
+                int index = CScanDelayText.SelectionStart;
+                // Same 1 to 9999 whole-number range as the voltage-scan delay.
+                string str = GetStepValue(CScanDelayText.Text.ToString(), index, 0,
+                9999, 1, 1, InputMode);
+                CScanDelayText.Text = str;
+                if (len != CScanDelayText.Text.Length)
+                {
+                    CScanDelayText.SelectionStart = index + 1;
+                }
+                else
+                {
+                    CScanDelayText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void DecreaseCScanDelay(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                int len = CScanDelayText.Text.Length;
+                int index = CScanDelayText.SelectionStart;
+                string str = GetStepValue(CScanDelayText.Text.ToString(), index, 0,
+                9999, 1, -1, InputMode);
+                CScanDelayText.Text = str;
+                if (len != CScanDelayText.Text.Length)
+                {
+                    CScanDelayText.SelectionStart = index - 1;
+                }
+                else
+                {
+                    CScanDelayText.SelectionStart = index;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Clamps and formats the typed current when the field is checked. Unlike the other
+        /// handlers, a failure here is reported to the user instead of being ignored.
+        /// </summary>
+        private void JudgeVScanOutCurrent(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                VScanOutCurrentText.Text = GetJudgeValue(VScanOutCurrentText.Text,
+                    maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+            }
+            catch
+            {
+                // Any exception, including a malformed entry, ends up here. The field text is left
+                // as typed.
+                ShowMessage("输入框设置错误", "输入错误");
+            }
+        }
+    }
+}

@@ -1,0 +1,746 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using BravoNia;
+using BravoNia.Model;
+using System.Windows.Threading;
+
+namespace BravoNia.WindowDPS
+{
+    /// <summary>
+    /// MainWindowDPS.xaml 的交互逻辑
+    /// </summary>
+    public partial class MainWindowDPS : Window
+    {
+        #region 处理委托
+
+        /// <summary>
+        /// 异常控制器设置
+        /// </summary>
+        /// <param name="a"></param>
+        private void ControllerSetting(byte[] a)
+        {
+            try
+            {
+                // Only 8-byte replies count. Bytes 2 and 3 form a big-endian code, and only codes
+                // from 0x50 to 0xE0 copy the written values into the shown fields and turn the
+                // write buttons back on.
+                if (a.Length == 8)
+                {
+                    int setV = a[2] << 8 | a[3];
+                    if ((setV >= 0x50 && setV <= 0xE0))
+                    {
+                        qSYiMl6PZ3.VSETDataText.Text = qSYiMl6PZ3.VSETDataTextW.Text;
+                        qSYiMl6PZ3.ISETDataText.Text = qSYiMl6PZ3.ISETDataTextW.Text;
+                        qSYiMl6PZ3.SOVPDataText.Text = qSYiMl6PZ3.SOVPDataTextW.Text;
+                        qSYiMl6PZ3.SOCPDataText.Text = qSYiMl6PZ3.SOCPDataTextW.Text;
+                        qSYiMl6PZ3.SOPPDataText.Text = qSYiMl6PZ3.SOPPDataTextW.Text;
+                        qSYiMl6PZ3.BLEDDataText.Text = qSYiMl6PZ3.BLEDDataTextW.Text;
+                        qSYiMl6PZ3.MPREDataText.Text = qSYiMl6PZ3.MPREDataTextW.Text;
+                        qSYiMl6PZ3.SINTDataText.Text = qSYiMl6PZ3.SINTDataTextW.Text;
+                        qSYiMl6PZ3.SureButton.IsEnabled = true;
+                        qSYiMl6PZ3.WriteButtonBorder.IsEnabled = true;
+                        qSYiMl6PZ3.WriteButtonBorder.Background = ChangeSignalLamp("#2979ff");
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+
+        private void DispatchPacketUpdate(byte[] a)
+        {
+            PacketUpdate update = new PacketUpdate();
+            update.Owner = this;
+            update.Data = a;
+            try
+            {
+                // The packet is handled on the UI thread with normal priority, after any queued
+                // read packets that use Send priority.
+                this.Dispatcher.BeginInvoke(new Action(update.Apply));
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// 控制器数据读取操作
+        /// </summary>
+        /// <param name="a"></param>
+        private void ControllerRead(byte[] a)
+        {
+            // Send is the highest dispatcher priority, so read packets are handled before normal
+            // UI work that is already queued.
+            this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new Action<byte[]>(ControllerReadProcess), a);
+        }
+
+        private void ControllerReadProcess(byte[] a)
+        {
+            try
+            {
+                ExcelDataModelDPS modelTemp = new ExcelDataModelDPS();
+                // Every reading is two bytes, high byte first, so a[3]=0x01 and a[4]=0xF4 give
+                // 500. The packet must reach index 22, and a shorter one throws into the empty
+                // catch, so the reading is dropped.
+                int vSetInt = (a[3] << 8 | a[4]);
+                int iSetInt = (a[5] << 8 | a[6]);
+                int vOutInt = (a[7] << 8 | a[8]);
+                int iOutInt = (a[9] << 8 | a[10]);
+                int pOutInt = (a[11] << 8 | a[12]);
+                int vInInt = (a[13] << 8 | a[14]);
+                int lockInt = (a[15] << 8 | a[16]);
+                int preInt = (a[17] << 8 | a[18]);
+                int cvccInt = (a[19] << 8 | a[20]);
+                int onOffInt = (a[21] << 8 | a[22]);
+                // Once a set value is confirmed, its flag is false and the device's set value is
+                // copied back into the text box and dial on every read.
+                if (!OMXiyCsc5l)
+                {
+                    // While this flag is set, the typed value is compared with the device's value.
+                    // A gap above half the dial span undoes the edit and shows a prompt. Otherwise
+                    // the edit is sent and the flag clears.
+                    if (uqnibxHthi)
+                    {
+                        // The raw value becomes decimal text before the subtraction. With
+                        // voltageDecimal 2, a raw 1234 reads as 12.34, and typing 30 on a 0 to 40
+                        // dial gives 17.66, which is below 20, so the edit is sent.
+                        double reducedV = double.Parse(VoltageSetText.Text) -
+                                          double.Parse(GetDecimalString(vSetInt, (Math.Pow(10.0, voltageDecimal)),
+                                              voltageDecimal, 4, 1));
+                        // Only an entry above the device value can trip this check. An entry far
+                        // below it always goes to TextboxChangeV.
+                        if (reducedV > (maxVoltageValue - minVoltageValue) * 0.5)
+                        {
+                            VoltageSetText.Text = GetDecimalString(vSetInt, (Math.Pow(10.0, voltageDecimal)),
+                                voltageDecimal, 4, 1);
+                            // This keeps the dial maximum from going above the VMAX box, so the
+                            // needle angle uses the smaller range.
+                            if (maxVoltageValue > double.Parse(VoltageMaxText.Text))
+                            {
+                                maxVoltageValue = double.Parse(VoltageMaxText.Text);
+                            }
+
+                            voltageNeedle.Angle = GetJudgeAngle(maxVoltageValue, minVoltageValue,
+                                double.Parse(VoltageSetText.Text));
+                            ShowMessageBox("SetDIY", "SetDIY");
+                        }
+                        else
+                        {
+                            TextboxChangeV();
+                            uqnibxHthi = false;
+                        }
+                    }
+                    else if (!uqnibxHthi) //非初次调节
+                    {
+                        VoltageSetText.Text = GetDecimalString(vSetInt, (Math.Pow(10.0, voltageDecimal)),
+                            voltageDecimal, 4, 1);
+                        voltageNeedle.Angle = GetJudgeAngle(maxVoltageValue, minVoltageValue,
+                            double.Parse(VoltageSetText.Text));
+                    }
+                }
+
+                // The current handling below mirrors the voltage block above, with the current
+                // fields, flags and dial.
+                if (!jrNioYwdOn)
+                {
+                    if (zkciO0cSGu)
+                    {
+                        double reducedI = double.Parse(CurrentSetText.Text) -
+                                          double.Parse(GetDecimalString(iSetInt, (Math.Pow(10.0, currentDecimal)),
+                                              currentDecimal, 4, 1));
+                        if (reducedI > (maxCurrentValue - minCurrentValue) * 0.5)
+                        {
+                            CurrentSetText.Text = GetDecimalString(iSetInt, (Math.Pow(10.0, currentDecimal)),
+                                currentDecimal, 4, 1);
+                            currentNeedle.Angle = GetJudgeAngle(maxCurrentValue, minCurrentValue,
+                                double.Parse(CurrentSetText.Text));
+                            ShowMessageBox("SetDIY", "SetDIY");
+                        }
+                        else
+                        {
+                            TextboxChangeI();
+                            zkciO0cSGu = false;
+                        }
+                    }
+                    else if (!zkciO0cSGu) //非初次调节
+                    {
+                        CurrentSetText.Text = GetDecimalString(iSetInt, (Math.Pow(10.0, currentDecimal)),
+                            currentDecimal, 4, 1);
+                        currentNeedle.Angle = GetJudgeAngle(maxCurrentValue, minCurrentValue,
+                            double.Parse(CurrentSetText.Text));
+                    }
+                }
+
+                outVoltage.Text = GetDecimalString(vOutInt, (Math.Pow(10.0, voltageDecimal)),
+                    voltageDecimal, 4, 1);
+                // Fb1GKALfRu is the x value shared by both charts and the record row. It goes up
+                // by one only after a full read, so a read that fails partway leaves the index
+                // unchanged.
+                Point testPointV = new Point(Fb1GKALfRu, double.Parse(outVoltage.Text.ToString()));
+                HPvGCTg577.Add(testPointV);
+                // Both chart lines get the same point collection, so each new point shows in both
+                // charts.
+                chartVLine.Points = HPvGCTg577;
+                chartVLine1.Points = HPvGCTg577;
+
+                modelTemp.ReadNum = Fb1GKALfRu;
+                modelTemp.OutVoltage = outVoltage.Text.ToString();
+                if (lockInt == 1)
+                {
+                    lockText.Content = FindResource("LockText1").ToString();
+                    ButtonLamp.Background = ChangeSignalLamp("#10c944");
+                }
+                else
+                {
+                    lockText.Content = FindResource("LockText2").ToString();
+                    ButtonLamp.Background = ChangeSignalLamp("#666666");
+                }
+
+                outCurrent.Text = GetDecimalString(iOutInt, (Math.Pow(10.0, currentDecimal)),
+                    currentDecimal, 4, 1);
+                Point testPointA = new Point(Fb1GKALfRu, double.Parse(outCurrent.Text.ToString()));
+                wK6G4XRVjQ.Add(testPointA);
+                chartALine.Points = wK6G4XRVjQ;
+                chartALine1.Points = wK6G4XRVjQ;
+                modelTemp.OutCurrent = outCurrent.Text.ToString();
+                // Power is worked out here from the shown output voltage and current, not read
+                // from the packet, so pOutInt is never shown.
+                string strtemp = GetCalculations((double.Parse(outCurrent.Text) * double.Parse(outVoltage.Text)).ToString());
+                outPower.Text = strtemp;
+                inVoltage.Text = GetDecimalString(vInInt, (Math.Pow(10.0, voltageDecimal)),
+                     voltageDecimal, 4, 1);
+                // The voltage limit starts again from maxVoltageValue0 on every read and is
+                // lowered to the input voltage minus 1.01. For example, 24.00 V in gives a limit
+                // of 22.99. Inputs at or below 1.01 V leave the full limit.
+                maxTextVoltageValue = maxVoltageValue0;
+                if (double.Parse(inVoltage.Text) - 1.01 > 0)
+                {
+                    if (maxTextVoltageValue > double.Parse(inVoltage.Text) - 1.01)
+                    {
+                        maxTextVoltageValue = double.Parse(inVoltage.Text) - 1.01;
+                    }
+                    else
+                    {
+                        maxTextVoltageValue = maxVoltageValue0;
+                    }
+                }
+
+                // A cvcc value other than 0 or 1 leaves both lamps as they were.
+                if (cvccInt == 0x00)
+                {
+                    ConstantVoltageLamp.Background = ChangeSignalLamp("#10c944");
+                    ConstantCurrentLamp.Background = ChangeSignalLamp("#666666");
+
+                }
+                else if (cvccInt == 0x01)
+                {
+                    ConstantCurrentLamp.Background = ChangeSignalLamp("#10c944");
+                    ConstantVoltageLamp.Background = ChangeSignalLamp("#666666");
+                }
+
+                // 0 means normal, 1 lights over-voltage and 2 lights over-current. Every other
+                // value lights the over-temperature lamp.
+                if (preInt == 0x00)
+                {
+                    NormalLamp.Background = ChangeSignalLamp("#10c944");
+                    OverVoltageLamp.Background = ChangeSignalLamp("#3ea99f");
+                    OverCurrentLamp.Background = ChangeSignalLamp("#3ea99f");
+                    OverTempLamp.Background = ChangeSignalLamp("#3ea99f");
+                }
+                else if (preInt == 0x01)
+                {
+                    NormalLamp.Background = ChangeSignalLamp("#e30c3f");
+                    OverVoltageLamp.Background = ChangeSignalLamp("#f0132c");
+                    OverCurrentLamp.Background = ChangeSignalLamp("#3ea99f");
+                    OverTempLamp.Background = ChangeSignalLamp("#3ea99f");
+                }
+                else if (preInt == 0x02)
+                {
+                    NormalLamp.Background = ChangeSignalLamp("#e30c3f");
+                    OverVoltageLamp.Background = ChangeSignalLamp("#3ea99f");
+                    OverCurrentLamp.Background = ChangeSignalLamp("#f0132c");
+                    OverTempLamp.Background = ChangeSignalLamp("#3ea99f");
+                }
+                else
+                {
+                    NormalLamp.Background = ChangeSignalLamp("#e30c3f");
+                    OverVoltageLamp.Background = ChangeSignalLamp("#3ea99f");
+                    OverCurrentLamp.Background = ChangeSignalLamp("#3ea99f");
+                    OverTempLamp.Background = ChangeSignalLamp("#f0132c");
+                }
+
+                var styleTemp = new Style();
+                // HnJi9SN01w follows the output state only for 0 or 1. Any other value leaves the
+                // flag, button and border unchanged.
+                if (onOffInt == 0x01)
+                {
+                    HnJi9SN01w = true;
+                    OpenBorder.Background = ChangeSignalLamp("#5c6f5c");
+                    styleTemp = (Style)this.FindResource("GreenButton");
+                    OpenButton.Style = styleTemp;
+                }
+                else if (onOffInt == 0x00)
+                {
+                    styleTemp = (Style)this.FindResource("RedButton");
+                    OpenButton.Style = styleTemp;
+                    OpenBorder.Background = ChangeSignalLamp("#666666");
+                    HnJi9SN01w = false;
+                }
+
+                // The record time has no year, so rows from different years sort and compare only
+                // by month and time.
+                modelTemp.ReadTime = DateTime.Now.ToString("MM-dd HH:mm:ss");
+                Ef3GZZHevF.Add(modelTemp);
+                Fb1GKALfRu++;
+                // List mode counts reads against the Delayed field of the current step. MMKGICTJFL
+                // is 1-based here, so it must be at least 1 while list mode runs. A Delayed value
+                // that is not a number throws, and the step never moves on. List mode is checked
+                // first, so a scan does not move on while list mode 1 or 3 is active.
+                if (aXMGcGJG2I == 1 || aXMGcGJG2I == 3)
+                {
+                    BqfGwDyajc++;
+                    UpdateListProgress();
+                    if (BqfGwDyajc >= int.Parse(uUcGU0M5y9[MMKGICTJFL - 1].Delayed))
+                    {
+                        NextListStep();
+                    }
+                }
+                else if (kY4GSSZNi7 == 1 || kY4GSSZNi7 == 2)
+                {
+                    // Scan mode also counts reads and moves to the next step after s2qGn6P9CS
+                    // reads.
+                    FVXG2Bmoxi++;
+                    if (FVXG2Bmoxi >= s2qGn6P9CS)
+                    {
+                        NextScanStep();
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// 数据读取方法操作
+        /// </summary>
+        /// <param name="a"></param>
+        private void ControllerDataRead(byte[] a)
+        {
+            // Raw values are divided by 10 to the power of the decimal count. For example, 1234
+            // with 2 decimals becomes "12.34". This needs at least 19 bytes, and a shorter packet
+            // throws to the caller.
+            string voltageSettingTemp = ((a[3] << 8 | a[4])
+                / Math.Pow(10.0, voltageDecimal)).ToString($"f{voltageDecimal}");
+
+            string currentSettingTemp = ((a[5] << 8 | a[6])
+                / Math.Pow(10.0, currentDecimal)).ToString($"f{currentDecimal}");
+
+            string voltageOutTemp = ((a[7] << 8 | a[8])
+                / Math.Pow(10.0, voltageDecimal)).ToString($"f{voltageDecimal}");
+
+            string currentOutTemp = ((a[9] << 8 | a[10])
+                / Math.Pow(10.0, currentDecimal)).ToString($"f{currentDecimal}");
+
+            // Bytes 11 and 12 hold tenths. For example, 1234 becomes 123.4, clamped to 0..999.9
+            // and then cut to 5 characters.
+            string temperatureManagementTemp = GetJudgeValue((((a[11] << 8) | a[12]) / 10.0).ToString(), 999.9, 0, 1, 4);
+
+            if (temperatureManagementTemp.Length > 5)
+            {
+                temperatureManagementTemp = temperatureManagementTemp.Substring(0, 5);
+            }
+            string brightnessAdjustmentTemp = (a[13] << 8 | a[14]).ToString();
+            string infoPromptSoundTemp = (a[15] << 8 | a[16]).ToString();
+            string effectConductorTemp = (a[17] << 8 | a[18]).ToString();
+
+
+            // Each field and its W copy get the same clamped value, so ControllerSetting can later
+            // restore the shown fields from the W copies.
+            qSYiMl6PZ3.VSETDataText.Text = qSYiMl6PZ3.VSETDataTextW.Text =
+                GetJudgeValue(voltageSettingTemp, maxVoltageValue0, minVoltageValue0, voltageDecimal, 4);
+
+            qSYiMl6PZ3.ISETDataText.Text = qSYiMl6PZ3.ISETDataTextW.Text =
+                GetJudgeValue(currentSettingTemp, maxCurrentValue0, minCurrentValue0, currentDecimal, 4);
+
+            // The protection limits may go one voltage unit and 0.1 current unit above the set
+            // range, with 0 as the lower bound.
+            qSYiMl6PZ3.SOVPDataText.Text = qSYiMl6PZ3.SOVPDataTextW.Text =
+                GetJudgeValue(voltageOutTemp, maxVoltageValue0 + 1, 0, voltageDecimal, 4);
+
+            qSYiMl6PZ3.SOCPDataText.Text = qSYiMl6PZ3.SOCPDataTextW.Text =
+                GetJudgeValue(currentOutTemp, maxCurrentValue0 + 0.1, 0, currentDecimal, 4);
+
+            qSYiMl6PZ3.SOPPDataText.Text = qSYiMl6PZ3.SOPPDataTextW.Text =
+                temperatureManagementTemp;
+
+            qSYiMl6PZ3.BLEDDataText.Text = qSYiMl6PZ3.BLEDDataTextW.Text =
+                GetJudgeValue(brightnessAdjustmentTemp, 5, 0, 0, 1);
+
+            qSYiMl6PZ3.MPREDataText.Text = qSYiMl6PZ3.MPREDataTextW.Text =
+                GetJudgeValue(infoPromptSoundTemp, 1, 0, 0, 1);
+
+            qSYiMl6PZ3.SINTDataText.Text = qSYiMl6PZ3.SINTDataTextW.Text =
+                GetJudgeValue(effectConductorTemp, 1, 0, 0, 1);
+
+            qSYiMl6PZ3.DataNum.Content = "No." + gXZizgcLh6;
+            qSYiMl6PZ3.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            qSYiMl6PZ3.Owner = this;
+            // This blocks until the dialog closes. No further packets are handled in this method
+            // until then.
+            qSYiMl6PZ3.ShowDialog();
+        }
+
+
+        #endregion
+
+        #region 按钮事件
+        private void SlaveAddress_TextChanged(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // The slave address is held to the range 1 to 255, with at most 3 characters.
+                SlaveAddress.Text = GetJudgeValue(SlaveAddress.Text, 255, 1, 0, 3);
+            }
+            catch
+            {
+                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+            }
+        }
+        /// <summary>
+        ///VSET 
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void VoltageSureButton_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                double maxValue = maxVoltageValue0;
+                // The input voltage cap applies only above 6 V. At or below 6 V, only the VMAX
+                // value limits the entry.
+                if (double.Parse(inVoltage.Text) > 6)
+                {
+                    if (maxValue > double.Parse(inVoltage.Text) - 1.01)
+                    {
+                        maxValue = double.Parse(inVoltage.Text) - 1.01;
+                    }
+                }
+                // The lower of the input cap and the VMAX dial maximum wins.
+                if (maxValue > maxVoltageValue)
+                {
+                    maxValue = maxVoltageValue;
+                }
+                VoltageSetText.Text = GetJudgeValue(VoltageSetText.Text, maxValue, minVoltageValue, voltageDecimal, 4);
+                voltageNeedle.Angle = GetJudgeAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
+                TextboxChangeV();
+
+                // Clearing this flag lets later reads overwrite the voltage text box with the
+                // device's set value.
+                OMXiyCsc5l = false;
+            }
+            catch
+            {
+                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+            }
+        }
+        /// <summary>
+        /// VMAX
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void VMaxSureButton_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // VMAX is limited by the device maximum. The dial is rebuilt before
+                // maxVoltageValue changes, so the scale and the needle use the new top.
+                VoltageMaxText.Text = GetJudgeValue(VoltageMaxText.Text, maxVoltageValue0, minVoltageValue, voltageDecimal, 4);
+                VoltmeterCanvas.Children.Clear();
+                DownloadVoltageMap(minVoltageValue, double.Parse(VoltageMaxText.Text));
+                maxVoltageValue = (double.Parse(VoltageMaxText.Text));
+
+                voltageNeedle.Angle = GetJudgeAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
+            }
+            catch
+            {
+                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+            }
+        }
+        /// <summary>
+        /// ISET
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void CurrentSureButton_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // This uses the dial maximum, not the device maximum, so ISET can never go above
+                // IMAX.
+                CurrentSetText.Text = GetJudgeValue(CurrentSetText.Text, maxCurrentValue, minCurrentValue, currentDecimal, 4);
+                currentNeedle.Angle = GetJudgeAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
+                TextboxChangeI();
+
+                // Clearing this flag lets later reads overwrite the current text box with the
+                // device's set value.
+                jrNioYwdOn = false;
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+        /// <summary>
+        /// IMAX
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void CurrentMaxSureButton_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                double maxValue = maxCurrentValue0;
+                // An IMAX equal to the device minimum shows a prompt and is kept as typed. The
+                // dial is still rebuilt with that value.
+                if (double.Parse(CurrentMaxText.Text) == minCurrentValue0)
+                {
+                    ShowMessageBox("Min", "PromptBox");
+                }
+                else
+                {
+                    CurrentMaxText.Text = GetJudgeValue(CurrentMaxText.Text, maxValue, minCurrentValue, currentDecimal, 4);
+                }
+
+                CurrenterCanvas.Children.Clear();
+                DownloadCurrentMap(minCurrentValue, double.Parse(CurrentMaxText.Text));
+                maxCurrentValue = (double.Parse(CurrentMaxText.Text));
+                currentNeedle.Angle = GetJudgeAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
+            }
+            catch
+            {
+                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+            }
+        }
+        /// <summary>
+        /// CV扫描扫描电流
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void VScanOutCurrentText_TextChanged(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                VScanOutCurrentText.Text = GetJudgeValue(VScanOutCurrentText.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, 4);
+            }
+            catch
+            {
+                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+            }
+        }
+        /// <summary>
+        ///CV扫描起始电压设置
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void VScanStartVoltageText_TextChanged(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // Scan voltages use the same input voltage cap as VSET but ignore the VMAX dial.
+                // The inner check cannot lower the value further, because maxValue is already
+                // below maxVoltageValue0.
+                double maxValue = maxVoltageValue0;
+                if (double.Parse(inVoltage.Text) > 6)
+                {
+                    if (maxValue > double.Parse(inVoltage.Text) - 1.01)
+                    {
+                        maxValue = double.Parse(inVoltage.Text) - 1.01;
+                        if (maxValue > maxVoltageValue0)
+                        {
+                            maxValue = maxVoltageValue0;
+                        }
+                    }
+                }
+                VScanStartVoltageText.Text = GetJudgeValue(VScanStartVoltageText.Text, maxValue, minVoltageValue0, voltageDecimal, 4);
+            }
+            catch
+            {
+                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+            }
+        }
+        /// <summary>
+        ///CV扫描结束电压设置
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void VScanStopVoltageText_TextChanged(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                double maxValue = maxVoltageValue0;
+                if (double.Parse(inVoltage.Text) > 6)
+                {
+                    if (maxValue > double.Parse(inVoltage.Text) - 1.01)
+                    {
+                        maxValue = double.Parse(inVoltage.Text) - 1.01;
+                        if (maxValue > maxVoltageValue0)
+                        {
+                            maxValue = maxVoltageValue0;
+                        }
+                    }
+                }
+                VScanStopVoltageText.Text = GetJudgeValue(VScanStopVoltageText.Text, maxValue, minVoltageValue0, voltageDecimal, 4);
+            }
+            catch
+            {
+                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+            }
+        }
+        /// <summary>
+        ///CV扫描步进电压设置
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void VScanProgressVoltageText_TextChanged(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                double maxValue = maxVoltageValue0;
+                if (double.Parse(inVoltage.Text) > 6)
+                {
+                    if (maxValue > double.Parse(inVoltage.Text) - 1.01)
+                    {
+                        maxValue = double.Parse(inVoltage.Text) - 1.01;
+                        if (maxValue > maxVoltageValue0)
+                        {
+                            maxValue = maxVoltageValue0;
+                        }
+                    }
+                }
+                // The step voltage uses the same bounds as the start and stop voltages, so its
+                // smallest value is the device minimum voltage.
+                VScanProgressVoltageText.Text = GetJudgeValue(VScanProgressVoltageText.Text, maxValue, minVoltageValue0, voltageDecimal, 4);
+            }
+            catch
+            {
+                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+            }
+        }
+        /// <summary>
+        /// CV扫描时间设置
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void VScanDelayText_TextChanged(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // The delay is a whole count from 1 to 9999. Each scan step waits for this many
+                // reads.
+                VScanDelayText.Text = GetJudgeValue(VScanDelayText.Text, 9999, 1, 0, 4);
+            }
+            catch
+            {
+                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+            }
+        }
+        /// <summary>
+        /// CC扫描起始电压设置
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void CScanOutVoltageText_TextChanged(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                double maxValue = maxVoltageValue0;
+                if (double.Parse(inVoltage.Text) > 6)
+                {
+                    if (maxValue > double.Parse(inVoltage.Text) - 1.01)
+                    {
+                        maxValue = double.Parse(inVoltage.Text) - 1.01;
+                        if (maxValue > maxVoltageValue0)
+                        {
+                            maxValue = maxVoltageValue0;
+                        }
+                    }
+                }
+                CScanOutVoltageText.Text = GetJudgeValue(CScanOutVoltageText.Text, maxValue, minVoltageValue0, voltageDecimal, 4);
+            }
+            catch
+            {
+                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+            }
+        }
+        /// <summary>
+        /// CC扫描起始电流设置
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void CScanStartCurrentText_TextChanged(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                CScanStartCurrentText.Text = GetJudgeValue(CScanStartCurrentText.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, 4);
+            }
+            catch
+            {
+                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+            }
+        }
+        /// <summary>
+        /// CC扫描结束电流设置
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void CScanStopCurrentText_TextChanged(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                CScanStopCurrentText.Text = GetJudgeValue(CScanStopCurrentText.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, 4);
+            }
+            catch
+            {
+                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+            }
+        }
+        /// <summary>
+        /// CC扫描步进电流设置
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void CScanProgressCurrentText_TextChanged(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                CScanProgressCurrentText.Text = GetJudgeValue(CScanProgressCurrentText.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, 4);
+            }
+            catch
+            {
+                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+            }
+        }
+        /// <summary>
+        /// CC扫描时间设置
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void CScanDelayText_TextChanged(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                CScanDelayText.Text = GetJudgeValue(CScanDelayText.Text, 9999, 1, 0, 4);
+            }
+            catch
+            {
+                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+            }
+        }
+        #endregion
+
+    }
+}

@@ -1,0 +1,689 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using System.Xml.Serialization;
+using BravoNia.Model;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Threading;
+
+namespace BravoNia.WindowRK
+{
+    public partial class RKWindow : Window
+    {
+        /// <summary>
+        /// 开始测试
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void OnStartTestClick(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                TestDataGrid.Items.Refresh();
+                if (serial.IsOpen)
+                {
+                    foreach (TestDataModel ss in testDataItems)
+                    {
+                        ss.State = "";
+                    }
+                    TestDataGrid.Items.Refresh();
+
+                    CycleTimesText.Text = GetJudgeValue(CycleTimesText.Text, 999, 1, 0, 3);
+                    TestStartText.Text = GetJudgeValue(TestStartText.Text, 200, 1, 0, 3);
+                    TestStopText.Text = GetJudgeValue(TestStopText.Text, 200, 1, 0, 3);
+                    // Checked after both fields are normalised by GetJudgeValue. Returning here
+                    // leaves runState unchanged, so pause and resume still see the previous state.
+                    if (int.Parse(TestStartText.Text) > int.Parse(TestStopText.Text))
+                    {
+                        MessageTip("RcStr4title", "RcStr4pleaseCheckSetRange4startingStep1127");
+                        return;
+                    }
+                    runState = 1;
+                    if (!isAutomatic)
+                    {
+                        LoadTestingMultiControlUICtrol(true);
+                    }
+                    else
+                    {
+                        StartStepTest();
+                    }
+                }
+                else
+                {
+                    MessageTip("RcStr4title", "RcStr4connPlease1127");
+                }
+            }
+            catch (Exception ex)
+            {
+                // Only exceptions whose text contains "PS500" show a message; any other exception
+                // ends the click silently.
+                if (ex.ToString().Contains("PS500"))
+                {
+                    MessageTip("RcStr4title", "RcStr4readDeviceErrorMsg1127");
+                    return;
+                }
+            }
+        }
+        private void StartStepTest()
+        {
+            try
+            {
+                cycleCount = int.Parse(CycleTimesText.Text);
+                // The cycle display always restarts at 1 and the step display at the start step,
+                // whatever the previous run reached.
+                NowCycleText.Text = GetJudgeValue("1", 200, 0, 0, 3);
+                currentStep = int.Parse(TestStartText.Text);
+                MarkStepRange(int.Parse(TestStartText.Text), int.Parse(TestStopText.Text));
+                LabelStatus(this.FindResource("RcStr4testIng1127").ToString());
+                DeviceSetEnabled(false);
+                AutomaticStartBorder.IsEnabled = false;
+                AutomaticStartBorder.Background = ChangeSignalLamp("#FF185292");
+                TestEndBorder1.IsEnabled = true;
+                TestEndBorder1.Background = ChangeSignalLamp("#FF32b3de");
+                TestStartPauseBorder.IsEnabled = true;
+                TestStartPauseBorder.Background = ChangeSignalLamp("#FF32b3de");
+                // The poll timer is stopped while the first step's setpoint frame is built and
+                // sent, and started again afterwards; isPollTimerRunning follows each change.
+                pollTimer.Stop();
+                isPollTimerRunning = false;
+                // currentStep is 1-based and the list is 0-based; starting at step 3 shows item
+                // index 2. A Delayed value that is not an integer makes int.Parse throw, and the
+                // catch then ends the start without a message.
+                testDataItems[currentStep - 1].State = int.Parse(testDataItems[currentStep - 1].Delayed) + "  " + this.FindResource("RcStr4RunTestingtext1127").ToString();
+                TestDataGrid.Items.Refresh();
+                TestDataGrid.SelectedIndex = currentStep - 1;
+                NowStepsText.Text = GetJudgeValue(currentStep + "", 200, 0, 0, 3);
+                TestDataGrid.ScrollIntoView(testDataItems[currentStep - 1]);
+                byte[] am = BuildSetpointFrame(testDataItems[currentStep - 1].Voltage, testDataItems[currentStep - 1].Current);
+                SendPortData(am, false, true);
+                pollTimer.Start();
+                isPollTimerRunning = true;
+            }
+            catch (Exception ex)
+            {
+                if (ex.ToString().Contains("PS500"))
+                {
+                    MessageTip("RcStr4title", "RcStr4readDeviceErrorMsg1127");
+                    return;
+                }
+            }
+        }
+        private void OnPauseTestClick(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (runState == 1 || runState == 3)
+                {
+                    // runState becomes 4 before the port check, so with the port closed the test
+                    // is still marked as paused even though the controls are not switched.
+                    runState = 4;
+                    if (serial.IsOpen)
+                    {
+                        AutomaticStartBorder.IsEnabled = false;
+                        TestStartPauseBorder.IsEnabled = false;
+                        TestStartPauseBorder.Background = ChangeSignalLamp("#FF185292");
+                        CarryOnBorder.IsEnabled = true;
+                        CarryOnBorder.Background = ChangeSignalLamp("#FF32b3de");
+                        if (!skipStatusUpdate)
+                        {
+                            LabelStatus(this.FindResource("RcStr4safeTipBtnCurcuitTestStr1205").ToString());
+                        }
+                        if (isAutomatic == true)
+                        {
+                            LoadTestingMultiControlUICtrol(false);
+                        }
+                        // The poll timer keeps running while paused.
+                        pollTimer.Start();
+                        isPollTimerRunning = true;
+                    }
+                    else
+                    {
+                        //温馨提示-串口未打开
+                        MessageTip("RcStr4title", "RcStr4connPlease1127");
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        private void OnResumeTestClick(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (runState == 4)
+                {
+                    // State 3 means resumed; pause accepts it as well as 1, so pause and resume
+                    // can alternate any number of times.
+                    runState = 3;
+                    if (serial.IsOpen)
+                    {
+                        if (!isAutomatic)
+                        {
+                            LoadTestingMultiControlUICtrol(true);
+                        }
+                        else
+                        {
+                            ResumeTest2();
+                        }
+                    }
+                    else
+                    {
+                        //温馨提示-串口未打开
+                        MessageTip("RcStr4title", "RcStr4connPlease1127");
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Resends the setpoint of the current step without touching the cycle counter or the step
+        /// states, so the run continues from the step it was paused on.
+        /// </summary>
+        private void ResumeTest2()
+        {
+            try
+            {
+                TestDataGrid.Items.Refresh();
+                TestStartPauseBorder.IsEnabled = true;
+                TestStartPauseBorder.Background = ChangeSignalLamp("#FF32b3de");
+                CarryOnBorder.IsEnabled = false;
+                CarryOnBorder.Background = ChangeSignalLamp("#FF185292");//续行
+                LabelStatus(this.FindResource("RcStr4testIngSetControlValueMsg1201").ToString());
+                pollTimer.Stop();
+                isPollTimerRunning = false;
+                TestDataGrid.Items.Refresh();
+                TestDataGrid.SelectedIndex = currentStep - 1;
+                NowStepsText.Text = GetJudgeValue(currentStep + "", 200, 0, 0, 3);
+                TestDataGrid.ScrollIntoView(testDataItems[currentStep - 1]);
+                byte[] am = BuildSetpointFrame(testDataItems[currentStep - 1].Voltage, testDataItems[currentStep - 1].Current);
+                SendPortData(am, false, true);
+                pollTimer.Start();
+                isPollTimerRunning = true;
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+
+        private void OnScanClick(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                ScanSerialPorts();
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        private void MarkStepRange(int start, int end)
+        {
+            // Marks start through end inclusive in 1-based step terms; start 2 and end 4 mark
+            // indices 1, 2 and 3. start must be at least 1 and end no more than
+            // testDataItems.Count.
+            for (int ss = start - 1; ss < end; ss++)
+            {
+                testDataItems[ss].State = this.FindResource("RcStr4Untesttext1127").ToString();
+            }
+            TestDataGrid.Items.Refresh();
+        }
+        private void OnExportClick(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // Always writes the same file, so each export replaces the previous one.
+                string path = dataDirectory + "/测试";
+                string ss = dataDirectory + "/测试/自动测试数据.xml";
+                if (System.IO.File.Exists(ss))
+                {
+                    System.IO.File.Delete(ss);
+                }
+                if (!Directory.Exists(path))
+                {
+                    Directory.CreateDirectory(path);
+                }
+
+                // Deleting the old file and recreating it empty means the writer opened in append
+                // mode below still produces a file holding only this serialization.
+                File.Create(ss).Close();
+
+                XmlSerializer xs = new XmlSerializer(typeof(List<TestDataModel>));
+                StreamWriter sw = new StreamWriter(ss, true);
+                xs.Serialize(sw, testDataItems);
+                sw.Close();
+                MessageTip("RcStr4title", "RcStr4saveSuccess1127");
+
+            }
+            catch (Exception ex)
+            {
+                // Any failure while saving, whatever its cause, is reported with the
+                // file-permission message.
+                MessageTip("RcStr4errorTitle", "RcStr4saveFilePermission1205");
+            }
+        }
+        #region 界面刷新
+        private void SetPortLabelColor(int multi, string color = "#FF1BA1E2")
+        {
+            // Dispatcher.Invoke runs the delegate on the UI thread at Send priority and blocks the
+            // caller until it has finished, so these wrappers can be called from any thread.
+            this.Dispatcher.Invoke(DispatcherPriority.Send, new PortLabelUpdater(UpdateRowHighlight), multi, new object[] { color });
+        }
+
+        /// <summary>
+        /// 更新多网格产品列表的控件信息
+        /// </summary>
+        /// <param name="pro"></param>
+        /// <param name="color"></param>
+        private void UpdatePortModelAsync(Model.MultiplePortModel pro, string color = "#FF1BA1E2")
+        {
+            this.Dispatcher.Invoke(DispatcherPriority.Send, new PortModelUpdater(RefreshPortValues), pro, new object[] { color });
+        }
+        /// <summary>
+        /// 多网格控制界面按钮状态以及相关属性的设置
+        /// </summary>
+        /// <param name="multi"></param>
+        /// <param name="type"></param>
+        /// <param name="contentColor"></param>
+        /// <param name="color"></param>
+        /// <param name="scanEquipAddress"></param>
+        private void SetLabelStatusAsync(int multi, string type, Brush contentColor, string color = "#FF1BA1E2", bool scanEquipAddress = false)
+        {
+            this.Dispatcher.Invoke(DispatcherPriority.Send, new GridRowUpdater(SetLabelStatus), multi, new object[] { type, contentColor, color, scanEquipAddress });
+        }
+        /// <summary>
+        /// 按钮状态切换刷新的公共方法
+        /// </summary>
+        /// <param name="boolean"></param>
+        private void ResetSearchUiAsync(bool boolean = false)
+        {
+            this.Dispatcher.Invoke(DispatcherPriority.Send, new SearchResetHandler(ResetSearchUi), boolean);
+        }
+        #endregion
+        #region 多网格 专属
+        /// <summary>
+        /// 多网格控制界面点击按钮使能状态
+        /// </summary>
+        /// <param name="multi"></param>
+        private void SetMultiMode(int multi)
+        {
+            try
+            {
+                multiSearchMode = multi;
+                isMultiMode = true;
+                isQuickRunning = false;
+                QuickSetCanvas.IsEnabled = false;
+                CustomSetCanvas.IsEnabled = false;
+                FeaturesCanvas.IsEnabled = false;
+                MultiplePortComBox.IsEnabled = false;
+                MultipleBaudRateComBox.IsEnabled = false;
+                SearchBorder.IsEnabled = false;
+                MultipleOnlineBorder.IsEnabled = false;
+                MultipleOpenBorder.IsEnabled = false;
+                MultipleCloseBorder.IsEnabled = false;
+                quickSetTimer.Stop();
+                portStatusTimer.Stop();
+                // Scrolling back to the top happens only when scrollResetEnabled is set.
+                if (scrollResetEnabled)
+                {
+                    MultScrollViewer.ScrollToVerticalOffset(0d);
+                }
+                // multi selects the mode: 0 starts a full rescan, 1 starts quick setting only
+                // while a search is active, and 2 to 6 light their own button and start scanTimer.
+                // The controls disabled above are re-enabled by ResetSearchUi, or by
+                // HandleMultiState(1) once a search is active.
+                switch (multi)
+                {
+                    case 0:
+                        if (OpenSerialPort(baudRateCombobox.Text))
+                        {
+                            if (scrollResetEnabled)
+                            {
+                                MultScrollViewer.ScrollToHorizontalOffset(0d);
+                            }
+                            isMultiIdle = false;
+                            MultipleLoading.Visibility = Visibility.Visible;
+                            multiPortIndex = 0;
+                            dataLabels = new List<Label>();
+                            // A rescan drops every unit and grid row; multiPortIndex goes back to
+                            // 0, so new rows are numbered again from "001".
+                            multiPorts.Clear();
+                            ClearPortGrid();
+                            multiCategories.Clear();
+                            SearchBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                            byte[] ss = new byte[] { 0x00, 0x03, 0X00, 0x00, 0x00, 0x01, 0x00, 0x00 };
+                            NuMei0ANOK = ss;
+                            CymeQ3KaBN = new List<int>();
+                            // Fills the list with the values 1 to 32 before scanTimer starts.
+                            for (int i = 1; i <= 32; i++)
+                            {
+                                CymeQ3KaBN.Add(i);
+                            }
+                            scanTimer.Start();
+                        }
+                        break;
+                    case 1:
+                        if (isMultiSearching)
+                        {
+                            if (OpenSerialPort(baudRateCombobox.Text))
+                            {
+                                MultipleOnlineBorder.IsEnabled = false;
+                                MultipleOnlineBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                                MultipleOnlineButton.Content = this.FindResource("RcStr4SearchingHexin1201").ToString();
+                                // This path is reached only while isMultiSearching is true, so
+                                // HandleMultiState takes its quick-set branch.
+                                HandleMultiState(1);
+                                break;
+                            }
+                            else
+                            {
+                                break;
+                            }
+                        }
+                        else
+                        {
+                            break;
+                        }
+                    case 2:
+                        MultipleOpenBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                        scanTimer.Start();
+                        break;
+
+                    case 3:
+                        MultipleSetVoltageBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                        scanTimer.Start();
+                        break;
+
+                    case 4:
+                        MultipleSetCurrentBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                        scanTimer.Start();
+                        break;
+                    case 5://实时刷新
+                        scanTimer.Start();
+                        break;
+                    case 6:
+                        MultipleCloseBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                        scanTimer.Start();
+                        break;
+
+                }
+            }
+            catch (Exception ex)
+            {
+                string ss = ex.Message;
+            }
+        }
+        /// <summary>
+        /// 串口 设备在线 状态处理
+        /// </summary>
+        /// <param name="Threadid"></param>
+        private void HandleMultiState(int Threadid)
+        {
+            try
+            {
+                int switchID = Threadid;
+                switch (switchID)
+                {
+                    case 1:
+                        // Without an active search, every known unit is marked offline and the
+                        // search controls are reset. The unit list itself is kept, because
+                        // ResetSearchUiAsync is passed false.
+                        if (!isMultiSearching)
+                        {
+                            ResetSearchUiAsync(false);
+                            foreach (Model.MultiplePortModel childMt in multiPorts)
+                            {
+                                childMt.StatusStr = this.FindResource("RcStr4offLineIsMsg1201").ToString();
+                                childMt.StatusStrColor = ChangeSignalLamp("#FF185292");
+                                SetLabelStatusAsync(int.Parse(childMt.GridNum), childMt.StatusStr, childMt.StatusStrColor, "#FFFF8C00", false);
+                            }
+                            SetPortLabelColor(1, "#FFFF8C00");
+                        }
+                        else
+                        {
+                            QuickSetCanvas.IsEnabled = true;
+                            CustomSetCanvas.IsEnabled = true;
+                            SearchBorder.IsEnabled = true;
+                            MultipleOpenBorder.IsEnabled = true;
+                            MultipleCloseBorder.IsEnabled = true;
+                            MultipleOnlineBorder.IsEnabled = true;
+                            // Quick setting restarts from the first address returned by
+                            // GetReadSlaveAddresses.
+                            quickIndex = 0;
+                            isQuickRunning = true;
+                            quickAddresses = new List<int>();
+                            quickAddresses = GetReadSlaveAddresses();
+                            quickSetTimer.Start();
+                        }
+                        break;
+                    default:
+                        // Any id other than 1 only starts the retry timer.
+                        searchRetryTimer.Start();
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+        /// <summary>
+        /// 多网格界面控件状态值重置
+        /// </summary>
+        private void ResetSearchUi(bool clear = false)
+        {
+            try
+            {
+                // All four timers are stopped before their lists and indices are cleared. The unit
+                // list and grid are cleared only when clear is true. multiSearchMode -1 marks that
+                // no mode is active.
+                EquipMultiControlAreaRetrievalResourceMemberInit();
+                quickSetTimer.Stop();
+                scanTimer.Stop();
+                portStatusTimer.Stop();
+                searchRetryTimer.Stop();
+                if (clear)
+                {
+                    multiPorts.Clear();
+                    ClearPortGrid();
+                    multiCategories.Clear();
+                }
+                MultipleOnlineBorder.IsEnabled = true;
+                MultipleOnlineBorder.Background = ChangeSignalLamp("#FF32b3de");
+                MultipleOnlineButton.Content = this.FindResource("RcStr4searchDevice1127").ToString();//查找设备
+                MultipleOpenBorder.IsEnabled = true;
+                MultipleOpenBorder.Background = ChangeSignalLamp("#FF32b3de");
+                MultipleCloseBorder.IsEnabled = true;
+                MultipleCloseBorder.Background = ChangeSignalLamp("#FF32b3de");
+                MultipleBaudRateComBox.IsEnabled = true;
+                MultiplePortComBox.IsEnabled = true;
+                FeaturesCanvas.IsEnabled = true;
+                isMultiSearching = false;
+                isMultiIdle = true;
+                isQuickRunning = false;
+                multiSearchMode = -1;
+                CymeQ3KaBN = new List<int>();
+                NuMei0ANOK = new byte[64];
+                quickIndex = 0;
+                quickAddresses = new List<int>();
+                portIndex2 = 0;
+                multiPortIds = new List<int>();
+                MultipleLoading.Visibility = Visibility.Hidden;
+                SearchBorder.IsEnabled = true;
+                SearchBorder.Background = ChangeSignalLamp("#FF32b3de");
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+        /// <summary>
+        /// 读取多网格产品快速设置电压电流组xml文件数据
+        /// </summary>
+        private void LoadQuickSetData()
+        {
+            rMHeheNplg = new List<MultiQuickData>();
+            // The file name is appended with no separator, so dataDirectory must end with one
+            // here.
+            string path = dataDirectory + "MultiQuickSetting.xml";
+            try
+            {
+                if (!System.IO.File.Exists(path))
+                {
+                    // Without a saved file, six presets numbered 1 to 6 are created, each with the
+                    // maximum current passed through GetJudgeValue.
+                    for (int w = 0; w < 6; w++)
+                    {
+                        string a = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue0, currentDecimal, significantDigits);
+
+                        MultiQuickData data = new MultiQuickData();
+                        data.Num = (w + 1).ToString();
+                        data.Voltage = "1." + decimalSeparator + "5";
+                        data.Current = a;
+                        rMHeheNplg.Add(data);
+                    }
+                }
+                else
+                {
+                    XElement xele = XElement.Load(path);
+
+                    var ss = from kk in xele.Elements("quickSetData")
+                             select kk;
+                    // A missing num, voltage or current element throws on .Value; entries read
+                    // before it stay in the list and the rest are skipped.
+                    foreach (var ds in ss)
+                    {
+                        MultiQuickData data = new MultiQuickData();
+                        data.Num = ds.Element("num").Value;
+                        data.Voltage = ds.Element("voltage").Value;
+                        data.Current = ds.Element("current").Value;
+                        rMHeheNplg.Add(data);
+                    }
+                }
+            }
+            catch (Exception ec)
+            {
+
+            }
+        }
+        /// <summary>
+        /// 多网格界面
+        /// 产品数据加载
+        /// </summary>
+        private void LoadMultiPortData()
+        {
+            try
+            {
+                // Presets are read only while the list is empty, so later calls keep whatever is
+                // already in memory.
+                if (rMHeheNplg.Count == 0)
+                {
+                    LoadQuickSetData();
+                    List<TextBox> seekTextBoxs = FindVisualChild<TextBox>(MultiQuickCanvas);
+                    TextBox[] textTem1 = seekTextBoxs.Where(PropertyUtils.VoltageTextBoxWhere).ToArray();
+                    TextBox[] textTem2 = seekTextBoxs.Where(PropertyUtils.CurrentTextBoxWhere).ToArray();
+                    // Presets are copied to the text boxes only when exactly six entries were
+                    // read. Each entry goes to the box matching its Num, so entries may appear in
+                    // any order, a Num outside 1 to 6 is skipped, and a repeated Num overwrites
+                    // the earlier one.
+                    if (rMHeheNplg.Count == 6)
+                    {
+                        for (int i = 0; i < 6; i++)
+                        {
+                            int sqe = int.Parse(rMHeheNplg[i].Num);
+                            if (sqe >= 1 && sqe <= 6)
+                            {
+
+                                textTem1[sqe - 1].Text = rMHeheNplg[i].Voltage;
+                                textTem2[sqe - 1].Text = rMHeheNplg[i].Current;
+                            }
+                        }
+                    }
+
+                }
+                // Units are loaded from file only while none are known, so a list from a scan is
+                // never replaced by the saved one.
+                if (multiPorts.Count == 0)
+                {
+                    multiPorts = new List<Model.MultiplePortModel>();
+                    try
+                    {
+                        if (System.IO.File.Exists(dataDirectory + "MultiProDataController.xml"))
+                        {
+                            if (scrollResetEnabled)
+                            {
+                                MultScrollViewer.ScrollToVerticalOffset(0d);
+                            }
+                            XElement xele = XElement.Load(dataDirectory + "MultiProDataController.xml");
+                            var ss = from kk in xele.Elements("dataGridData")
+                                     select kk;
+                            foreach (var ds in ss)
+                            {
+                                Model.MultiplePortModel mt = new Model.MultiplePortModel();
+                                // Grid numbers are 1-based and padded to three digits;
+                                // multiPortIndex 0 gives "001" and 11 gives "012". The counter
+                                // continues from its current value instead of starting at 0.
+                                mt.GridNum = (multiPortIndex + 1).ToString().PadLeft(3, '0');
+                                mt.isRead = ParseBoolText(ds.Element("isReadSetting").Value);
+                                mt.isSet = ParseBoolText(ds.Element("isSetSetting").Value);
+                                mt.SlaveAddress = ds.Element("slaveAddress").Value;
+                                mt.RemarksString = ds.Element("remarks").Value;
+                                // Every live reading starts as strArrays[48]; only address,
+                                // remarks, read and set flags and product name come from the file.
+                                mt.Vset = strArrays[48];
+                                mt.Iset = strArrays[48];
+                                mt.OutputVoltage = strArrays[48];
+                                mt.OutputCurrent = strArrays[48];
+                                mt.OutputPower = strArrays[48];
+                                mt.InputVoltage = strArrays[48];
+                                mt.StatusStr = this.FindResource("RcStr4offLineIsMsg1201").ToString();
+                                mt.StatusStrColor = ChangeSignalLamp("#FF185292");
+                                mt.SerialNumber = strArrays[48];
+                                mt.FirmwareVersion = strArrays[48];
+                                mt.ProductModelName = ds.Element("product").Value;
+                                mt.IsOpen = -1;
+                                multiPorts.Add(mt);
+                                SetMultiControlDataGridList(mt);
+                                multiPortIndex++;
+                            }
+                        }
+                    }
+                    catch (Exception es)
+                    {
+
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+
+            }
+
+        }
+        private bool ParseBoolText(string valu)
+        {
+            bool value = true;
+            // Only the exact text "False" gives false; anything else, including "false", an empty
+            // value or stray spaces, gives true.
+            if (valu == "True")
+            {
+                value = true;
+            }
+            else if (valu == "False")
+            {
+                value = false;
+            }
+            return value;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Windows.Data;
+
+namespace ItemNumbering
+{
+    /// <summary>
+    /// Multi-binding converter that turns a row item into its 1-based position, shown as three
+    /// digits.
+    /// </summary>
+    class ItemNumberConverter : IMultiValueConverter
+    {
+        public object Convert(object[] values, Type targetType,object parameter,System.Globalization.CultureInfo culture)
+        {
+            var i = values[0];
+            //used to  convert the value of the cells to the index of the row
+            var it = values[1] as System.Windows.Controls.ItemCollection;
+            // IndexOf returns -1 when the item is absent, giving 0, which the clamp raises to 1.
+            int index = it.IndexOf(i);
+            return FormatItemNumber((index+1).ToString());
+        }
+
+        public string FormatItemNumber(string input)
+        {
+            double index = 0;
+            int maxIndex = 200;
+            int minIndex = 1;
+            try
+            {
+                index = double.Parse(input);
+                
+                // Clamps to 1..200, so 250 shows as "200" and 0 as "001".
+                if (index > maxIndex)
+                { index = 200; }
+                if (index < minIndex)
+                { index = 1; }
+            }
+            catch (Exception)
+            {
+            }
+
+            string result = index.ToString();
+            // Pads to three digits, so 7 becomes "007".
+            result = result.PadLeft(3, '0');
+            return result;
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return null;
+        }
+
+
+    }
+}

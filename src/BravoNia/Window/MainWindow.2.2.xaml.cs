@@ -1,8 +1,5 @@
 using Microsoft.Win32;
-using NPOI.HSSF.UserModel;
-using NPOI.SS.UserModel;
 using BravoNia.Model;
-using BravoNia.User_Control;
 using System;
 using System.Collections;
 using System.Collections.Generic;

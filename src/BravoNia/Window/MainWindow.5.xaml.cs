@@ -1,12 +1,4 @@
-using InteractiveDataDisplay.WPF;
-using NPOI.HSSF.UserModel;
-using NPOI.SS.UserModel;
-using BravoNia.Scripts;
-using BravoNia.Scripts.Scripts;
 using BravoNia.Tool;
-using BravoNia.Views;
-using BravoNia.Windows;
-using BravoNia.WindowsShow;
 using System;
 using System.IO.Ports;
 using System.Linq;

@@ -8,8 +8,6 @@ using System.IO;
 using BravoNia.WindowDPS;
 using BravoNia.Model;
 using System.IO.Ports;
-using InteractiveDataDisplay.WPF;
-using BravoNia.Common;
 using BravoNia.WindowRK;
 
 namespace BravoNia.Window

@@ -1,10 +1,5 @@
-using InteractiveDataDisplay.WPF;
 using Microsoft.Win32;
-using NPOI.HSSF.UserModel;
-using NPOI.SS.UserModel;
-using NPOI.XSSF.UserModel;
 using BravoNia.Model;
-using BravoNia.SingularpreventionRestart;
 using BravoNia.WindowSettingsPagesDPS;
 using System;
 using System.Collections.Generic;

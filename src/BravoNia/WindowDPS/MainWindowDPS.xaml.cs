@@ -1,14 +1,11 @@
 namespace BravoNia.WindowDPS
 {
-    using Common.Executing;
-    using Controls.MsgDialog;
     using Model;
     using System;
     using System.IO.Ports;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Threading;
-    using Common.Helper;
 
     public partial class MainWindowDPS : Window
     {

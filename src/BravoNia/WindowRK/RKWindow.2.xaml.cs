@@ -3,9 +3,7 @@ using System.IO.Ports;
 using System.Windows;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
-using InteractiveDataDisplay.WPF;
 using BravoNia.Model;
-using BravoNia.WindowSave;
 
 namespace BravoNia.WindowRK
 {

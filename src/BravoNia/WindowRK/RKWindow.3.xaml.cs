@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using BravoNia.Helper;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
@@ -9,17 +8,14 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using System.Windows.Forms;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
 using BravoNia.Model;
-using BravoNia.UC.RK;
 using System.Xml.Linq;
 using System.Web.Script.Serialization;
 using Window = System.Windows.Window;
 using BravoNia.Window;
 using BravoNia.WindowDPS;
-using NPOI.SS.UserModel;
 
 namespace BravoNia.WindowRK
 {

@@ -9,11 +9,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using InteractiveDataDisplay.WPF;
 using Microsoft.Win32;
-using NPOI.Util;
-using BravoNia.DataClass;
-using BravoNia.Protocol;
 using BravoNia.Window;
 
 namespace BravoNia.WindowRK

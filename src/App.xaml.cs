@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace BravoNia
+{
+    public partial class App : Application
+    {
+    }
+}

@@ -97,13 +97,13 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
                         this.currentFirmwareVersion = StringResources.StringTable.GetString(3954) + ((double)((int)a[9] << 8 | (int)a[10]) / 100.0).ToString(StringResources.StringTable.GetString(3960)).Replace(StringResources.StringTable.GetString(1422), StringResources.StringTable.GetString(1314));
                         // Four bytes a[5..8] are combined and padded to 8 digits, so a value of
                         // 1500 becomes "00001500".
-                        this.powerText = this.CombineBytes(a[5], a[6], a[7], a[8]).ToString().PadLeft(8, '0');
+                        this.powerText = this.PowerNum(a[5], a[6], a[7], a[8]).ToString().PadLeft(8, '0');
                         // An unknown product code drops the connection. No limits or decimals are
                         // changed in that case.
                         this.selectedProduct = this.productList.Find(this.MatchesProductCode);
                         if (this.selectedProduct == null)
                         {
-                            this.ResetConnection();
+                            this.initCurPort();
                             this.ShowMessage(StringResources.StringTable.GetString(1136), StringResources.StringTable.GetString(3968));
                         }
                         else
@@ -329,6 +329,39 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
     {
         // Send priority makes the dispatcher run live data ahead of lower-priority queued work.
         this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new MainWindow.FrameHandler(this.ParseLiveData), a);
+    }
+
+    /// <summary>
+    /// Holds one 8-byte echo for QueueFrameProcessing until the UI thread runs Process.
+    /// </summary>
+    private class FrameState
+    {
+        public MainWindow owner;
+        public byte[] frame;
+
+        public void Process()
+        {
+            try
+            {
+                if (frame.Length == 8)
+                {
+                    if ((UInt16)(frame[2] << 8 | frame[3]) == 0x45)
+                    {
+                        owner.meanTiming.IsChecked = false;
+
+                        owner.scanTiming.IsChecked = false;
+                    }
+                    else if ((UInt16)((frame[2] << 8) + frame[3]) == 0x38)
+                    {
+                        owner.wifiFYState_yq = true;
+                    }
+                }
+            }
+            catch (Exception )
+            {
+
+            }
+        }
     }
 }
 }

@@ -38,8 +38,8 @@ namespace BravoNia.Window
                 int outVoltageNum = a[15] << 8 | a[16];  //读取输出电压
                 
                 //系统温度
-                this.SystemTempC.Text = getDecimal(tempC, 1, 0, 2, Temperature(tempCSign));
-                this.SystemTempF.Text = getDecimal(tempF, 1, 0, 3, Temperature(tempFSign));
+                this.SystemTempC.Text = FormatValue(tempC, 1, 0, 2, Temperature(tempCSign));
+                this.SystemTempF.Text = FormatValue(tempF, 1, 0, 3, Temperature(tempFSign));
 
                 if (!voltageInputLocked)
                 {
@@ -47,7 +47,7 @@ namespace BravoNia.Window
                     {
                         // Compares the typed set value with the value the device reports. Only a
                         // positive difference (typed higher) can trigger the revert below.
-                        var subTraction = Double.Parse(this.VoltageSetText.Text) - Double.Parse(getDecimal(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, InputMode, 1));
+                        var subTraction = Double.Parse(this.VoltageSetText.Text) - Double.Parse(FormatValue(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, InputMode, 1));
 
                         // The threshold is half the meter span. With max 61 and min 0 it is 30.5,
                         // so typing 40 while the device reports 5 (difference 35) reverts the box
@@ -56,7 +56,7 @@ namespace BravoNia.Window
                         if (subTraction > (maxVoltageValue - minVoltageValue) * 0.5)
                         {
 
-                            this.VoltageSetText.Text = getDecimal(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, InputMode, 1);
+                            this.VoltageSetText.Text = FormatValue(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, InputMode, 1);
 
                             // Keeps the needle scale from exceeding the maximum shown in
                             // VoltageMaxText.
@@ -65,12 +65,12 @@ namespace BravoNia.Window
                                 maxVoltageValue = Double.Parse(this.VoltageMaxText.Text);
                             }
 
-                            this.voltageNeedleRotate.Angle = getRotateTransform(maxVoltageValue, minVoltageValue, Double.Parse(this.VoltageSetText.Text));
+                            this.voltageNeedleRotate.Angle = CalculateNeedleAngle(maxVoltageValue, minVoltageValue, Double.Parse(this.VoltageSetText.Text));
                             ShowMessage(STRING_VALUES.WRONG, STRING_VALUES.HANDLE_DELAY);
                         }
                         else
                         {
-                            settingVoltageToScreen();
+                            SendVoltageSetting();
                             voltageSetPending = false;
                         }
                     }
@@ -78,8 +78,8 @@ namespace BravoNia.Window
                     {
                         if (!voltageSetPending)
                         {
-                            this.VoltageSetText.Text = getDecimal(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, InputMode, 1);
-                            this.voltageNeedleRotate.Angle = getRotateTransform(maxVoltageValue, minVoltageValue, Double.Parse(this.VoltageSetText.Text));
+                            this.VoltageSetText.Text = FormatValue(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, InputMode, 1);
+                            this.voltageNeedleRotate.Angle = CalculateNeedleAngle(maxVoltageValue, minVoltageValue, Double.Parse(this.VoltageSetText.Text));
                         }
                     }
                 }
@@ -91,17 +91,17 @@ namespace BravoNia.Window
                         // Same half-span rule as the voltage set value. With 0 to 12.1 A, the
                         // typed value may exceed the reported one by up to 6.05 before it is
                         // reverted.
-                        var subTraction2 = Double.Parse(this.CurrentSetText.Text) - Double.Parse(getDecimal(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, InputMode, 1));
+                        var subTraction2 = Double.Parse(this.CurrentSetText.Text) - Double.Parse(FormatValue(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, InputMode, 1));
 
                         if (subTraction2 > (maxCurrentValue - minCurrentValue) * 0.5)
                         {
-                            this.CurrentSetText.Text = getDecimal(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, InputMode, 1);
-                            this.currentNeedleRotate.Angle = getRotateTransform(maxCurrentValue, minCurrentValue, Double.Parse(this.CurrentSetText.Text));
+                            this.CurrentSetText.Text = FormatValue(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, InputMode, 1);
+                            this.currentNeedleRotate.Angle = CalculateNeedleAngle(maxCurrentValue, minCurrentValue, Double.Parse(this.CurrentSetText.Text));
                             ShowMessage(STRING_VALUES.WRONG, STRING_VALUES.HANDLE_DELAY);
                         }
                         else
                         {
-                            settingAAmeterToScreen();
+                            SendCurrentSetting();
                             currentSetPending = false;
                         }
                     }
@@ -109,14 +109,14 @@ namespace BravoNia.Window
                     {
                         if (!currentSetPending)
                         {
-                            this.CurrentSetText.Text = getDecimal(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, InputMode, 1);
-                            this.currentNeedleRotate.Angle = getRotateTransform(maxCurrentValue, minCurrentValue, Double.Parse(this.CurrentSetText.Text));
+                            this.CurrentSetText.Text = FormatValue(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, InputMode, 1);
+                            this.currentNeedleRotate.Angle = CalculateNeedleAngle(maxCurrentValue, minCurrentValue, Double.Parse(this.CurrentSetText.Text));
                         }
                     }
                 }
 
                 //读取输出电压
-                this.outVoltage.Text = getDecimal(outVoltageNum, Math.Pow(10, voltageDecimal), voltageDecimal, InputMode, 1);
+                this.outVoltage.Text = FormatValue(outVoltageNum, Math.Pow(10, voltageDecimal), voltageDecimal, InputMode, 1);
                 // The X value is sampleIndex, so voltage and current points from one frame share
                 // the same X. Both charts of each quantity are given the same list instance.
                 Point point_outVoltage = new Point(sampleIndex, Double.Parse(this.outVoltage.Text.ToString()));
@@ -174,7 +174,7 @@ namespace BravoNia.Window
                     OpenBorder.Background = ChangeSignalLamp(STRING_VALUES.COLOR_YELLOW);
                 }
 
-                this.outCurrent.Text = getDecimal(outCurrentNum, Math.Pow(10, currentDecimal), currentDecimal, InputMode, 1);
+                this.outCurrent.Text = FormatValue(outCurrentNum, Math.Pow(10, currentDecimal), currentDecimal, InputMode, 1);
                 Point point_outCurrent = new Point(sampleIndex, Double.Parse(this.outCurrent.Text.ToString()));
 
                 currentPoints.Add(point_outCurrent);
@@ -184,10 +184,10 @@ namespace BravoNia.Window
                 dataModel.OutCurrent = this.outCurrent.Text.ToString();
 
                 //输出功率与输入电压
-                this.outPower.Text = getDecimal(outputPower, Math.Pow(10, powerDecimal), powerDecimal, InputMode, 1);
+                this.outPower.Text = FormatValue(outputPower, Math.Pow(10, powerDecimal), powerDecimal, InputMode, 1);
                 // Input voltage always uses a scale of 100 and two decimals, independent of
                 // voltageDecimal. The same applies to battery voltage below.
-                this.inVoltage.Text = getDecimal(valueOfIN, Math.Pow(10, 2), 2, 4, 1);
+                this.inVoltage.Text = FormatValue(valueOfIN, Math.Pow(10, 2), 2, 4, 1);
 
                 //用于解决设置电压框数据校验的问题：设置最大电压 = 输入电压 - 1.01V
                 maxTextVoltageValue = maxVoltageValue0;  //动态设置校验标准值
@@ -322,7 +322,7 @@ namespace BravoNia.Window
                     this.BatteryLamp.Background = ChangeSignalLamp(STRING_VALUES.COLOR_BLACK);
                 }
                 //电池电压
-                this.BatteryVoltageText.Text = getDecimal(keepVoltage, Math.Pow(10, 2), 2, 4, 1);
+                this.BatteryVoltageText.Text = FormatValue(keepVoltage, Math.Pow(10, 2), 2, 4, 1);
                 // A sign of -1 marks a negative temperature. Below -40 both fields show NA. A
                 // negative value from -40 up to -1 writes nothing, so the previous text stays.
                 if (Temperature(prefixTemp) == -1)
@@ -337,13 +337,13 @@ namespace BravoNia.Window
                 else
                 {
                     //电池温度
-                    this.BatteryTempC.Text = getDecimal(Fprefix, 1, 0, 2, Temperature(prefixTemp));
-                    this.BatteryTempF.Text = getDecimal(Ftemp, 1, 0, 3, Temperature(FtempSign));
+                    this.BatteryTempC.Text = FormatValue(Fprefix, 1, 0, 2, Temperature(prefixTemp));
+                    this.BatteryTempF.Text = FormatValue(Ftemp, 1, 0, 3, Temperature(FtempSign));
                 }
                 //电池安时AH
-                this.BatteryAhText.Text = getDecimal(batteryAH, 1000, 3, 6, 1);
+                this.BatteryAhText.Text = FormatValue(batteryAH, 1000, 3, 6, 1);
                 //电池能量WH
-                this.BatteryWhText.Text = getDecimal(batteryWH, 1000, 3, 6, 1);
+                this.BatteryWhText.Text = FormatValue(batteryWH, 1000, 3, 6, 1);
 
                 dataModel.OutAh = this.BatteryAhText.Text.ToString();
                 dataModel.OutWh = this.BatteryWhText.Text.ToString();
@@ -432,7 +432,7 @@ namespace BravoNia.Window
 
 
                     //判断查询型号
-                    selectedProduct = productList.Find(new Predicate<BravoNia.Model.ProductModel>(GetModelMuch));
+                    selectedProduct = productList.Find(new Predicate<BravoNia.Model.ProductModel>(MatchesProductCode));
 
                     // An unknown model resets the port and returns before any decimal count or
                     // limit is touched, so the previous product's scaling stays in place.
@@ -515,7 +515,7 @@ namespace BravoNia.Window
                 if (nowRec == STRING_VALUES.DATA_WRITE_START && upgradeOffset == 0)
                 {
                     responseTimer.Interval = TimeSpan.FromSeconds(5);
-                    timeOut(this.FindResource(STRING_VALUES.NOW_TIME_NULL).ToString() + this.FindResource(STRING_VALUES.FIRMWARE_UP_DATA_RECOVER).ToString() + STRING_VALUES.RED_DOT + this.FindResource(STRING_VALUES.LINUX_PLS_TIP).ToString() + STRING_VALUES.SINGLE_SLASH);
+                    AppendPatternText(this.FindResource(STRING_VALUES.NOW_TIME_NULL).ToString() + this.FindResource(STRING_VALUES.FIRMWARE_UP_DATA_RECOVER).ToString() + STRING_VALUES.RED_DOT + this.FindResource(STRING_VALUES.LINUX_PLS_TIP).ToString() + STRING_VALUES.SINGLE_SLASH);
 
                     byte[] buffer = new byte[STRING_VALUES._64];
                     System.Buffer.BlockCopy(upgradeBytes, upgradeOffset, buffer, 0, STRING_VALUES._64);
@@ -524,7 +524,7 @@ namespace BravoNia.Window
                     // The first block's progress is one block's share. For a 1024-byte file it is
                     // 64 / 1024 * 100 = 6.25 %.
                     double proVal = (Double)STRING_VALUES._64 / upgradeLength * 100;
-                    UpProgressBar(proVal, STRING_VALUES.USB_UPDATA_FILE);
+                    UpdateUpgradeProgress(proVal, STRING_VALUES.USB_UPDATA_FILE);
 
                     SendPortData(buffer, true, false);
                 }
@@ -540,7 +540,7 @@ namespace BravoNia.Window
                     // it shows 50 % while bytes 512 to 575 are sent.
                     double percentage = (Double)upgradeOffset / (Double)upgradeLength * 100;
 
-                    UpProgressBar(percentage, STRING_VALUES.USB_UPDATA_FILE);
+                    UpdateUpgradeProgress(percentage, STRING_VALUES.USB_UPDATA_FILE);
 
                     SendPortData(buffer, true, false);
 
@@ -551,14 +551,14 @@ namespace BravoNia.Window
                     // 896.
                     if (upgradeOffset >= (upgradeLength - 64))
                     {
-                        UpProgressBar(100, STRING_VALUES.USB_UPDATA_FILE);
+                        UpdateUpgradeProgress(100, STRING_VALUES.USB_UPDATA_FILE);
                     }
                 }
                 else if (upgradeOffset >= upgradeLength)
                 {
                     isFirmwareDownloaded = false;
                     double percentage = 100;
-                    UpProgressBar(percentage, STRING_VALUES.USB_UPDATA_FILE);
+                    UpdateUpgradeProgress(percentage, STRING_VALUES.USB_UPDATA_FILE);
 
                     sendUpDateEndCommand(true);
 
@@ -596,14 +596,14 @@ namespace BravoNia.Window
                 if (nowRec == STRING_VALUES.USERMCU_UPDATE_START && parameterFileOffset == 0)
                 {
                     responseTimer.Interval = TimeSpan.FromSeconds(5);
-                    timeOut(this.FindResource(STRING_VALUES.NOW_TIME_NULL).ToString() + this.FindResource(STRING_VALUES.UPDATA_USERMCU).ToString() + STRING_VALUES.RED_DOT + this.FindResource(STRING_VALUES.LINUX_PLS_TIP).ToString() + STRING_VALUES.SINGLE_SLASH);
+                    AppendPatternText(this.FindResource(STRING_VALUES.NOW_TIME_NULL).ToString() + this.FindResource(STRING_VALUES.UPDATA_USERMCU).ToString() + STRING_VALUES.RED_DOT + this.FindResource(STRING_VALUES.LINUX_PLS_TIP).ToString() + STRING_VALUES.SINGLE_SLASH);
 
                     byte[] buffer = new byte[STRING_VALUES._64];
                     System.Buffer.BlockCopy(parameterFileBytes, parameterFileOffset, buffer, 0, STRING_VALUES._64);
                     parameterFileOffset += STRING_VALUES._64;
 
                     double proVal = (Double)STRING_VALUES._64 / parameterFileLength * 100;
-                    UpProgressBar(proVal, STRING_VALUES.WIFI_UPDATA_FILE);
+                    UpdateUpgradeProgress(proVal, STRING_VALUES.WIFI_UPDATA_FILE);
 
                     SendPortData(buffer, true, false);
                 }
@@ -616,14 +616,14 @@ namespace BravoNia.Window
                     System.Buffer.BlockCopy(parameterFileBytes, parameterFileOffset, buffer, 0, STRING_VALUES._64);
 
                     double percentage = (Double)parameterFileOffset / (Double)parameterFileLength * 100;
-                    UpProgressBar(percentage, STRING_VALUES.WIFI_UPDATA_FILE);
+                    UpdateUpgradeProgress(percentage, STRING_VALUES.WIFI_UPDATA_FILE);
                     SendPortData(buffer, true, false);
 
                     // Here the check comes before the offset advances, unlike the firmware path.
                     // With 1024 bytes, 100 % is shown while the block at offset 960 is sent.
                     if (parameterFileOffset >= parameterFileLength - 64)
                     {
-                        UpProgressBar(100, STRING_VALUES.WIFI_UPDATA_FILE);
+                        UpdateUpgradeProgress(100, STRING_VALUES.WIFI_UPDATA_FILE);
                     }
 
                     parameterFileOffset += STRING_VALUES._64;
@@ -632,9 +632,9 @@ namespace BravoNia.Window
                 {
                     parameterTransferActive = false;
                     double percentage = 100;
-                    UpProgressBar(percentage, STRING_VALUES.WIFI_UPDATA_FILE);
+                    UpdateUpgradeProgress(percentage, STRING_VALUES.WIFI_UPDATA_FILE);
 
-                    sendFileEndCommand(true);
+                    sendUpDateEndCommand(true);
 
                     System.Threading.Thread.Sleep(STRING_VALUES._3000);
                     //再次发送查询编号指令

@@ -370,11 +370,11 @@ namespace BravoNia.Window
             try
             {
                 //清除原有信息
-                SoftWindow.versionData.Text = "";
-                SoftWindow.DownloadAddressText.Text = "";
+                softWindow.versionData.Text = "";
+                softWindow.DownloadAddressText.Text = "";
                 // Resetting this to "V" first means a failed request leaves no stale version from
                 // an earlier check.
-                SoftWindow.LatestSoftVersionText.Text = "V";
+                softWindow.LatestSoftVersionText.Text = "V";
                 string result = GetJsonURL(fileUrl);
                 if (result.Length > 0)
                 {
@@ -382,16 +382,16 @@ namespace BravoNia.Window
                     // The software reply is parsed with the same model type as the firmware reply
                     // and must also supply DownloadUri.
                     latestSoftVersion = serializer.Deserialize<LatestFirmVersionModel>(result);
-                    SoftWindow.LatestSoftVersionText.Text = "V" + latestSoftVersion.Version.ToString();
-                    SoftWindow.DownloadAddressText.Text = latestSoftVersion.DownloadUri.ToString();
-                    SoftWindow.versionData.Text = latestSoftVersion.UpdateContent.ToString() + "\r\n";
+                    softWindow.LatestSoftVersionText.Text = "V" + latestSoftVersion.Version.ToString();
+                    softWindow.DownloadAddressText.Text = latestSoftVersion.DownloadUri.ToString();
+                    softWindow.versionData.Text = latestSoftVersion.UpdateContent.ToString() + "\r\n";
                     // The same rule applies as in the firmware check: CurrentSoftVersionText must
                     // hold a "V"-prefixed version in the same format.
-                    if (SoftWindow.LatestSoftVersionText.Text != SoftWindow.CurrentSoftVersionText.Text && SoftWindow.LatestSoftVersionText.Text != "V")
+                    if (softWindow.LatestSoftVersionText.Text != softWindow.CurrentSoftVersionText.Text && softWindow.LatestSoftVersionText.Text != "V")
                     {
-                        SoftWindow.Owner = this;
-                        SoftWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
-                        SoftWindow.ShowDialog();
+                        softWindow.Owner = this;
+                        softWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
+                        softWindow.ShowDialog();
                     }
                 }
             }
@@ -473,8 +473,8 @@ namespace BravoNia.Window
                     isMoreMode = true;
                     // Voltage and current reading stops before the open state is read and the
                     // multi-device view is shown.
-                    StopReadVolandCur();
-                    ReadOpenState();
+                    initCurPort();
+                    LoadMultipleConfiguration();
                     Style style = new Style();
                     style = (Style)this.FindResource("FirmUpgradeButton");
                     MoreButton.Style = style;
@@ -489,7 +489,7 @@ namespace BravoNia.Window
 
                     isSeniorMode = false;
                     isBasicMode = false;
-                    CommunicationState("Button_Click", "Button_Click");
+                    ShowMessage("Button_Click", "Button_Click");
                 }
             }
             catch (Exception ex)

@@ -18,7 +18,7 @@ namespace BravoNia.Window
     public partial class MainWindow
     {
         /// <summary>
-        /// Fetches the newest release description and shows it in HefiZke2IP. The dialog opens
+        /// Fetches the newest release description and shows it in softWindow. The dialog opens
         /// whether or not the fetch or parse succeeds, because ShowDialog sits outside the try
         /// block.
         /// </summary>
@@ -28,30 +28,30 @@ namespace BravoNia.Window
             {
                 // Cleared first so a failed check never shows the previous result. Whatever was
                 // set before an exception stays visible.
-                HefiZke2IP.versionData.Text = "";
-                HefiZke2IP.DownloadAddressText.Text = "";
+                softWindow.versionData.Text = "";
+                softWindow.DownloadAddressText.Text = "";
                 string getJson = StringResources.StringTable.KYdFKtfv2M(5104);
-                // Set before the request, so this text remains if JDKdqahJbn or the
+                // Set before the request, so this text remains if GetJsonURL or the
                 // deserialization throws.
-                HefiZke2IP.LatestSoftVersionText.Text = StringResources.StringTable.KYdFKtfv2M(1696);
-                string revertJson = JDKdqahJbn(getJson);
+                softWindow.LatestSoftVersionText.Text = StringResources.StringTable.KYdFKtfv2M(1696);
+                string revertJson = GetJsonURL(getJson);
                 JavaScriptSerializer json = new JavaScriptSerializer();
                 latestSoftVersion = json.Deserialize<LatestFirmVersionModel>(revertJson);
                 // A null Version, DownloadUri or UpdateContent throws here and is caught, leaving
                 // the fields after it empty.
-                HefiZke2IP.LatestSoftVersionText.Text = StringResources.StringTable.KYdFKtfv2M(3954) + latestSoftVersion.Version.ToString();
-                HefiZke2IP.DownloadAddressText.Text = latestSoftVersion.DownloadUri.ToString();
-                HefiZke2IP.versionData.Text = latestSoftVersion.UpdateContent.ToString() + StringResources.StringTable.KYdFKtfv2M(5044);
+                softWindow.LatestSoftVersionText.Text = StringResources.StringTable.KYdFKtfv2M(3954) + latestSoftVersion.Version.ToString();
+                softWindow.DownloadAddressText.Text = latestSoftVersion.DownloadUri.ToString();
+                softWindow.versionData.Text = latestSoftVersion.UpdateContent.ToString() + StringResources.StringTable.KYdFKtfv2M(5044);
             }
             catch (Exception ex)
             {
             }
 
-            // HefiZke2IP is reused on every call, so it must be hidden rather than closed between
+            // softWindow is reused on every call, so it must be hidden rather than closed between
             // checks; WPF cannot show a closed window again.
-            HefiZke2IP.Owner = this;
-            HefiZke2IP.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            HefiZke2IP.ShowDialog();
+            softWindow.Owner = this;
+            softWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            softWindow.ShowDialog();
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace BravoNia.Window
                     if (productCode == StringResources.StringTable.KYdFKtfv2M(4496))
                     {
                         //DPS设置盘修改
-                        zL2J4rk1Bu(this.FindResource(StringResources.StringTable.KYdFKtfv2M(4496)).ToString() + StringResources.StringTable.KYdFKtfv2M(3534) + this.FindResource(StringResources.StringTable.KYdFKtfv2M(5458)).ToString() + StringResources.StringTable.KYdFKtfv2M(3534));
+                        AppendPatternText(this.FindResource(StringResources.StringTable.KYdFKtfv2M(4496)).ToString() + StringResources.StringTable.KYdFKtfv2M(3534) + this.FindResource(StringResources.StringTable.KYdFKtfv2M(5458)).ToString() + StringResources.StringTable.KYdFKtfv2M(3534));
 
                         if (timerStatus == -1)
                         {
@@ -179,21 +179,21 @@ namespace BravoNia.Window
                 informationWindow.ExitInfo += new InformationWindow.SetSure(ResetProcessCheckFlag);
                 firmWareWindow.startFirmwareUpdate += new FirmWareWindow.StartFirmwareUpdate(StartFirmwareUpgrade);
                 //开启升级logo弹窗
-                logoUpgradeWindow.openInfoWindow += new LogoUpgradeWindow.OpenInfoWindow(ivyJoAOhxp);
+                logoUpgradeWindow.openInfoWindow += new LogoUpgradeWindow.OpenInfoWindow(OnOpenInfoWindow);
 
-                logoUpgradeWindow.logoUpdate += new LogoUpgradeWindow.LogoUpdate(y8oduIVJyJ);
+                logoUpgradeWindow.logoUpdate += new LogoUpgradeWindow.LogoUpdate(OnLogoUpdate);
 
                 logoUpgradeWindow.openImageProcessWindow += new LogoUpgradeWindow.OpenImageProcessWindow(ShowImageProcessWindow);
 
-                shortcutArrayWindow.setGroupIoutRange += new ShortcutArrayWindow.SetGroupIoutRange(G4Pmo9H6Ae);
+                shortcutArrayWindow.setGroupIoutRange += new ShortcutArrayWindow.SetGroupIoutRange(OnSetGroupIoutRange);
 
-                shortcutArrayWindow.setQuickdData += new ShortcutArrayWindow.SetQuickdData(pEZmrHohEr);
+                shortcutArrayWindow.setQuickdData += new ShortcutArrayWindow.SetQuickdData(OnSetQuickData);
 
-                shortcutArrayWindow.exitQuickdData += new ShortcutArrayWindow.ExitQuickdData(P9pm9Q14nW);
+                shortcutArrayWindow.exitQuickdData += new ShortcutArrayWindow.ExitQuickdData(OnExitQuickData);
 
-                checkWindow.writeSure += new CheckWindow.WriteSure(MI1kaNZDuE);
+                checkWindow.writeSure += new CheckWindow.WriteSure(OnCheckWriteSure);
 
-                languageWindow.changeWindowLanguage += new LanguageWindow.ChangeWindowLanguage(Gq6kQkbVQI);
+                languageWindow.changeWindowLanguage += new LanguageWindow.ChangeWindowLanguage(OnChangeWindowLanguage);
 
                 imageProcessWindow.selectPicture += new ImageProcessWindow.SelectPicture(ShowSelectedPicture);
                 startWindow.changeRDwindow += new StartWindow.ChangeRDwindow(ShowModelSelection);
@@ -212,17 +212,17 @@ namespace BravoNia.Window
                 rkWindow.changewindowdps += new RKWindow.Changewindowdps(OpenDpsWindow);
                 rkWindow.showLanguagePage += new RKWindow.ChangLanguage(ShowLanguageDialog);
 
-                shortcutArrayWindow.sureWriteData += new ShortcutArrayWindow.SureWriteData(SpWm4nIHZ9);
+                shortcutArrayWindow.sureWriteData += new ShortcutArrayWindow.SureWriteData(OnSureWriteData);
 
-                shortcutArrayWindow.getShortJudgeValue += new ShortcutArrayWindow.GetShortJudgeValue(xVEmRIsjtX);
+                shortcutArrayWindow.getShortJudgeValue += new ShortcutArrayWindow.GetShortJudgeValue(OnGetShortJudgeValue);
 
-                shortcutArrayWindow.shortcProcessingDataValue += new ShortcutArrayWindow.ShortcProcessingDataValue(W0ZmTJ315r);
-                portInfoWindow.yesCloseProcess += new PortInfoWindow.YesCloseProcess(E8WkNVKGUw);
-                portInfoWindow.noCloseProcess += new PortInfoWindow.NoCloseProcess(BvSk0xtMPO);
+                shortcutArrayWindow.shortcProcessingDataValue += new ShortcutArrayWindow.ShortcProcessingDataValue(OnShortcProcessingDataValue);
+                portInfoWindow.yesCloseProcess += new PortInfoWindow.YesCloseProcess(OnYesCloseProcess);
+                portInfoWindow.noCloseProcess += new PortInfoWindow.NoCloseProcess(OnNoCloseProcess);
 
-                wifiNetworkWindow.sendLocalIp += new WifiNetWorkWindow.SendLocalIp(g9IiV0GoWA);
-                wifiNetworkWindow.sendWifiMsg += new WifiNetWorkWindow.SendWifiMsg(TewiCq8RIa);
-                wifiNetworkWindow.unConfigure += new WifiNetWorkWindow.UnConfigure(qMliEBJaIO);
+                wifiNetworkWindow.sendLocalIp += new WifiNetWorkWindow.SendLocalIp(OnSendLocalIp);
+                wifiNetworkWindow.sendWifiMsg += new WifiNetWorkWindow.SendWifiMsg(OnSendWifiMsg);
+                wifiNetworkWindow.unConfigure += new WifiNetWorkWindow.UnConfigure(OnUnConfigure);
             }
             catch (Exception ex)
             {
@@ -259,11 +259,11 @@ namespace BravoNia.Window
         /// it stores maxVoltageValue and maxCurrentValue, which the knob drag handlers scale
         /// against.
         /// </summary>
-        private void ResetDisplayValues()
+        private void ApplyProductLimits()
         {
             try
             {
-                siZJR3hlJk(currentFirmwareVersion);
+                ApplyProductModel(selectedProduct.name);
                 // "0" is padded to InputMode digits, and the unit suffix is then inserted at
                 // InputMode minus the decimal count. Example: InputMode 4 and two decimals give
                 // "00" + UnitSuffix + "00". A decimal count above InputMode or below zero makes
@@ -635,16 +635,16 @@ namespace BravoNia.Window
                         _newAngle = 40;
                         voltageNeedleRotate.Angle = _newAngle;
                         _currentValue = minVoltageValue;
-                        VoltageSetText.Text = js9dAS0XXS(_currentValue, voltageDecimal, InputMode);
+                        VoltageSetText.Text = FormatValue(_currentValue, 1, voltageDecimal, InputMode, 1);
                     }
                     if (_currentValue >= _maxvoltage)
                     {
-                        // Above the cap, the needle is parked at the angle F3RdhPMHmE returns for
+                        // Above the cap, the needle is parked at the angle CalculateNeedleAngle returns for
                         // _maxvoltage, and the value is held at the cap.
-                        _newAngle = F3RdhPMHmE(maxVoltageValue, minVoltageValue, _maxvoltage);
+                        _newAngle = CalculateNeedleAngle(maxVoltageValue, minVoltageValue, _maxvoltage);
                         voltageNeedleRotate.Angle = _newAngle;
                         _currentValue = _maxvoltage;
-                        VoltageSetText.Text = js9dAS0XXS(_currentValue, voltageDecimal, InputMode);
+                        VoltageSetText.Text = FormatValue(_currentValue, 1, voltageDecimal, InputMode, 1);
                     }
                     // A move of 140 degrees or more upward in one step is treated as the pointer
                     // crossing the bottom gap from the low end, so the needle stays where it was.
@@ -658,7 +658,7 @@ namespace BravoNia.Window
                     {
                         voltageNeedleRotate.Angle = _newAngle;
                     }
-                    VoltageSetText.Text = js9dAS0XXS(_currentValue, voltageDecimal, InputMode);
+                    VoltageSetText.Text = FormatValue(_currentValue, 1, voltageDecimal, InputMode, 1);
                 }
             }
             catch (Exception ex)
@@ -705,14 +705,14 @@ namespace BravoNia.Window
                         _newAngle = 40;
                         _currentValue = minCurrentValue;
                         currentNeedleRotate.Angle = _newAngle;
-                        CurrentSetText.Text = js9dAS0XXS(_currentValue, currentDecimal, InputMode);
+                        CurrentSetText.Text = FormatValue(_currentValue, 1, currentDecimal, InputMode, 1);
                     }
                     if (_currentValue >= maxCurrentValue)
                     {
                         _newAngle = 320;
                         _currentValue = maxCurrentValue;
                         currentNeedleRotate.Angle = 320;
-                        CurrentSetText.Text = js9dAS0XXS(_currentValue, currentDecimal, InputMode);
+                        CurrentSetText.Text = FormatValue(_currentValue, 1, currentDecimal, InputMode, 1);
                     }
                     // Same guard as the voltage knob: an upward jump of 140 degrees or more keeps
                     // the old angle and value.
@@ -725,7 +725,7 @@ namespace BravoNia.Window
                     {
                         currentNeedleRotate.Angle = _newAngle;
                     }
-                    CurrentSetText.Text = js9dAS0XXS(_currentValue, currentDecimal, InputMode);
+                    CurrentSetText.Text = FormatValue(_currentValue, 1, currentDecimal, InputMode, 1);
 
                 }
             }

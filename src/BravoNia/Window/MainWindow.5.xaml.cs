@@ -209,7 +209,7 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				if (MainWindow.serialPort.IsOpen || MainWindow.isSimulated)
+				if (this.serialPort.IsOpen || this.isSimulated)
 				{
 					// Resets the row of the last step that ran. After a finished run that is the
 					// stop step. Step 1 has no predecessor, so its own row is used.
@@ -231,7 +231,7 @@ namespace BravoNia.Window
 					this.TestDataGrid.Items.Refresh();
 					this.AutomaticStartBorder.IsEnabled = true;
 					this.AutomaticStartBorder.Background = ChangeSignalLamp(StringResources.StringTable.Get(600));
-					this.SetTestSettingsEnabled(true);
+					this.SetControlsEnabled(true);
 					this.TestStartPauseBorder.IsEnabled = false;
 					this.TestStartPauseBorder.Background = ChangeSignalLamp(StringResources.StringTable.Get(3412));
 					this.TestEndBorder1.IsEnabled = false;
@@ -250,17 +250,17 @@ namespace BravoNia.Window
 					this.TestDataGrid.ScrollIntoView(int.Parse(this.TestStartText.Text) - 1);
 					if (showMessages)
 					{
-						ShowPromptMessage((this.FindResource(StringResources.StringTable.Get(6472))).ToString());
+						AppendPatternText((this.FindResource(StringResources.StringTable.Get(6472))).ToString());
 					}
 					else
 					{
-						AppendPromptMessage((this.FindResource(StringResources.StringTable.Get(6472))).ToString());
+						AppendPatternText((this.FindResource(StringResources.StringTable.Get(6472))).ToString());
 					}
 					Style style = new Style();
 					// Polling is stopped around the port write so a poll does not interleave with
 					// the command. It is restarted afterwards.
-					BravoNia.Window.MainWindow.pollTimer.Stop();
-					MainWindow.isPollRunning = false;
+					this.pollTimer.Stop();
+					this.isPollRunning = false;
 					style = (Style)this.FindResource(StringResources.StringTable.Get(1628));
 					this.OpenButton.Style = style;
 					this.OpenBorder.Background = ChangeSignalLamp(StringResources.StringTable.Get(600));
@@ -277,12 +277,12 @@ namespace BravoNia.Window
 						0
 					};
 					this.SendPortData(command, false, true);
-					MainWindow.pollTimer.Start();
-					MainWindow.isPollRunning = true;
+					this.pollTimer.Start();
+					this.isPollRunning = true;
 				}
 				else
 				{
-					this.ShowTipDialog(StringResources.StringTable.Get(1136), StringResources.StringTable.Get(3768));
+					this.ShowMessage(StringResources.StringTable.Get(1136), StringResources.StringTable.Get(3768));
 				}
 			}
 			catch (Exception)
@@ -352,7 +352,7 @@ namespace BravoNia.Window
 			{
 				// Upgrade buttons are enabled only with an open serial port and a product code
 				// other than the table value. Disabling always applies.
-				if (MainWindow.serialPort.IsOpen && this.productCode != StringResources.StringTable.Get(4496))
+				if (this.serialPort.IsOpen && this.productCode != StringResources.StringTable.Get(4496))
 				{
 					this.FirmUpgradeButton.IsEnabled = enabled;
 					this.LogoUpgradeButton.IsEnabled = enabled;
@@ -395,7 +395,7 @@ namespace BravoNia.Window
 				int length = this.CycleTimesText.Text.Length;
 				int selectionStart = this.CycleTimesText.SelectionStart;
 				// Steps the digit under the caret within 0–999.
-				string text = this.StepDigitValue(this.CycleTimesText.Text.ToString(), selectionStart, 0, 999.0, 1.0, 1, 3);
+				string text = this.GetStepValue(this.CycleTimesText.Text.ToString(), selectionStart, 0, 999.0, 1.0, 1, 3);
 				this.CycleTimesText.Text = text;
 				// If the digit count changed (e.g. 99 to 100), the caret shifts one place so it
 				// stays on the same digit.
@@ -420,7 +420,7 @@ namespace BravoNia.Window
 				int length = this.CycleTimesText.Text.Length;
 				int selectionStart = this.CycleTimesText.SelectionStart;
 				// The caret moves left when a digit is lost (e.g. 100 to 99).
-				string text = this.StepDigitValue(this.CycleTimesText.Text.ToString(), selectionStart, 0, 999.0, 1.0, -1, 3);
+				string text = this.GetStepValue(this.CycleTimesText.Text.ToString(), selectionStart, 0, 999.0, 1.0, -1, 3);
 				this.CycleTimesText.Text = text;
 				if (length != this.CycleTimesText.Text.Length)
 				{
@@ -443,7 +443,7 @@ namespace BravoNia.Window
 				int length = this.TestStartText.Text.Length;
 				int selectionStart = this.TestStartText.SelectionStart;
 				// Step numbers are limited to 0–200.
-				string text = this.StepDigitValue(this.TestStartText.Text.ToString(), selectionStart, 0, 200.0, 1.0, 1, 3);
+				string text = this.GetStepValue(this.TestStartText.Text.ToString(), selectionStart, 0, 200.0, 1.0, 1, 3);
 				this.TestStartText.Text = text;
 				if (length != this.TestStartText.Text.Length)
 				{
@@ -465,7 +465,7 @@ namespace BravoNia.Window
 			{
 				int length = this.TestStartText.Text.Length;
 				int selectionStart = this.TestStartText.SelectionStart;
-				string text = this.StepDigitValue(this.TestStartText.Text.ToString(), selectionStart, 0, 200.0, 1.0, -1, 3);
+				string text = this.GetStepValue(this.TestStartText.Text.ToString(), selectionStart, 0, 200.0, 1.0, -1, 3);
 				this.TestStartText.Text = text;
 				if (length != this.TestStartText.Text.Length)
 				{
@@ -487,7 +487,7 @@ namespace BravoNia.Window
 			{
 				int length = this.TestStopText.Text.Length;
 				int selectionStart = this.TestStopText.SelectionStart;
-				string text = this.StepDigitValue(this.TestStopText.Text.ToString(), selectionStart, 0, 200.0, 1.0, 1, 3);
+				string text = this.GetStepValue(this.TestStopText.Text.ToString(), selectionStart, 0, 200.0, 1.0, 1, 3);
 				this.TestStopText.Text = text;
 				if (length != this.TestStopText.Text.Length)
 				{
@@ -509,7 +509,7 @@ namespace BravoNia.Window
 			{
 				int length = this.TestStopText.Text.Length;
 				int selectionStart = this.TestStopText.SelectionStart;
-				string text = this.StepDigitValue(this.TestStopText.Text.ToString(), selectionStart, 0, 200.0, 1.0, -1, 3);
+				string text = this.GetStepValue(this.TestStopText.Text.ToString(), selectionStart, 0, 200.0, 1.0, -1, 3);
 				this.TestStopText.Text = text;
 				if (length != this.TestStopText.Text.Length)
 				{
@@ -575,7 +575,7 @@ namespace BravoNia.Window
 			}
 			catch
 			{
-				this.ShowTipDialog(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
+				this.ShowMessage(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
 			}
 		}
 
@@ -587,7 +587,7 @@ namespace BravoNia.Window
 			}
 			catch
 			{
-				this.ShowTipDialog(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
+				this.ShowMessage(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
 			}
 		}
 
@@ -599,7 +599,7 @@ namespace BravoNia.Window
 			}
 			catch
 			{
-				this.ShowTipDialog(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
+				this.ShowMessage(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
 			}
 		}
 
@@ -612,7 +612,7 @@ namespace BravoNia.Window
 			}
 			catch
 			{
-				this.ShowTipDialog(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
+				this.ShowMessage(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
 			}
 		}
 
@@ -624,7 +624,7 @@ namespace BravoNia.Window
 			}
 			catch
 			{
-				this.ShowTipDialog(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
+				this.ShowMessage(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
 			}
 		}
 
@@ -646,7 +646,7 @@ namespace BravoNia.Window
 			}
 			catch
 			{
-				this.ShowTipDialog(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
+				this.ShowMessage(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
 			}
 		}
 
@@ -685,7 +685,7 @@ namespace BravoNia.Window
 				// the scale is still redrawn from it.
 				if (double.Parse(this.VoltageMaxText.Text) == this.minVoltageValue0)
 				{
-					this.ShowTipDialog(StringResources.StringTable.Get(1136), StringResources.StringTable.Get(6526));
+					this.ShowMessage(StringResources.StringTable.Get(1136), StringResources.StringTable.Get(6526));
 				}
 				else
 				{
@@ -700,7 +700,7 @@ namespace BravoNia.Window
 			}
 			catch
 			{
-				this.ShowTipDialog(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
+				this.ShowMessage(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
 			}
 		}
 
@@ -711,8 +711,8 @@ namespace BravoNia.Window
 				this.CurrentSetText.Text = this.GetJudgeValue(this.CurrentSetText.Text, this.maxCurrentValue, this.minCurrentValue, this.currentDecimal, this.InputMode);
 				this.currentNeedleRotate.Angle = this.CalculateNeedleAngle(this.maxCurrentValue, this.minCurrentValue, double.Parse(this.CurrentSetText.Text));
 				this.SendCurrentSetting();
-				BravoNia.Window.MainWindow.pollTimer.Start();
-				MainWindow.isPollRunning = true;
+				this.pollTimer.Start();
+				this.isPollRunning = true;
 			}
 			catch (Exception)
 			{
@@ -726,7 +726,7 @@ namespace BravoNia.Window
 				double limit = this.maxCurrentValue0;
 				if (double.Parse(this.CurrentMaxText.Text) == this.minCurrentValue0)
 				{
-					this.ShowTipDialog(StringResources.StringTable.Get(1136), StringResources.StringTable.Get(6526));
+					this.ShowMessage(StringResources.StringTable.Get(1136), StringResources.StringTable.Get(6526));
 				}
 				else
 				{
@@ -739,7 +739,7 @@ namespace BravoNia.Window
 			}
 			catch
 			{
-				this.ShowTipDialog(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
+				this.ShowMessage(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
 			}
 		}
 
@@ -807,8 +807,8 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				BravoNia.Window.MainWindow.pollTimer.Stop();
-				MainWindow.isPollRunning = false;
+				this.pollTimer.Stop();
+				this.isPollRunning = false;
 				this.primaryStepCount = 0;
 				if (this.currentStep + 1 > int.Parse(this.TestStopText.Text))
 				{
@@ -826,7 +826,7 @@ namespace BravoNia.Window
 				}
 				if (this.remainingCycles == 0)
 				{
-					this.FinishTestSequence();
+					this.StartTestSequence();
 				}
 				else
 				{
@@ -852,8 +852,8 @@ namespace BravoNia.Window
 					this.stepDelayRemaining = int.Parse(this.testData[this.currentStep - 1].Delayed);
 					this.currentSetpointFrame = this.BuildSetpointFrame(this.testData[this.currentStep - 1].Voltage, this.testData[this.currentStep - 1].Current);
 					this.SendPortData(this.currentSetpointFrame, false, true);
-					BravoNia.Window.MainWindow.pollTimer.Start();
-					MainWindow.isPollRunning = true;
+					this.pollTimer.Start();
+					this.isPollRunning = true;
 				}
 			}
 			catch (Exception)

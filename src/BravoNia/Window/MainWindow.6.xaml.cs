@@ -5,6 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
+using System.Linq;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 using BravoNia.Model;
 
@@ -121,11 +123,11 @@ namespace BravoNia.Window
                     MarkStepsPending(int.Parse(TestStartText.Text), int.Parse(TestStopText.Text));
                     if (showMessages)
                     {
-                        DoubleTipsWindow(this.FindResource("TestBegins").ToString());
+                        AppendPatternText(this.FindResource("TestBegins").ToString());
                     }
                     else
                     {
-                        SingleTipsWindow(this.FindResource("TestBegins").ToString());
+                        AppendPatternText(this.FindResource("TestBegins").ToString());
                     }
                 }
                 // Polling is stopped while this step's setpoint frame is built and sent. It is
@@ -153,7 +155,7 @@ namespace BravoNia.Window
                 if (isNewRun)
                 {
                     isNewRun = false;
-                    IsOpenButton(false);
+                    SetControlsEnabled(false);
                     currentStep = int.Parse(TestStartText.Text);
                     testData[currentStep - 1].State = this.FindResource("Testing").ToString();
                     TestDataGrid.Items.Refresh();
@@ -271,13 +273,13 @@ namespace BravoNia.Window
                 MarkStepsPending(int.Parse(TestStartText.Text), int.Parse(TestStopText.Text));
                 if (showMessages)
                 {
-                    DoubleTipsWindow(this.FindResource("TestBegins").ToString());
+                    AppendPatternText(this.FindResource("TestBegins").ToString());
                 }
                 else
                 {
-                    SingleTipsWindow(this.FindResource("TestBegins").ToString());
+                    AppendPatternText(this.FindResource("TestBegins").ToString());
                 }
-                IsOpenButton(false);
+                SetControlsEnabled(false);
                 // In this file #805A39 goes with disabled borders and #363639 with enabled ones.
                 AutomaticStartBorder.IsEnabled = false;
                 AutomaticStartBorder.Background = ChangeSignalLamp("#805A39");
@@ -331,11 +333,11 @@ namespace BravoNia.Window
                         CarryOnBorder.Background = ChangeSignalLamp("#363639");
                         if (showMessages)
                         {
-                            DoubleTipsWindow(this.FindResource("TestInitiated").ToString());
+                            AppendPatternText(this.FindResource("TestInitiated").ToString());
                         }
                         else
                         {
-                            SingleTipsWindow(this.FindResource("TestInitiated").ToString());
+                            AppendPatternText(this.FindResource("TestInitiated").ToString());
                         }
                         if (isAutoMode)
                         {
@@ -399,11 +401,11 @@ namespace BravoNia.Window
                 CarryOnBorder.Background = ChangeSignalLamp("#805A39");
                 if (showMessages)
                 {
-                    DoubleTipsWindow(this.FindResource("Pause").ToString());
+                    AppendPatternText(this.FindResource("Pause").ToString());
                 }
                 else
                 {
-                    SingleTipsWindow(this.FindResource("Pause").ToString());
+                    AppendPatternText(this.FindResource("Pause").ToString());
                 }
                 pollTimer.Stop();
                 isPollRunning = false;
@@ -428,7 +430,7 @@ namespace BravoNia.Window
         {
             try
             {
-                UuidLoad();
+                StartTestSequence();
             }
             catch (Exception) { }
         }
@@ -725,5 +727,153 @@ namespace BravoNia.Window
             catch (Exception) { }
         }
 
+        //多路导入
+        private void LoadMultiQuickData()
+        {
+            // The list is replaced before the try, so a read failure leaves it empty or partly
+            // filled. An empty list makes LoadMultipleConfiguration try again on its next call.
+            quickDataItems = new List<MultiQuickData>();
+            try
+            {
+                if (!File.Exists(dataFolder + @"Data\" + @"MoreDxSetData.xml"))
+                {
+                    // With no saved file, six presets numbered 1..6 are created with 0.00 volts
+                    // and the maximum allowed current.
+                    for (int i = 0; i < 6; i++)
+                    {
+                        string MaxTemp = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+                        MultiQuickData MoreDxSetData = new MultiQuickData();
+                        MoreDxSetData.Num = (i + 1).ToString();
+                        MoreDxSetData.Voltage = "0" + UnitSuffix + "00";
+                        MoreDxSetData.Current = MaxTemp;
+                        quickDataItems.Add(MoreDxSetData);
+                    }
+                }
+                else
+                {
+                    // A Temp1 entry missing Num, Voltage or Current throws and stops loading the
+                    // remaining entries.
+                    XElement xel = XElement.Load(dataFolder + @"Data\" + @"MoreDxSetData.xml");
+                    var tempxelss = from a in xel.Elements("Temp1") select a;
+                    foreach (var xe in tempxelss)
+                    {
+                        MultiQuickData mqus = new MultiQuickData();
+                        mqus.Num = xe.Element("Num").Value;
+                        mqus.Voltage = xe.Element("Voltage").Value;
+                        mqus.Current = xe.Element("Current").Value;
+                        quickDataItems.Add(mqus);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        /// <summary>
+        /// 载入多路端口信息
+        /// </summary>
+        private void LoadMultipleConfiguration()
+        {
+            try
+            {
+                // Presets are only loaded when none are held yet.
+                if (quickDataItems.Count == 0)
+                {
+                    LoadMultiQuickData();
+                    var textboxs = FindVisualChild<System.Windows.Controls.TextBox>(MultiQuickCanvas);
+                    var Voltagetextboxs = textboxs.Where(PredicateCache.ElementSelectors.IsVoltageBox).ToArray();
+                    var Currenttextboxs = textboxs.Where(PredicateCache.ElementSelectors.IsCurrentBox).ToArray();
+                    // Textboxes are only filled when exactly six presets were read. Num 1..6
+                    // chooses the textbox by its position among the matching names; other numbers
+                    // are skipped.
+                    if (quickDataItems.Count == 6)
+                    {
+                        for (int i = 0; i < 6; i++)
+                        {
+                            int a = int.Parse(quickDataItems[i].Num);
+                            if (a >= 1 && a <= 6)
+                            {
+                                Voltagetextboxs[a - 1].Text = quickDataItems[i].Voltage;
+                                Currenttextboxs[a - 1].Text = quickDataItems[i].Current;
+                            }
+                        }
+                    }
+                }
+                // Port rows are only loaded from file when none exist, so repeat calls do not
+                // duplicate rows.
+                if (multiplePorts.Count == 0)
+                {
+                    multiplePorts = new List<MultiplePortModel>();
+                    try
+                    {
+                        if (File.Exists(dataFolder + @"Data\" + @"MultipleMOModels.xml"))
+                        {
+                            if (AutoScrollEnabled)
+                            {
+                                MultScrollViewer.ScrollToVerticalOffset(0);
+                            }
+                            XElement xel = XElement.Load(dataFolder + @"Data\" + @"MultipleMOModels.xml");
+                            var tempxelss = from a in xel.Elements("Temp1") select a;
+                            foreach (var xe in tempxelss)
+                            {
+                                MultiplePortModel mpm = new MultiplePortModel();
+                                // GridNum is the running count plus one, padded to three digits; a
+                                // count of 4 gives "005".
+                                mpm.GridNum = (multiplePortCount + 1).ToString().PadLeft(3, '0');
+                                mpm.isRead = ParseYesNoFlag(xe.Element("IsReadPort").Value);
+                                mpm.isSet = ParseYesNoFlag(xe.Element("IsSendOnlinePort").Value);
+                                mpm.SlaveAddress = xe.Element("SlaveAddress").Value;
+                                mpm.RemarksString = xe.Element("Remarks").Value;
+                                mpm.Vset = "--";
+                                mpm.Iset = "--";
+                                mpm.OutputVoltage = "--";
+                                mpm.OutputCurrent = "--";
+                                mpm.OutputPower = "--";
+                                mpm.InputVoltage = "--";
+                                mpm.StatusStr = this.FindResource("BuMulPort_NoCheck").ToString();
+                                mpm.StatusStrColor = ChangeSignalLamp("Im4");
+                                mpm.SerialNumber = "--";
+                                mpm.FirmwareVersion = "--";
+                                mpm.ProductModelName = xe.Element("ProductModelName").Value;
+                                mpm.IsOpen = -1;
+                                multiplePorts.Add(mpm);
+                                // The grid row is built before the counter increments, so the next
+                                // entry gets the next number.
+                                BuildPortRow(mpm);
+                                multiplePortCount++;
+                            }
+                        }
+                    }
+                    catch (Exception e)
+                    {
+
+                    }
+                }
+
+
+
+            }
+            catch (Exception e)
+            {
+            }
+
+        }
+        /// <summary>
+        /// Only "否" gives false. Any other text, including an empty string, gives true.
+        /// </summary>
+        private bool ParseYesNoFlag(string Value)
+        {
+            bool value = true;
+            if (Value == "是")
+            {
+                value = true;
+            }
+            else if (Value == "否")
+            {
+                value = false;
+            }
+            return value;
+        }
     }
 }

@@ -9,6 +9,7 @@ using BravoNia.WindowDPS;
 using BravoNia.Model;
 using System.IO.Ports;
 using BravoNia.WindowRK;
+using StringResources;
 
 namespace BravoNia.Window
 {
@@ -499,7 +500,7 @@ namespace BravoNia.Window
                 }
                 // If currentLang is null, Contains throws before this call and the language is
                 // left as it was.
-                MyUIConsole(tempLang);
+                ChangeLanguage(tempLang);
             }
             catch (Exception)
             {
@@ -527,7 +528,7 @@ namespace BravoNia.Window
                 {
                     tempLang = "ru-RU";
                 }
-                MyUIConsole(tempLang);
+                ChangeLanguage(tempLang);
             }
             catch (Exception)
             {
@@ -1110,5 +1111,445 @@ namespace BravoNia.Window
                 ShowMessage("输入框设置错误", "输入错误");
             }
         }
+
+        /// <summary>
+        /// 电压起始 失焦
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void VScanStartVoltageValidate(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // The ceiling is recomputed on every validation, so a changed input voltage takes
+                // effect the next time this box loses focus.
+                double maxSetValue = maxVoltageValue0;
+                if (double.Parse(inVoltage.Text) > 6.0d)
+                {
+                    if (maxSetValue > (double.Parse(inVoltage.Text) - 1.01d))
+                    {
+                        maxSetValue = double.Parse(inVoltage.Text) - 1.01d;
+                        if (maxSetValue > maxVoltageValue0)
+                        {
+                            maxSetValue = maxVoltageValue0;
+                        }
+                    }
+                }
+                // A value above the input-dependent ceiling is brought back within range here, not
+                // when the scan starts.
+                VScanStartVoltageText.Text = GetJudgeValue(VScanStartVoltageText.Text, maxSetValue, minVoltageValue0, voltageDecimal, InputMode);
+            }
+            catch
+            {
+                ShowMessage(StringLookup.PeCew8rt4g(1882), StringLookup.PeCew8rt4g(5396));
+            }
+        }
+
+        /// <summary>
+        /// 电压  结束  失焦
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void VScanStopVoltageValidate(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                double maxSetValue = maxVoltageValue0;
+                if (double.Parse(inVoltage.Text) > 6.0d)
+                {
+                    if (maxSetValue > (double.Parse(inVoltage.Text) - 1.01d))
+                    {
+                        maxSetValue = double.Parse(inVoltage.Text) - 1.01d;
+                        if (maxSetValue > maxVoltageValue0)
+                        {
+                            maxSetValue = maxVoltageValue0;
+                        }
+                    }
+                }
+                VScanStopVoltageText.Text = GetJudgeValue(VScanStopVoltageText.Text, maxSetValue, minVoltageValue0, voltageDecimal, InputMode);
+            }
+            catch
+            {
+                ShowMessage(StringLookup.PeCew8rt4g(1882), StringLookup.PeCew8rt4g(5396));
+            }
+        }
+
+        /// <summary>
+        /// 电压步进 失焦
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void VScanProgressVoltageValidate(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                double maxSetValue = maxVoltageValue0;
+                if (double.Parse(inVoltage.Text) > 6.0d)
+                {
+                    if (maxSetValue > (double.Parse(inVoltage.Text) - 1.01d))
+                    {
+                        maxSetValue = double.Parse(inVoltage.Text) - 1.01d;
+                        if (maxSetValue > maxVoltageValue0)
+                        {
+                            maxSetValue = maxVoltageValue0;
+                        }
+                    }
+                }
+                VScanProgressVoltageText.Text = GetJudgeValue(VScanProgressVoltageText.Text, maxSetValue, minVoltageValue0, voltageDecimal, InputMode);
+            }
+            catch
+            {
+                ShowMessage(StringLookup.PeCew8rt4g(1882), StringLookup.PeCew8rt4g(5396));
+            }
+        }
+
+        /// <summary>
+        /// 电压延时 失焦
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void VScanDelayValidate(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // The arguments are ordered max, min, decimals: 9999 max, 1 min, and 0 decimals,
+                // so the delay is always a whole number.
+                VScanDelayText.Text = GetJudgeValue(VScanDelayText.Text, 9999.0, 1.0, 0, InputMode);
+            }
+            catch
+            {
+                ShowMessage(StringLookup.PeCew8rt4g(1882), StringLookup.PeCew8rt4g(5396));
+            }
+        }
+
+        #region 电流扫描-界面变动判断
+        /// <summary>
+        /// 电流扫描 输出电压 失焦
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void CScanOutVoltageValidate(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // This is the current-scan output voltage, limited by the same input-dependent
+                // ceiling as the voltage-scan fields.
+                double maxSetValue = maxVoltageValue0;
+                if (double.Parse(inVoltage.Text) > 6.0d)
+                {
+                    if (maxSetValue > (double.Parse(inVoltage.Text) - 1.01d))
+                    {
+                        maxSetValue = double.Parse(inVoltage.Text) - 1.01d;
+                        if (maxSetValue > maxVoltageValue0)
+                        {
+                            maxSetValue = maxVoltageValue0;
+                        }
+                    }
+                }
+                CScanOutVoltageText.Text = GetJudgeValue(CScanOutVoltageText.Text, maxSetValue, minVoltageValue0, voltageDecimal, InputMode);
+            }
+            catch
+            {
+                ShowMessage(StringLookup.PeCew8rt4g(1882), StringLookup.PeCew8rt4g(5396));
+            }
+        }
+
+        /// <summary>
+        /// 电流扫描  电流起始值 失焦
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void CScanStartCurrentValidate(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // The start current is checked only against the device range, not against the stop
+                // value.
+                CScanStartCurrentText.Text = GetJudgeValue(CScanStartCurrentText.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+            }
+            catch
+            {
+                ShowMessage(StringLookup.PeCew8rt4g(1882), StringLookup.PeCew8rt4g(5396));
+            }
+        }
+
+        /// <summary>
+        /// 电流扫描 电流停止 失焦
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void CScanStopCurrentValidate(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                CScanStopCurrentText.Text = GetJudgeValue(CScanStopCurrentText.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+            }
+            catch
+            {
+                ShowMessage(StringLookup.PeCew8rt4g(1882), StringLookup.PeCew8rt4g(5396));
+            }
+        }
+
+        /// <summary>
+        /// 电流扫描 电流步进 失焦
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void CScanProgressCurrentValidate(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                CScanProgressCurrentText.Text = GetJudgeValue(CScanProgressCurrentText.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+            }
+            catch
+            {
+                ShowMessage(StringLookup.PeCew8rt4g(1882), StringLookup.PeCew8rt4g(5396));
+            }
+        }
+
+        /// <summary>
+        /// 电流扫描 电流 延时 失焦
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void CScanDelayValidate(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                CScanDelayText.Text = GetJudgeValue(CScanDelayText.Text, 9999.0, 1.0, 0, InputMode);
+            }
+            catch
+            {
+                ShowMessage(StringLookup.PeCew8rt4g(1882), StringLookup.PeCew8rt4g(5396));
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// 全局取消焦点
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void OnInVoltageKeyDown(object sender, KeyEventArgs e)
+        {
+            // Enter moves focus to inVoltage. This makes the box being edited lose focus, which
+            // runs its validate handler and commits the value.
+            if (e.Key == Key.Return)
+            {
+                try
+                {
+                    inVoltage.Focus();
+                }
+                catch { }
+            }
+        }
+
+        #region 电压扫描逻辑
+
+        /// <summary>
+        /// 启动电压扫描
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void OnVoltageScanRunClicked(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // A scan can start only with the port open or in demo mode. Otherwise a message is
+                // shown and nothing changes.
+                if (serialPort.IsOpen || isSimulated)
+                {
+                    // A zero or negative step would never advance the scan, so it is refused
+                    // before any state changes.
+                    if (double.Parse(VScanProgressVoltageText.Text) <= 0.0d)
+                    {
+                        ShowMessage(StringLookup.PeCew8rt4g(1136), StringLookup.PeCew8rt4g(8584));
+                        return;
+                    }
+                    // pendingMode is set before LoadComInterface so that the code run through
+                    // LoadComInterface(true) can see which scan was requested: 1 for voltage, 2 for
+                    // current.
+                    pendingMode = 1;
+                    // If the output is not yet running, LoadComInterface(true) is called instead of
+                    // ExecutePendingFirst. Only when it is already running does the scan begin here.
+                    if (!isAutoMode)
+                    {
+                        LoadComInterface(true);
+                    }
+                    else
+                    {
+                        ExecutePendingFirst();
+                    }
+                }
+                else
+                {
+                    ShowMessage(StringLookup.PeCew8rt4g(1136), StringLookup.PeCew8rt4g(7172));
+                }
+            }
+            catch (Exception) { }
+        }
+
+
+        /// <summary>
+        /// 开始扫描
+        /// </summary>
+        private void ExecutePendingFirst()
+        {
+            // isPollRunning is false for the whole reset and set true only after the timer
+            // restarts, so the flag never reads true while the values are half-initialised.
+            isPollRunning = false;
+            //先停掉定时器
+            pollTimer.Stop();
+            //先运用数值
+            secondaryStepLimit = int.Parse(VScanDelayText.Text);
+            // Every new scan restarts from step 0, even if a previous scan was stopped part-way.
+            secondaryStepCount = 0;
+            savedHeight = double.Parse(VScanStartVoltageText.Text);
+            // savedWidth takes the step size from the progress box, not the stop value.
+            savedWidth = double.Parse(VScanProgressVoltageText.Text);
+            // The first frame sets the start voltage together with the fixed output current.
+            byte[] sendBytes = BuildSetpointFrame(VScanStartVoltageText.Text, VScanOutCurrentText.Text);
+            VoltageScanningLamp.Background = ChangeSignalLamp(StringLookup.PeCew8rt4g(634));
+            // The current-scan controls are locked so that only one scan can run at a time.
+            SetControlsEnabled(false);
+            VoltageScanBorder.BorderBrush = ChangeSignalLamp(StringLookup.PeCew8rt4g(634));
+            VoltageScanRunBorder.Background = ChangeSignalLamp(StringLookup.PeCew8rt4g(3364));
+            VoltageScanRunBorder.IsEnabled = false;
+            VoltageScanStopBorder.Background = ChangeSignalLamp(StringLookup.PeCew8rt4g(600));
+            VoltageScanStopBorder.IsEnabled = true;
+            ElectricCurrentStopBorder.Background = ChangeSignalLamp(StringLookup.PeCew8rt4g(3364));
+            ElectricCurrentRunBorder.Background = ChangeSignalLamp(StringLookup.PeCew8rt4g(3364));
+            CurrentScanCanvas.IsEnabled = false;
+            // The set-point is sent only after the controls have been switched, then the timer
+            // starts stepping from it.
+            SendPortData(sendBytes, false, true);
+            pollTimer.Start();
+            isPollRunning = true;
+        }
+
+
+        /// <summary>
+        /// 停止电压扫描
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void OnVoltageScanStopClicked(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (serialPort.IsOpen || isSimulated)
+                {
+                    // Stopping needs the same open-port or demo-mode condition as starting.
+                    SendStop();
+                }
+                else
+                {
+                    ShowMessage(StringLookup.PeCew8rt4g(1136), StringLookup.PeCew8rt4g(7172));
+                }
+            }
+            catch (Exception) { }
+        }
+        #endregion
+
+        #region 电流扫描逻辑
+
+
+        /// <summary>
+        /// 启动电流扫描
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void OnCurrentScanRunClicked(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (serialPort.IsOpen || isSimulated)
+                {
+                    if (double.Parse(CScanProgressCurrentText.Text) <= 0.0d)
+                    {
+                        ShowMessage(StringLookup.PeCew8rt4g(1136), StringLookup.PeCew8rt4g(8584));
+                        return;
+                    }
+                    pendingMode = 2;
+                    if (!isAutoMode)
+                    {
+                        LoadComInterface(true);
+                    }
+                    else
+                    {
+                        ExecutePendingSecond();
+                    }
+                }
+                else
+                {
+                    ShowMessage(StringLookup.PeCew8rt4g(1136), StringLookup.PeCew8rt4g(7172));
+                }
+            }
+            catch (Exception) { }
+        }
+
+
+        /// <summary>
+        /// 开始扫描
+        /// </summary>
+        private void ExecutePendingSecond()
+        {
+            try
+            {
+                // Same ordering as the voltage scan: the flag is cleared, the timer stopped, the
+                // values reloaded, the frame sent, and then the timer restarted.
+                isPollRunning = false;
+                //先停掉定时器
+                pollTimer.Stop();
+                //先运用数值
+                secondaryStepLimit = int.Parse(CScanDelayText.Text);
+                secondaryStepCount = 0;
+                savedHeight = double.Parse(CScanStartCurrentText.Text);
+                // As with the voltage scan, this holds the step size, here taken from the step
+                // current box.
+                savedWidth = double.Parse(CScanProgressCurrentText.Text);
+                // The first frame pairs the fixed output voltage with the start current.
+                byte[] sendBytes = BuildSetpointFrame(CScanOutVoltageText.Text, CScanStartCurrentText.Text);
+                CurrentScanningLamp.Background = ChangeSignalLamp(StringLookup.PeCew8rt4g(634));
+                SetControlsEnabled(false);
+                CurrentScanBorder.BorderBrush = ChangeSignalLamp(StringLookup.PeCew8rt4g(634));
+                ElectricCurrentRunBorder.Background = ChangeSignalLamp(StringLookup.PeCew8rt4g(3364));
+                ElectricCurrentRunBorder.IsEnabled = false;
+                ElectricCurrentStopBorder.Background = ChangeSignalLamp(StringLookup.PeCew8rt4g(600));
+                ElectricCurrentStopBorder.IsEnabled = true;
+                VoltageScanRunBorder.Background = ChangeSignalLamp(StringLookup.PeCew8rt4g(3364));
+                VoltageScanStopBorder.Background = ChangeSignalLamp(StringLookup.PeCew8rt4g(3364));
+                // The voltage-scan panel is locked while a current scan runs.
+                VoltageScanCanvas.IsEnabled = false;
+                SendPortData(sendBytes, false, true);
+                pollTimer.Start();
+                isPollRunning = true;
+            }
+            catch (Exception) { }
+        }
+
+
+        /// <summary>
+        /// 停止电流扫描
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void OnCurrentScanStopClicked(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (serialPort.IsOpen || isSimulated)
+                {
+                    // One SendStop serves both scan kinds.
+                    SendStop();
+                }
+                else
+                {
+                    ShowMessage(StringLookup.PeCew8rt4g(1136), StringLookup.PeCew8rt4g(7172));
+                }
+            }
+            catch (Exception) { }
+        }
+        #endregion
     }
 }

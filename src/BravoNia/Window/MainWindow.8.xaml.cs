@@ -142,45 +142,6 @@ namespace BravoNia.Window
         }
 
         /// <summary>
-        /// u串口传输数据之远程连接界面接收 
-        /// </summary>
-        private void DispatchFrameToUi(byte[] buff)
-        {
-            try
-            {
-                // The work is queued to the UI thread, so exceptions inside it are caught by the
-                // inner handler. The outer handler catches only failures to queue.
-                Dispatcher.BeginInvoke(new Action(() =>
-                {
-                    try
-                    {
-                        if (buff.Length == 8)
-                        {
-                            if ((UInt16)(buff[2] << 8 | buff[3]) == 0x45)
-                            {
-                                meanTiming.IsChecked = false;
-
-                                scanTiming.IsChecked = false;
-                            }
-                            else if ((UInt16)((buff[2] << 8) + buff[3]) == 0x38)
-                            {
-                                wifiFYState_yq = true;
-                            }
-                        }
-                    }
-                    catch (Exception )
-                    {
-
-                    }
-                }));
-            }
-            catch (Exception)
-            {
-
-            }
-        }
-
-        /// <summary>
         /// u串口传输数据解析接收 
         /// </summary>
         private void PostFrameToUi(byte[] buff)

@@ -224,8 +224,8 @@ namespace BravoNia.Window
 				// Takes the last address in the host's list as the local IP. An empty list makes
 				// the index -1 and throws into the catch.
 				IPAddress ipaddress = this.hostEntry.AddressList[this.hostEntry.AddressList.Length - 1];
-				this.localIp = ipaddress.ToString();
-				this.wifiNetworkWindow.LocalIpText.Text = this.localIp;
+				MainWindow.localIpAddress = ipaddress.ToString();
+				this.wifiNetworkWindow.LocalIpText.Text = MainWindow.localIpAddress;
 				// Sliders mark mouse button events as handled internally, so handledEventsToo must
 				// be true or these handlers never fire.
 				this.BrightSlider.AddHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(this.BrightSlider_Change), true);
@@ -263,8 +263,8 @@ namespace BravoNia.Window
 		private void RefreshTestDataGrid()
 		{
 			// Sends an empty message first, then the loading text.
-			this.ShowMessage("");
-			this.ShowMessage(base.FindResource(StringResources.StringTable.GetString(1328)).ToString());
+			this.AppendPatternText("");
+			this.AppendPatternText(base.FindResource(StringResources.StringTable.GetString(1328)).ToString());
 			this.productList = this.GetProductModels();
 			this.testData = this.LoadTestData();
 			this.TestDataGrid.ItemsSource = this.testData;
@@ -338,7 +338,7 @@ namespace BravoNia.Window
 			if (this.useCommaSeparator)
 			{
 				this.UnitSuffix = StringResources.StringTable.GetString(1422);
-				this.ApplyDecimalSeparator();
+				this.ResetDisplayValues();
 				return;
 			}
 			// 0–10 and 0–5 are the same numbers as the initial minVoltageValue/maxVoltageValue and
@@ -436,7 +436,7 @@ namespace BravoNia.Window
 					// Passes 255 and 1 in the positions that take the maximum and minimum
 					// elsewhere, with 0 decimals and width 3.
 					this.SlaveAddress.Text = this.GetJudgeValue(this.SlaveAddress.Text, 255.0, 1.0, 0, 3);
-					this.ApplyBaudRate(this.baudRateCombobox.Text);
+					this.GetBaudRate(this.baudRateCombobox.Text);
 				}
 				else
 				{

@@ -15,6 +15,7 @@ namespace BravoNia.Window {
                     } else {
                         altReceiveBuffer = data;
                     }
+                    DispatchReceived(data);
                 } catch (System.Exception) {
                 }
             }
@@ -75,7 +76,7 @@ namespace BravoNia.Window {
                                 category.Num = 1;
                             }
                             productCategories.Add(category);
-                            current = productCategories.Find(new System.Predicate<BravoNia.Model.MultiProductCategory>(MatchesSelectedCategoryName));
+                            current = productCategories.Find(new System.Predicate<BravoNia.Model.MultiProductCategory>(MatchesSelectedCategory));
                             slaveAddress = frame[0].ToString().PadLeft(3, '0');
                             port = new BravoNia.Model.MultiplePortModel();
                             port.isRead = true;
@@ -190,13 +191,13 @@ namespace BravoNia.Window {
             try {
                 MainWindow.DeviceFrameFilter filter = new MainWindow.DeviceFrameFilter();
                 byte address = frame[0];
-                string serialNumber = CombineBytes(frame[3], frame[4], frame[5], frame[6]).ToString().PadLeft(8, '0');
+                string serialNumber = PowerNum(frame[3], frame[4], frame[5], frame[6]).ToString().PadLeft(8, '0');
                 int firmware = frame[7] << 8 | frame[8];
                 int voltageSet = frame[17] << 8 | frame[18];
                 int currentSet = frame[19] << 8 | frame[20];
                 int outputVoltage = frame[21] << 8 | frame[22];
                 int outputCurrent = frame[23] << 8 | frame[24];
-                double outputPower = CombineBytes(frame[25], frame[26], frame[27], frame[28]);
+                double outputPower = PowerNum(frame[25], frame[26], frame[27], frame[28]);
                 int inputVoltage = frame[29] << 8 | frame[30];
                 int outputState = frame[37] << 8 | frame[38];
                 filter.SlaveAddress = address.ToString().PadLeft(3, '0');

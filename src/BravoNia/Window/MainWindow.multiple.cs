@@ -474,7 +474,7 @@ namespace BravoNia.Window
             }
             catch
             {
-                MainMessageBox(_MessageBoxWarningTitle, _MessageBoxError);
+                ShowMessage(_MessageBoxWarningTitle, _MessageBoxError);
             }
 
         }
@@ -490,7 +490,7 @@ namespace BravoNia.Window
                 // end of the text.
                 int len = MultipleSetVoltageText.Text.Length;
                 int index = MultipleSetVoltageText.SelectionStart;
-                string res = GetResText2(MultipleSetVoltageText.Text.ToString(), index, voltageDecimal, maxVoltageValue0, minVoltageValue0, 1, InputMode);
+                string res = GetStepValue(MultipleSetVoltageText.Text.ToString(), index, voltageDecimal, maxVoltageValue0, minVoltageValue0, 1, InputMode);
                 MultipleSetVoltageText.Text = res;
 
                 // A step up that lengthens the text, such as a value gaining an integer digit,
@@ -518,7 +518,7 @@ namespace BravoNia.Window
             {
                 int len = MultipleSetVoltageText.Text.Length;
                 int index = MultipleSetVoltageText.SelectionStart;
-                string res = GetResText2(MultipleSetVoltageText.Text.ToString(), index, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, InputMode);
+                string res = GetStepValue(MultipleSetVoltageText.Text.ToString(), index, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, InputMode);
                 MultipleSetVoltageText.Text = res;
 
                 // A step down that shortens the text moves the caret one place left.
@@ -550,7 +550,7 @@ namespace BravoNia.Window
             }
             catch
             {
-                MainMessageBox(_MessageBoxWarningTitle, _MessageBoxError);
+                ShowMessage(_MessageBoxWarningTitle, _MessageBoxError);
             }
 
         }
@@ -563,7 +563,7 @@ namespace BravoNia.Window
             {
                 int len = MultipleSetCurrentText.Text.Length;
                 int index = MultipleSetCurrentText.SelectionStart;
-                string res = GetResText2(MultipleSetCurrentText.Text.ToString(), index, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, InputMode);
+                string res = GetStepValue(MultipleSetCurrentText.Text.ToString(), index, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, InputMode);
                 MultipleSetCurrentText.Text = res;
 
                 // Same caret handling as the voltage plus key.
@@ -591,7 +591,7 @@ namespace BravoNia.Window
             {
                 int len = MultipleSetCurrentText.Text.Length;
                 int index = MultipleSetCurrentText.SelectionStart;
-                string res = GetResText2(MultipleSetCurrentText.Text.ToString(), index, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, InputMode);
+                string res = GetStepValue(MultipleSetCurrentText.Text.ToString(), index, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, InputMode);
                 MultipleSetCurrentText.Text = res;
 
                 // Same caret handling as the voltage minus key.
@@ -667,12 +667,12 @@ namespace BravoNia.Window
                     }
                     else
                     {
-                        MainMessageBox("Tips", "串口选择不能为空");
+                        ShowMessage("Tips", "串口选择不能为空");
                     }
                 }
                 else
                 {
-                    MainMessageBox("Tips", "请先关闭串口连接");
+                    ShowMessage("Tips", "请先关闭串口连接");
                 }
 
             }
@@ -699,12 +699,12 @@ namespace BravoNia.Window
                         // for reading.
                         if (multList.Count > 32)
                         {
-                            MainMessageBox("Tips", "超过最大读取数量，最大支持32台");
+                            ShowMessage("Tips", "超过最大读取数量，最大支持32台");
                             return;
                         }
                         else if (multList.Count <= 0)
                         {
-                            MainMessageBox("Tips", "串口读取器状态不能为空");
+                            ShowMessage("Tips", "串口读取器状态不能为空");
                             return;
                         }
                         if (multList.Count > 0)
@@ -722,7 +722,7 @@ namespace BravoNia.Window
                     }
                     else
                     {
-                        MainMessageBox("Tips", "串口选择不能为空");
+                        ShowMessage("Tips", "串口选择不能为空");
                         return;
                     }
                 }
@@ -840,12 +840,12 @@ namespace BravoNia.Window
                     }
                     else
                     {
-                        MainMessageBox("Tips", "串口列表为空");
+                        ShowMessage("Tips", "串口列表为空");
                     }
                 }
                 else
                 {
-                    MainMessageBox("Tips", "请先打开串口连接并开启数据显示");
+                    ShowMessage("Tips", "请先打开串口连接并开启数据显示");
                 }
 
             }
@@ -885,12 +885,12 @@ namespace BravoNia.Window
                     }
                     else
                     {
-                        MainMessageBox("Tips", "串口列表为空");
+                        ShowMessage("Tips", "串口列表为空");
                     }
                 }
                 else
                 {
-                    MainMessageBox("Tips", "请先打开串口连接并开启数据显示");
+                    ShowMessage("Tips", "请先打开串口连接并开启数据显示");
                 }
             }
             catch (Exception exc)

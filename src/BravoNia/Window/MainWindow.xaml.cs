@@ -50,7 +50,7 @@ namespace BravoNia.Window
                     RemovePort(rkWindow.portNamesCombobox);
                     RemovePort(portNamesCombobox);
                     RemovePort(MultiplePortComBox);
-                    CloseSerialConnection();
+                    CloseConnection();
                     // The connection is closed before the prompt, so the state is already reset
                     // while the message is on screen.
                     ShowPrompt("PromptTitle", "SerialPortDisconnected");
@@ -644,9 +644,9 @@ namespace BravoNia.Window
             {
 
                 UpCheckFrim();
-                UpCheckComBox(false);
-                UpProgressBar(0, "ProgressBarOne");
-                HttpDownloadFile(latestFirmVersion.DownloadUri);
+                SetFirmwareButtonsEnabled(false);
+                UpdateUpgradeProgress(0, "ProgressBarOne");
+                upgradeLength = HttpDownloadFile(latestFirmVersion.DownloadUri, upgradeBytes);
                 // This is reached only if HttpDownloadFile returned without throwing. On an
                 // exception the flag stays false and none of the device steps below run.
                 isFirmwareDownloaded = true;
@@ -686,7 +686,7 @@ namespace BravoNia.Window
                 }
                 else
                 {
-                    UpCheckComBox(true);
+                    SetFirmwareButtonsEnabled(true);
                     ShowPrompt("PromptTitle", "SoftwareUpgradeFaiFalse");
                 }
             }

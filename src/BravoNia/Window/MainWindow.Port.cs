@@ -1,0 +1,395 @@
+using System;
+using System.IO.Ports;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Threading;
+using static BravoNia.Serial.MyBaseProtocol;
+
+namespace BravoNia.Window
+{
+    /// <summary>
+    /// The serial link of one supply: open, send, receive, time out, close.
+    /// </summary>
+    public partial class MainWindow
+    {
+        /// <summary>
+        /// Fills the port lists with the ports present now and starts the watch that
+        /// CheckSerialPortChanged keeps on them.
+        /// </summary>
+        private void TestSerialPortName()
+        {
+            try
+            {
+                foreach (string portName in SerialPort.GetPortNames())
+                {
+                    portNamesCombobox.Items.Add(portName);
+                    MultiplePortComBox.Items.Add(portName);
+                }
+                portNamesCombobox.SelectedIndex = 0;
+                MultiplePortComBox.SelectedIndex = 0;
+                refreshTimer.Interval = new TimeSpan(0, 0, 0, 1);
+                refreshTimer.Tick += CheckSerialPortChanged;
+                refreshTimer.Start();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Opens SelectedPortName at the baud rate of baudRateCombobox, 8N1.
+        /// </summary>
+        private void OpenSerialPort()
+        {
+            if (serialPort.IsOpen)
+            {
+                serialPort.Close();
+            }
+            serialPort.DataReceived -= OnSerialDataReceived;
+            serialPort.PortName = SelectedPortName;
+            serialPort.BaudRate = int.Parse(baudRateCombobox.Text);
+            serialPort.DataBits = 8;
+            serialPort.StopBits = StopBits.One;
+            serialPort.Parity = Parity.None;
+            serialPort.ReceivedBytesThreshold = 1;
+            serialPort.DataReceived += OnSerialDataReceived;
+            serialPort.Open();
+            serialPort.DiscardInBuffer();
+            receivedLength = 0;
+        }
+
+        /// <summary>
+        /// Sets the baud rate and opens the port if it is closed. False when the text is no baud
+        /// rate or the port cannot be opened.
+        /// </summary>
+        private bool GetBaudRate(string baudRate)
+        {
+            try
+            {
+                int value = int.Parse(baudRate);
+                if (!serialPort.IsOpen)
+                {
+                    OpenSerialPort();
+                }
+                serialPort.BaudRate = value;
+                return serialPort.IsOpen;
+            }
+            catch (Exception)
+            {
+                ShowPrompt("PromptTitle", "SerialPortDisconnected");
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Takes the link down and gives the connection controls back.
+        /// </summary>
+        private void CloseConnection()
+        {
+            try
+            {
+                pollTimer.Stop();
+                isPollRunning = false;
+                responseTimer.Stop();
+                isAwaitingReply = false;
+                serialPort.DataReceived -= OnSerialDataReceived;
+                if (serialPort.IsOpen)
+                {
+                    serialPort.Close();
+                }
+                isSerialConnected = false;
+                AllCanvas.IsEnabled = true;
+                portNamesCombobox.IsEnabled = true;
+                baudRateCombobox.IsEnabled = true;
+                SlaveAddress.IsEnabled = true;
+                SlaveAddressAdd.IsEnabled = true;
+                SlaveAddressReduce.IsEnabled = true;
+                USBSelect.IsEnabled = true;
+                WifiSelect.IsEnabled = true;
+                OnlineBorder.Background = ChangeSignalLamp("#363639");
+                OnlineButton.Content = this.FindResource("FFF42HO_CONNECT").ToString();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Closes the link and puts every display back to its start values.
+        /// </summary>
+        private void initCurPort()
+        {
+            CloseConnection();
+            ResetDisplayValues();
+        }
+
+        /// <summary>
+        /// The identification request: slave address, the command's bytes, CRC-16.
+        /// </summary>
+        private byte[] BuildCommand(string command)
+        {
+            byte[] text = Encoding.ASCII.GetBytes(command);
+            byte[] frame = new byte[text.Length + 3];
+            frame[0] = (byte)slaveAddress;
+            text.CopyTo(frame, 1);
+            WriteCrc(frame);
+            return frame;
+        }
+
+        /// <summary>
+        /// Writes one frame. With addCrc the slave address goes into byte 0 and the Modbus CRC-16
+        /// into the last two bytes; with awaitReply responseTimer waits for the answer.
+        /// </summary>
+        private void SendPortData(byte[] frame, bool awaitReply, bool addCrc)
+        {
+            try
+            {
+                if (addCrc)
+                {
+                    frame[0] = (byte)slaveAddress;
+                    WriteCrc(frame);
+                }
+                receivedLength = 0;
+                if (showMessages)
+                {
+                    foreach (Socket socket in clientSockets)
+                    {
+                        socket.Send(frame);
+                    }
+                }
+                else
+                {
+                    serialPort.Write(frame, 0, frame.Length);
+                }
+                if (awaitReply)
+                {
+                    responseTimer.Start();
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private bool IsCrcValid(byte[] frame)
+        {
+            if (frame.Length < 4)
+            {
+                return false;
+            }
+            ushort crc = CalculateCrc(frame, frame.Length - 2);
+            return frame[frame.Length - 2] == (byte)(crc & 0xFF) && frame[frame.Length - 1] == (byte)(crc >> 8);
+        }
+
+        /// <summary>
+        /// Runs on the port's thread for every read. Upgrade acknowledgements go on as they come;
+        /// other bytes are gathered until their CRC holds and then go on as one frame.
+        /// </summary>
+        private void DispatchReceived(byte[] data)
+        {
+            if (isFirmwareDownloaded || parameterTransferActive)
+            {
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new MainWindow.FrameHandler(DispatchDeviceFrame), data);
+                return;
+            }
+            byte[] frame = new byte[receivedLength + data.Length];
+            Array.Copy(receivedFrame, frame, receivedLength);
+            data.CopyTo(frame, receivedLength);
+            receivedFrame = frame;
+            receivedLength = frame.Length;
+            if (!IsCrcValid(frame))
+            {
+                // Bytes that never make a frame are dropped before the next read.
+                if (receivedLength > 255)
+                {
+                    receivedLength = 0;
+                }
+                return;
+            }
+            receivedLength = 0;
+            if (isMoreMode)
+            {
+                DispatchResponse(frame);
+            }
+            else if (frame.Length == 81)
+            {
+                DispatchFrame(frame);
+            }
+            else if (frame.Length == 8)
+            {
+                QueueFrameProcessing(frame);
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new MainWindow.FrameHandler(HandleStatusFrame), frame);
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new MainWindow.FrameHandler(HandleSettingsAck), frame);
+            }
+            else
+            {
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new MainWindow.FrameHandler(DispatchDeviceFrame), frame);
+            }
+        }
+
+        /// <summary>
+        /// The replies of one supply that are neither live data nor write echoes, by state and
+        /// length. A 13-byte frame is a group readout while one is asked for
+        /// (CommandState 1), otherwise the identification.
+        /// </summary>
+        private void DispatchDeviceFrame(byte[] a)
+        {
+            if (isFirmwareDownloaded)
+            {
+                HandleUpgradeAck(a);
+                return;
+            }
+            if (parameterTransferActive)
+            {
+                HandleFileTransferAck(a);
+                return;
+            }
+            if (a.Length == 10 || (a.Length == 13 && CommandState != 1))
+            {
+                responseTimer.Stop();
+                ParseDeviceInfo(a);
+            }
+            else
+            {
+                HandleResponse(a);
+            }
+        }
+
+        /// <summary>
+        /// Finishes a serial connection once ParseDeviceInfo has found the product, then reads
+        /// the brightness; its 7-byte reply starts the polling.
+        /// </summary>
+        private void loadCalibrationValue()
+        {
+            ApplyProductLimits();
+            UpdateConnectionState();
+            UpdateDeviceInfo(currentFirmwareVersion);
+            isAwaitingReply = true;
+            SendPortData(new byte[] { 1, 3, 0, 72, 0, 1, 0, 0 }, true, true);
+        }
+
+        /// <summary>
+        /// No reply came in time: an upgrade stops, a connection is taken down.
+        /// </summary>
+        private void OnResponseTick(object sender, EventArgs e)
+        {
+            try
+            {
+                responseTimer.Stop();
+                isAwaitingReply = false;
+                if (isFirmwareDownloaded || parameterTransferActive)
+                {
+                    isFirmwareDownloaded = false;
+                    parameterTransferActive = false;
+                    SetFirmwareButtonsEnabled(true);
+                    SetLogoButtonsEnabled(true);
+                    ShowPrompt("PromptTitle", "SoftwareUpgradeFaiFalse");
+                }
+                else
+                {
+                    CloseConnection();
+                    ShowPrompt("PromptTitle", "SerialPortDisconnected");
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Connects again to the port used before, once it is back (after an upgrade the
+        /// supply restarts).
+        /// </summary>
+        private void OnReconnectTick(object sender, EventArgs e)
+        {
+            try
+            {
+                reconnectTimer.Stop();
+                if (!isSerialConnected && SerialPort.GetPortNames().Contains(SelectedPortName))
+                {
+                    OnUsbConnectClick(OnlineButton, new RoutedEventArgs());
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Ends an upgrade: the dialogs are given back, the user is told, and the supply is
+        /// connected again when it has restarted.
+        /// </summary>
+        private void sendUpDateEndCommand(bool reconnect)
+        {
+            timerStatus = 0;
+            SetFirmwareButtonsEnabled(true);
+            SetLogoButtonsEnabled(true);
+            ShowInformation("PromptTitle", "FirmwareUpprogramSucceed");
+            if (reconnect)
+            {
+                reconnectTimer.Start();
+            }
+        }
+
+        /// <summary>
+        /// First step of an upgrade: polling stops and the transfer starts from byte 0.
+        /// </summary>
+        private void UpCheckFrim()
+        {
+            pollTimer.Stop();
+            isPollRunning = false;
+            upgradeOffset = 0;
+            upgradeLength = 0;
+        }
+
+        /// <summary>
+        /// Switches the output on or off (register 18). The echo runs what waits for it.
+        /// </summary>
+        private void LoadComInterface(bool on)
+        {
+            SendPortData(new byte[] { 1, 6, 0, 18, 0, (byte)(on ? 1 : 0), 0, 0 }, false, true);
+        }
+
+        private void SendVoltageSetting()
+        {
+            SendRegister(8, double.Parse(VoltageSetText.Text) * Math.Pow(10.0, voltageDecimal));
+        }
+
+        private void SendCurrentSetting()
+        {
+            SendRegister(9, double.Parse(CurrentSetText.Text) * Math.Pow(10.0, currentDecimal));
+        }
+
+        private void SendRegister(byte register, double value)
+        {
+            byte[] bytes = BitConverter.GetBytes((short)(value + 0.5));
+            SendPortData(new byte[] { 1, 6, 0, register, bytes[1], bytes[0], 0, 0 }, false, true);
+        }
+
+        /// <summary>
+        /// Sends the brightness when the slider is let go (register 72).
+        /// </summary>
+        private void BrightSlider_Change(object sender, MouseButtonEventArgs e)
+        {
+            try
+            {
+                SendRegister(72, BrightSlider.Value);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Reads the ten calibration words again (registers 55 on); the 25-byte reply fills the
+        /// calibration boxes.
+        /// </summary>
+        private void ReloadCalibration()
+        {
+            SendPortData(new byte[] { 1, 3, 0, 55, 0, 10, 0, 0 }, false, true);
+        }
+    }
+}

@@ -607,7 +607,7 @@ namespace BravoNia.Window
 
                     SendPortData(buffer, true, false);
                 }
-                else if (nowRec == STRING_VALUES.DATA_WRITE_CONTINE && parameterFileOffset < parameterFileLength)
+                else if (nowRec == STRING_VALUES.USERMCU_UPDATE_CONTINE && parameterFileOffset < parameterFileLength)
                 {
                     responseTimer.Interval = TimeSpan.FromSeconds(5);
                     Thread.Sleep(1);

@@ -179,7 +179,7 @@ namespace BravoNia.Window
                 informationWindow.ExitInfo += new InformationWindow.SetSure(ResetProcessCheckFlag);
                 firmWareWindow.startFirmwareUpdate += new FirmWareWindow.StartFirmwareUpdate(StartFirmwareUpgrade);
                 //开启升级logo弹窗
-                logoUpgradeWindow.openInfoWindow += new LogoUpgradeWindow.OpenInfoWindow(OnOpenInfoWindow);
+                logoUpgradeWindow.openInfoWindow += new LogoUpgradeWindow.OpenInfoWindow(ShowInformation);
 
                 logoUpgradeWindow.logoUpdate += new LogoUpgradeWindow.LogoUpdate(OnLogoUpdate);
 
@@ -216,9 +216,9 @@ namespace BravoNia.Window
 
                 shortcutArrayWindow.getShortJudgeValue += new ShortcutArrayWindow.GetShortJudgeValue(OnGetShortJudgeValue);
 
-                shortcutArrayWindow.shortcProcessingDataValue += new ShortcutArrayWindow.ShortcProcessingDataValue(OnShortcProcessingDataValue);
+                shortcutArrayWindow.shortcProcessingDataValue += new ShortcutArrayWindow.ShortcProcessingDataValue(OnGetShortJudgeValue);
                 portInfoWindow.yesCloseProcess += new PortInfoWindow.YesCloseProcess(OnYesCloseProcess);
-                portInfoWindow.noCloseProcess += new PortInfoWindow.NoCloseProcess(OnNoCloseProcess);
+                portInfoWindow.noCloseProcess += new PortInfoWindow.NoCloseProcess(ResetProcessCheckFlag);
 
                 wifiNetworkWindow.sendLocalIp += new WifiNetWorkWindow.SendLocalIp(OnSendLocalIp);
                 wifiNetworkWindow.sendWifiMsg += new WifiNetWorkWindow.SendWifiMsg(OnSendWifiMsg);

@@ -25,7 +25,7 @@ namespace BravoNia.Window
 
             public bool Matches(ProductModel p)
             {
-                return p.ModelID == ProductId;
+                return p.productValue == ProductId;
             }
         }
 

@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Controls;
+using System.Windows.Input;
+using BravoNia.Model;
+
+namespace BravoNia.Window
+{
+    /// <summary>
+    /// The multi-port (RS-485) mode's timers: one frame per tick to one address.
+    /// </summary>
+    public partial class MainWindow
+    {
+        /// <summary>
+        /// Sends PendingFrame to the next address of PendingSetAddresses. When all are done, a
+        /// search gives the controls back and a setting lets polling go on.
+        /// </summary>
+        private void OnCommandTick(object sender, EventArgs e)
+        {
+            try
+            {
+                if (PendingSetAddresses.Count > 0)
+                {
+                    slaveAddress = PendingSetAddresses[0];
+                    PendingSetAddresses.RemoveAt(0);
+                    SendPortData(PendingFrame, false, true);
+                    return;
+                }
+                commandTimer.Stop();
+                if (BLIU44MKHa == 0)
+                {
+                    ResetMultipleUiAsync(false);
+                }
+                else
+                {
+                    HandleSearchCompleted(0);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Reads the next unit of the poll round (18 registers); after the last one PollTimer
+        /// closes the round.
+        /// </summary>
+        private void OnOnlineTick(object sender, EventArgs e)
+        {
+            try
+            {
+                if (!isPollingActive)
+                {
+                    onlineTimer.Stop();
+                    return;
+                }
+                if (pollIndex >= onlinePorts.Count)
+                {
+                    onlineTimer.Stop();
+                    PollTimer.Start();
+                    return;
+                }
+                slaveAddress = onlinePorts[pollIndex];
+                pollIndex++;
+                SendPortData(readRequestTemplate, false, true);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Ends a poll round: a read unit that did not answer is marked offline, and the next
+        /// round starts.
+        /// </summary>
+        private void OnMultiPollTick(object sender, EventArgs e)
+        {
+            try
+            {
+                PollTimer.Stop();
+                foreach (MultiplePortModel port in multiplePorts)
+                {
+                    if (port.isRead && !pendingPorts.Contains(int.Parse(port.SlaveAddress)))
+                    {
+                        port.StatusStr = this.FindResource("Offline").ToString();
+                        port.StatusStrColor = ChangeSignalLamp("#FFFF0000");
+                        SetPortStatusDisplay(int.Parse(port.GridNum), port.StatusStr, port.StatusStrColor, "#3675C6", false);
+                    }
+                }
+                pendingPorts = new List<int>();
+                pollIndex = 0;
+                if (isPollingActive)
+                {
+                    onlineTimer.Start();
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// One second after a setting was sent, polling goes on.
+        /// </summary>
+        private void OnRetryTick(object sender, EventArgs e)
+        {
+            retryTimer.Stop();
+            HandleSearchCompleted(1);
+        }
+
+        /// <summary>
+        /// Frees the port that the multi-port mode used.
+        /// </summary>
+        private void StopMultipleScan()
+        {
+            serialPort.DataReceived -= OnSerialDataReceived;
+            if (serialPort.IsOpen)
+            {
+                serialPort.Close();
+            }
+        }
+
+        private void OnRemarksDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            (sender as TextBox).SelectAll();
+        }
+    }
+}

@@ -333,7 +333,7 @@ namespace BravoNia.Window
 			{
 				this.useCommaSeparator = false;
 			}
-			// The comma path returns without calling RedrawMeters, so ApplyDecimalSeparator alone
+			// The comma path returns without calling RedrawMeters, so ResetDisplayValues alone
 			// must bring the meters up to date.
 			if (this.useCommaSeparator)
 			{

@@ -278,15 +278,15 @@ namespace BravoNia.WindowDPS
                 readTimerRunning = false;
                 readTimer.Stop();
                 Thread.Sleep(300);
-                // State holds the step's delay in whole seconds followed by the text
-                // "MainWindow8", so a Delayed of "10" gives "10MainWindow8". Delayed must parse as
-                // an int, or the catch below ends the start.
-                testDataList[currentStep - 1].State = int.Parse(testDataList[currentStep - 1].Delayed).ToString() + "MainWindow8";
+                // State holds the step's delay in whole seconds followed by the text of the
+                // resource "MainWindow8". Delayed must parse as an int, or the catch below ends the
+                // start.
+                testDataList[currentStep - 1].State = int.Parse(testDataList[currentStep - 1].Delayed).ToString() + this.FindResource("MainWindow8").ToString();
                 TestDataGrid.Items.Refresh();
                 TestDataGrid.SelectedIndex = currentStep - 1;
                 NowStepsText.Text = GetJudgeValue(currentStep.ToString(), 200, 0, 0, 3);
                 TestDataGrid.ScrollIntoView(testDataList[currentStep - 1]);
-                testDataList[currentStep - 1].State = int.Parse(testDataList[currentStep - 1].Delayed).ToString() + "MainWindow8";
+                testDataList[currentStep - 1].State = int.Parse(testDataList[currentStep - 1].Delayed).ToString() + this.FindResource("MainWindow8").ToString();
                 TestDataGrid.Items.Refresh();
                 var p1 = BuildOutputCommand(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
                 SendPortData(p1, false);
@@ -406,7 +406,7 @@ namespace BravoNia.WindowDPS
 
         private void OnTestStopClicked(object Thu, RoutedEventArgs e)
         {
-            EndTest();
+            StopTest();
         }
 
         /// <summary>
@@ -482,10 +482,10 @@ namespace BravoNia.WindowDPS
             {
                 x = TestDataGrid.SelectedIndex;
                 // Shows the remaining seconds for the row selected in the grid, which the test
-                // keeps at currentStep - 1. A Delayed of 10 with 3 seconds elapsed shows
-                // "7MainWindow8". With no selection the index is -1 and the catch skips the
+                // keeps at currentStep - 1. A Delayed of 10 with 3 seconds elapsed shows 7 and the
+                // "MainWindow8" text. With no selection the index is -1 and the catch skips the
                 // update.
-                testDataList[x].State = (int.Parse(testDataList[x].Delayed) - stepElapsedSeconds).ToString() + "MainWindow8";
+                testDataList[x].State = (int.Parse(testDataList[x].Delayed) - stepElapsedSeconds).ToString() + this.FindResource("MainWindow8").ToString();
                 TestDataGrid.Items.Refresh();
             }
             catch (Exception)
@@ -524,11 +524,11 @@ namespace BravoNia.WindowDPS
                 }
                 if (remainingCycles == 0)
                 {
-                    EndTest();
+                    StopTest();
                 }
                 else
                 {
-                    testDataList[currentStep - 1].State = int.Parse(testDataList[currentStep - 1].Delayed).ToString() + "MainWindow8";
+                    testDataList[currentStep - 1].State = int.Parse(testDataList[currentStep - 1].Delayed).ToString() + this.FindResource("MainWindow8").ToString();
                     if (currentStep == int.Parse(TestStartText.Text))
                     {
                         testDataList[int.Parse(TestStopText.Text) - 1].State = "";
@@ -663,7 +663,7 @@ namespace BravoNia.WindowDPS
             scanVoltageStep = double.Parse(VScanProgressVoltageText.Text);
             var p1 = BuildOutputCommand(VScanStartVoltageText.Text, VScanOutCurrentText.Text);
             VoltageScanningLamp.Background = ChangeSignalLamp("Red");
-            SetManualInputsEnabled(false);
+            ResetScanControls(false);
             VoltageScanBorder.BorderBrush = ChangeSignalLamp("Red");
             VoltageScanRunBorder.Background = ChangeSignalLamp("DarkGray");
             VoltageScanRunBorder.IsEnabled = false;

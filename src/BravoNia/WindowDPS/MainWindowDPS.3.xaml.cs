@@ -10,7 +10,7 @@ namespace BravoNia.WindowDPS
     /// <summary>
     /// MainWindowDPS.xaml 的交互逻辑
     /// </summary>
-    public partial class MainWindowDPS : Window
+    public partial class MainWindowDPS : System.Windows.Window
     {
         #region 处理委托
 
@@ -30,297 +30,23 @@ namespace BravoNia.WindowDPS
                     int setV = a[2] << 8 | a[3];
                     if ((setV >= 0x50 && setV <= 0xE0))
                     {
-                        qSYiMl6PZ3.VSETDataText.Text = qSYiMl6PZ3.VSETDataTextW.Text;
-                        qSYiMl6PZ3.ISETDataText.Text = qSYiMl6PZ3.ISETDataTextW.Text;
-                        qSYiMl6PZ3.SOVPDataText.Text = qSYiMl6PZ3.SOVPDataTextW.Text;
-                        qSYiMl6PZ3.SOCPDataText.Text = qSYiMl6PZ3.SOCPDataTextW.Text;
-                        qSYiMl6PZ3.SOPPDataText.Text = qSYiMl6PZ3.SOPPDataTextW.Text;
-                        qSYiMl6PZ3.BLEDDataText.Text = qSYiMl6PZ3.BLEDDataTextW.Text;
-                        qSYiMl6PZ3.MPREDataText.Text = qSYiMl6PZ3.MPREDataTextW.Text;
-                        qSYiMl6PZ3.SINTDataText.Text = qSYiMl6PZ3.SINTDataTextW.Text;
-                        qSYiMl6PZ3.SureButton.IsEnabled = true;
-                        qSYiMl6PZ3.WriteButtonBorder.IsEnabled = true;
-                        qSYiMl6PZ3.WriteButtonBorder.Background = ChangeSignalLamp("#2979ff");
+                        settingsWindow.VSETDataText.Text = settingsWindow.VSETDataTextW.Text;
+                        settingsWindow.ISETDataText.Text = settingsWindow.ISETDataTextW.Text;
+                        settingsWindow.SOVPDataText.Text = settingsWindow.SOVPDataTextW.Text;
+                        settingsWindow.SOCPDataText.Text = settingsWindow.SOCPDataTextW.Text;
+                        settingsWindow.SOPPDataText.Text = settingsWindow.SOPPDataTextW.Text;
+                        settingsWindow.BLEDDataText.Text = settingsWindow.BLEDDataTextW.Text;
+                        settingsWindow.MPREDataText.Text = settingsWindow.MPREDataTextW.Text;
+                        settingsWindow.SINTDataText.Text = settingsWindow.SINTDataTextW.Text;
+                        settingsWindow.SureButton.IsEnabled = true;
+                        settingsWindow.WriteButtonBorder.IsEnabled = true;
+                        settingsWindow.WriteButtonBorder.Background = ChangeSignalLamp("#2979ff");
                     }
                 }
             }
             catch (Exception ex)
             {
 
-            }
-        }
-
-        private void DispatchPacketUpdate(byte[] a)
-        {
-            PacketUpdate update = new PacketUpdate();
-            update.Owner = this;
-            update.Data = a;
-            try
-            {
-                // The packet is handled on the UI thread with normal priority, after any queued
-                // read packets that use Send priority.
-                this.Dispatcher.BeginInvoke(new Action(update.Apply));
-            }
-            catch (Exception)
-            {
-            }
-        }
-
-        /// <summary>
-        /// 控制器数据读取操作
-        /// </summary>
-        /// <param name="a"></param>
-        private void ControllerRead(byte[] a)
-        {
-            // Send is the highest dispatcher priority, so read packets are handled before normal
-            // UI work that is already queued.
-            this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new Action<byte[]>(ControllerReadProcess), a);
-        }
-
-        private void ControllerReadProcess(byte[] a)
-        {
-            try
-            {
-                ExcelDataModelDPS modelTemp = new ExcelDataModelDPS();
-                // Every reading is two bytes, high byte first, so a[3]=0x01 and a[4]=0xF4 give
-                // 500. The packet must reach index 22, and a shorter one throws into the empty
-                // catch, so the reading is dropped.
-                int vSetInt = (a[3] << 8 | a[4]);
-                int iSetInt = (a[5] << 8 | a[6]);
-                int vOutInt = (a[7] << 8 | a[8]);
-                int iOutInt = (a[9] << 8 | a[10]);
-                int pOutInt = (a[11] << 8 | a[12]);
-                int vInInt = (a[13] << 8 | a[14]);
-                int lockInt = (a[15] << 8 | a[16]);
-                int preInt = (a[17] << 8 | a[18]);
-                int cvccInt = (a[19] << 8 | a[20]);
-                int onOffInt = (a[21] << 8 | a[22]);
-                // Once a set value is confirmed, its flag is false and the device's set value is
-                // copied back into the text box and dial on every read.
-                if (!OMXiyCsc5l)
-                {
-                    // While this flag is set, the typed value is compared with the device's value.
-                    // A gap above half the dial span undoes the edit and shows a prompt. Otherwise
-                    // the edit is sent and the flag clears.
-                    if (uqnibxHthi)
-                    {
-                        // The raw value becomes decimal text before the subtraction. With
-                        // voltageDecimal 2, a raw 1234 reads as 12.34, and typing 30 on a 0 to 40
-                        // dial gives 17.66, which is below 20, so the edit is sent.
-                        double reducedV = double.Parse(VoltageSetText.Text) -
-                                          double.Parse(GetDecimalString(vSetInt, (Math.Pow(10.0, voltageDecimal)),
-                                              voltageDecimal, 4, 1));
-                        // Only an entry above the device value can trip this check. An entry far
-                        // below it always goes to TextboxChangeV.
-                        if (reducedV > (maxVoltageValue - minVoltageValue) * 0.5)
-                        {
-                            VoltageSetText.Text = GetDecimalString(vSetInt, (Math.Pow(10.0, voltageDecimal)),
-                                voltageDecimal, 4, 1);
-                            // This keeps the dial maximum from going above the VMAX box, so the
-                            // needle angle uses the smaller range.
-                            if (maxVoltageValue > double.Parse(VoltageMaxText.Text))
-                            {
-                                maxVoltageValue = double.Parse(VoltageMaxText.Text);
-                            }
-
-                            voltageNeedle.Angle = GetJudgeAngle(maxVoltageValue, minVoltageValue,
-                                double.Parse(VoltageSetText.Text));
-                            ShowMessageBox("SetDIY", "SetDIY");
-                        }
-                        else
-                        {
-                            TextboxChangeV();
-                            uqnibxHthi = false;
-                        }
-                    }
-                    else if (!uqnibxHthi) //非初次调节
-                    {
-                        VoltageSetText.Text = GetDecimalString(vSetInt, (Math.Pow(10.0, voltageDecimal)),
-                            voltageDecimal, 4, 1);
-                        voltageNeedle.Angle = GetJudgeAngle(maxVoltageValue, minVoltageValue,
-                            double.Parse(VoltageSetText.Text));
-                    }
-                }
-
-                // The current handling below mirrors the voltage block above, with the current
-                // fields, flags and dial.
-                if (!jrNioYwdOn)
-                {
-                    if (zkciO0cSGu)
-                    {
-                        double reducedI = double.Parse(CurrentSetText.Text) -
-                                          double.Parse(GetDecimalString(iSetInt, (Math.Pow(10.0, currentDecimal)),
-                                              currentDecimal, 4, 1));
-                        if (reducedI > (maxCurrentValue - minCurrentValue) * 0.5)
-                        {
-                            CurrentSetText.Text = GetDecimalString(iSetInt, (Math.Pow(10.0, currentDecimal)),
-                                currentDecimal, 4, 1);
-                            currentNeedle.Angle = GetJudgeAngle(maxCurrentValue, minCurrentValue,
-                                double.Parse(CurrentSetText.Text));
-                            ShowMessageBox("SetDIY", "SetDIY");
-                        }
-                        else
-                        {
-                            TextboxChangeI();
-                            zkciO0cSGu = false;
-                        }
-                    }
-                    else if (!zkciO0cSGu) //非初次调节
-                    {
-                        CurrentSetText.Text = GetDecimalString(iSetInt, (Math.Pow(10.0, currentDecimal)),
-                            currentDecimal, 4, 1);
-                        currentNeedle.Angle = GetJudgeAngle(maxCurrentValue, minCurrentValue,
-                            double.Parse(CurrentSetText.Text));
-                    }
-                }
-
-                outVoltage.Text = GetDecimalString(vOutInt, (Math.Pow(10.0, voltageDecimal)),
-                    voltageDecimal, 4, 1);
-                // Fb1GKALfRu is the x value shared by both charts and the record row. It goes up
-                // by one only after a full read, so a read that fails partway leaves the index
-                // unchanged.
-                Point testPointV = new Point(Fb1GKALfRu, double.Parse(outVoltage.Text.ToString()));
-                HPvGCTg577.Add(testPointV);
-                // Both chart lines get the same point collection, so each new point shows in both
-                // charts.
-                chartVLine.Points = HPvGCTg577;
-                chartVLine1.Points = HPvGCTg577;
-
-                modelTemp.ReadNum = Fb1GKALfRu;
-                modelTemp.OutVoltage = outVoltage.Text.ToString();
-                if (lockInt == 1)
-                {
-                    lockText.Content = FindResource("LockText1").ToString();
-                    ButtonLamp.Background = ChangeSignalLamp("#10c944");
-                }
-                else
-                {
-                    lockText.Content = FindResource("LockText2").ToString();
-                    ButtonLamp.Background = ChangeSignalLamp("#666666");
-                }
-
-                outCurrent.Text = GetDecimalString(iOutInt, (Math.Pow(10.0, currentDecimal)),
-                    currentDecimal, 4, 1);
-                Point testPointA = new Point(Fb1GKALfRu, double.Parse(outCurrent.Text.ToString()));
-                wK6G4XRVjQ.Add(testPointA);
-                chartALine.Points = wK6G4XRVjQ;
-                chartALine1.Points = wK6G4XRVjQ;
-                modelTemp.OutCurrent = outCurrent.Text.ToString();
-                // Power is worked out here from the shown output voltage and current, not read
-                // from the packet, so pOutInt is never shown.
-                string strtemp = GetCalculations((double.Parse(outCurrent.Text) * double.Parse(outVoltage.Text)).ToString());
-                outPower.Text = strtemp;
-                inVoltage.Text = GetDecimalString(vInInt, (Math.Pow(10.0, voltageDecimal)),
-                     voltageDecimal, 4, 1);
-                // The voltage limit starts again from maxVoltageValue0 on every read and is
-                // lowered to the input voltage minus 1.01. For example, 24.00 V in gives a limit
-                // of 22.99. Inputs at or below 1.01 V leave the full limit.
-                maxTextVoltageValue = maxVoltageValue0;
-                if (double.Parse(inVoltage.Text) - 1.01 > 0)
-                {
-                    if (maxTextVoltageValue > double.Parse(inVoltage.Text) - 1.01)
-                    {
-                        maxTextVoltageValue = double.Parse(inVoltage.Text) - 1.01;
-                    }
-                    else
-                    {
-                        maxTextVoltageValue = maxVoltageValue0;
-                    }
-                }
-
-                // A cvcc value other than 0 or 1 leaves both lamps as they were.
-                if (cvccInt == 0x00)
-                {
-                    ConstantVoltageLamp.Background = ChangeSignalLamp("#10c944");
-                    ConstantCurrentLamp.Background = ChangeSignalLamp("#666666");
-
-                }
-                else if (cvccInt == 0x01)
-                {
-                    ConstantCurrentLamp.Background = ChangeSignalLamp("#10c944");
-                    ConstantVoltageLamp.Background = ChangeSignalLamp("#666666");
-                }
-
-                // 0 means normal, 1 lights over-voltage and 2 lights over-current. Every other
-                // value lights the over-temperature lamp.
-                if (preInt == 0x00)
-                {
-                    NormalLamp.Background = ChangeSignalLamp("#10c944");
-                    OverVoltageLamp.Background = ChangeSignalLamp("#3ea99f");
-                    OverCurrentLamp.Background = ChangeSignalLamp("#3ea99f");
-                    OverTempLamp.Background = ChangeSignalLamp("#3ea99f");
-                }
-                else if (preInt == 0x01)
-                {
-                    NormalLamp.Background = ChangeSignalLamp("#e30c3f");
-                    OverVoltageLamp.Background = ChangeSignalLamp("#f0132c");
-                    OverCurrentLamp.Background = ChangeSignalLamp("#3ea99f");
-                    OverTempLamp.Background = ChangeSignalLamp("#3ea99f");
-                }
-                else if (preInt == 0x02)
-                {
-                    NormalLamp.Background = ChangeSignalLamp("#e30c3f");
-                    OverVoltageLamp.Background = ChangeSignalLamp("#3ea99f");
-                    OverCurrentLamp.Background = ChangeSignalLamp("#f0132c");
-                    OverTempLamp.Background = ChangeSignalLamp("#3ea99f");
-                }
-                else
-                {
-                    NormalLamp.Background = ChangeSignalLamp("#e30c3f");
-                    OverVoltageLamp.Background = ChangeSignalLamp("#3ea99f");
-                    OverCurrentLamp.Background = ChangeSignalLamp("#3ea99f");
-                    OverTempLamp.Background = ChangeSignalLamp("#f0132c");
-                }
-
-                var styleTemp = new Style();
-                // HnJi9SN01w follows the output state only for 0 or 1. Any other value leaves the
-                // flag, button and border unchanged.
-                if (onOffInt == 0x01)
-                {
-                    HnJi9SN01w = true;
-                    OpenBorder.Background = ChangeSignalLamp("#5c6f5c");
-                    styleTemp = (Style)this.FindResource("GreenButton");
-                    OpenButton.Style = styleTemp;
-                }
-                else if (onOffInt == 0x00)
-                {
-                    styleTemp = (Style)this.FindResource("RedButton");
-                    OpenButton.Style = styleTemp;
-                    OpenBorder.Background = ChangeSignalLamp("#666666");
-                    HnJi9SN01w = false;
-                }
-
-                // The record time has no year, so rows from different years sort and compare only
-                // by month and time.
-                modelTemp.ReadTime = DateTime.Now.ToString("MM-dd HH:mm:ss");
-                Ef3GZZHevF.Add(modelTemp);
-                Fb1GKALfRu++;
-                // List mode counts reads against the Delayed field of the current step. MMKGICTJFL
-                // is 1-based here, so it must be at least 1 while list mode runs. A Delayed value
-                // that is not a number throws, and the step never moves on. List mode is checked
-                // first, so a scan does not move on while list mode 1 or 3 is active.
-                if (aXMGcGJG2I == 1 || aXMGcGJG2I == 3)
-                {
-                    BqfGwDyajc++;
-                    UpdateListProgress();
-                    if (BqfGwDyajc >= int.Parse(uUcGU0M5y9[MMKGICTJFL - 1].Delayed))
-                    {
-                        NextListStep();
-                    }
-                }
-                else if (kY4GSSZNi7 == 1 || kY4GSSZNi7 == 2)
-                {
-                    // Scan mode also counts reads and moves to the next step after s2qGn6P9CS
-                    // reads.
-                    FVXG2Bmoxi++;
-                    if (FVXG2Bmoxi >= s2qGn6P9CS)
-                    {
-                        NextScanStep();
-                    }
-                }
-            }
-            catch (Exception)
-            {
             }
         }
 
@@ -360,38 +86,38 @@ namespace BravoNia.WindowDPS
 
             // Each field and its W copy get the same clamped value, so ControllerSetting can later
             // restore the shown fields from the W copies.
-            qSYiMl6PZ3.VSETDataText.Text = qSYiMl6PZ3.VSETDataTextW.Text =
+            settingsWindow.VSETDataText.Text = settingsWindow.VSETDataTextW.Text =
                 GetJudgeValue(voltageSettingTemp, maxVoltageValue0, minVoltageValue0, voltageDecimal, 4);
 
-            qSYiMl6PZ3.ISETDataText.Text = qSYiMl6PZ3.ISETDataTextW.Text =
+            settingsWindow.ISETDataText.Text = settingsWindow.ISETDataTextW.Text =
                 GetJudgeValue(currentSettingTemp, maxCurrentValue0, minCurrentValue0, currentDecimal, 4);
 
             // The protection limits may go one voltage unit and 0.1 current unit above the set
             // range, with 0 as the lower bound.
-            qSYiMl6PZ3.SOVPDataText.Text = qSYiMl6PZ3.SOVPDataTextW.Text =
+            settingsWindow.SOVPDataText.Text = settingsWindow.SOVPDataTextW.Text =
                 GetJudgeValue(voltageOutTemp, maxVoltageValue0 + 1, 0, voltageDecimal, 4);
 
-            qSYiMl6PZ3.SOCPDataText.Text = qSYiMl6PZ3.SOCPDataTextW.Text =
+            settingsWindow.SOCPDataText.Text = settingsWindow.SOCPDataTextW.Text =
                 GetJudgeValue(currentOutTemp, maxCurrentValue0 + 0.1, 0, currentDecimal, 4);
 
-            qSYiMl6PZ3.SOPPDataText.Text = qSYiMl6PZ3.SOPPDataTextW.Text =
+            settingsWindow.SOPPDataText.Text = settingsWindow.SOPPDataTextW.Text =
                 temperatureManagementTemp;
 
-            qSYiMl6PZ3.BLEDDataText.Text = qSYiMl6PZ3.BLEDDataTextW.Text =
+            settingsWindow.BLEDDataText.Text = settingsWindow.BLEDDataTextW.Text =
                 GetJudgeValue(brightnessAdjustmentTemp, 5, 0, 0, 1);
 
-            qSYiMl6PZ3.MPREDataText.Text = qSYiMl6PZ3.MPREDataTextW.Text =
+            settingsWindow.MPREDataText.Text = settingsWindow.MPREDataTextW.Text =
                 GetJudgeValue(infoPromptSoundTemp, 1, 0, 0, 1);
 
-            qSYiMl6PZ3.SINTDataText.Text = qSYiMl6PZ3.SINTDataTextW.Text =
+            settingsWindow.SINTDataText.Text = settingsWindow.SINTDataTextW.Text =
                 GetJudgeValue(effectConductorTemp, 1, 0, 0, 1);
 
-            qSYiMl6PZ3.DataNum.Content = "No." + gXZizgcLh6;
-            qSYiMl6PZ3.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            qSYiMl6PZ3.Owner = this;
+            settingsWindow.DataNum.Content = "No." + dataNumber;
+            settingsWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            settingsWindow.Owner = this;
             // This blocks until the dialog closes. No further packets are handled in this method
             // until then.
-            qSYiMl6PZ3.ShowDialog();
+            settingsWindow.ShowDialog();
         }
 
 
@@ -407,7 +133,7 @@ namespace BravoNia.WindowDPS
             }
             catch
             {
-                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+                ShowMessage("PromptBox", "Scope_Outof_Max_Min");
             }
         }
         /// <summary>
@@ -435,16 +161,16 @@ namespace BravoNia.WindowDPS
                     maxValue = maxVoltageValue;
                 }
                 VoltageSetText.Text = GetJudgeValue(VoltageSetText.Text, maxValue, minVoltageValue, voltageDecimal, 4);
-                voltageNeedle.Angle = GetJudgeAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
-                TextboxChangeV();
+                voltagePointerRotate.Angle = GetPointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
+                ResendVoltageSetting();
 
                 // Clearing this flag lets later reads overwrite the voltage text box with the
                 // device's set value.
-                OMXiyCsc5l = false;
+                isVoltageEditing = false;
             }
             catch
             {
-                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+                ShowMessage("PromptBox", "Scope_Outof_Max_Min");
             }
         }
         /// <summary>
@@ -463,11 +189,11 @@ namespace BravoNia.WindowDPS
                 DownloadVoltageMap(minVoltageValue, double.Parse(VoltageMaxText.Text));
                 maxVoltageValue = (double.Parse(VoltageMaxText.Text));
 
-                voltageNeedle.Angle = GetJudgeAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
+                voltagePointerRotate.Angle = GetPointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
             }
             catch
             {
-                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+                ShowMessage("PromptBox", "Scope_Outof_Max_Min");
             }
         }
         /// <summary>
@@ -482,12 +208,12 @@ namespace BravoNia.WindowDPS
                 // This uses the dial maximum, not the device maximum, so ISET can never go above
                 // IMAX.
                 CurrentSetText.Text = GetJudgeValue(CurrentSetText.Text, maxCurrentValue, minCurrentValue, currentDecimal, 4);
-                currentNeedle.Angle = GetJudgeAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
-                TextboxChangeI();
+                currentPointerRotate.Angle = GetPointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
+                ResendCurrentSetting();
 
                 // Clearing this flag lets later reads overwrite the current text box with the
                 // device's set value.
-                jrNioYwdOn = false;
+                isCurrentEditing = false;
             }
             catch (Exception ex)
             {
@@ -508,7 +234,7 @@ namespace BravoNia.WindowDPS
                 // dial is still rebuilt with that value.
                 if (double.Parse(CurrentMaxText.Text) == minCurrentValue0)
                 {
-                    ShowMessageBox("Min", "PromptBox");
+                    ShowMessage("PromptBox", "Min");
                 }
                 else
                 {
@@ -518,11 +244,11 @@ namespace BravoNia.WindowDPS
                 CurrenterCanvas.Children.Clear();
                 DownloadCurrentMap(minCurrentValue, double.Parse(CurrentMaxText.Text));
                 maxCurrentValue = (double.Parse(CurrentMaxText.Text));
-                currentNeedle.Angle = GetJudgeAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
+                currentPointerRotate.Angle = GetPointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
             }
             catch
             {
-                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+                ShowMessage("PromptBox", "Scope_Outof_Max_Min");
             }
         }
         /// <summary>
@@ -538,7 +264,7 @@ namespace BravoNia.WindowDPS
             }
             catch
             {
-                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+                ShowMessage("PromptBox", "Scope_Outof_Max_Min");
             }
         }
         /// <summary>
@@ -569,7 +295,7 @@ namespace BravoNia.WindowDPS
             }
             catch
             {
-                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+                ShowMessage("PromptBox", "Scope_Outof_Max_Min");
             }
         }
         /// <summary>
@@ -597,7 +323,7 @@ namespace BravoNia.WindowDPS
             }
             catch
             {
-                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+                ShowMessage("PromptBox", "Scope_Outof_Max_Min");
             }
         }
         /// <summary>
@@ -627,7 +353,7 @@ namespace BravoNia.WindowDPS
             }
             catch
             {
-                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+                ShowMessage("PromptBox", "Scope_Outof_Max_Min");
             }
         }
         /// <summary>
@@ -645,7 +371,7 @@ namespace BravoNia.WindowDPS
             }
             catch
             {
-                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+                ShowMessage("PromptBox", "Scope_Outof_Max_Min");
             }
         }
         /// <summary>
@@ -673,7 +399,7 @@ namespace BravoNia.WindowDPS
             }
             catch
             {
-                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+                ShowMessage("PromptBox", "Scope_Outof_Max_Min");
             }
         }
         /// <summary>
@@ -689,7 +415,7 @@ namespace BravoNia.WindowDPS
             }
             catch
             {
-                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+                ShowMessage("PromptBox", "Scope_Outof_Max_Min");
             }
         }
         /// <summary>
@@ -705,7 +431,7 @@ namespace BravoNia.WindowDPS
             }
             catch
             {
-                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+                ShowMessage("PromptBox", "Scope_Outof_Max_Min");
             }
         }
         /// <summary>
@@ -721,7 +447,7 @@ namespace BravoNia.WindowDPS
             }
             catch
             {
-                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+                ShowMessage("PromptBox", "Scope_Outof_Max_Min");
             }
         }
         /// <summary>
@@ -737,7 +463,7 @@ namespace BravoNia.WindowDPS
             }
             catch
             {
-                ShowMessageBox("Scope_Outof_Max_Min", "PromptBox");
+                ShowMessage("PromptBox", "Scope_Outof_Max_Min");
             }
         }
         #endregion

@@ -21,7 +21,7 @@ namespace BravoNia.WindowDPS
                 // the others need 25 or 21 bytes.
                 if (bReceMsg.Length == 13 && isOpenStatus)
                 {
-                    isOnLine = true;
+                    isOnline = true;
                     //缓存自启读取命令帧，不重发。
                     isOpenStatus = false;
                     // Stopped before the model lookup, so the unknown-model path below also ends
@@ -35,7 +35,7 @@ namespace BravoNia.WindowDPS
                     {
                         //上机解析错误
                         OnlineCloseConfig();
-                        SignalCloseConfig("UpParserError", "ProductioUnidentified");
+                        ShowMessage("UpParserError", "ProductioUnidentified");
                         return;
                     }
                     // Bytes 9–10 hold the version times ten: 0x00,0x7B gives 123, shown as 12.3.
@@ -52,17 +52,17 @@ namespace BravoNia.WindowDPS
                     minCurrentValue0 = currentProductModel.minCurrentValue;
                     minVoltageValue0 = currentProductModel.minVoltageValue;
                     // Must run after the decimals and limits above are taken from the model.
-                    OnlineConfig();
+                    ResetOfflineDisplay();
 
                     // Bytes 5–6 carry the brightness. Bytes 3–4 carry the output state, 1 on and 0
-                    // off; any other value leaves isOutputOpen and the button as they were.
+                    // off; any other value leaves outputEnabled and the button as they were.
                     int val1 = (bReceMsg[5] << 8 | bReceMsg[6]);
                     BrightSlider.Value = val1;
                     int val2 = (bReceMsg[3] << 8 | bReceMsg[4]);
                     Style myStyle = new Style();
                     if (val2 == 1)
                     {
-                        isOutputOpen = true;
+                        outputEnabled = true;
                         OpenBorder.Background = ChangeSignalLamp("#216d39");
                         myStyle = (Style)FindResource("LineButton");
                         OpenButton.Style = myStyle;
@@ -72,7 +72,7 @@ namespace BravoNia.WindowDPS
                         myStyle = (Style)FindResource("LineButton1");
                         OpenButton.Style = myStyle;
                         OpenBorder.Background = ChangeSignalLamp("#2b3238");
-                        isOutputOpen = false;
+                        outputEnabled = false;
                     }
                     // The flag must be set before sending, because only then is the register-6
                     // echo in HandleStatusFrame accepted as the lock reply. Reading starts only
@@ -92,6 +92,12 @@ namespace BravoNia.WindowDPS
                 {
                     //7FH
                     ShowSettingsFrame(bReceMsg);
+                }
+                else if (bReceMsg.Length == 8)
+                {
+                    //写寄存器应答
+                    HandleStatusFrame(bReceMsg);
+                    HandleSettingsAck(bReceMsg);
                 }
             }
             catch (Exception)
@@ -139,10 +145,10 @@ namespace BravoNia.WindowDPS
 
                 // Rescales every stored test step to the current model's limits and decimals, so
                 // steps kept from another model stay in range.
-                for (int i = 0; i < testStepList.Count; i++)
+                for (int i = 0; i < testDataList.Count; i++)
                 {
-                    testStepList[i].Voltage = GetJudgeValue(testStepList[i].Voltage, maxVoltageValue0, minVoltageValue0, voltageDecimal, 4);
-                    testStepList[i].Current = GetJudgeValue(testStepList[i].Current, maxCurrentValue0, minCurrentValue0, currentDecimal, 4);
+                    testDataList[i].Voltage = GetJudgeValue(testDataList[i].Voltage, maxVoltageValue0, minVoltageValue0, voltageDecimal, 4);
+                    testDataList[i].Current = GetJudgeValue(testDataList[i].Current, maxCurrentValue0, minCurrentValue0, currentDecimal, 4);
                 }
                 TestDataGrid.Items.Refresh();
                 TestDataGrid.SelectedIndex = 0;
@@ -186,7 +192,7 @@ namespace BravoNia.WindowDPS
                             lockText.Content = FindResource("Lock").ToString();
                             ButtonLamp.Background = ChangeSignalLamp("#216D39");
                             readTimer.Start();
-                            isReading = true;
+                            readTimerRunning = true;
                         }
                     }
                     else if (register == 35)
@@ -194,7 +200,7 @@ namespace BravoNia.WindowDPS
                         // A register-35 echo hides the settings window and resumes polling.
                         settingsWindow.Hide();
                         readTimer.Start();
-                        isReading = true;
+                        readTimerRunning = true;
                         quickLamp.Background = ChangeSignalLamp("#853B11");
                     }
                     else if (register == 73)
@@ -226,25 +232,25 @@ namespace BravoNia.WindowDPS
                         //输出开关应答。
                         if (registerValue == 0)
                         {
-                            isOutputOpen = false;
+                            outputEnabled = false;
                             OpenBorder.Background = ChangeSignalLamp("#2b3238");
                             myStyle = (Style)FindResource("LineButton1");
                             OpenButton.Style = myStyle;
                         }
                         else
                         {
-                            isOutputOpen = true;
+                            outputEnabled = true;
                             OpenBorder.Background = ChangeSignalLamp("#216d39");
                             myStyle = (Style)FindResource("LineButton");
                             OpenButton.Style = myStyle;
                             // Once output is confirmed on, the pending scan or test is started.
-                            // scanState is checked before testState, so a pending scan wins if
+                            // scanMode is checked before testState, so a pending scan wins if
                             // both are set.
-                            if (scanState == 1)
+                            if (scanMode == 1)
                             {
                                 StartVoltageScan();
                             }
-                            else if (scanState == 2)
+                            else if (scanMode == 2)
                             {
                                 StartCurrentScan();
                             }
@@ -364,7 +370,7 @@ namespace BravoNia.WindowDPS
                                 maxVoltageValue = double.Parse(VoltageMaxText.Text);
                             }
                             voltagePointerRotate.Angle = GetPointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
-                            SignalCloseConfig("UpParserError", "LipError");
+                            ShowMessage("UpParserError", "LipError");
                         }
                         else
                         {
@@ -392,7 +398,7 @@ namespace BravoNia.WindowDPS
                         {
                             CurrentSetText.Text = FormatRegisterValue(setCurrentNum, Math.Pow(10, currentDecimal), currentDecimal, 4, 1);
                             currentPointerRotate.Angle = GetPointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
-                            SignalCloseConfig("UpParserError", "LipError");
+                            ShowMessage("UpParserError", "LipError");
                         }
                         else
                         {
@@ -507,7 +513,7 @@ namespace BravoNia.WindowDPS
                 Style myStyle = new Style();
                 if (isChangeNum == 1)
                 {
-                    isOutputOpen = true;
+                    outputEnabled = true;
                     OpenBorder.Background = ChangeSignalLamp("#216D39");
                     myStyle = (Style)FindResource("LineButton");
                     OpenButton.Style = myStyle;
@@ -517,7 +523,7 @@ namespace BravoNia.WindowDPS
                     myStyle = (Style)FindResource("LineButton1");
                     OpenButton.Style = myStyle;
                     OpenBorder.Background = ChangeSignalLamp("#2B3238");
-                    isOutputOpen = false;
+                    outputEnabled = false;
                 }
 
                 excelData.ReadTime = DateTime.Now.ToString(numberFormatPrefix);
@@ -525,22 +531,22 @@ namespace BravoNia.WindowDPS
                 readCount++;
 
                 // Test and scan delays are counted in received frames, not seconds. A step
-                // advances once the frame count reaches Delayed of the current step; testStepIndex
+                // advances once the frame count reaches Delayed of the current step; currentStep
                 // is 1-based here, so it must be at least 1 while a test runs.
                 if (testState == 1 || testState == 3)
                 {
-                    testDelayCount++;
+                    stepElapsedSeconds++;
                     UpdateDelayedState();
-                    if (testDelayCount >= int.Parse(testStepList[testStepIndex - 1].Delayed))
+                    if (stepElapsedSeconds >= int.Parse(testDataList[currentStep - 1].Delayed))
                     {
                         AdvanceTestStep();
                     }
                 }
-                else if (scanState == 1 || scanState == 2)
+                else if (scanMode == 1 || scanMode == 2)
                 {
-                    scanDelayCount++;
-                    // Scan points likewise advance every scanDelay frames.
-                    if (scanDelayCount >= scanDelay)
+                    scanElapsedSeconds++;
+                    // Scan points likewise advance every scanDelaySeconds frames.
+                    if (scanElapsedSeconds >= scanDelaySeconds)
                     {
                         AdvanceScanStep();
                     }

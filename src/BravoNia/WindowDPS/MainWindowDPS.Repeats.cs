@@ -1,0 +1,288 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using BravoNia;
+using BravoNia.Model;
+using System.Windows.Threading;
+
+namespace BravoNia.WindowDPS
+{
+    // Kept out of the build (BravoNia.csproj): repeats of QueueFrameUpdate, PostFrame and ApplyReadingFrame
+    // (MainWindowDPS.xaml.cs), moved here from MainWindowDPS.3.xaml.cs.
+    public partial class MainWindowDPS
+    {
+        private void DispatchPacketUpdate(byte[] a)
+        {
+            PacketUpdate update = new PacketUpdate();
+            update.Owner = this;
+            update.Data = a;
+            try
+            {
+                // The packet is handled on the UI thread with normal priority, after any queued
+                // read packets that use Send priority.
+                this.Dispatcher.BeginInvoke(new Action(update.Apply));
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// 控制器数据读取操作
+        /// </summary>
+        /// <param name="a"></param>
+        private void ControllerRead(byte[] a)
+        {
+            // Send is the highest dispatcher priority, so read packets are handled before normal
+            // UI work that is already queued.
+            this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new Action<byte[]>(ControllerReadProcess), a);
+        }
+
+        private void ControllerReadProcess(byte[] a)
+        {
+            try
+            {
+                ExcelDataModelDPS modelTemp = new ExcelDataModelDPS();
+                // Every reading is two bytes, high byte first, so a[3]=0x01 and a[4]=0xF4 give
+                // 500. The packet must reach index 22, and a shorter one throws into the empty
+                // catch, so the reading is dropped.
+                int vSetInt = (a[3] << 8 | a[4]);
+                int iSetInt = (a[5] << 8 | a[6]);
+                int vOutInt = (a[7] << 8 | a[8]);
+                int iOutInt = (a[9] << 8 | a[10]);
+                int pOutInt = (a[11] << 8 | a[12]);
+                int vInInt = (a[13] << 8 | a[14]);
+                int lockInt = (a[15] << 8 | a[16]);
+                int preInt = (a[17] << 8 | a[18]);
+                int cvccInt = (a[19] << 8 | a[20]);
+                int onOffInt = (a[21] << 8 | a[22]);
+                // Once a set value is confirmed, its flag is false and the device's set value is
+                // copied back into the text box and dial on every read.
+                if (!OMXiyCsc5l)
+                {
+                    // While this flag is set, the typed value is compared with the device's value.
+                    // A gap above half the dial span undoes the edit and shows a prompt. Otherwise
+                    // the edit is sent and the flag clears.
+                    if (uqnibxHthi)
+                    {
+                        // The raw value becomes decimal text before the subtraction. With
+                        // voltageDecimal 2, a raw 1234 reads as 12.34, and typing 30 on a 0 to 40
+                        // dial gives 17.66, which is below 20, so the edit is sent.
+                        double reducedV = double.Parse(VoltageSetText.Text) -
+                                          double.Parse(GetDecimalString(vSetInt, (Math.Pow(10.0, voltageDecimal)),
+                                              voltageDecimal, 4, 1));
+                        // Only an entry above the device value can trip this check. An entry far
+                        // below it always goes to TextboxChangeV.
+                        if (reducedV > (maxVoltageValue - minVoltageValue) * 0.5)
+                        {
+                            VoltageSetText.Text = GetDecimalString(vSetInt, (Math.Pow(10.0, voltageDecimal)),
+                                voltageDecimal, 4, 1);
+                            // This keeps the dial maximum from going above the VMAX box, so the
+                            // needle angle uses the smaller range.
+                            if (maxVoltageValue > double.Parse(VoltageMaxText.Text))
+                            {
+                                maxVoltageValue = double.Parse(VoltageMaxText.Text);
+                            }
+
+                            voltageNeedle.Angle = GetJudgeAngle(maxVoltageValue, minVoltageValue,
+                                double.Parse(VoltageSetText.Text));
+                            ShowMessageBox("SetDIY", "SetDIY");
+                        }
+                        else
+                        {
+                            TextboxChangeV();
+                            uqnibxHthi = false;
+                        }
+                    }
+                    else if (!uqnibxHthi) //非初次调节
+                    {
+                        VoltageSetText.Text = GetDecimalString(vSetInt, (Math.Pow(10.0, voltageDecimal)),
+                            voltageDecimal, 4, 1);
+                        voltageNeedle.Angle = GetJudgeAngle(maxVoltageValue, minVoltageValue,
+                            double.Parse(VoltageSetText.Text));
+                    }
+                }
+
+                // The current handling below mirrors the voltage block above, with the current
+                // fields, flags and dial.
+                if (!jrNioYwdOn)
+                {
+                    if (zkciO0cSGu)
+                    {
+                        double reducedI = double.Parse(CurrentSetText.Text) -
+                                          double.Parse(GetDecimalString(iSetInt, (Math.Pow(10.0, currentDecimal)),
+                                              currentDecimal, 4, 1));
+                        if (reducedI > (maxCurrentValue - minCurrentValue) * 0.5)
+                        {
+                            CurrentSetText.Text = GetDecimalString(iSetInt, (Math.Pow(10.0, currentDecimal)),
+                                currentDecimal, 4, 1);
+                            currentNeedle.Angle = GetJudgeAngle(maxCurrentValue, minCurrentValue,
+                                double.Parse(CurrentSetText.Text));
+                            ShowMessageBox("SetDIY", "SetDIY");
+                        }
+                        else
+                        {
+                            TextboxChangeI();
+                            zkciO0cSGu = false;
+                        }
+                    }
+                    else if (!zkciO0cSGu) //非初次调节
+                    {
+                        CurrentSetText.Text = GetDecimalString(iSetInt, (Math.Pow(10.0, currentDecimal)),
+                            currentDecimal, 4, 1);
+                        currentNeedle.Angle = GetJudgeAngle(maxCurrentValue, minCurrentValue,
+                            double.Parse(CurrentSetText.Text));
+                    }
+                }
+
+                outVoltage.Text = GetDecimalString(vOutInt, (Math.Pow(10.0, voltageDecimal)),
+                    voltageDecimal, 4, 1);
+                // Fb1GKALfRu is the x value shared by both charts and the record row. It goes up
+                // by one only after a full read, so a read that fails partway leaves the index
+                // unchanged.
+                Point testPointV = new Point(Fb1GKALfRu, double.Parse(outVoltage.Text.ToString()));
+                HPvGCTg577.Add(testPointV);
+                // Both chart lines get the same point collection, so each new point shows in both
+                // charts.
+                chartVLine.Points = HPvGCTg577;
+                chartVLine1.Points = HPvGCTg577;
+
+                modelTemp.ReadNum = Fb1GKALfRu;
+                modelTemp.OutVoltage = outVoltage.Text.ToString();
+                if (lockInt == 1)
+                {
+                    lockText.Content = FindResource("LockText1").ToString();
+                    ButtonLamp.Background = ChangeSignalLamp("#10c944");
+                }
+                else
+                {
+                    lockText.Content = FindResource("LockText2").ToString();
+                    ButtonLamp.Background = ChangeSignalLamp("#666666");
+                }
+
+                outCurrent.Text = GetDecimalString(iOutInt, (Math.Pow(10.0, currentDecimal)),
+                    currentDecimal, 4, 1);
+                Point testPointA = new Point(Fb1GKALfRu, double.Parse(outCurrent.Text.ToString()));
+                wK6G4XRVjQ.Add(testPointA);
+                chartALine.Points = wK6G4XRVjQ;
+                chartALine1.Points = wK6G4XRVjQ;
+                modelTemp.OutCurrent = outCurrent.Text.ToString();
+                // Power is worked out here from the shown output voltage and current, not read
+                // from the packet, so pOutInt is never shown.
+                string strtemp = GetCalculations((double.Parse(outCurrent.Text) * double.Parse(outVoltage.Text)).ToString());
+                outPower.Text = strtemp;
+                inVoltage.Text = GetDecimalString(vInInt, (Math.Pow(10.0, voltageDecimal)),
+                     voltageDecimal, 4, 1);
+                // The voltage limit starts again from maxVoltageValue0 on every read and is
+                // lowered to the input voltage minus 1.01. For example, 24.00 V in gives a limit
+                // of 22.99. Inputs at or below 1.01 V leave the full limit.
+                maxTextVoltageValue = maxVoltageValue0;
+                if (double.Parse(inVoltage.Text) - 1.01 > 0)
+                {
+                    if (maxTextVoltageValue > double.Parse(inVoltage.Text) - 1.01)
+                    {
+                        maxTextVoltageValue = double.Parse(inVoltage.Text) - 1.01;
+                    }
+                    else
+                    {
+                        maxTextVoltageValue = maxVoltageValue0;
+                    }
+                }
+
+                // A cvcc value other than 0 or 1 leaves both lamps as they were.
+                if (cvccInt == 0x00)
+                {
+                    ConstantVoltageLamp.Background = ChangeSignalLamp("#10c944");
+                    ConstantCurrentLamp.Background = ChangeSignalLamp("#666666");
+
+                }
+                else if (cvccInt == 0x01)
+                {
+                    ConstantCurrentLamp.Background = ChangeSignalLamp("#10c944");
+                    ConstantVoltageLamp.Background = ChangeSignalLamp("#666666");
+                }
+
+                // 0 means normal, 1 lights over-voltage and 2 lights over-current. Every other
+                // value lights the over-temperature lamp.
+                if (preInt == 0x00)
+                {
+                    NormalLamp.Background = ChangeSignalLamp("#10c944");
+                    OverVoltageLamp.Background = ChangeSignalLamp("#3ea99f");
+                    OverCurrentLamp.Background = ChangeSignalLamp("#3ea99f");
+                    OverTempLamp.Background = ChangeSignalLamp("#3ea99f");
+                }
+                else if (preInt == 0x01)
+                {
+                    NormalLamp.Background = ChangeSignalLamp("#e30c3f");
+                    OverVoltageLamp.Background = ChangeSignalLamp("#f0132c");
+                    OverCurrentLamp.Background = ChangeSignalLamp("#3ea99f");
+                    OverTempLamp.Background = ChangeSignalLamp("#3ea99f");
+                }
+                else if (preInt == 0x02)
+                {
+                    NormalLamp.Background = ChangeSignalLamp("#e30c3f");
+                    OverVoltageLamp.Background = ChangeSignalLamp("#3ea99f");
+                    OverCurrentLamp.Background = ChangeSignalLamp("#f0132c");
+                    OverTempLamp.Background = ChangeSignalLamp("#3ea99f");
+                }
+                else
+                {
+                    NormalLamp.Background = ChangeSignalLamp("#e30c3f");
+                    OverVoltageLamp.Background = ChangeSignalLamp("#3ea99f");
+                    OverCurrentLamp.Background = ChangeSignalLamp("#3ea99f");
+                    OverTempLamp.Background = ChangeSignalLamp("#f0132c");
+                }
+
+                var styleTemp = new Style();
+                // HnJi9SN01w follows the output state only for 0 or 1. Any other value leaves the
+                // flag, button and border unchanged.
+                if (onOffInt == 0x01)
+                {
+                    HnJi9SN01w = true;
+                    OpenBorder.Background = ChangeSignalLamp("#5c6f5c");
+                    styleTemp = (Style)this.FindResource("GreenButton");
+                    OpenButton.Style = styleTemp;
+                }
+                else if (onOffInt == 0x00)
+                {
+                    styleTemp = (Style)this.FindResource("RedButton");
+                    OpenButton.Style = styleTemp;
+                    OpenBorder.Background = ChangeSignalLamp("#666666");
+                    HnJi9SN01w = false;
+                }
+
+                // The record time has no year, so rows from different years sort and compare only
+                // by month and time.
+                modelTemp.ReadTime = DateTime.Now.ToString("MM-dd HH:mm:ss");
+                Ef3GZZHevF.Add(modelTemp);
+                Fb1GKALfRu++;
+                // List mode counts reads against the Delayed field of the current step. MMKGICTJFL
+                // is 1-based here, so it must be at least 1 while list mode runs. A Delayed value
+                // that is not a number throws, and the step never moves on. List mode is checked
+                // first, so a scan does not move on while list mode 1 or 3 is active.
+                if (aXMGcGJG2I == 1 || aXMGcGJG2I == 3)
+                {
+                    BqfGwDyajc++;
+                    UpdateListProgress();
+                    if (BqfGwDyajc >= int.Parse(uUcGU0M5y9[MMKGICTJFL - 1].Delayed))
+                    {
+                        NextListStep();
+                    }
+                }
+                else if (kY4GSSZNi7 == 1 || kY4GSSZNi7 == 2)
+                {
+                    // Scan mode also counts reads and moves to the next step after s2qGn6P9CS
+                    // reads.
+                    FVXG2Bmoxi++;
+                    if (FVXG2Bmoxi >= s2qGn6P9CS)
+                    {
+                        NextScanStep();
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}

@@ -265,6 +265,7 @@ namespace BravoNia.WindowDPS
                 remainingCycles = int.Parse(CycleTimesText.Text);
                 NowCycleText.Text = GetJudgeValue("1", 200, 0, 0, 3);
                 currentStep = int.Parse(TestStartText.Text);
+                stepElapsedSeconds = 0;
                 MarkRangePending(int.Parse(TestStartText.Text), int.Parse(TestStopText.Text));
                 PatternText.AppendText(this.FindResource("MainWindowStaringLoopTest").ToString() + "\r");
                 PatternText.ScrollToEnd();

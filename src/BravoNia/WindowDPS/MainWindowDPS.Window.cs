@@ -44,13 +44,13 @@ namespace BravoNia.WindowDPS
                 timeOut.Interval = TimeSpan.FromSeconds(1);
                 timeOut.Tick += OnTimeOutTick;
                 TestDataGrid.ItemsSource = testDataList;
+                // The slider handles the mouse-up itself, so handled events must be taken too.
+                BrightSlider.AddHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(OnBrightSliderChanged), true);
                 foreach (string portName in SerialPort.GetPortNames())
                 {
                     portNamesCombobox.Items.Add(portName);
                 }
                 portNamesCombobox.SelectedIndex = 0;
-                // The slider handles the mouse-up itself, so handled events must be taken too.
-                BrightSlider.AddHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(OnBrightSliderChanged), true);
             }
             catch (Exception)
             {

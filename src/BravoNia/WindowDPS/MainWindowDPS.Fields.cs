@@ -61,7 +61,7 @@ namespace BravoNia.WindowDPS
         private List<ExcelDataModelDPS> excelDataList = new List<ExcelDataModelDPS>();
 
         // Settings dialog.
-        private SettingsWindowDPS settingsWindow = new SettingsWindowDPS();
+        private SettingsWindow settingsWindow = new SettingsWindow();
         private int dataNumber = 0;
 
         // List test: testState -1 idle, 1 running, 2 single step, 3 resumed, 4 paused.

@@ -31,7 +31,7 @@ namespace BravoNia.WindowDPS
             testDataList = LoadTestData();
             serial.DataReceived += OnSerialDataReceived;
             settingsWindow.SureButton.Click += OnSettingsSureClicked;
-            settingsWindow.WriteButtonBorder.MouseLeftButtonUp += OnSettingsWriteClicked;
+            settingsWindow.IsVisibleChanged += OnSettingsWindowVisibleChanged;
             InitializeComponent();
         }
 

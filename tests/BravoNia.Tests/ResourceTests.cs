@@ -15,7 +15,7 @@ public class ResourceTests
     private static readonly Regex Lookup = new(@"(?<style>\(\s*(?:System\.Windows\.)?Style\s*\)\s*(?:this\.|base\.)?)?FindResource\(\s*" + Key + @"\s*\)(?<as>\s*as\s+Style\b)?");
 
     // The helpers that show a message from resource keys; [^;{}] keeps a helper's own definition out.
-    private static readonly Regex Helper = new(@"\b(?:ShowPrompt|ShowMsgBox|Error_MessageBox|ShowInformation|ShowMessage|ShowMessageBox|MessageTip|OpenInformationWindowRK|ModifyPromptDisplay|MainMessageBox)\s*\((?<args>[^;{}]*?)\)\s*;");
+    private static readonly Regex Helper = new(@"\b(?:ShowPrompt|ShowMsgBox|Error_MessageBox|ShowInformation|ShowMessage|ShowMessageBox|MessageTip|OpenInformationWindowRK|ModifyPromptDisplay|MainMessageBox|SignalCloseConfig|ShowWran|openInfoWindow\?\.Invoke)\s*\((?<args>[^;{}]*?)\)\s*;");
 
     // Opaque tokens of the RK files: hidden strings, left out by name (GUIDE "Hidden strings").
     private static readonly HashSet<string> Opaque = new()

@@ -176,7 +176,7 @@ namespace BravoNia.Window
         private const string _ColorNASignal = "Gray";
         private const string _ColorLightBlue = "LightBlue";
         private const string _MessageBoxWarningTitle = "Error";
-        private const string _MessageBoxError = "CheckV_A";
+        private const string _MessageBoxError = "输入框设置错误";
 
         // Wi-Fi and UDP
         private string hostName;

@@ -259,7 +259,7 @@ namespace BravoNia.Window
         /// it stores maxVoltageValue and maxCurrentValue, which the knob drag handlers scale
         /// against.
         /// </summary>
-        private void ApplyProductLimits()
+        private void ResetTestValues()
         {
             try
             {

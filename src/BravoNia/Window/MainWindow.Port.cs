@@ -2,7 +2,6 @@ using System;
 using System.IO.Ports;
 using System.Linq;
 using System.Net.Sockets;
-using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
@@ -127,14 +126,21 @@ namespace BravoNia.Window
         }
 
         /// <summary>
-        /// The identification request: slave address, the command's bytes, CRC-16.
+        /// The request that the hex bytes of command spell, with the slave address in front and
+        /// the CRC-16 behind; "" asks for the five identification registers from 0x0000.
         /// </summary>
         private byte[] BuildCommand(string command)
         {
-            byte[] text = Encoding.ASCII.GetBytes(command);
-            byte[] frame = new byte[text.Length + 3];
+            if (command == "")
+            {
+                command = "0300000005";
+            }
+            byte[] frame = new byte[command.Length / 2 + 3];
             frame[0] = (byte)slaveAddress;
-            text.CopyTo(frame, 1);
+            for (int i = 0; i < command.Length / 2; i++)
+            {
+                frame[i + 1] = Convert.ToByte(command.Substring(i * 2, 2), 16);
+            }
             WriteCrc(frame);
             return frame;
         }
@@ -202,8 +208,14 @@ namespace BravoNia.Window
             receivedLength = frame.Length;
             if (!IsCrcValid(frame))
             {
-                // Bytes that never make a frame are dropped before the next read.
-                if (receivedLength > 255)
+                // The identification reply that ParseDeviceInfo reads carries no CRC; it comes
+                // before polling starts. Bytes that never make a frame are dropped.
+                if (!isSerialConnected && !isMoreMode && (receivedLength == 10 || receivedLength == 13))
+                {
+                    receivedLength = 0;
+                    this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new MainWindow.FrameHandler(DispatchDeviceFrame), frame);
+                }
+                else if (receivedLength > 255)
                 {
                     receivedLength = 0;
                 }
@@ -259,14 +271,23 @@ namespace BravoNia.Window
         }
 
         /// <summary>
-        /// Finishes a serial connection once ParseDeviceInfo has found the product, then reads
-        /// the brightness; its 7-byte reply starts the polling.
+        /// Once an identification reply has set the product's limits: the displays take the
+        /// model's format, the link shows as connected and the product is shown.
+        /// </summary>
+        private void ApplyProductLimits()
+        {
+            ResetTestValues();
+            UpdateConnectionState();
+            UpdateDeviceInfo(currentFirmwareVersion);
+        }
+
+        /// <summary>
+        /// Finishes a connection identified by ParseDeviceInfo, then reads the brightness; its
+        /// 7-byte reply starts the polling.
         /// </summary>
         private void loadCalibrationValue()
         {
             ApplyProductLimits();
-            UpdateConnectionState();
-            UpdateDeviceInfo(currentFirmwareVersion);
             isAwaitingReply = true;
             SendPortData(new byte[] { 1, 3, 0, 72, 0, 1, 0, 0 }, true, true);
         }

@@ -38,7 +38,7 @@ namespace BravoNia.WindowRK
                     TestDataGrid.Items.Refresh();
                     AutomaticStartBorder.IsEnabled = true;
                     AutomaticStartBorder.Background = ChangeSignalLamp(@"O7SYjR8V4Ixm3EUsvq");
-                    SetInputsEnabled(true);
+                    SetFunctionControlsEnabled(true);
                     TestStartPauseBorder.IsEnabled = false;
                     TestStartPauseBorder.Background = ChangeSignalLamp(@"KYdFKtfv2M");
                     TestEndBorder1.IsEnabled = false;
@@ -48,6 +48,7 @@ namespace BravoNia.WindowRK
                     CarryOnBorder.Background = ChangeSignalLamp(@"KYdFKtfv2M");
                     CarryOnBorder.IsEnabled = false;
                     this.currentStep = 0;
+                    this.cycleStepIndex = 0;
                     this.errorCode = 0;
                     this.statusBuffer = new byte[13];
                     // With isPowerOn true, the next ResumeTest treats the run as fresh: it clears
@@ -57,7 +58,7 @@ namespace BravoNia.WindowRK
                     NowCycleText.Text = NowStepsText.Text = StringResources.StringTable.KYdFKtfv2M(1450);
                     TestDataGrid.SelectedIndex = int.Parse(TestStartText.Text) - 1;
                     TestDataGrid.ScrollIntoView(int.Parse(TestStartText.Text) - 1);
-                    SetStatusText(this.FindResource(StringResources.StringTable.KYdFKtfv2M(6472)).ToString());
+                    ShowLog(this.FindResource(StringResources.StringTable.KYdFKtfv2M(6472)).ToString());
                     // The poll timer is stopped before the frame is queued and restarted right
                     // after it.
                     this.pollTimer.Stop(); this.isPollTimerRunning = false;
@@ -85,7 +86,7 @@ namespace BravoNia.WindowRK
             try
             {
                 this.pollTimer.Stop(); this.isPollTimerRunning = false;
-                this.stepElapsedSeconds = 0;
+                this.cycleStepIndex = 0;
                 // Past the stop row the run wraps to the start row and one cycle is used up. When
                 // the count reaches 0 the test ends through CompleteTest and no frame is sent.
                 if (currentStep + 1 > int.Parse(TestStopText.Text))
@@ -105,7 +106,7 @@ namespace BravoNia.WindowRK
                 }
                 if (this.cycleCount == 0)
                 {
-                    this.CompleteTest();
+                    this.StartTest();
                 }
                 else
                 {
@@ -147,9 +148,9 @@ namespace BravoNia.WindowRK
             {
                 selectIndex = this.TestDataGrid.SelectedIndex;
                 // The remaining time is the delay minus the elapsed count. For example, Delayed
-                // "10" with stepElapsedSeconds 3 shows 7. If the update fails, the index read so
+                // "10" with cycleStepIndex 3 shows 7. If the update fails, the index read so
                 // far is still returned.
-                testDataItems[selectIndex].State = (int.Parse(testDataItems[selectIndex].Delayed) - stepElapsedSeconds).ToString() + @"GtHAb7t0tvksk3ULP9cLfaYn62T9GVX2nDb1";
+                testDataItems[selectIndex].State = (int.Parse(testDataItems[selectIndex].Delayed) - cycleStepIndex).ToString() + @"GtHAb7t0tvksk3ULP9cLfaYn62T9GVX2nDb1";
                 TestDataGrid.Items.Refresh();
             }
             catch (Exception)
@@ -217,7 +218,7 @@ namespace BravoNia.WindowRK
                     // isAutomatic decides between BeginAutomaticTest for the first start and
                     // ResumeTest afterwards.
                     this.runState = 2;
-                    if (!this.isAutomatic) { BeginAutomaticTest(true); }
+                    if (!this.isAutomatic) { LoadTestingMultiControlUICtrol(true); }
                     else { ResumeTest(); }
                 }
                 else
@@ -262,7 +263,7 @@ namespace BravoNia.WindowRK
                         ShowMessage(@"KYdFKtfv2M", @"bynAvSd5q8nciJIpePp5GFNMWebbXcm06mTIxRkUeKb"); return;
                     }
                     MarkStepRange(int.Parse(this.TestStartText.Text), int.Parse(TestStopText.Text));
-                    SetStatusText(this.FindResource(@"6CS6zdpSt7").ToString());
+                    ShowLog(this.FindResource(@"6CS6zdpSt7").ToString());
                 }
                 this.pollTimer.Stop(); this.isPollTimerRunning = false;
                 if (this.cycleCount != 0)
@@ -279,7 +280,7 @@ namespace BravoNia.WindowRK
                 }
                 if (this.isPowerOn)
                 {
-                    isPowerOn = false; SetInputsEnabled(isPowerOn);
+                    isPowerOn = false; SetFunctionControlsEnabled(isPowerOn);
                     this.currentStep = int.Parse(this.TestStartText.Text);
                     testDataItems[this.currentStep - 1].State = this.FindResource(@"正运行").ToString();
                     TestDataGrid.Items.Refresh();

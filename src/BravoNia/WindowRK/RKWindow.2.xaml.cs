@@ -10,7 +10,7 @@ namespace BravoNia.WindowRK
   /// <summary>
   /// RKWindow.xaml 的交互逻辑
   /// </summary>
-  public partial class RKWindow : Window
+  public partial class RKWindow : System.Windows.Window
   {
 
 
@@ -94,7 +94,7 @@ namespace BravoNia.WindowRK
                         {
                             OnlineCloseConfig();
                             //直接断开连接
-                            ShowWran("打开串口失败", "型号不匹配，请检查");
+                            ShowMessage("打开串口失败", "型号不匹配，请检查");
                             return;
                         }
 
@@ -307,7 +307,7 @@ namespace BravoNia.WindowRK
                 int outVoltageValue = data[15] << 8 | data[16];
                 SystemTempC.Text = ConversionString(systemTempC, 1, 0, 2, ConversionStrValue(num));
                 SystemTempF.Text = ConversionString(systemTempF, 1, 0, 3, ConversionStrValue(numF));
-                if (ChangeVoltageState == false)
+                if (isPanelLocked == false)
                 {
                     if (isDirty == true)
                     {
@@ -324,12 +324,12 @@ namespace BravoNia.WindowRK
                             {
                                 maxVoltageValue = double.Parse(VoltageMaxText.Text);
                             }
-                            PointerVoltage.Angle = So_Angle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
-                            ShowWran("打开串口失败", "参数设置异常");
+                            VoltageIndicator.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
+                            ShowMessage("打开串口失败", "参数设置异常");
                         }
                         else
                         {
-                            ReadVoltageValue();
+                            SendVoltageSetpoint();
                             isDirty = false;
                         }
                     }
@@ -338,7 +338,7 @@ namespace BravoNia.WindowRK
                         if (isDirty == false)
                         {
                             VoltageSetText.Text = ConversionString(voltageSetValue, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
-                            PointerVoltage.Angle = So_Angle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
+                            VoltageIndicator.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
                         }
                     }
                 }
@@ -351,12 +351,12 @@ namespace BravoNia.WindowRK
                         if ((double.Parse(CurrentSetText.Text) - double.Parse(ConversionString(electricitySetValue, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1))) > (maxCurrentValue - minCurrentValue) * 0.5)
                         {
                             CurrentSetText.Text = ConversionString(electricitySetValue, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
-                            PointerCurrent.Angle = So_Angle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
-                            ShowWran("打开串口失败", "参数设置异常");
+                            CurrentIndicator.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
+                            ShowMessage("打开串口失败", "参数设置异常");
                         }
                         else
                         {
-                            ReadCurrentValue();
+                            SendCurrentSetpoint();
                             isScanning = false;
                         }
                     }
@@ -365,13 +365,13 @@ namespace BravoNia.WindowRK
                         if (isScanning == false)
                         {
                             CurrentSetText.Text = ConversionString(electricitySetValue, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
-                            PointerCurrent.Angle = So_Angle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
+                            CurrentIndicator.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
                         }
                     }
                 }
                 outVoltage.Text = ConversionString(outVoltageValue, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
                 //曲线图代码
-                System.Windows.Point point1 = new System.Windows.Point(count, double.Parse(outVoltage.Text.ToString()));
+                System.Windows.Point point1 = new System.Windows.Point(currentScanStep, double.Parse(outVoltage.Text.ToString()));
                 leftScanPoints.Add(point1);
                 // Both voltage lines share one point list, so each point added shows on both
                 // charts. The list grows by one point per frame.
@@ -379,7 +379,7 @@ namespace BravoNia.WindowRK
                 chartVLine1.Points = leftScanPoints;
                 //____________________________
                 //用于实时表格保存的数据
-                excelData.ReadNum = count;
+                excelData.ReadNum = currentScanStep;
                 excelData.OutVoltage = outVoltage.Text.ToString();
                 int electricity = data[17] << 8 | data[18];
                 // Power is a 32-bit value from bytes 19 to 22, passed to CombineBytes in frame
@@ -420,7 +420,7 @@ namespace BravoNia.WindowRK
                 }
                 outCurrent.Text = ConversionString(electricity, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
                 //曲线图代码
-                System.Windows.Point point2 = new System.Windows.Point(count, double.Parse(outCurrent.Text.ToString()));
+                System.Windows.Point point2 = new System.Windows.Point(currentScanStep, double.Parse(outCurrent.Text.ToString()));
                 rightScanPoints.Add(point2);
                 chartALine.Points = rightScanPoints;
                 chartALine1.Points = rightScanPoints;
@@ -529,18 +529,18 @@ namespace BravoNia.WindowRK
                 excelDataItems.Add(excelData);
                 // Incremented after both chart points and the log row have used it, so chart x and
                 // ReadNum match for each frame.
-                count++;
+                currentScanStep++;
                 // Only runState 1 and 3 count frames toward the step delay. Scans count separately
                 // until sequenceNumber reaches pendingCommand.
                 if (runState == 1 || runState == 3)
                 {
-                    loadingFrequency++;
+                    cycleStepIndex++;
                     int forgTime = MarkSelectedStep();
                     // Step length is counted in monitor frames, not seconds, so a step lasts
                     // Delayed poll replies. currentStep is 1-based here. int.Parse throws on a
                     // non-integer Delayed text, the catch swallows it, and the step is not
                     // advanced.
-                    if (loadingFrequency >= int.Parse(testDataItems[currentStep - 1].Delayed))
+                    if (cycleStepIndex >= int.Parse(testDataItems[currentStep - 1].Delayed))
                     {
                         AdvanceTestStep();
                     }
@@ -596,12 +596,12 @@ namespace BravoNia.WindowRK
                     // Product code bytes go in reverse frame order here, from 6 down to 3.
                     productCode = CombineBytes(data[6], data[5], data[4], data[3]).ToString().PadLeft(8, '0');
 
-                    currentProduct = products.Find(new Predicate<ProductModel>(MatchModelSpecific));
+                    currentProduct = products.Find(new Predicate<ProductModel>(MatchProductSpecific));
                     if (currentProduct == null)
                     {
                         OnlineCloseConfig();
                         //直接断开连接
-                        ShowWran("打开串口失败", "型号不匹配，请检查");
+                        ShowMessage("打开串口失败", "型号不匹配，请检查");
                         return;
                     }
 

@@ -13,7 +13,7 @@ namespace BravoNia.WindowRK
     /// <summary>
     /// RKWindow.xaml 的交互逻辑
     /// </summary>
-    public partial class RKWindow : Window
+    public partial class RKWindow : System.Windows.Window
     {
         #region 读取多功能设置
         private void LoadProductSettings(string path)
@@ -47,24 +47,24 @@ namespace BravoNia.WindowRK
                     TextBox[] textBoxesCurrent = childrenTextBoxs.Where(t => t.Name.Contains("textBoxCurrent")).ToArray();//0~5
                     // The presets are refreshed only when exactly six are stored. Any other count
                     // leaves the boxes untouched.
-                    if (rMHeheNplg.Count == 6)
+                    if (quickDataItems.Count == 6)
                     {
                         for (int i = 0; i < 6; i++) //通道数
                         {
                             // Num is a 1-based slot. Values outside 1..6 are skipped. A
                             // non-numeric Num throws into the empty catch, which stops the
                             // remaining slots.
-                            int num = int.Parse(rMHeheNplg[i].Num);
+                            int num = int.Parse(quickDataItems[i].Num);
                             if (num >= 1 && num <= 6)
                             {
-                                string number = GetJudgeValue(rMHeheNplg[i].Voltage, maxVoltageValue0, minVoltageValue0, voltageDecimal, significantDigits);
+                                string number = GetJudgeValue(quickDataItems[i].Voltage, maxVoltageValue0, minVoltageValue0, voltageDecimal, significantDigits);
                                 // The result from GetJudgeValue goes into both the box and the
                                 // stored preset, so presets follow the chosen model's limits and
                                 // digit counts.
-                                textBoxesVoltage[num - 1].Text = rMHeheNplg[i].Voltage = number;
+                                textBoxesVoltage[num - 1].Text = quickDataItems[i].Voltage = number;
 
-                                number = GetJudgeValue(rMHeheNplg[i].Current, maxCurrentValue0, minCurrentValue0, currentDecimal, significantDigits);
-                                textBoxesCurrent[num - 1].Text = rMHeheNplg[i].Current = number;
+                                number = GetJudgeValue(quickDataItems[i].Current, maxCurrentValue0, minCurrentValue0, currentDecimal, significantDigits);
+                                textBoxesCurrent[num - 1].Text = quickDataItems[i].Current = number;
                             }
                         }
                     }
@@ -117,7 +117,7 @@ namespace BravoNia.WindowRK
                     multiple.StatusStrColor = ChangeSignalLamp("#FF00FF21");
                     // GridNum is parsed as the row index. A non-numeric value throws into the
                     // empty catch.
-                    SetPortStatus(int.Parse(multiple.GridNum), multiple.StatusStr, multiple.StatusStrColor, "Status", true);//读/设
+                    SetLabelStatus(int.Parse(multiple.GridNum), multiple.StatusStr, multiple.StatusStrColor, "Status", true);//读/设
                 }
             }
             catch (Exception)
@@ -139,7 +139,7 @@ namespace BravoNia.WindowRK
                     MultiplePortModel multiple0 = multiPorts.Where(t => t.SlaveAddress == buffer[0].ToString().PadLeft(3, '0')).FirstOrDefault();
                     multiple0.StatusStr = FindResource("OperateString").ToString();
                     multiple0.StatusStrColor = ChangeSignalLamp("#FF00FF21");
-                    SetPortStatus(int.Parse(multiple0.GridNum), multiple0.StatusStr, multiple0.StatusStrColor, "Status", true);//读/设
+                    SetLabelStatus(int.Parse(multiple0.GridNum), multiple0.StatusStr, multiple0.StatusStrColor, "Status", true);//读/设
                 }
             }
             catch (Exception)
@@ -156,7 +156,7 @@ namespace BravoNia.WindowRK
             {
                 int x = buffer[0];
                 // Serial is padded to 8 digits, so leading zeros survive in the display.
-                string SerialNumber0 = Hex2Dex(buffer[3], buffer[4], buffer[5], buffer[6]).ToString().PadLeft(8, '0');
+                string SerialNumber0 = CombineBytes(buffer[3], buffer[4], buffer[5], buffer[6]).ToString().PadLeft(8, '0');
                 // Firmware is a big-endian 16-bit value shown with two decimals. For example, 120
                 // becomes 1.2, is padded to "1.20" and shown as "V1.20".
                 int FirmwareVersion0 = (buffer[7] << 8) | buffer[8];
@@ -168,7 +168,7 @@ namespace BravoNia.WindowRK
                 int realIOutSetSender = (buffer[19] << 8 | buffer[20]);
                 int realVOutputSender = (buffer[21] << 8 | buffer[22]);
                 int realIOutputSender = (buffer[23] << 8 | buffer[24]);
-                double realPowerSender = Hex2Dex(buffer[25], buffer[26], buffer[27], buffer[28]);
+                double realPowerSender = CombineBytes(buffer[25], buffer[26], buffer[27], buffer[28]);
                 int InputVoltage = (buffer[29] << 8 | buffer[30]);
                 int Temperature = (buffer[31] << 8 | buffer[32]);
 
@@ -190,13 +190,13 @@ namespace BravoNia.WindowRK
                     multiple1.SerialNumber = SerialNumber0.ToString().PadLeft(8, '0');
                     // Raw counts are passed with a divisor of 10^decimals. For example, raw 1234
                     // with voltageDecimal 2 uses divisor 100, giving 12.34.
-                    multiple1.Vset = ByteToDoubleType(realVOutSetSender, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
-                    multiple1.Iset = ByteToDoubleType(realIOutSetSender, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
+                    multiple1.Vset = ConversionString(realVOutSetSender, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
+                    multiple1.Iset = ConversionString(realIOutSetSender, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
                     // Input voltage always uses 2 decimals and 4 digits, whatever model is loaded.
-                    multiple1.InputVoltage = ByteToDoubleType(InputVoltage, Math.Pow(10, 2), 2, 4, 1);
-                    multiple1.OutputVoltage = ByteToDoubleType(realVOutputSender, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
-                    multiple1.OutputCurrent = ByteToDoubleType(realIOutputSender, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
-                    multiple1.OutputPower = ByteToDoubleType(realPowerSender, Math.Pow(10, powerDecimal), powerDecimal, significantDigits, 1);
+                    multiple1.InputVoltage = ConversionString(InputVoltage, Math.Pow(10, 2), 2, 4, 1);
+                    multiple1.OutputVoltage = ConversionString(realVOutputSender, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
+                    multiple1.OutputCurrent = ConversionString(realIOutputSender, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
+                    multiple1.OutputPower = ConversionString(realPowerSender, Math.Pow(10, powerDecimal), powerDecimal, significantDigits, 1);
                     multiple1.FirmwareVersion = "V" + (FirmwareVersion0 / 100.0).ToString().PadRight(4, '0');
                     multiple1.StatusStr = FindResource("NormalString").ToString();
                     multiple1.StatusStrColor = ChangeSignalLamp("#FF00FF21");
@@ -422,10 +422,9 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                // Only labels whose names contain "ak" are scanned. The row is chosen by name, not
-                // by multipleModels2.GridNum.
-                List<Label> multiLabelOkak = dataLabels.Where(t => t.Name.Contains("ak")).ToList();
-                List<Label> isHigeLavelsOkak = lampLabels.Where(t => t.Name.Contains("ak")).ToList();
+                // Only the labels of this unit's row are scanned; their names end in GridNum.
+                List<Label> multiLabelOkak = dataLabels.Where(t => t.Name.Contains(multipleModels2.GridNum)).ToList();
+                List<Label> isHigeLavelsOkak = lampLabels.Where(t => t.Name.Contains(multipleModels2.GridNum)).ToList();
                 for (int i = 0; i < 10; i++)
                 {
                     #region 扫描控件 操作

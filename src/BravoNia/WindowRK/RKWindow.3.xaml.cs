@@ -73,7 +73,7 @@ namespace BravoNia.WindowRK
                 {
                     transferTimer.Interval = TimeSpan.FromSeconds(5);
                     //显示升级进度
-                    ShowUpgradeLog(this.FindResource("FirmwareUpgradeState").ToString() + this.FindResource("Upgradeover").ToString() + "  " + this.FindResource("YouNeedToResetTheDeviceInTheNext5Second").ToString() + "...");
+                    ShowLog(this.FindResource("FirmwareUpgradeState").ToString() + this.FindResource("Upgradeover").ToString() + "  " + this.FindResource("YouNeedToResetTheDeviceInTheNext5Second").ToString() + "...");
                     byte[] sendBytes = new byte[64];
                     // The copy always takes 64 bytes starting at firmwareOffset, so firmwareBytes
                     // must hold at least firmwareOffset + 64 bytes. A shorter tail throws, the
@@ -81,7 +81,7 @@ namespace BravoNia.WindowRK
                     Buffer.BlockCopy(firmwareBytes, firmwareOffset, sendBytes, 0, 64);
                     firmwareOffset += 64;
                     double progressValue = (double)64 / (double)firmwareLength * 100;
-                    UpProgressBar(progressValue, "FirmwareUpgradeProgressBar");
+                    UpdateUpgradeProgress(progressValue, "fufWindow");
                     SendPortData(sendBytes, true, false);
                 }
                 else if (hexStr == "3433" && firmwareOffset < firmwareLength)
@@ -91,7 +91,7 @@ namespace BravoNia.WindowRK
                     byte[] sendBytes = new byte[64];
                     Buffer.BlockCopy(firmwareBytes, firmwareOffset, sendBytes, 0, 64);
                     double tempProgressValue = (double)firmwareOffset / (double)firmwareLength * 100;
-                    UpProgressBar(tempProgressValue, "FirmwareUpgradeProgressBar");
+                    UpdateUpgradeProgress(tempProgressValue, "fufWindow");
                     SendPortData(sendBytes, true, false);
                     firmwareOffset += 64;
                     // This check runs after the offset advances, so the bar jumps to 100% one
@@ -99,7 +99,7 @@ namespace BravoNia.WindowRK
                     if (firmwareOffset >= firmwareLength - 64)
                     {
                         double progressValue = 100d;
-                        UpProgressBar(progressValue, "FirmwareUpgradeProgressBar");
+                        UpdateUpgradeProgress(progressValue, "fufWindow");
                     }
 
                 }
@@ -107,8 +107,8 @@ namespace BravoNia.WindowRK
                 {
                     isFirmwareTransferring = false;
                     double progressValue = 100d;
-                    UpProgressBar(progressValue, "FirmwareUpgradeProgressBar");
-                    OnlinePortOpenModelShowText(true);
+                    UpdateUpgradeProgress(progressValue, "fufWindow");
+                    ShowLog(this.FindResource("endFirmwareUpgradeID").ToString());
                     Thread.Sleep(3000);
                     OnlineCloseConfig();
                 }
@@ -126,7 +126,7 @@ namespace BravoNia.WindowRK
                 // so no reply is processed.
                 if (!File.Exists(logoFilePath))
                 {
-                    ShowText("ChooseTheRightLogoUpgradeFile", "PatternText");
+                    ShowLog(this.FindResource("ChooseTheRightLogoUpgradeFile").ToString());
                     return;
                 }
                 transferTimer.Stop();
@@ -137,12 +137,12 @@ namespace BravoNia.WindowRK
                 {
                     transferTimer.Interval = TimeSpan.FromSeconds(5);
                     //显示升级进度
-                    ShowUpgradeLog(this.FindResource("FirmwareUpgradeState").ToString() + this.FindResource("SettingPage").ToString() + "  " + this.FindResource("YouNeedToResetTheDeviceInTheNext5Second").ToString() + "...");
+                    ShowLog(this.FindResource("FirmwareUpgradeState").ToString() + this.FindResource("SettingPage").ToString() + "  " + this.FindResource("YouNeedToResetTheDeviceInTheNext5Second").ToString() + "...");
                     byte[] sendBytes = new byte[64];
                     Buffer.BlockCopy(logoBytes, logoOffset, sendBytes, 0, 64);
                     logoOffset += 64;
                     double progressValue = (double)64 / (double)logoLength * 100;
-                    UpProgressBar(progressValue, "LogoUpgradeProgressBar");
+                    UpdateUpgradeProgress(progressValue, "lfufWindow");
                     SendPortData(sendBytes, true, false);
                 }
                 else if (hexStr == "3433" && logoOffset < logoLength)
@@ -152,7 +152,7 @@ namespace BravoNia.WindowRK
                     byte[] sendBytes = new byte[64];
                     Buffer.BlockCopy(logoBytes, logoOffset, sendBytes, 0, 64);
                     double tempProgressValue = (double)logoOffset / (double)logoLength * 100;
-                    UpProgressBar(tempProgressValue, "LogoUpgradeProgressBar");
+                    UpdateUpgradeProgress(tempProgressValue, "lfufWindow");
                     SendPortData(sendBytes, true, false);
 
                     // Unlike the firmware path, this check runs before the offset advances. With
@@ -160,7 +160,7 @@ namespace BravoNia.WindowRK
                     if (logoOffset >= logoLength - 64)
                     {
                         double progressValue = 100d;
-                        UpProgressBar(progressValue, "LogoUpgradeProgressBar");
+                        UpdateUpgradeProgress(progressValue, "lfufWindow");
                     }
                     logoOffset += 64;
                 }
@@ -168,8 +168,8 @@ namespace BravoNia.WindowRK
                 {
                     isLogoTransferring = false;
                     double progressValue = 100d;
-                    UpProgressBar(progressValue, "LogoUpgradeProgressBar");
-                    LogoPortOpenModelShowText(true);
+                    UpdateUpgradeProgress(progressValue, "lfufWindow");
+                    ShowLog(this.FindResource("endFirmwareUpgradeID").ToString());
                     Thread.Sleep(3000);
                     OnlineCloseConfig();
                 }

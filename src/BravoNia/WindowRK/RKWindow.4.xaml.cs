@@ -36,7 +36,7 @@ namespace BravoNia.WindowRK
                 if (skipStatusUpdate == false)
                 {
                     ProductNameText.Text = currentProduct.name;
-                    SerialNumberText.Text = deviceisInsideSerial;
+                    SerialNumberText.Text = productCode;
                     FirmVersionNumberText.Text = ver;
 
                     // The update check runs before the upgrade buttons are enabled.
@@ -46,7 +46,7 @@ namespace BravoNia.WindowRK
                     // while portIndex is -1. For any other id they are always enabled.
                     if (connectedDeviceId == "changeWindowLanguageID")
                     {
-                        SetLanguageZh_CNRK(FindResource("changeWindowLanguageID").ToString() + "\r" + FindResource("sureUpgradeID").ToString() + "\r");
+                        ShowLog(FindResource("changeWindowLanguageID").ToString() + "\r" + FindResource("sureUpgradeID").ToString() + "\r");
                         
                         if (portIndex == -1)
                         {
@@ -96,7 +96,7 @@ namespace BravoNia.WindowRK
                 informationWindow.ExitInfo += new Window.InformationWindow.SetSure(ResetPollingFlag);
 
                 firmwareWindow.startFirmwareUpdate += new FirmWareWindowRK.StartFirmwareUpdate(DealStartFirmwareUpdateRK);
-                logoUpgradeWindow.openInfoWindow += new LogoUpgradeWindowRK.OpenInfoWindow(OpenInformationWindowRK);
+                logoUpgradeWindow.openInfoWindow += new LogoUpgradeWindowRK.OpenInfoWindow(ShowMessage);
 
                 logoUpgradeWindow.logoUpdate += new LogoUpgradeWindowRK.LogoUpdate(DealLogoUpdateRK);
 
@@ -565,7 +565,7 @@ namespace BravoNia.WindowRK
                     {
                         // LogInit supplies the pointer angle for the capped value, so the pointer
                         // stops at the cap rather than at 320.
-                        newAngle = LogInit(maxVoltageValue, minVoltageValue, maxVoltageX);
+                        newAngle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, maxVoltageX);
                         VoltageIndicator.Angle = newAngle;
                         voltageValue = maxVoltageX;
                         VoltageSetText.Text = ChangeValue(voltageValue, voltageDecimal, significantDigits);
@@ -712,7 +712,7 @@ namespace BravoNia.WindowRK
                     if (voltageValue > Convert.ToDouble(inVoltage.Text) - 1.01)
                     {
                         voltageValue = Convert.ToDouble(inVoltage.Text) - 1.01;
-                        newAngle = LogInit(maxVoltageValue, minVoltageValue, voltageValue);
+                        newAngle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, voltageValue);
                     }
                 }
                 VoltageIndicator.Angle = newAngle;
@@ -948,7 +948,7 @@ namespace BravoNia.WindowRK
                 else
                 {
                     // When offline, nothing is sent and only a notice window appears.
-                    OpenInformationWindowRK("windowNoticeID", "notConnetSet1ID");
+                    ShowMessage("windowNoticeID", "notConnetSet1ID");
                 }
 
             }

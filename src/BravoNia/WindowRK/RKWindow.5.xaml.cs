@@ -12,7 +12,7 @@ using System.Windows.Threading;
 
 namespace BravoNia.WindowRK
 {
-    public partial class RKWindow : Window
+    public partial class RKWindow : System.Windows.Window
     {
         /// <summary>
         /// 开始测试
@@ -39,7 +39,7 @@ namespace BravoNia.WindowRK
                     // leaves runState unchanged, so pause and resume still see the previous state.
                     if (int.Parse(TestStartText.Text) > int.Parse(TestStopText.Text))
                     {
-                        MessageTip("RcStr4title", "RcStr4pleaseCheckSetRange4startingStep1127");
+                        ShowMessage("RcStr4title", "RcStr4pleaseCheckSetRange4startingStep1127");
                         return;
                     }
                     runState = 1;
@@ -54,7 +54,7 @@ namespace BravoNia.WindowRK
                 }
                 else
                 {
-                    MessageTip("RcStr4title", "RcStr4connPlease1127");
+                    ShowMessage("RcStr4title", "RcStr4connPlease1127");
                 }
             }
             catch (Exception ex)
@@ -63,7 +63,7 @@ namespace BravoNia.WindowRK
                 // ends the click silently.
                 if (ex.ToString().Contains("PS500"))
                 {
-                    MessageTip("RcStr4title", "RcStr4readDeviceErrorMsg1127");
+                    ShowMessage("RcStr4title", "RcStr4readDeviceErrorMsg1127");
                     return;
                 }
             }
@@ -78,8 +78,8 @@ namespace BravoNia.WindowRK
                 NowCycleText.Text = GetJudgeValue("1", 200, 0, 0, 3);
                 currentStep = int.Parse(TestStartText.Text);
                 MarkStepRange(int.Parse(TestStartText.Text), int.Parse(TestStopText.Text));
-                LabelStatus(this.FindResource("RcStr4testIng1127").ToString());
-                DeviceSetEnabled(false);
+                ShowLog(this.FindResource("RcStr4testIng1127").ToString());
+                SetFunctionControlsEnabled(false);
                 AutomaticStartBorder.IsEnabled = false;
                 AutomaticStartBorder.Background = ChangeSignalLamp("#FF185292");
                 TestEndBorder1.IsEnabled = true;
@@ -107,7 +107,7 @@ namespace BravoNia.WindowRK
             {
                 if (ex.ToString().Contains("PS500"))
                 {
-                    MessageTip("RcStr4title", "RcStr4readDeviceErrorMsg1127");
+                    ShowMessage("RcStr4title", "RcStr4readDeviceErrorMsg1127");
                     return;
                 }
             }
@@ -130,7 +130,7 @@ namespace BravoNia.WindowRK
                         CarryOnBorder.Background = ChangeSignalLamp("#FF32b3de");
                         if (!skipStatusUpdate)
                         {
-                            LabelStatus(this.FindResource("RcStr4safeTipBtnCurcuitTestStr1205").ToString());
+                            ShowLog(this.FindResource("RcStr4safeTipBtnCurcuitTestStr1205").ToString());
                         }
                         if (isAutomatic == true)
                         {
@@ -143,7 +143,7 @@ namespace BravoNia.WindowRK
                     else
                     {
                         //温馨提示-串口未打开
-                        MessageTip("RcStr4title", "RcStr4connPlease1127");
+                        ShowMessage("RcStr4title", "RcStr4connPlease1127");
                     }
                 }
             }
@@ -175,7 +175,7 @@ namespace BravoNia.WindowRK
                     else
                     {
                         //温馨提示-串口未打开
-                        MessageTip("RcStr4title", "RcStr4connPlease1127");
+                        ShowMessage("RcStr4title", "RcStr4connPlease1127");
                     }
                 }
             }
@@ -197,7 +197,7 @@ namespace BravoNia.WindowRK
                 TestStartPauseBorder.Background = ChangeSignalLamp("#FF32b3de");
                 CarryOnBorder.IsEnabled = false;
                 CarryOnBorder.Background = ChangeSignalLamp("#FF185292");//续行
-                LabelStatus(this.FindResource("RcStr4testIngSetControlValueMsg1201").ToString());
+                ShowLog(this.FindResource("RcStr4testIngSetControlValueMsg1201").ToString());
                 pollTimer.Stop();
                 isPollTimerRunning = false;
                 TestDataGrid.Items.Refresh();
@@ -261,14 +261,14 @@ namespace BravoNia.WindowRK
                 StreamWriter sw = new StreamWriter(ss, true);
                 xs.Serialize(sw, testDataItems);
                 sw.Close();
-                MessageTip("RcStr4title", "RcStr4saveSuccess1127");
+                ShowMessage("RcStr4title", "RcStr4saveSuccess1127");
 
             }
             catch (Exception ex)
             {
                 // Any failure while saving, whatever its cause, is reported with the
                 // file-permission message.
-                MessageTip("RcStr4errorTitle", "RcStr4saveFilePermission1205");
+                ShowMessage("RcStr4errorTitle", "RcStr4saveFilePermission1205");
             }
         }
         #region 界面刷新
@@ -361,12 +361,12 @@ namespace BravoNia.WindowRK
                             multiCategories.Clear();
                             SearchBorder.Background = ChangeSignalLamp("#FFFF8C00");
                             byte[] ss = new byte[] { 0x00, 0x03, 0X00, 0x00, 0x00, 0x01, 0x00, 0x00 };
-                            NuMei0ANOK = ss;
-                            CymeQ3KaBN = new List<int>();
+                            data = ss;
+                            indexList = new List<int>();
                             // Fills the list with the values 1 to 32 before scanTimer starts.
                             for (int i = 1; i <= 32; i++)
                             {
-                                CymeQ3KaBN.Add(i);
+                                indexList.Add(i);
                             }
                             scanTimer.Start();
                         }
@@ -511,8 +511,8 @@ namespace BravoNia.WindowRK
                 isMultiIdle = true;
                 isQuickRunning = false;
                 multiSearchMode = -1;
-                CymeQ3KaBN = new List<int>();
-                NuMei0ANOK = new byte[64];
+                indexList = new List<int>();
+                data = new byte[64];
                 quickIndex = 0;
                 quickAddresses = new List<int>();
                 portIndex2 = 0;
@@ -531,7 +531,7 @@ namespace BravoNia.WindowRK
         /// </summary>
         private void LoadQuickSetData()
         {
-            rMHeheNplg = new List<MultiQuickData>();
+            quickDataItems = new List<MultiQuickData>();
             // The file name is appended with no separator, so dataDirectory must end with one
             // here.
             string path = dataDirectory + "MultiQuickSetting.xml";
@@ -549,7 +549,7 @@ namespace BravoNia.WindowRK
                         data.Num = (w + 1).ToString();
                         data.Voltage = "1." + decimalSeparator + "5";
                         data.Current = a;
-                        rMHeheNplg.Add(data);
+                        quickDataItems.Add(data);
                     }
                 }
                 else
@@ -566,7 +566,7 @@ namespace BravoNia.WindowRK
                         data.Num = ds.Element("num").Value;
                         data.Voltage = ds.Element("voltage").Value;
                         data.Current = ds.Element("current").Value;
-                        rMHeheNplg.Add(data);
+                        quickDataItems.Add(data);
                     }
                 }
             }
@@ -585,7 +585,7 @@ namespace BravoNia.WindowRK
             {
                 // Presets are read only while the list is empty, so later calls keep whatever is
                 // already in memory.
-                if (rMHeheNplg.Count == 0)
+                if (quickDataItems.Count == 0)
                 {
                     LoadQuickSetData();
                     List<TextBox> seekTextBoxs = FindVisualChild<TextBox>(MultiQuickCanvas);
@@ -595,16 +595,16 @@ namespace BravoNia.WindowRK
                     // read. Each entry goes to the box matching its Num, so entries may appear in
                     // any order, a Num outside 1 to 6 is skipped, and a repeated Num overwrites
                     // the earlier one.
-                    if (rMHeheNplg.Count == 6)
+                    if (quickDataItems.Count == 6)
                     {
                         for (int i = 0; i < 6; i++)
                         {
-                            int sqe = int.Parse(rMHeheNplg[i].Num);
+                            int sqe = int.Parse(quickDataItems[i].Num);
                             if (sqe >= 1 && sqe <= 6)
                             {
 
-                                textTem1[sqe - 1].Text = rMHeheNplg[i].Voltage;
-                                textTem2[sqe - 1].Text = rMHeheNplg[i].Current;
+                                textTem1[sqe - 1].Text = quickDataItems[i].Voltage;
+                                textTem2[sqe - 1].Text = quickDataItems[i].Current;
                             }
                         }
                     }
@@ -652,7 +652,7 @@ namespace BravoNia.WindowRK
                                 mt.ProductModelName = ds.Element("product").Value;
                                 mt.IsOpen = -1;
                                 multiPorts.Add(mt);
-                                SetMultiControlDataGridList(mt);
+                                ShowMultipleData(mt);
                                 multiPortIndex++;
                             }
                         }

@@ -78,7 +78,7 @@ namespace BravoNia.WindowRK
                 // right by one. Any exception is swallowed and the field keeps its text.
                 int length = CycleTimesText.Text.Length;
                 int selectionStart = CycleTimesText.SelectionStart;
-                string text = AdjustDigitAtCaret(CycleTimesText.Text.ToString(), selectionStart, 0, 999, 1, 1, 3);
+                string text = FormatNumber(CycleTimesText.Text.ToString(), selectionStart, 0, 999, 1, 1, 3);
                 CycleTimesText.Text = text;
                 if (length != CycleTimesText.Text.Length)
                 {
@@ -107,7 +107,7 @@ namespace BravoNia.WindowRK
                 int length = CycleTimesText.Text.Length;
                 int selectionStart = CycleTimesText.SelectionStart;
 
-                string text = AdjustDigitAtCaret(CycleTimesText.Text.ToString(), selectionStart, 0, 999, 1, -1, 3);
+                string text = FormatNumber(CycleTimesText.Text.ToString(), selectionStart, 0, 999, 1, -1, 3);
                 CycleTimesText.Text = text;
                 if (length != CycleTimesText.Text.Length)
                 {
@@ -134,7 +134,7 @@ namespace BravoNia.WindowRK
                 int length = TestStartText.Text.Length;
                 int selectionStart = TestStartText.SelectionStart;
 
-                string text = AdjustDigitAtCaret(TestStartText.Text.ToString(), selectionStart, 0, 200, 1, 1, 3);
+                string text = FormatNumber(TestStartText.Text.ToString(), selectionStart, 0, 200, 1, 1, 3);
                 TestStartText.Text = text;
                 if (length != TestStartText.Text.Length)
                 {
@@ -161,7 +161,7 @@ namespace BravoNia.WindowRK
                 int length = TestStartText.Text.Length;
                 int selectionStart = TestStartText.SelectionStart;
 
-                string text = AdjustDigitAtCaret(TestStartText.Text.ToString(), selectionStart, 0, 200, 1, -1, 3);
+                string text = FormatNumber(TestStartText.Text.ToString(), selectionStart, 0, 200, 1, -1, 3);
                 TestStartText.Text = text;
                 if (length != TestStartText.Text.Length)
                 {
@@ -189,7 +189,7 @@ namespace BravoNia.WindowRK
                 int length = TestStopText.Text.Length;
                 int selectionStart = TestStopText.SelectionStart;
 
-                string text = AdjustDigitAtCaret(TestStopText.Text.ToString(), selectionStart, 0, 200, 1, 1, 3);
+                string text = FormatNumber(TestStopText.Text.ToString(), selectionStart, 0, 200, 1, 1, 3);
                 TestStopText.Text = text;
                 if (length != TestStopText.Text.Length)
                 {
@@ -216,7 +216,7 @@ namespace BravoNia.WindowRK
                 int length = TestStopText.Text.Length;
                 int selectionStart = TestStopText.SelectionStart;
 
-                string text = AdjustDigitAtCaret(TestStopText.Text.ToString(), selectionStart, 0, 200, 1, -1, 3);
+                string text = FormatNumber(TestStopText.Text.ToString(), selectionStart, 0, 200, 1, -1, 3);
                 TestStopText.Text = text;
                 if (length != TestStopText.Text.Length)
                 {
@@ -322,10 +322,10 @@ namespace BravoNia.WindowRK
                 VoltageSetText.Text = GetJudgeValue(VoltageSetText.Text, maxVInput, this.minVoltageValue, this.voltageDecimal, this.significantDigits);
                 // The needle uses the dial's full scale and the normalised text, so it must follow
                 // the assignment above.
-                voltagePointerRotate.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
+                VoltageIndicator.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
                 // isVoltageEditing is cleared only after the send, so an exception above leaves it
                 // set.
-                SendVoltageSetpoint(); isVoltageEditing = false;
+                SendVoltageSetpoint(); isDirty = false;
             }
             catch
             { ShowMessage(@"B9oKBurfQ7", @"O7SYjR8V4Ixm3EUsvq"); }
@@ -377,7 +377,7 @@ namespace BravoNia.WindowRK
                 VoltmeterCanvas.Children.Clear();
                 DrawVoltmeterScale(this.minVoltageValue, double.Parse(VoltageMaxText.Text));
                 maxVoltageValue = double.Parse(VoltageMaxText.Text);
-                voltagePointerRotate.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
+                VoltageIndicator.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
             }
             catch
             { ShowMessage(@"B9oKBurfQ7", @"O7SYjR8V4Ixm3EUsvq"); }
@@ -393,7 +393,7 @@ namespace BravoNia.WindowRK
                 // Unlike the voltage handler, failures here show no message, and the poll timer
                 // restarts only after a successful send.
                 CurrentSetText.Text = GetJudgeValue(CurrentSetText.Text, maxCurrentValue, minCurrentValue, currentDecimal, this.significantDigits);
-                currentPointerRotate.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
+                CurrentIndicator.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
                 SendCurrentSetpoint();
                 this.pollTimer.Start(); this.isPollTimerRunning = true;
 
@@ -422,7 +422,7 @@ namespace BravoNia.WindowRK
                 CurrenterCanvas.Children.Clear();
                 DrawCurrentScale(minCurrentValue, double.Parse(CurrentMaxText.Text));
                 maxCurrentValue = double.Parse(CurrentMaxText.Text);
-                currentPointerRotate.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
+                CurrentIndicator.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
             }
             catch
             { ShowMessage(@"B9oKBurfQ7", @"O7SYjR8V4Ixm3EUsvq"); }

@@ -111,7 +111,7 @@ namespace BravoNia.WindowRK
 		private PointCollection leftScanPoints = new PointCollection();
 		private PointCollection rightScanPoints = new PointCollection();
 		private int currentScanStep = 1;
-		private string currentLang = "Chinese";
+		public string currentLang = "Chinese";
 		private string cultureName = "";
 		private string decimalSeparator = "";
 		private bool isPowerOn = true;
@@ -119,9 +119,9 @@ namespace BravoNia.WindowRK
 		private int cycleStepIndex = 0;
 		private int runState = -1;
 		private bool skipStatusUpdate = false;
-		private bool isOnline = false;
+		public bool isOnline = false;
 		private bool isAutomatic = false;
-		private SerialPort serial = new SerialPort();
+		public SerialPort serial = new SerialPort();
 		private string portName = "";
 		/// <summary>
 		/// Parses to 1. GoOffline restores the same value when the link is dropped.
@@ -347,7 +347,7 @@ namespace BravoNia.WindowRK
 			if (isDotDecimal)  //是否为小数点格式
 			{
 				decimalSeparator = ".";
-				RefreshDisplayFormat();
+				RefreshJudgeTexts();
 			}
 			else
 			{
@@ -505,8 +505,8 @@ namespace BravoNia.WindowRK
 				ResetOutputState();
 				isFirmwareWindowShown = false;
 				isLogoWindowShown = false;
-				firstDialRotation.Angle = 40;
-				secondDialRotation.Angle = 40;
+				VoltageIndicator.Angle = 40;
+				CurrentIndicator.Angle = 40;
 
 				isVerbose = false;
 
@@ -528,7 +528,7 @@ namespace BravoNia.WindowRK
 				portName = "";
 				slaveAddress = int.Parse("1");
 				connectedDeviceId = "";
-				deviceSerial = "---";
+				productCode = "---";
 				currentFirmwareVersion = "---";
 				isPanelLocked = isLocked = false;
 				isPollingPaused = false;
@@ -537,7 +537,7 @@ namespace BravoNia.WindowRK
 				ProductNameText.Text = "--";
 				SerialNumberText.Text = "---";
 				FirmVersionNumberText.Text = "--";
-				SetStatusText("");
+				ShowLog("");
 
 				BrightSlider.Value = 0;
 
@@ -565,8 +565,8 @@ namespace BravoNia.WindowRK
 
 				Style logoSilder = new Style();
 				logoSilder = (Style)FindResource("Slider4");
-				UpProgressBar(0.00, "UpTransferBar");
-				UpProgressBar(0.00, "LogoProgressBar");
+				UpdateUpgradeProgress(0.00, "fufWindow");
+				UpdateUpgradeProgress(0.00, "lfufWindow");
 				SetLogoButtonsEnabled(true);
 				SetFirmwareButtonsEnabled(true);
 
@@ -574,7 +574,7 @@ namespace BravoNia.WindowRK
 				AutomaticStartBorder.IsEnabled = true;
 				AutomaticStartBorder.Background = ChangeSignalLamp("Green");
 
-				SetAutomaticControlsEnabled(true);
+				SetFunctionControlsEnabled(true);
 
 				NowCycleText.Text = NowStepsText.Text = "--";
 				// Reallocated at the same 13-byte size as the field initializer.
@@ -609,7 +609,7 @@ namespace BravoNia.WindowRK
 						window.Hide();
 				}
 				transferTimer.Interval = TimeSpan.FromSeconds(1);
-				RefreshDisplayFormat();
+				RefreshJudgeTexts();
 			}
 			catch (Exception ex)
 			{

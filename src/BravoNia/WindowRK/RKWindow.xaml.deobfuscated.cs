@@ -10,7 +10,7 @@ using System.Windows.Resources;
 
 namespace BravoNia.WindowRK
 {
-    public partial class RKWindow : Window
+    public partial class RKWindow : System.Windows.Window
     {
         /// <summary>
         /// Steps the voltage scan output current up.
@@ -616,7 +616,7 @@ namespace BravoNia.WindowRK
             }
             catch
             {
-                ShowMessageBox("提示", "数字无效");
+                ShowMessage("提示", "数字无效");
             }
         }
         /// <summary>
@@ -645,7 +645,7 @@ namespace BravoNia.WindowRK
             }
             catch
             {
-                ShowMessageBox("提示", "数字无效");
+                ShowMessage("提示", "数字无效");
             }
         }
         /// <summary>
@@ -671,7 +671,7 @@ namespace BravoNia.WindowRK
             }
             catch
             {
-                ShowMessageBox("提示", "数字无效");
+                ShowMessage("提示", "数字无效");
             }
         }
         /// <summary>
@@ -697,7 +697,7 @@ namespace BravoNia.WindowRK
             }
             catch
             {
-                ShowMessageBox("提示", "数字无效");
+                ShowMessage("提示", "数字无效");
             }
         }
         /// <summary>
@@ -714,7 +714,7 @@ namespace BravoNia.WindowRK
             }
             catch
             {
-                ShowMessageBox("提示", "数字无效");
+                ShowMessage("提示", "数字无效");
             }
         }
         /// <summary>
@@ -740,7 +740,7 @@ namespace BravoNia.WindowRK
             }
             catch
             {
-                ShowMessageBox("提示", "数字无效");
+                ShowMessage("提示", "数字无效");
             }
         }
         /// <summary>
@@ -756,7 +756,7 @@ namespace BravoNia.WindowRK
             }
             catch
             {
-                ShowMessageBox("提示", "数字无效");
+                ShowMessage("提示", "数字无效");
             }
         }
         /// <summary>
@@ -772,7 +772,7 @@ namespace BravoNia.WindowRK
             }
             catch
             {
-                ShowMessageBox("提示", "数字无效");
+                ShowMessage("提示", "数字无效");
             }
         }
         /// <summary>
@@ -788,7 +788,7 @@ namespace BravoNia.WindowRK
             }
             catch
             {
-                ShowMessageBox("提示", "数字无效");
+                ShowMessage("提示", "数字无效");
             }
         }
         /// <summary>
@@ -805,7 +805,7 @@ namespace BravoNia.WindowRK
             }
             catch
             {
-                ShowMessageBox("提示", "数字无效");
+                ShowMessage("提示", "数字无效");
             }
         }
         /// <summary>
@@ -845,18 +845,18 @@ namespace BravoNia.WindowRK
                     // appears.
                     if (double.Parse(VScanProgressVoltageText.Text) <= 0.0)
                     {
-                        ShowMessageBox("错误", "变化电压不能为 0 ");
+                        ShowMessage("错误", "变化电压不能为 0 ");
                     }
                     else
                     {
                         // This is set before either branch, so it already reads 1 when OnOnlined
                         // or StartVoltageScan runs. The current scan uses 2.
                         lastSelectedIndex = 1;
-                        // Outside automatic mode, OnOnlined(true) is called instead of starting
+                        // Outside automatic mode, LoadTestingMultiControlUICtrol(true) is called instead of starting
                         // the scan directly.
                         if (!isAutomatic)
                         {
-                            OnOnlined(true);
+                            LoadTestingMultiControlUICtrol(true);
                         }
                         else
                         {
@@ -866,7 +866,7 @@ namespace BravoNia.WindowRK
                 }
                 else
                 {
-                    ShowMessageBox("错误", "请先连接串口");
+                    ShowMessage("错误", "请先连接串口");
                 }
             }
             catch (Exception)
@@ -897,7 +897,7 @@ namespace BravoNia.WindowRK
             // The lamp and border switch to the scanning colour before the send, so they show the
             // scan even if SendPortData is slow to return.
             VoltageScanningLamp.Background = ChangeSignalLamp(ScanningColor);
-            WriteLogTest(false);
+            SetScanControlsEnabled(false);
             VoltageScanBorder.BorderBrush = ChangeSignalLamp(ScanningColor);
             // Run is greyed and disabled, and Stop enabled, so this scan cannot be started twice.
             VoltageScanRunBorder.Background = ChangeSignalLamp(DisabledColor);
@@ -932,7 +932,7 @@ namespace BravoNia.WindowRK
                     // by the outer catch with no prompt.
                     if (double.Parse(CScanProgressCurrentText.Text) <= 0.0)
                     {
-                        ShowMessageBox("错误", "变化电流不能为 0 ");
+                        ShowMessage("错误", "变化电流不能为 0 ");
                     }
                     else
                     {
@@ -941,7 +941,7 @@ namespace BravoNia.WindowRK
                         lastSelectedIndex = 2;
                         if (!isAutomatic)
                         {
-                            OnOnlined(true);
+                            LoadTestingMultiControlUICtrol(true);
                         }
                         else
                         {
@@ -951,7 +951,7 @@ namespace BravoNia.WindowRK
                 }
                 else
                 {
-                    ShowMessageBox("错误", "请先连接串口");
+                    ShowMessage("错误", "请先连接串口");
                 }
             }
             catch (Exception)
@@ -983,7 +983,7 @@ namespace BravoNia.WindowRK
                 // reverse of the voltage scan.
                 byte[] outputMessage = BuildSetpointFrame(CScanOutVoltageText.Text, CScanStartCurrentText.Text);
                 CurrentScanningLamp.Background = ChangeSignalLamp(ScanningColor);
-                WriteLogTest(false);
+                SetScanControlsEnabled(false);
                 CurrentScanBorder.BorderBrush = ChangeSignalLamp(ScanningColor);
                 ElectricCurrentRunBorder.Background = ChangeSignalLamp(DisabledColor);
                 // Run is greyed and disabled, and Stop enabled, so a second start needs a stop
@@ -1022,7 +1022,7 @@ namespace BravoNia.WindowRK
                 }
                 else
                 {
-                    ShowMessageBox("错误", "请先连接串口");
+                    ShowMessage("错误", "请先连接串口");
                 }
             }
             catch (Exception)
@@ -1045,7 +1045,7 @@ namespace BravoNia.WindowRK
                 }
                 else
                 {
-                    ShowMessageBox("错误", "请先连接串口");
+                    ShowMessage("错误", "请先连接串口");
                 }
             }
             catch (Exception)

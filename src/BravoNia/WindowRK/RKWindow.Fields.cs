@@ -1,0 +1,38 @@
+using System.Linq;
+using System.Windows.Media;
+using BravoNia.Model;
+
+namespace BravoNia.WindowRK
+{
+    /// <summary>
+    /// Fields, delegates and events that the RK files use and RKWindow.xaml.cs does not declare.
+    /// </summary>
+    public partial class RKWindow
+    {
+        public delegate void ChangLanguage();
+        public delegate void Changewindowrd();
+        public delegate void Changewindowdps();
+        private delegate void FrameHandler(byte[] data);
+        private delegate void PortLabelUpdater(int multi, string color);
+        private delegate void PortModelUpdater(MultiplePortModel model, string color);
+        private delegate void GridRowUpdater(int multi, string type, Brush contentColor, string color, bool scanEquipAddress);
+        private delegate void SearchResetHandler(bool clear);
+
+        public event ChangLanguage changLanguage;
+        public event ChangLanguage showLanguagePage;
+        public event Changewindowrd changewindowrd;
+        public event Changewindowdps changewindowdps;
+
+        private const string ScanningColor = "#FFFF8C00";
+        private const string EnabledColor = "#FF32b3de";
+        private const string DisabledColor = "#FF185292";
+        private const string NoDeviceId = "";
+
+        private string connectedDeviceId = "";
+        private string currentFirmwareVersion = "";
+        private string productCode = "";
+        private string logoFilePath = "";
+        // Text of the empty multi-port cells; each item holds its index's digits.
+        private string[] strArrays = Enumerable.Range(0, 49).Select(i => i.ToString()).ToArray();
+    }
+}

@@ -144,14 +144,12 @@ namespace BravoNia.WindowRK
         }
 
         /// <summary>
-        /// Shows the information window. Title and text are resource keys or plain text. Polling
-        /// pauses until the window is dismissed (ResetPollingFlag).
+        /// Shows the information window. Title and text are resource keys or plain text.
         /// </summary>
         private void ShowMessage(string title, string text)
         {
             try
             {
-                isPollingPaused = true;
                 informationWindow.TitleLable.Content = (this.TryFindResource(title) as string) ?? title;
                 informationWindow.showText.Text = (this.TryFindResource(text) as string) ?? text;
                 informationWindow.Owner = this;

@@ -95,9 +95,12 @@ namespace BravoNia.WindowRK
         private void PrepareConnection()
         {
             GoOnline();
-            timeoutSeconds = 60;
-            timeoutTimer.Start();
-            sampleTimer.Start();
+            if (serial.IsOpen)
+            {
+                timeoutSeconds = 60;
+                timeoutTimer.Start();
+                sampleTimer.Start();
+            }
         }
 
         /// <summary>
@@ -135,23 +138,15 @@ namespace BravoNia.WindowRK
         }
 
         /// <summary>
-        /// Hands a reply to its handler on the UI thread. Upgrade replies go to the running
-        /// transfer; Modbus replies by function and length; other 10- or 13-byte frames are the
-        /// model frame.
+        /// Hands a reply to its handler on the UI thread: Modbus replies by function and length,
+        /// the loader's short replies to the running upgrade, other 10- or 13-byte frames to the
+        /// model frame handler.
         /// </summary>
         private void DispatchFrame(byte[] frame)
         {
             try
             {
-                if (isFirmwareTransferring)
-                {
-                    Dispatcher.BeginInvoke(DispatcherPriority.Send, new FrameHandler(ProcessFirmwareResponse), frame);
-                }
-                else if (isLogoTransferring)
-                {
-                    Dispatcher.BeginInvoke(DispatcherPriority.Send, new FrameHandler(ProcessLogoResponse), frame);
-                }
-                else if (IsCrcValid(frame))
+                if (IsCrcValid(frame))
                 {
                     if (frame[1] == 0x03 && frame.Length == frame[2] + 5)
                     {
@@ -178,6 +173,14 @@ namespace BravoNia.WindowRK
                         }
                     }
                 }
+                else if (isFirmwareTransferring)
+                {
+                    Dispatcher.BeginInvoke(DispatcherPriority.Send, new FrameHandler(ProcessFirmwareResponse), frame);
+                }
+                else if (isLogoTransferring)
+                {
+                    Dispatcher.BeginInvoke(DispatcherPriority.Send, new FrameHandler(ProcessLogoResponse), frame);
+                }
                 else if (frame.Length == 10 || frame.Length == 13)
                 {
                     Dispatcher.BeginInvoke(DispatcherPriority.Send, new FrameHandler(HandleModelFrame), frame);
@@ -189,7 +192,8 @@ namespace BravoNia.WindowRK
         }
 
         /// <summary>
-        /// Reply timeout. During an upgrade the transfer is given up; otherwise the link is closed.
+        /// Reply timeout. During an upgrade the transfer is given up; while the device is not yet
+        /// identified, or its brightness reply is outstanding, the link is closed.
         /// </summary>
         private void OnTransferTimerTick(object sender, EventArgs e)
         {
@@ -203,7 +207,7 @@ namespace BravoNia.WindowRK
                 SetFirmwareButtonsEnabled(true);
                 SetLogoButtonsEnabled(true);
             }
-            if (isOnline)
+            if (isOnline && (connectedDeviceId == "" || isFirmwareChecked))
             {
                 OnlineCloseConfig();
                 ShowMessage("RcStr4title", "RcStr4readDeviceErrorMsg1127");
@@ -223,11 +227,8 @@ namespace BravoNia.WindowRK
                     isPollTimerRunning = false;
                     return;
                 }
-                if (!isPollingPaused)
-                {
-                    byte[] frame = new byte[] { 1, 3, 0, 0x04, 0, 17, 0, 0 };
-                    SendPortData(frame, false, true);
-                }
+                byte[] frame = new byte[] { 1, 3, 0, 0x04, 0, 17, 0, 0 };
+                SendPortData(frame, false, true);
             }
             catch (Exception)
             {
@@ -240,7 +241,7 @@ namespace BravoNia.WindowRK
         /// </summary>
         private void OnTimeoutTimerTick(object sender, EventArgs e)
         {
-            if (!isPollTimerRunning || isPollingPaused)
+            if (!isPollTimerRunning)
             {
                 return;
             }

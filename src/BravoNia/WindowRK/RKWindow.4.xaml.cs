@@ -117,7 +117,7 @@ namespace BravoNia.WindowRK
 
                 shortcutArrayWindow.sureWriteData += new ShortcutArrayWindowRK.SureWriteData(GetSsjMsabRK);
                 shortcutArrayWindow.getShortJudgeValue += new ShortcutArrayWindowRK.GetShortJudgeValue(DealShortJudgeValueRK);
-                shortcutArrayWindow.shortcProcessingDataValue += new ShortcutArrayWindowRK.ShortcProcessingDataValue(SetShortcProcessingDataValueRK);
+                shortcutArrayWindow.shortcProcessingDataValue += new ShortcutArrayWindowRK.ShortcProcessingDataValue(DealShortJudgeValueRK);
 
                 portInfoWindow.yesCloseProcess += new PortInfoWindow.YesCloseProcess(ExitSureWindowRK);
                 portInfoWindow.noCloseProcess += new PortInfoWindow.NoCloseProcess(ExitCancelWindow);

@@ -292,7 +292,7 @@ namespace BravoNia.WindowRK
         {
             // No length check is made. Fields reach byte 32, and byte 36 for device "304", so a
             // shorter frame throws inside the try and the rest of it is dropped. Displays already
-            // written keep their new values, but no log row is added and count does not advance.
+            // written keep their new values, but no log row is added and currentScanStep does not advance.
             try
             {
                 ExcelDataModel excelData = new ExcelDataModel();

@@ -185,6 +185,9 @@ namespace BravoNia.WindowRK
                             pollTimer.Start();
                             isPollTimerRunning = true;
                             CheckLamp.Background = ChangeSignalLamp("#FF222222");
+                            CheckPasswordCanvas.Visibility = Visibility.Hidden;
+                            CheckCanvas.Visibility = Visibility.Visible;
+                            ReadSensitiveWriteCurrent();
                             break;
                         // Inclusive range: the eight registers 0x37 to 0x3E.
                         case var n when 0x0037 <= n && n <= 0x003E:

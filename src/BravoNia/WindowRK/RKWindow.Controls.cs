@@ -134,7 +134,7 @@ namespace BravoNia.WindowRK
 
         /// <summary>
         /// Return in the password box sends the password to the calibration lock (register
-        /// 0x0036), then shows and reads the calibration values.
+        /// 0x0036); the device's echo opens and reads the calibration values.
         /// </summary>
         private void OnPasswordKeyDown(object sender, KeyEventArgs e)
         {
@@ -149,9 +149,6 @@ namespace BravoNia.WindowRK
                     pollTimer.Stop();
                     isPollTimerRunning = false;
                     SendRegister(0x0036, int.Parse(PasswordText.Text));
-                    CheckPasswordCanvas.Visibility = Visibility.Hidden;
-                    CheckCanvas.Visibility = Visibility.Visible;
-                    ReadSensitiveWriteCurrent();
                 }
                 else
                 {

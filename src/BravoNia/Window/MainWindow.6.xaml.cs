@@ -558,7 +558,7 @@ namespace BravoNia.Window
                 switch (value)
                 {
                     case 0:
-                        if (GetBaudRate(baudRateCombobox.Text))
+                        if (GetBaudRate(MultipleBaudRateComBox.Text))
                         {
                             if (AutoScrollEnabled)
                             {
@@ -589,7 +589,7 @@ namespace BravoNia.Window
                     case 1:
                         if (IsPolling)
                         {
-                            if (GetBaudRate(baudRateCombobox.Text))
+                            if (GetBaudRate(MultipleBaudRateComBox.Text))
                             {
                                 MultipleOnlineBorder.IsEnabled = false;
                                 MultipleOnlineBorder.Background = ChangeSignalLamp("#3675C6");

@@ -805,6 +805,7 @@ namespace BravoNia.Window
                 if (multiplePorts.Count == 0)
                 {
                     multiplePorts = new List<MultiplePortModel>();
+                    BuildGridHeaders();
                     try
                     {
                         if (File.Exists(dataFolder + @"Data\" + @"MultipleMOModels.xml"))

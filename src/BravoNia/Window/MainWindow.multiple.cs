@@ -27,6 +27,7 @@ namespace BravoNia.Window
                 RowCheckBoxes = new List<CheckBox>();
                 RowTextBoxes = new List<TextBox>();
                 LampLabels = new List<Label>();
+                BuildGridHeaders();
             }
             catch (Exception exc)
             {
@@ -257,7 +258,7 @@ namespace BravoNia.Window
             try
             {
                 /// 将结果显示；
-                Label label = SlaveLabels.Where(m => (m.Name.Contains("multipleDetail"))).ToList().FirstOrDefault(n => n.Name.Equals("multipleDetail_8_" + N));
+                Label label = SlaveLabels.Where(m => (m.Name.Contains("multipleDetail"))).ToList().FirstOrDefault(n => n.Name.Equals("multipleDetail_8_" + N.ToString("000")));
                 if (label != null)
                 {
                     label.Foreground = ChangedColor;
@@ -309,12 +310,12 @@ namespace BravoNia.Window
                 // highlighted yet.
                 if (HighlightedRow > 0)
                 {
-                    // Rows are matched by the "_" + row-number suffix on control names. The
-                    // underscore keeps row 1 from matching row 11, and header labels are excluded
-                    // by name.
-                    List<Label> tbModelList = SlaveLabels.Where(m => (!m.Name.Contains("multipleHeader_"))).ToList().Where(n => n.Name.EndsWith("_" + HighlightedRow)).ToList();
-                    List<CheckBox> tbcheckList = RowCheckBoxes.Where(n => n.Name.EndsWith("_" + HighlightedRow)).ToList();
-                    List<TextBox> tbtbList = RowTextBoxes.Where(n => n.Name.EndsWith("_" + HighlightedRow)).ToList();
+                    // Rows are matched by the "_" + GridNum suffix on control names (the row
+                    // number in three digits, as BuildPortRow names them), and header labels are
+                    // excluded by name.
+                    List<Label> tbModelList = SlaveLabels.Where(m => (!m.Name.Contains("multipleHeader_"))).ToList().Where(n => n.Name.EndsWith("_" + HighlightedRow.ToString("000"))).ToList();
+                    List<CheckBox> tbcheckList = RowCheckBoxes.Where(n => n.Name.EndsWith("_" + HighlightedRow.ToString("000"))).ToList();
+                    List<TextBox> tbtbList = RowTextBoxes.Where(n => n.Name.EndsWith("_" + HighlightedRow.ToString("000"))).ToList();
                     foreach (Label label in tbModelList)
                     {
                         label.Background = ChangeSignalLamp(_ColorLightBlue);
@@ -333,9 +334,9 @@ namespace BravoNia.Window
                 // Only Labels, CheckBoxes and TextBoxes held in the three row lists get
                 // recoloured. Other controls in the row keep their background.
                 HighlightedRow = numberIndex;
-                List<Label> modelList = SlaveLabels.Where(m => (!m.Name.Contains("multipleHeader_"))).ToList().Where(n => n.Name.EndsWith("_" + numberIndex)).ToList();
-                List<CheckBox> checkList = RowCheckBoxes.Where(n => n.Name.EndsWith("_" + numberIndex)).ToList();
-                List<TextBox> tbList = RowTextBoxes.Where(n => n.Name.EndsWith("_" + numberIndex)).ToList();
+                List<Label> modelList = SlaveLabels.Where(m => (!m.Name.Contains("multipleHeader_"))).ToList().Where(n => n.Name.EndsWith("_" + numberIndex.ToString("000"))).ToList();
+                List<CheckBox> checkList = RowCheckBoxes.Where(n => n.Name.EndsWith("_" + numberIndex.ToString("000"))).ToList();
+                List<TextBox> tbList = RowTextBoxes.Where(n => n.Name.EndsWith("_" + numberIndex.ToString("000"))).ToList();
 
                 foreach (Label label in modelList)
                 {

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using BravoNia.Model;
@@ -123,6 +125,45 @@ namespace BravoNia.Window
         private void OnRemarksDoubleClick(object sender, MouseButtonEventArgs e)
         {
             (sender as TextBox).SelectAll();
+        }
+
+        /// <summary>
+        /// Quick setting: the voltage and current of preset Tag (1 to 6) go to every unit ticked
+        /// for setting in one write of registers 8 and 9 (operation 5); DispatchResponse hands
+        /// each echo on to the row.
+        /// </summary>
+        private void OnQuickSetClick(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (serialPort.IsOpen && IsPolling)
+                {
+                    PendingSetAddresses = GetSetSlaveAddresses();
+                    if (PendingSetAddresses.Count > 0)
+                    {
+                        int slot = int.Parse((sender as Button).Tag.ToString());
+                        List<TextBox> boxes = FindVisualChild<TextBox>(MultiQuickCanvas);
+                        TextBox voltageBox = boxes.Where(PredicateCache.ElementSelectors.IsVoltageBox).ToArray()[slot - 1];
+                        TextBox currentBox = boxes.Where(PredicateCache.ElementSelectors.IsCurrentBox).ToArray()[slot - 1];
+                        voltageBox.Text = GetJudgeValue(voltageBox.Text, maxVoltageValue0, minVoltageValue0, voltageDecimal, InputMode);
+                        currentBox.Text = GetJudgeValue(currentBox.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+                        PendingFrame = BuildSetpointFrame(voltageBox.Text, currentBox.Text);
+                        StartMultipleOperation(5);
+                    }
+                    else
+                    {
+                        ShowMessage("Tips", "串口列表为空");
+                    }
+                }
+                else
+                {
+                    ShowMessage("Tips", "请先打开串口连接并开启数据显示");
+                }
+            }
+            catch (Exception)
+            {
+                ShowMessage(_MessageBoxWarningTitle, _MessageBoxError);
+            }
         }
     }
 }

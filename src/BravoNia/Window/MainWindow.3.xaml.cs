@@ -418,6 +418,11 @@ namespace BravoNia.Window
                 SeniorButton.Style = style;
                 MoreButton.Style = style;
 
+                // Leaving the multi-port view stops its bus work and frees the port; the rows stay.
+                if (isMoreMode)
+                {
+                    ResetMultipleUi(false);
+                }
                 SinglePortCanvas.Visibility = System.Windows.Visibility.Visible;
                 MultiplePortCanvas.Visibility = System.Windows.Visibility.Hidden;
                 SeniorCanvas.Visibility = System.Windows.Visibility.Hidden;
@@ -445,6 +450,11 @@ namespace BravoNia.Window
                 style = (Style)this.FindResource("FirmUpgradeButton");
                 SeniorButton.Style = style;
 
+                // Leaving the multi-port view stops its bus work and frees the port; the rows stay.
+                if (isMoreMode)
+                {
+                    ResetMultipleUi(false);
+                }
                 SinglePortCanvas.Visibility = System.Windows.Visibility.Visible;
                 MultiplePortCanvas.Visibility = System.Windows.Visibility.Hidden;
                 SeniorCanvas.Visibility = System.Windows.Visibility.Visible;
@@ -471,8 +481,8 @@ namespace BravoNia.Window
                     // later step throws, the flag stays true and this view cannot be entered again
                     // until ResetMoreButtonStyle clears it.
                     isMoreMode = true;
-                    // Voltage and current reading stops before the open state is read and the
-                    // multi-device view is shown.
+                    // Voltage and current reading stops before the saved multi-port configuration
+                    // is loaded and the multi-device view is shown.
                     initCurPort();
                     LoadMultipleConfiguration();
                     Style style = new Style();

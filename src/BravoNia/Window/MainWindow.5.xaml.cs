@@ -242,6 +242,8 @@ namespace BravoNia.Window
 					this.CarryOnBorder.IsEnabled = false;
 					this.currentStep = 0;
 					this.stepDelayRemaining = 0;
+					// The step counter starts again at 0, also when a run is cancelled part-way through a row.
+					this.primaryStepCount = 0;
 					this.currentSetpointFrame = new byte[13];
 					this.isNewRun = true;
 					this.primaryTestMode = -1;

@@ -832,8 +832,8 @@ namespace BravoNia.Window
                                 mpm.OutputCurrent = "--";
                                 mpm.OutputPower = "--";
                                 mpm.InputVoltage = "--";
-                                mpm.StatusStr = this.FindResource("BuMulPort_NoCheck").ToString();
-                                mpm.StatusStrColor = ChangeSignalLamp("Im4");
+                                mpm.StatusStr = this.FindResource("Offline").ToString();
+                                mpm.StatusStrColor = ChangeSignalLamp("#FFFF0000");
                                 mpm.SerialNumber = "--";
                                 mpm.FirmwareVersion = "--";
                                 mpm.ProductModelName = xe.Element("ProductModelName").Value;

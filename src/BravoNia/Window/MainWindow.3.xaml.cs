@@ -453,6 +453,8 @@ namespace BravoNia.Window
                 isSeniorMode = true;
                 isBasicMode = false;
                 isMoreMode = false;
+                // The calibration boxes take what the device holds (25-byte reply).
+                ReloadCalibration();
             }
         }
 

@@ -186,6 +186,7 @@ namespace BravoNia.Window
         private byte[] udpBuffer;
         private IPEndPoint localEndPoint;
         private Socket udpSocket;
+        private TcpListener wifiListener;
         private static byte[] wifiConfigFrame;
         private static string localIpAddress;
         private static int udpAddressCounter;

@@ -84,7 +84,7 @@ namespace BravoNia.Window
         }
 
         /// <summary>
-        /// Takes the link down and gives the connection controls back.
+        /// Takes the link (serial or Wi-Fi) down and gives the connection controls back.
         /// </summary>
         private void CloseConnection()
         {
@@ -110,6 +110,15 @@ namespace BravoNia.Window
                 WifiSelect.IsEnabled = true;
                 OnlineBorder.Background = ChangeSignalLamp("#363639");
                 OnlineButton.Content = this.FindResource("FFF42HO_CONNECT").ToString();
+                isSimulated = false;
+                wifiNetworkWindow.WifiNameText.IsReadOnly = false;
+                wifiNetworkWindow.WifiPasswordText.IsReadOnly = false;
+                WifiwifiConnectButton.IsEnabled = true;
+                WifiSlaveAddress.IsEnabled = true;
+                WifiSlaveAddressAdd.IsEnabled = true;
+                WifiSlaveAddressReduce.IsEnabled = true;
+                WifiConnectBorder.Background = ChangeSignalLamp("#363639");
+                WifiConnectButton.Content = this.FindResource("FFF42HO_CONNECT").ToString();
             }
             catch (Exception)
             {

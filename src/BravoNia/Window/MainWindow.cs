@@ -440,6 +440,8 @@ namespace BravoNia.Window
 				}
 				else
 				{
+					// isSimulated is the Wi-Fi link's counterpart of an open serial port.
+					this.isSimulated = true;
 					this.AllCanvas.IsEnabled = false;
 					this.wifiNetworkWindow.WifiNameText.IsReadOnly = true;
 					this.wifiNetworkWindow.WifiPasswordText.IsReadOnly = true;

@@ -203,6 +203,7 @@ namespace BravoNia.Window
                 startWindow.changeRKSoftwindow += new StartWindow.ChangeRKSoftwindow(ShowRkWindow);
 
                 mainWindowDps.changLanguage += new MainWindowDPS.ChangLanguage(ApplyDpsLanguage);
+                mainWindowDps.changewindow += new MainWindowDPS.Changewindow(ShowModelSelection);
                 mainWindowDps.changewindowrd += new MainWindowDPS.Changewindowrd(ShowModelSelection);
                 mainWindowDps.changewindowrk += new MainWindowDPS.Changewindowrk(OpenRkWindow);
                 mainWindowDps.showLanguagePage += new MainWindowDPS.ChangLanguage(ShowLanguageDialog);

@@ -366,14 +366,14 @@ namespace BravoNia.Window
         //显示主窗口
         private void ShowModelSelection()
         {
-            // Unlike ShowStartupWindow, this reads the file without checking that it exists. A
-            // missing file throws before ShowDialog, so the window is not shown.
+            // A missing model file leaves the label as it is; the window is shown all the same.
             try
             {
                 isChildWindowActive = true;
+                startWindow.Hide();
                 RefreshTestDataGrid();
                 string fileName = dataFolder + "overview.max_cfg";
-                string temp = File.ReadAllText(fileName);
+                string temp = File.Exists(fileName) ? File.ReadAllText(fileName) : "";
                 // These two checks are independent. If both names appear, IPS-2204C wins. Any
                 // other model leaves the label unchanged.
                 if (temp.Contains("IPS-3203CAN"))

@@ -319,7 +319,7 @@ namespace BravoNia.Window
 
         /// <summary>
         /// One flag drives all three firmware dialog buttons. Passing false also disables its Exit
-        /// button.
+        /// button; passing true also gives back the borders that StartFirmwareUpgrade disables.
         /// </summary>
         private void SetFirmwareButtonsEnabled(bool again)
         {
@@ -328,6 +328,8 @@ namespace BravoNia.Window
                 firmWareWindow.NowButton.IsEnabled = again;
                 firmWareWindow.NextButton.IsEnabled = again;
                 firmWareWindow.ExitButton.IsEnabled = again;
+                firmWareWindow.NowBorder.IsEnabled = again;
+                firmWareWindow.NextBorder.IsEnabled = again;
             }
             catch (Exception ex)
             {

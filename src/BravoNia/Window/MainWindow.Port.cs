@@ -288,6 +288,8 @@ namespace BravoNia.Window
             ResetTestValues();
             UpdateConnectionState();
             UpdateDeviceInfo(currentFirmwareVersion);
+            // The supply runs its application: an upgrade first asks for the loader.
+            timerStatus = 1;
         }
 
         /// <summary>

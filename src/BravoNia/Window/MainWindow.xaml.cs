@@ -648,7 +648,8 @@ namespace BravoNia.Window
                 UpdateUpgradeProgress(0, "ProgressBarOne");
                 upgradeLength = HttpDownloadFile(latestFirmVersion.DownloadUri, upgradeBytes);
                 // This is reached only if HttpDownloadFile returned without throwing. On an
-                // exception the flag stays false and none of the device steps below run.
+                // exception the flag stays false, none of the device steps below run and the
+                // catch gives the buttons back.
                 isFirmwareDownloaded = true;
                 // Both upgrade buttons are disabled before any device command is sent, so a second
                 // upgrade cannot be started while this one is in progress.
@@ -686,11 +687,17 @@ namespace BravoNia.Window
                 }
                 else
                 {
+                    isFirmwareDownloaded = false;
                     SetFirmwareButtonsEnabled(true);
                     ShowPrompt("PromptTitle", "SoftwareUpgradeFaiFalse");
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                // The download failed: the dialog's buttons come back.
+                SetFirmwareButtonsEnabled(true);
+                ShowPrompt("PromptTitle", "SoftwareUpgradeFaiFalse");
+            }
         }
     }
 }

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BravoNia.Tests;
 
-// The keys that compiled code looks up (FindResource and the message helpers) against the dictionaries that hold them.
+// The keys that compiled code and the views look up (FindResource, the message helpers, DynamicResource) against the dictionaries that hold them.
 public class ResourceTests
 {
     private const string Key = @"(?:@?""(?<lit>[^""]*)""|STRING_VALUES\.(?<const>\w+))";
@@ -54,6 +54,11 @@ public class ResourceTests
             {
                 text.UnionWith(Regex.Matches(call.Groups["args"].Value, Key).Select(m => Resolve(m, constants)));
             }
+        }
+        // The views look up text by key too ({DynamicResource Key}, or 'Key ' quoted).
+        foreach (string view in Directory.GetFiles(ProjectFiles.Src, "*.xaml", SearchOption.AllDirectories).Where(f => !f.Contains("Languages") && !f.Contains("obj")))
+        {
+            text.UnionWith(Regex.Matches(File.ReadAllText(view), @"\{DynamicResource\s+(?:'(?<k>[^']*)'|(?<k>[^}\s]+))\s*\}").Select(m => m.Groups["k"].Value));
         }
         text.RemoveWhere(k => !IsKey(k));
         return (text, styles);

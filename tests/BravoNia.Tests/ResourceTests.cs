@@ -29,6 +29,7 @@ public class ResourceTests
     private static string[] Sources() => ProjectFiles.CompiledSources().Select(ProjectFiles.Read).ToArray();
 
     private static Dictionary<string, string> Constants() => Sources()
+        .Where(s => s.Contains("class STRING_VALUES"))
         .SelectMany(s => Regex.Matches(s, @"const\s+string\s+(\w+)\s*=\s*""([^""]*)"""))
         .GroupBy(m => m.Groups[1].Value)
         .ToDictionary(g => g.Key, g => g.First().Groups[2].Value);

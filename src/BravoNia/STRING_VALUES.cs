@@ -84,10 +84,11 @@ namespace BravoNia
 
         public const string NA = "NA";
 
-        // Products: the tenth model of the list, and the model code of the supply with the 6 A / 12 A current ranges.
+        // Products: the tenth model of the list, and the model code of the supply with the 6 A / 12 A current ranges
+        // (RD6012P, the list's model whose limits, 12.1 A and 61 V, are the high range's; the code is the name's digits).
         public const string productModel_TEN = "RD3006P";
 
-        public const string _BATTERY = "60125";
+        public const string _BATTERY = "6012";
 
         public const string MIDDLE_RANGE = "6A";
 

@@ -187,6 +187,9 @@ namespace BravoNia.Window
                         }
                         break;
                 }
+                // The identification reply's product code is the model name's digits (RD6012P
+                // gives 6012), as in the DPS and RK windows.
+                model.productValue = new string(model.name.Where(char.IsDigit).ToArray());
                 data.Add(model);
             }
             return data;

@@ -711,6 +711,7 @@ namespace BravoNia.Window
 				this.CurrentSetText.Text = this.GetJudgeValue(this.CurrentSetText.Text, this.maxCurrentValue, this.minCurrentValue, this.currentDecimal, this.InputMode);
 				this.currentNeedleRotate.Angle = this.CalculateNeedleAngle(this.maxCurrentValue, this.minCurrentValue, double.Parse(this.CurrentSetText.Text));
 				this.SendCurrentSetting();
+				this.currentInputLocked = false;
 				this.pollTimer.Start();
 				this.isPollRunning = true;
 			}

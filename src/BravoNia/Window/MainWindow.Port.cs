@@ -3,6 +3,7 @@ using System.IO.Ports;
 using System.Linq;
 using System.Net.Sockets;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using static BravoNia.Serial.MyBaseProtocol;
@@ -94,11 +95,6 @@ namespace BravoNia.Window
                 isPollRunning = false;
                 responseTimer.Stop();
                 isAwaitingReply = false;
-                serialPort.DataReceived -= OnSerialDataReceived;
-                if (serialPort.IsOpen)
-                {
-                    serialPort.Close();
-                }
                 isSerialConnected = false;
                 AllCanvas.IsEnabled = true;
                 portNamesCombobox.IsEnabled = true;
@@ -110,6 +106,12 @@ namespace BravoNia.Window
                 WifiSelect.IsEnabled = true;
                 OnlineBorder.Background = ChangeSignalLamp("#363639");
                 OnlineButton.Content = this.FindResource("FFF42HO_CONNECT").ToString();
+                // Last: closing a port that has been unplugged can throw.
+                serialPort.DataReceived -= OnSerialDataReceived;
+                if (serialPort.IsOpen)
+                {
+                    serialPort.Close();
+                }
             }
             catch (Exception)
             {
@@ -402,6 +404,63 @@ namespace BravoNia.Window
             catch (Exception)
             {
             }
+        }
+
+        /// <summary>
+        /// Output on/off; the echo of register 18 (HandleStatusFrame) sets the button.
+        /// </summary>
+        private void OnOpenButtonClick(object sender, RoutedEventArgs e)
+        {
+            LoadComInterface(!isAutoMode);
+        }
+
+        /// <summary>
+        /// Switches the current range (register 20: 0 for 6 A, 1 for 12 A); the live data then
+        /// sets the limits and scales of the range.
+        /// </summary>
+        private void OnIoutRangeButtonClick(object sender, RoutedEventArgs e)
+        {
+            SendRegister(20, IOUT_Range == 0 ? 1 : 0);
+        }
+
+        /// <summary>
+        /// Locks or unlocks the supply's keys (register 15, which the live data shows in lockText).
+        /// </summary>
+        private void OnLockClick(object sender, MouseButtonEventArgs e)
+        {
+            try
+            {
+                SendRegister(15, lockText.Content.ToString() == this.FindResource(STRING_VALUES.UNLOCKED).ToString() ? 0 : 1);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// The + and - buttons of the serial and Wi-Fi slave address boxes, within 1 to 255.
+        /// </summary>
+        private void OnSlaveAddressStepClick(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                TextBox box = sender == SlaveAddressAdd || sender == SlaveAddressReduce ? SlaveAddress : WifiSlaveAddress;
+                int step = sender == SlaveAddressAdd || sender == WifiSlaveAddressAdd ? 1 : -1;
+                box.Text = GetJudgeValue((int.Parse(box.Text) + step).ToString(), 255.0, 1.0, 0, 3);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// While a set value box has the focus, live frames leave its text alone; leaving the box
+        /// sends its value and clears the flag.
+        /// </summary>
+        private void OnSetTextGotFocus(object sender, RoutedEventArgs e)
+        {
+            voltageInputLocked = sender == VoltageSetText;
+            currentInputLocked = sender == CurrentSetText;
         }
 
         /// <summary>

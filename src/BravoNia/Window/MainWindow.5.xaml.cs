@@ -242,6 +242,8 @@ namespace BravoNia.Window
 					this.CarryOnBorder.IsEnabled = false;
 					this.currentStep = 0;
 					this.stepDelayRemaining = 0;
+					// The step counter starts again at 0, also when a run is cancelled part-way through a row.
+					this.primaryStepCount = 0;
 					this.currentSetpointFrame = new byte[13];
 					this.isNewRun = true;
 					this.primaryTestMode = -1;
@@ -711,6 +713,7 @@ namespace BravoNia.Window
 				this.CurrentSetText.Text = this.GetJudgeValue(this.CurrentSetText.Text, this.maxCurrentValue, this.minCurrentValue, this.currentDecimal, this.InputMode);
 				this.currentNeedleRotate.Angle = this.CalculateNeedleAngle(this.maxCurrentValue, this.minCurrentValue, double.Parse(this.CurrentSetText.Text));
 				this.SendCurrentSetting();
+				this.currentInputLocked = false;
 				this.pollTimer.Start();
 				this.isPollRunning = true;
 			}

@@ -221,7 +221,7 @@ namespace BravoNia.Window
             {
                 // The identification reply that ParseDeviceInfo reads carries no CRC; it comes
                 // before polling starts. Bytes that never make a frame are dropped.
-                if (!isSerialConnected && !isMoreMode && (receivedLength == 10 || receivedLength == 13))
+                if (!isSerialConnected && !isSimulated && !isMoreMode && (receivedLength == 10 || receivedLength == 13))
                 {
                     receivedLength = 0;
                     this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new MainWindow.FrameHandler(DispatchDeviceFrame), frame);

@@ -506,8 +506,8 @@ namespace BravoNia.Window
         {
             try
             {
-                // Stopping the timer first means a reply of any kind cancels the pending timeout.
-                // The branches that send a block set a 5 s interval and start it again.
+                // The timer stops on every reply. The branches that send a block set a 5 s
+                // interval and start it again; any other reply (an echo) leaves it waiting.
                 responseTimer.Stop();
                 string nowRec = getReceivebyte(a);
                 // The start acknowledgement sends the first block only when nothing has been sent
@@ -565,6 +565,10 @@ namespace BravoNia.Window
                     System.Threading.Thread.Sleep(STRING_VALUES._3000);
 
                     initCurPort();
+                }
+                else
+                {
+                    responseTimer.Start();
                 }
             }
             catch (Exception)
@@ -639,6 +643,10 @@ namespace BravoNia.Window
                     System.Threading.Thread.Sleep(STRING_VALUES._3000);
                     //再次发送查询编号指令
                     initCurPort();
+                }
+                else
+                {
+                    responseTimer.Start();
                 }
             }
             catch (Exception)

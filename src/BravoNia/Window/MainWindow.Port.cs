@@ -289,9 +289,10 @@ namespace BravoNia.Window
         {
             ResetTestValues();
             UpdateConnectionState();
-            UpdateDeviceInfo(currentFirmwareVersion);
-            // The supply runs its application: an upgrade first asks for the loader.
+            // The supply runs its application: an upgrade, also one started from the dialog that
+            // UpdateDeviceInfo may open, first asks for the loader.
             timerStatus = 1;
+            UpdateDeviceInfo(currentFirmwareVersion);
         }
 
         /// <summary>

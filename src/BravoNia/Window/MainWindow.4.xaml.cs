@@ -330,6 +330,7 @@ namespace BravoNia.Window
                 firmWareWindow.ExitButton.IsEnabled = again;
                 firmWareWindow.NowBorder.IsEnabled = again;
                 firmWareWindow.NextBorder.IsEnabled = again;
+                firmWareWindow.NowBorder.Background = firmWareWindow.NextBorder.Background = again ? null : ChangeSignalLamp("DisableLampBorder");
             }
             catch (Exception ex)
             {

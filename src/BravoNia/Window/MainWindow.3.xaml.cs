@@ -187,6 +187,9 @@ namespace BravoNia.Window
                         }
                         break;
                 }
+                // The identification reply's product code is the model name's digits (RD6012P
+                // gives 6012), as in the DPS and RK windows.
+                model.productValue = new string(model.name.Where(char.IsDigit).ToArray());
                 data.Add(model);
             }
             return data;
@@ -463,6 +466,8 @@ namespace BravoNia.Window
                 isSeniorMode = true;
                 isBasicMode = false;
                 isMoreMode = false;
+                // The calibration boxes take what the device holds (25-byte reply).
+                ReloadCalibration();
             }
         }
 

@@ -203,6 +203,7 @@ namespace BravoNia.Window
                 startWindow.changeRKSoftwindow += new StartWindow.ChangeRKSoftwindow(ShowRkWindow);
 
                 mainWindowDps.changLanguage += new MainWindowDPS.ChangLanguage(ApplyDpsLanguage);
+                mainWindowDps.changewindow += new MainWindowDPS.Changewindow(ShowModelSelection);
                 mainWindowDps.changewindowrd += new MainWindowDPS.Changewindowrd(ShowModelSelection);
                 mainWindowDps.changewindowrk += new MainWindowDPS.Changewindowrk(OpenRkWindow);
                 mainWindowDps.showLanguagePage += new MainWindowDPS.ChangLanguage(ShowLanguageDialog);
@@ -318,7 +319,7 @@ namespace BravoNia.Window
 
         /// <summary>
         /// One flag drives all three firmware dialog buttons. Passing false also disables its Exit
-        /// button.
+        /// button; passing true also gives back the borders that StartFirmwareUpgrade disables.
         /// </summary>
         private void SetFirmwareButtonsEnabled(bool again)
         {
@@ -327,6 +328,9 @@ namespace BravoNia.Window
                 firmWareWindow.NowButton.IsEnabled = again;
                 firmWareWindow.NextButton.IsEnabled = again;
                 firmWareWindow.ExitButton.IsEnabled = again;
+                firmWareWindow.NowBorder.IsEnabled = again;
+                firmWareWindow.NextBorder.IsEnabled = again;
+                firmWareWindow.NowBorder.Background = firmWareWindow.NextBorder.Background = again ? null : ChangeSignalLamp("DisableLampBorder");
             }
             catch (Exception ex)
             {

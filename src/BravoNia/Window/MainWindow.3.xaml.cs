@@ -489,6 +489,8 @@ namespace BravoNia.Window
                     // Voltage and current reading stops before the saved multi-port configuration
                     // is loaded and the multi-device view is shown.
                     initCurPort();
+                    // The bus is reached over the serial port, also after a Wi-Fi link.
+                    showMessages = false;
                     LoadMultipleConfiguration();
                     Style style = new Style();
                     style = (Style)this.FindResource("FirmUpgradeButton");

@@ -1325,25 +1325,6 @@ namespace BravoNia.Window
         }
         #endregion
 
-        /// <summary>
-        /// 全局取消焦点
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        private void OnInVoltageKeyDown(object sender, KeyEventArgs e)
-        {
-            // Enter moves focus to inVoltage. This makes the box being edited lose focus, which
-            // runs its validate handler and commits the value.
-            if (e.Key == Key.Return)
-            {
-                try
-                {
-                    inVoltage.Focus();
-                }
-                catch { }
-            }
-        }
-
         #region 电压扫描逻辑
 
         /// <summary>

@@ -788,6 +788,25 @@ namespace BravoNia.Window
             }
         }
 
+        /// <summary>
+        /// 全局取消焦点
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void OnInVoltageKeyDown(object sender, KeyEventArgs e)
+        {
+            // Enter moves focus to inVoltage. This makes the box being edited lose focus, which
+            // runs its validate handler and commits the value.
+            if (e.Key == Key.Return)
+            {
+                try
+                {
+                    inVoltage.Focus();
+                }
+                catch { }
+            }
+        }
+
         #endregion
     }
 }

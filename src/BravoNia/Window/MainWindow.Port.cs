@@ -385,7 +385,7 @@ namespace BravoNia.Window
         /// </summary>
         private void LoadComInterface(bool on)
         {
-            SendPortData(new byte[] { 1, 6, 0, 18, 0, (byte)(on ? 1 : 0), 0, 0 }, false, true);
+            SendRegister(18, on ? 1 : 0);
         }
 
         private void SendVoltageSetting()
@@ -400,8 +400,9 @@ namespace BravoNia.Window
 
         private void SendRegister(byte register, double value)
         {
-            byte[] bytes = BitConverter.GetBytes((short)(value + 0.5));
-            SendPortData(new byte[] { 1, 6, 0, register, bytes[1], bytes[0], 0, 0 }, false, true);
+            byte[] frame = { 1, 6, 0, register, 0, 0, 0, 0 };
+            PutWord(frame, 4, value);
+            SendPortData(frame, false, true);
         }
 
         /// <summary>

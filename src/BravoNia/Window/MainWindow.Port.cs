@@ -138,14 +138,10 @@ namespace BravoNia.Window
 
         /// <summary>
         /// The request that the hex bytes of command spell, with the slave address in front and
-        /// the CRC-16 behind; "" asks for the five identification registers from 0x0000.
+        /// the CRC-16 behind.
         /// </summary>
         private byte[] BuildCommand(string command)
         {
-            if (command == "")
-            {
-                command = "0300000005";
-            }
             byte[] frame = new byte[command.Length / 2 + 3];
             frame[0] = (byte)slaveAddress;
             for (int i = 0; i < command.Length / 2; i++)

@@ -96,7 +96,8 @@ namespace BravoNia.Window
                     slaveAddress = int.Parse(WifiSlaveAddress.Text);
                     isFirstConnect = true;
                     responseTimer.Interval = TimeSpan.FromSeconds(1);
-                    SendPortData(BuildCommand(""), true, false);
+                    // The five identification registers from 0x0000 (15-byte reply).
+                    SendPortData(BuildCommand("0300000005"), true, false);
                 }
                 else
                 {

@@ -94,7 +94,6 @@ namespace BravoNia.Window
                 pollTimer.Stop();
                 isPollRunning = false;
                 responseTimer.Stop();
-                isAwaitingReply = false;
                 isSerialConnected = false;
                 AllCanvas.IsEnabled = true;
                 portNamesCombobox.IsEnabled = true;
@@ -298,7 +297,6 @@ namespace BravoNia.Window
         private void loadCalibrationValue()
         {
             ApplyProductLimits();
-            isAwaitingReply = true;
             SendPortData(new byte[] { 1, 3, 0, 72, 0, 1, 0, 0 }, true, true);
         }
 
@@ -310,7 +308,6 @@ namespace BravoNia.Window
             try
             {
                 responseTimer.Stop();
-                isAwaitingReply = false;
                 if (isFirmwareDownloaded || parameterTransferActive)
                 {
                     isFirmwareDownloaded = false;

@@ -94,7 +94,6 @@ namespace BravoNia.Window
                     WifiSelect.IsEnabled = true;
                     showMessages = true;
                     slaveAddress = int.Parse(WifiSlaveAddress.Text);
-                    isFirstConnect = true;
                     responseTimer.Interval = TimeSpan.FromSeconds(1);
                     // The five identification registers from 0x0000 (15-byte reply).
                     SendPortData(BuildCommand("0300000005"), true, false);

@@ -79,7 +79,6 @@ namespace BravoNia.WindowDPS
             {
                 ProductModel dataInfo = new ProductModel();
                 dataInfo.name = models[i, 0];
-                dataInfo.displayValue = models[i, 0];
                 dataInfo.productValue = models[i, 1];
                 dataInfo.currentDecimal = 3;
                 dataInfo.voltageDecimal = 2;
@@ -88,7 +87,6 @@ namespace BravoNia.WindowDPS
                 dataInfo.maxVoltageValue = 60;
                 dataInfo.minCurrentValue = 0;
                 dataInfo.minVoltageValue = 0;
-                dataInfo.significantDigits = 4;
                 listInfo.Add(dataInfo);
             }
             return listInfo;

@@ -122,30 +122,12 @@ namespace BravoNia.WindowDPS
             return rows;
         }
 
-        // Each language button carries the culture name that becomes currentLang.
+        // Each language button carries the culture name that becomes currentLang; the main window
+        // switches the dictionary (changLanguage).
         private void OnLanguageClicked(object sender, RoutedEventArgs e)
         {
             currentLang = ((Button)sender).Content.ToString();
-            ChangeLanguage();
             changLanguage?.Invoke();
-        }
-
-        private void ChangeLanguage()
-        {
-            string fileName = "en.xaml";
-            if (currentLang.Contains("zh"))
-            {
-                fileName = "zh-CN.xaml";
-            }
-            else if (currentLang.Contains("fr"))
-            {
-                fileName = "fr.xaml";
-            }
-            else if (currentLang.Contains("de"))
-            {
-                fileName = "de.xaml";
-            }
-            BravoNia.App.ChangeLanguage(fileName);
         }
 
         private void OnLanguagePageClicked(object sender, RoutedEventArgs e)

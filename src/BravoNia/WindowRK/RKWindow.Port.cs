@@ -1,6 +1,7 @@
 using System;
 using System.IO.Ports;
 using System.Windows.Threading;
+using static BravoNia.Serial.MyBaseProtocol;
 
 namespace BravoNia.WindowRK
 {
@@ -24,9 +25,7 @@ namespace BravoNia.WindowRK
                 }
                 if (appendCrc)
                 {
-                    ushort crc = Crc16(frame, frame.Length - 2);
-                    frame[frame.Length - 2] = (byte)(crc & 0xFF);
-                    frame[frame.Length - 1] = (byte)(crc >> 8);
+                    WriteCrc(frame);
                 }
                 serial.Write(frame, 0, frame.Length);
                 if (expectReply)
@@ -40,30 +39,13 @@ namespace BravoNia.WindowRK
             }
         }
 
-        /// <summary>
-        /// Modbus CRC-16 (polynomial 0xA001, start 0xFFFF) over the first length bytes.
-        /// </summary>
-        private ushort Crc16(byte[] frame, int length)
-        {
-            ushort crc = 0xFFFF;
-            for (int i = 0; i < length; i++)
-            {
-                crc ^= frame[i];
-                for (int bit = 0; bit < 8; bit++)
-                {
-                    crc = (crc & 1) != 0 ? (ushort)((crc >> 1) ^ 0xA001) : (ushort)(crc >> 1);
-                }
-            }
-            return crc;
-        }
-
         private bool IsCrcValid(byte[] frame)
         {
             if (frame.Length < 5)
             {
                 return false;
             }
-            ushort crc = Crc16(frame, frame.Length - 2);
+            ushort crc = CalculateCrc(frame, frame.Length - 2);
             return frame[frame.Length - 2] == (byte)(crc & 0xFF) && frame[frame.Length - 1] == (byte)(crc >> 8);
         }
 
@@ -83,9 +65,7 @@ namespace BravoNia.WindowRK
             {
                 frame[i + 1] = Convert.ToByte(command.Substring(i * 2, 2), 16);
             }
-            ushort crc = Crc16(frame, frame.Length - 2);
-            frame[frame.Length - 2] = (byte)(crc & 0xFF);
-            frame[frame.Length - 1] = (byte)(crc >> 8);
+            WriteCrc(frame);
             return frame;
         }
 

@@ -88,7 +88,7 @@ namespace BravoNia.WindowRK
                 this.pollTimer.Stop(); this.isPollTimerRunning = false;
                 this.cycleStepIndex = 0;
                 // Past the stop row the run wraps to the start row and one cycle is used up. When
-                // the count reaches 0 the test ends through CompleteTest and no frame is sent.
+                // the count reaches 0 the test ends through StartTest and no frame is sent.
                 if (currentStep + 1 > int.Parse(TestStopText.Text))
                 {
                     this.cycleCount--;
@@ -215,8 +215,8 @@ namespace BravoNia.WindowRK
                 TestDataGrid.Items.Refresh();
                 if (this.serial.IsOpen)
                 {
-                    // isAutomatic decides between BeginAutomaticTest for the first start and
-                    // ResumeTest afterwards.
+                    // isAutomatic decides between LoadTestingMultiControlUICtrol for the first
+                    // start and ResumeTest afterwards.
                     this.runState = 2;
                     if (!this.isAutomatic) { LoadTestingMultiControlUICtrol(true); }
                     else { ResumeTest(); }

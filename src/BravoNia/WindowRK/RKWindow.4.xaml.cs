@@ -563,8 +563,8 @@ namespace BravoNia.WindowRK
 
                     if (voltageValue >= maxVoltageX)
                     {
-                        // LogInit supplies the pointer angle for the capped value, so the pointer
-                        // stops at the cap rather than at 320.
+                        // CalculatePointerAngle supplies the pointer angle for the capped value, so
+                        // the pointer stops at the cap rather than at 320.
                         newAngle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, maxVoltageX);
                         VoltageIndicator.Angle = newAngle;
                         voltageValue = maxVoltageX;

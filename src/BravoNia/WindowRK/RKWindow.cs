@@ -323,7 +323,7 @@ namespace BravoNia.WindowRK
                 // The needle uses the dial's full scale and the normalised text, so it must follow
                 // the assignment above.
                 VoltageIndicator.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
-                // isVoltageEditing is cleared only after the send, so an exception above leaves it
+                // isDirty is cleared only after the send, so an exception above leaves it
                 // set.
                 SendVoltageSetpoint(); isDirty = false;
             }

@@ -849,11 +849,12 @@ namespace BravoNia.WindowRK
                     }
                     else
                     {
-                        // This is set before either branch, so it already reads 1 when OnOnlined
-                        // or StartVoltageScan runs. The current scan uses 2.
+                        // This is set before either branch, so it already reads 1 when
+                        // LoadTestingMultiControlUICtrol or StartVoltageScan runs. The current scan
+                        // uses 2.
                         lastSelectedIndex = 1;
-                        // Outside automatic mode, LoadTestingMultiControlUICtrol(true) is called instead of starting
-                        // the scan directly.
+                        // Outside automatic mode, LoadTestingMultiControlUICtrol(true) is called
+                        // instead of starting the scan directly.
                         if (!isAutomatic)
                         {
                             LoadTestingMultiControlUICtrol(true);

@@ -543,8 +543,8 @@ namespace BravoNia.WindowRK
             try
             {
                 #region STATUS 操作
-                // An exact name match keeps row 1 from hitting "Status10" to "Status19".
-                Label labelStatus = dataLabels.Where(t => t.Name == ("Status" + i)).FirstOrDefault();
+                // Row names end in the three-digit GridNum, so row 1 is "Status001".
+                Label labelStatus = dataLabels.Where(t => t.Name == ("Status" + i.ToString().PadLeft(3, '0'))).FirstOrDefault();
                 if (labelStatus != null)
                 {
                     labelStatus.Foreground = b;

@@ -431,6 +431,11 @@ namespace BravoNia.WindowRK
                 style = (System.Windows.Style)this.FindResource("titleButtonStyle");
                 SeniorButton.Style = style;
 
+                // Leaving the multi-port view stops its bus work and frees the port; the rows stay.
+                if (isModeSwitchPending)
+                {
+                    ResetSearchUi(false);
+                }
                 SinglePortCanvas.Visibility = Visibility.Visible;
                 MultiplePortCanvas.Visibility = Visibility.Hidden;
                 SeniorCanvas.Visibility = Visibility.Hidden;
@@ -459,6 +464,11 @@ namespace BravoNia.WindowRK
                 style = (System.Windows.Style)this.FindResource("patternButtonStyle");
                 SeniorButton.Style = style;
 
+                // Leaving the multi-port view stops its bus work and frees the port; the rows stay.
+                if (isModeSwitchPending)
+                {
+                    ResetSearchUi(false);
+                }
                 SinglePortCanvas.Visibility = Visibility.Visible;
                 MultiplePortCanvas.Visibility = Visibility.Hidden;
                 SeniorCanvas.Visibility = Visibility.Visible;

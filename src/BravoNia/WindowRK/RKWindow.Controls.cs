@@ -146,8 +146,6 @@ namespace BravoNia.WindowRK
             {
                 if (serial.IsOpen)
                 {
-                    pollTimer.Stop();
-                    isPollTimerRunning = false;
                     SendRegister(0x0036, int.Parse(PasswordText.Text));
                 }
                 else

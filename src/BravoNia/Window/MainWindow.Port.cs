@@ -79,7 +79,7 @@ namespace BravoNia.Window
             }
             catch (Exception)
             {
-                ShowPrompt("PromptTitle", "SerialPortDisconnected");
+                ShowInformation("PromptTitle", "SerialPortDisconnected");
                 return false;
             }
         }
@@ -314,12 +314,12 @@ namespace BravoNia.Window
                     parameterTransferActive = false;
                     SetFirmwareButtonsEnabled(true);
                     SetLogoButtonsEnabled(true);
-                    ShowPrompt("PromptTitle", "SoftwareUpgradeFaiFalse");
+                    ShowInformation("PromptTitle", "SoftwareUpgradeFaiFalse");
                 }
                 else
                 {
                     CloseConnection();
-                    ShowPrompt("PromptTitle", "SerialPortDisconnected");
+                    ShowInformation("PromptTitle", "SerialPortDisconnected");
                 }
             }
             catch (Exception)

@@ -53,7 +53,7 @@ namespace BravoNia.Window
                     CloseConnection();
                     // The connection is closed before the prompt, so the state is already reset
                     // while the message is on screen.
-                    ShowPrompt("PromptTitle", "SerialPortDisconnected");
+                    ShowInformation("PromptTitle", "SerialPortDisconnected");
                 }
                 else if (mainWindowDps.isOnline)
                 {
@@ -62,7 +62,7 @@ namespace BravoNia.Window
                     RemovePort(portNamesCombobox);
                     RemovePort(MultiplePortComBox);
                     mainWindowDps.OnlineCloseConfig();
-                    ShowPrompt("PromptTitle", "SerialPortDisconnected");
+                    ShowInformation("PromptTitle", "SerialPortDisconnected");
                 }
                 else if (rkWindow.isOnline)
                 {
@@ -71,7 +71,7 @@ namespace BravoNia.Window
                     RemovePort(portNamesCombobox);
                     RemovePort(MultiplePortComBox);
                     rkWindow.OnlineCloseConfig();
-                    ShowPrompt("PromptTitle", "SerialPortDisconnected");
+                    ShowInformation("PromptTitle", "SerialPortDisconnected");
                 }
                 else if (IsPolling || !isPortReady)
                 {
@@ -81,7 +81,7 @@ namespace BravoNia.Window
                     RemovePort(portNamesCombobox);
                     RemovePort(MultiplePortComBox);
                     ResetMultipleUiAsync(false);
-                    ShowPrompt("PromptTitle", "SerialPortDisconnected");
+                    ShowInformation("PromptTitle", "SerialPortDisconnected");
                 }
                 else if (portNamesCombobox.Items.Count != portNames.Length)
                 {
@@ -133,7 +133,7 @@ namespace BravoNia.Window
                     rkWindow.portNamesCombobox.SelectedIndex = 0;
                     portNamesCombobox.SelectedIndex = 0;
                     MultiplePortComBox.SelectedIndex = 0;
-                    ShowPrompt("InfoTitle", "SerialPortChanged");
+                    ShowInformation("InfoTitle", "SerialPortChanged");
                 }
             }
             catch (Exception) { }
@@ -689,14 +689,14 @@ namespace BravoNia.Window
                 {
                     isFirmwareDownloaded = false;
                     SetFirmwareButtonsEnabled(true);
-                    ShowPrompt("PromptTitle", "SoftwareUpgradeFaiFalse");
+                    ShowInformation("PromptTitle", "SoftwareUpgradeFaiFalse");
                 }
             }
             catch (Exception)
             {
                 // The download failed: the dialog's buttons come back.
                 SetFirmwareButtonsEnabled(true);
-                ShowPrompt("PromptTitle", "SoftwareUpgradeFaiFalse");
+                ShowInformation("PromptTitle", "SoftwareUpgradeFaiFalse");
             }
         }
     }

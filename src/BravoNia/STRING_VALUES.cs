@@ -1,7 +1,8 @@
 namespace BravoNia
 {
-    // Constants of the main window's live-data and upgrade code; the values follow the other version of the
-    // same code, which writes them as literals.
+    // Constants of the main window's live-data and upgrade code. Resource keys, colours, acknowledgements, formats
+    // and version texts follow the other version of the same code, which writes them as literals; the message texts
+    // and the product names and code have no literal there and are plain choices.
     public static class STRING_VALUES
     {
         public const int _64 = 64;

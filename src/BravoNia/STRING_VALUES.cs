@@ -1,8 +1,7 @@
 namespace BravoNia
 {
-    // Constants of the main window's live-data and upgrade code. Resource keys, colours, acknowledgements, formats
-    // and version texts follow the other version of the same code, which writes them as literals; the message texts
-    // and the product names and code have no literal there and are plain choices.
+    // Constants of the main window's live-data and upgrade code: resource keys, colours, acknowledgements, formats,
+    // version texts, message texts, and the product names and code.
     public static class STRING_VALUES
     {
         public const int _64 = 64;

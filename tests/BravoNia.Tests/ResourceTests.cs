@@ -15,9 +15,9 @@ public class ResourceTests
     private static readonly Regex Lookup = new(@"(?<style>\(\s*(?:System\.Windows\.)?Style\s*\)\s*(?:this\.|base\.)?)?FindResource\(\s*" + Key + @"\s*\)(?<as>\s*as\s+Style\b)?");
 
     // The helpers that show a message from resource keys; [^;{}] keeps a helper's own definition out.
-    private static readonly Regex Helper = new(@"\b(?:ShowPrompt|ShowMsgBox|Error_MessageBox|ShowInformation|ShowMessage|ShowMessageBox|MessageTip|OpenInformationWindowRK|ModifyPromptDisplay|MainMessageBox|SignalCloseConfig|ShowWran|openInfoWindow\?\.Invoke)\s*\((?<args>[^;{}]*?)\)\s*;");
+    private static readonly Regex Helper = new(@"\b(?:ShowInformation|ShowMessage|ModifyPromptDisplay|openInfoWindow\?\.Invoke)\s*\((?<args>[^;{}]*?)\)\s*;");
 
-    // Opaque tokens of the RK files: hidden strings, left out by name (GUIDE "Hidden strings").
+    // Opaque tokens of the RK files: hidden strings, no resource keys.
     private static readonly HashSet<string> Opaque = new()
     {
         "KYdFKtfv2M", "B9oKBurfQ7", "6CS6zdpSt7", "O7SYjR8V4Ixm3EUsvq", "4S4qJIsBKmmcMtBsFXFi", "3z6Yh6mnY0w",

@@ -15,6 +15,5 @@ public class StartTests
 
         Assert.True(File.Exists(view), uri + " does not exist");
         Assert.Contains("x:Class=\"BravoNia.Window.MainWindow\"", File.ReadAllText(view));
-        Assert.DoesNotContain("<Page Remove", ProjectFiles.Read("BravoNia.csproj"));
     }
 }

@@ -8,7 +8,7 @@ using System.Windows.Threading;
 namespace BravoNia.WindowDPS
 {
     // Kept out of the build (BravoNia.csproj): repeats of QueueFrameUpdate, PostFrame and ApplyReadingFrame
-    // (MainWindowDPS.xaml.cs), moved here from MainWindowDPS.3.xaml.cs.
+    // (MainWindowDPS.xaml.cs) under other names.
     public partial class MainWindowDPS
     {
         private void DispatchPacketUpdate(byte[] a)

@@ -32,7 +32,9 @@ namespace BravoNia.WindowRK
         private string currentFirmwareVersion = "";
         private string productCode = "";
         private string logoFilePath = "";
-        // Text of the empty multi-port cells; each item holds its index's digits.
+        // Stand-in for the hidden string array that the protected build decrypts at run time (the text of the empty
+        // multi-port cells). It is left undecoded on purpose, as stubs/StringResources.cs is: each item holds its
+        // index's digits. No value is looked up or guessed here.
         private string[] strArrays = Enumerable.Range(0, 49).Select(i => i.ToString()).ToArray();
     }
 }

@@ -29,6 +29,11 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
                 int num = ((a[3] << 8) | a[4]);
                 this.BrightSlider.Value = num;
                 this.AllCanvas.IsEnabled = true;
+                this.BasicCanvas.IsEnabled = true;
+                this.OutMsgCanvas.IsEnabled = true;
+                this.SeniorButton.IsEnabled = true;
+                this.BasicButton.IsEnabled = true;
+                this.SeniorCanvas.IsEnabled = true;
                 this.pollTimer.Start();
                 this.isPollRunning = true;
             }

@@ -103,6 +103,11 @@ namespace BravoNia.Window
                 SlaveAddressReduce.IsEnabled = true;
                 USBSelect.IsEnabled = true;
                 WifiSelect.IsEnabled = true;
+                BasicCanvas.IsEnabled = true;
+                OutMsgCanvas.IsEnabled = true;
+                SeniorButton.IsEnabled = true;
+                BasicButton.IsEnabled = true;
+                SeniorCanvas.IsEnabled = true;
                 OnlineBorder.Background = ChangeSignalLamp("#363639");
                 OnlineButton.Content = this.FindResource("FFF42HO_CONNECT").ToString();
                 isSimulated = false;

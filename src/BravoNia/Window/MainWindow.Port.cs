@@ -170,6 +170,11 @@ namespace BravoNia.Window
                     WriteCrc(frame);
                 }
                 receivedLength = 0;
+                // Started before the write, so a write that fails ends like a missing reply.
+                if (awaitReply)
+                {
+                    responseTimer.Start();
+                }
                 if (showMessages)
                 {
                     foreach (Socket socket in clientSockets)
@@ -180,10 +185,6 @@ namespace BravoNia.Window
                 else
                 {
                     serialPort.Write(frame, 0, frame.Length);
-                }
-                if (awaitReply)
-                {
-                    responseTimer.Start();
                 }
             }
             catch (Exception)

@@ -341,9 +341,14 @@ namespace BravoNia.Window
         {
             try
             {
-                reconnectTimer.Stop();
-                if (!isSerialConnected && SerialPort.GetPortNames().Contains(SelectedPortName))
+                // Ticks until the link is up or the port is back.
+                if (isSerialConnected)
                 {
+                    reconnectTimer.Stop();
+                }
+                else if (SerialPort.GetPortNames().Contains(SelectedPortName))
+                {
+                    reconnectTimer.Stop();
                     OnUsbConnectClick(OnlineButton, new RoutedEventArgs());
                 }
             }

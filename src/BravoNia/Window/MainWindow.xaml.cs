@@ -665,8 +665,9 @@ namespace BravoNia.Window
                     SendPortData(data, false, true);
                     //提示用户更改拨码开关
                     NoCloseConnectWindow(this.FindResource("BullhornString").ToString());
-                    // Thread.Sleep blocks the calling thread for the full five seconds. If this
-                    // runs on the UI thread, no window responds during that time.
+                    // The notice is drawn first: Thread.Sleep then blocks the UI thread for the
+                    // full five seconds, and no window responds during that time.
+                    this.Dispatcher.Invoke(new Action(delegate { }), DispatcherPriority.Background);
                     Thread.Sleep(5000);
                     // timerStatus becomes -1 only after the wait, so status polling stays paused
                     // from here on during the version read.

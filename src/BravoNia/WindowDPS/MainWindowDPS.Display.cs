@@ -24,7 +24,7 @@ namespace BravoNia.WindowDPS
         private string GetJudgeValue(string text, double max, double min, int decimals, int width)
         {
             // Throws on text that is no number; callers show their message then.
-            double value = double.Parse(text);
+            double value = double.Parse(text, System.Globalization.NumberStyles.Float);
             if (value > max)
             {
                 value = max;

@@ -34,7 +34,7 @@ namespace BravoNia.WindowRK
         /// </summary>
         private string GetJudgeValue(string text, double max, double min, int decimals, int digits)
         {
-            double value = double.Parse(text);
+            double value = double.Parse(text, System.Globalization.NumberStyles.Float);
             if (value > max)
             {
                 value = max;

@@ -103,6 +103,11 @@ namespace BravoNia.Window
                 SlaveAddressReduce.IsEnabled = true;
                 USBSelect.IsEnabled = true;
                 WifiSelect.IsEnabled = true;
+                BasicCanvas.IsEnabled = true;
+                OutMsgCanvas.IsEnabled = true;
+                SeniorButton.IsEnabled = true;
+                BasicButton.IsEnabled = true;
+                SeniorCanvas.IsEnabled = true;
                 OnlineBorder.Background = ChangeSignalLamp("#363639");
                 OnlineButton.Content = this.FindResource("FFF42HO_CONNECT").ToString();
                 isSimulated = false;
@@ -165,6 +170,11 @@ namespace BravoNia.Window
                     WriteCrc(frame);
                 }
                 receivedLength = 0;
+                // Started before the write, so a write that fails ends like a missing reply.
+                if (awaitReply)
+                {
+                    responseTimer.Start();
+                }
                 if (showMessages)
                 {
                     foreach (Socket socket in clientSockets)
@@ -175,10 +185,6 @@ namespace BravoNia.Window
                 else
                 {
                     serialPort.Write(frame, 0, frame.Length);
-                }
-                if (awaitReply)
-                {
-                    responseTimer.Start();
                 }
             }
             catch (Exception)
@@ -335,9 +341,14 @@ namespace BravoNia.Window
         {
             try
             {
-                reconnectTimer.Stop();
-                if (!isSerialConnected && SerialPort.GetPortNames().Contains(SelectedPortName))
+                // Ticks until the link is up or the port is back.
+                if (isSerialConnected)
                 {
+                    reconnectTimer.Stop();
+                }
+                else if (SerialPort.GetPortNames().Contains(SelectedPortName))
+                {
+                    reconnectTimer.Stop();
                     OnUsbConnectClick(OnlineButton, new RoutedEventArgs());
                 }
             }

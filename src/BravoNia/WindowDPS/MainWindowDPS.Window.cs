@@ -136,12 +136,6 @@ namespace BravoNia.WindowDPS
         }
 
         // The window hides before the owner shows the next one, which may be modal.
-        private void OnMainWindowClicked(object sender, RoutedEventArgs e)
-        {
-            Hide();
-            changewindow?.Invoke();
-        }
-
         private void OnRdWindowClicked(object sender, RoutedEventArgs e)
         {
             Hide();

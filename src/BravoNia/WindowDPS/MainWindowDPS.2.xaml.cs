@@ -76,7 +76,7 @@ namespace BravoNia.WindowDPS
                 }
                 else
                 {
-                    ShowMessage("1", "MaindpsSerialPortClosed");
+                    ShowMessage("PromptBox", "MaindpsSerialPortClosed");
                 }
             }
             catch (Exception)
@@ -107,7 +107,7 @@ namespace BravoNia.WindowDPS
                     TestStopText.Text = GetJudgeValue(TestStopText.Text, 200, 1, 0, 3);
                     if (int.Parse(TestStartText.Text) > int.Parse(TestStopText.Text))
                     {
-                        ShowMessage("1", "MainWindowStartLargerThanEnd");
+                        ShowMessage("PromptBox", "MainWindowStartLargerThanEnd");
                         return;
                     }
                     MarkRangePending(int.Parse(TestStartText.Text), int.Parse(TestStopText.Text));
@@ -133,7 +133,7 @@ namespace BravoNia.WindowDPS
                 {
                     readTimer.Start();
                     readTimerRunning = true;
-                    ShowMessage("1", "MainWindowTestRunning");
+                    ShowMessage("PromptBox", "MainWindowTestRunning");
                     return;
                 }
                 // The first step of a run starts at the start row and loads the full cycle count.
@@ -191,7 +191,7 @@ namespace BravoNia.WindowDPS
                 // produce a message. All others are dropped without notice.
                 if (e.ToString().Contains("HandleProcessCorruptedStateExceptionsAttribute"))
                 {
-                    ShowMessage("1", "MainWindow29");
+                    ShowMessage("PromptBox", "MainWindow29");
                     return;
                 }
             }
@@ -209,7 +209,7 @@ namespace BravoNia.WindowDPS
                 // 1-based row numbers into that list.
                 if (testDataList.Count != 200)
                 {
-                    ShowMessage("1", "Maindps36");
+                    ShowMessage("PromptBox", "Maindps36");
                     return;
                 }
                 TestDataGrid.Items.Refresh();
@@ -225,7 +225,7 @@ namespace BravoNia.WindowDPS
                     TestStopText.Text = GetJudgeValue(TestStopText.Text, 200, 1, 0, 3);
                     if (int.Parse(TestStartText.Text) > int.Parse(TestStopText.Text))
                     {
-                        ShowMessage("1", "MainWindowStartLargerThanEnd");
+                        ShowMessage("PromptBox", "MainWindowStartLargerThanEnd");
                         return;
                     }
                     // testState is set before the output is switched on. When the output is off,
@@ -242,14 +242,14 @@ namespace BravoNia.WindowDPS
                 }
                 else
                 {
-                    ShowMessage("1", "MaindpsSerialPortClosed");
+                    ShowMessage("PromptBox", "MaindpsSerialPortClosed");
                 }
             }
             catch (Exception e1)
             {
                 if (e1.ToString().Contains("HandleProcessCorruptedStateExceptionsAttribute"))
                 {
-                    ShowMessage("1", "MainWindow29");
+                    ShowMessage("PromptBox", "MainWindow29");
                     return;
                 }
             }
@@ -298,7 +298,7 @@ namespace BravoNia.WindowDPS
             {
                 if (e.ToString().Contains("HandleProcessCorruptedStateExceptionsAttribute"))
                 {
-                    ShowMessage("1", "MainWindow29");
+                    ShowMessage("PromptBox", "MainWindow29");
                     return;
                 }
             }
@@ -334,7 +334,7 @@ namespace BravoNia.WindowDPS
                     }
                     else
                     {
-                        ShowMessage("1", "MaindpsSerialPortClosed");
+                        ShowMessage("PromptBox", "MaindpsSerialPortClosed");
                     }
                 }
             }
@@ -370,7 +370,7 @@ namespace BravoNia.WindowDPS
                     }
                     else
                     {
-                        ShowMessage("1", "MaindpsSerialPortClosed");
+                        ShowMessage("PromptBox", "MaindpsSerialPortClosed");
                     }
                 }
             }
@@ -465,7 +465,7 @@ namespace BravoNia.WindowDPS
                 }
                 else
                 {
-                    ShowMessage("1", "MaindpsSerialPortClosed");
+                    ShowMessage("PromptBox", "MaindpsSerialPortClosed");
                 }
             }
             catch (Exception)
@@ -600,13 +600,13 @@ namespace BravoNia.WindowDPS
                 //序列化流中
                 xs.Serialize(sw, testDataList);
                 sw.Close();
-                ShowMessage("1", "MainWindowTestNData2");
+                ShowMessage("PromptBox", "MainWindowTestNData2");
             }
             catch (Exception)
             {
                 // Any failure in deleting the file, creating the folder or serializing shows the
                 // failure message.
-                ShowMessage("1", "MainWindowTestNData3");
+                ShowMessage("PromptBox", "MainWindowTestNData3");
             }
         }
 
@@ -623,7 +623,7 @@ namespace BravoNia.WindowDPS
                     // scanMode or the output is touched.
                     if (double.Parse(VScanProgressVoltageText.Text) <= 0)
                     {
-                        ShowMessage("1", "MaindpsvoltageProgress");
+                        ShowMessage("PromptBox", "MaindpsvoltageProgress");
                         return;
                     }
                     // scanMode 1 marks a voltage scan and 2 a current scan. As with the test, when
@@ -640,7 +640,7 @@ namespace BravoNia.WindowDPS
                 }
                 else
                 {
-                    ShowMessage("1", "MaindpsSerialPortClosed");
+                    ShowMessage("PromptBox", "MaindpsSerialPortClosed");
                 }
             }
             catch (Exception) { }
@@ -691,7 +691,7 @@ namespace BravoNia.WindowDPS
                 }
                 else
                 {
-                    ShowMessage("1", "MaindpsSerialPortClosed");
+                    ShowMessage("PromptBox", "MaindpsSerialPortClosed");
                 }
             }
             catch (Exception)
@@ -712,7 +712,7 @@ namespace BravoNia.WindowDPS
                     // scan.
                     if (double.Parse(CScanProgressCurrentText.Text) <= 0)
                     {
-                        ShowMessage("1", "MaindpsvoltageProgress");
+                        ShowMessage("PromptBox", "MaindpsvoltageProgress");
                         return;
                     }
                     scanMode = 2;
@@ -727,7 +727,7 @@ namespace BravoNia.WindowDPS
                 }
                 else
                 {
-                    ShowMessage("1", "MaindpsSerialPortClosed");
+                    ShowMessage("PromptBox", "MaindpsSerialPortClosed");
                 }
             }
             catch (Exception) { }

@@ -28,7 +28,7 @@ namespace BravoNia.WindowDPS
                 }
                 else
                 {
-                    ShowMessage("1", "MaindpsSerialPortClosed");
+                    ShowMessage("PromptBox", "MaindpsSerialPortClosed");
                 }
             }
             catch (Exception)
@@ -154,7 +154,7 @@ namespace BravoNia.WindowDPS
                 }
                 else
                 {
-                    ShowMessage("1", "MaindpsSerialPortClosed");
+                    ShowMessage("PromptBox", "MaindpsSerialPortClosed");
                 }
             }
             catch (Exception)

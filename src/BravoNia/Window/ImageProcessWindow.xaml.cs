@@ -27,11 +27,17 @@ namespace BravoNia.Window
         {
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.Filter = "*.bmp;*.jpg;*.jpeg;*.png|*.bmp;*.jpg;*.jpeg;*.png";
-            if (dialog.ShowDialog(this) == true)
+            try
             {
-                BitmapImage picture = new BitmapImage(new Uri(dialog.FileName));
-                OriginalImage.Source = picture;
-                ProcessedImage.Source = picture;
+                if (dialog.ShowDialog(this) == true)
+                {
+                    BitmapImage picture = new BitmapImage(new Uri(dialog.FileName));
+                    OriginalImage.Source = picture;
+                    ProcessedImage.Source = picture;
+                }
+            }
+            catch (Exception)
+            {
             }
         }
 
@@ -64,17 +70,23 @@ namespace BravoNia.Window
         {
             SaveFileDialog dialog = new SaveFileDialog();
             dialog.Filter = "*.bmp|*.bmp|*.jpg|*.jpg|*.png|*.png";
-            if (ProcessedImage.Source != null && dialog.ShowDialog(this) == true)
+            try
             {
-                BitmapEncoder[] encoders = { new BmpBitmapEncoder(), new JpegBitmapEncoder(), new PngBitmapEncoder() };
-                BitmapEncoder encoder = encoders[dialog.FilterIndex - 1];
-                encoder.Frames.Add(BitmapFrame.Create((BitmapSource)ProcessedImage.Source));
-                using (FileStream stream = File.Create(dialog.FileName))
+                if (ProcessedImage.Source != null && dialog.ShowDialog(this) == true)
                 {
-                    encoder.Save(stream);
+                    BitmapEncoder[] encoders = { new BmpBitmapEncoder(), new JpegBitmapEncoder(), new PngBitmapEncoder() };
+                    BitmapEncoder encoder = encoders[dialog.FilterIndex - 1];
+                    encoder.Frames.Add(BitmapFrame.Create((BitmapSource)ProcessedImage.Source));
+                    using (FileStream stream = File.Create(dialog.FileName))
+                    {
+                        encoder.Save(stream);
+                    }
+                    // FileName is the absolute path, which the owner turns into a Uri.
+                    selectPicture?.Invoke(dialog.FileName);
                 }
-                // FileName is the absolute path, which the owner turns into a Uri.
-                selectPicture?.Invoke(dialog.FileName);
+            }
+            catch (Exception)
+            {
             }
         }
 

@@ -46,6 +46,16 @@ namespace BravoNia.WindowRK
             }
         }
 
+        /// <summary>
+        /// While a set value box has the focus, the readout leaves its text alone
+        /// (HandleMonitorFrame); leaving the box sends its value and clears the flag.
+        /// </summary>
+        private void OnSetTextGotFocus(object sender, RoutedEventArgs e)
+        {
+            isPanelLocked = sender == VoltageSetText;
+            isLocked = sender == CurrentSetText;
+        }
+
         private void OnSlaveAddressAddClick(object sender, RoutedEventArgs e)
         {
             try

@@ -323,9 +323,9 @@ namespace BravoNia.WindowRK
                 // The needle uses the dial's full scale and the normalised text, so it must follow
                 // the assignment above.
                 VoltageIndicator.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
-                // isDirty is cleared only after the send, so an exception above leaves it
-                // set.
-                SendVoltageSetpoint(); isDirty = false;
+                // isDirty and isPanelLocked are cleared only after the send, so an exception
+                // above leaves them set.
+                SendVoltageSetpoint(); isDirty = false; isPanelLocked = false;
             }
             catch
             { ShowMessage(@"B9oKBurfQ7", @"O7SYjR8V4Ixm3EUsvq"); }
@@ -394,7 +394,7 @@ namespace BravoNia.WindowRK
                 // restarts only after a successful send.
                 CurrentSetText.Text = GetJudgeValue(CurrentSetText.Text, maxCurrentValue, minCurrentValue, currentDecimal, this.significantDigits);
                 CurrentIndicator.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
-                SendCurrentSetpoint();
+                SendCurrentSetpoint(); isLocked = false;
                 this.pollTimer.Start(); this.isPollTimerRunning = true;
 
             }

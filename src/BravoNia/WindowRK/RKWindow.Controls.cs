@@ -211,6 +211,9 @@ namespace BravoNia.WindowRK
             {
                 portInfoWindow.Owner = this;
                 portInfoWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                portInfoWindow.Title = this.FindResource("RcStr4title").ToString();
+                portInfoWindow.TitleLable.Content = portInfoWindow.Title;
+                portInfoWindow.showText.Text = this.FindResource("IsCloseWindow").ToString();
                 portInfoWindow.Show();
             }
             catch (Exception)

@@ -139,7 +139,7 @@ namespace BravoNia.WindowRK
             {
                 if (portIndex2 < indexList.Count)
                 {
-                    data[0] = (byte)indexList[portIndex2];
+                    slaveAddress = indexList[portIndex2];
                     portIndex2++;
                     SendPortData(data, false, true);
                 }
@@ -165,7 +165,7 @@ namespace BravoNia.WindowRK
             {
                 if (quickIndex < quickAddresses.Count)
                 {
-                    queryFrame[0] = (byte)quickAddresses[quickIndex];
+                    slaveAddress = quickAddresses[quickIndex];
                     MultiplePortModel port = multiPorts.Find(t => t.SlaveAddress == quickAddresses[quickIndex].ToString().PadLeft(3, '0'));
                     quickIndex++;
                     SendPortData(queryFrame, false, true);

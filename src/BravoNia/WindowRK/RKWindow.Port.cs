@@ -13,7 +13,8 @@ namespace BravoNia.WindowRK
     {
         /// <summary>
         /// Writes frame to the port. expectReply arms transferTimer as the reply timeout;
-        /// appendCrc fills the last two bytes with the Modbus CRC-16, low byte first.
+        /// appendCrc puts slaveAddress in byte 0 and fills the last two bytes with the Modbus
+        /// CRC-16, low byte first.
         /// </summary>
         private void SendPortData(byte[] frame, bool expectReply, bool appendCrc)
         {
@@ -25,6 +26,7 @@ namespace BravoNia.WindowRK
                 }
                 if (appendCrc)
                 {
+                    frame[0] = (byte)slaveAddress;
                     WriteCrc(frame);
                 }
                 serial.Write(frame, 0, frame.Length);
@@ -292,7 +294,7 @@ namespace BravoNia.WindowRK
         }
 
         /// <summary>
-        /// Writes one register of slave 1 (function 6), the value rounded half up.
+        /// Writes one register of the chosen slave (function 6), the value rounded half up.
         /// </summary>
         private void SendRegister(int register, double value)
         {

@@ -365,10 +365,9 @@ namespace BravoNia.WindowRK
 				RedrawScales(0d, 10d, 0d, 5d);
 
 				string voltSetStr = (0).ToString().PadLeft(significantDigits, '0');
-				// GetJudgeValue is given the field name as a string, the range bounds, and the
-				// decimal and digit counts for this field.
-				CurrentMaxText.Text = GetJudgeValue("CurrentMaxText", maxCurrentValue0, minCurrentValue, currentDecimal, significantDigits);//最大电流数值使用档位实际数值
-				VoltageMaxText.Text = GetJudgeValue("VoltageMaxText", maxVoltageValue0, minVoltageValue, voltageDecimal, significantDigits);//最大电压数值使用档位实际数值
+				// The maximum boxes show the range's full value, held within the range bounds.
+				CurrentMaxText.Text = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue, currentDecimal, significantDigits);//最大电流数值使用档位实际数值
+				VoltageMaxText.Text = GetJudgeValue(maxVoltageValue0.ToString(), maxVoltageValue0, minVoltageValue, voltageDecimal, significantDigits);//最大电压数值使用档位实际数值
 				// Inserts the separator before the last voltageDecimal digits of the zero string.
 				// Example: "0000" with significantDigits 4 and voltageDecimal 2 gives "00.00".
 				// With currentDecimal 3 it gives "0.000". A decimal count above significantDigits

@@ -254,6 +254,8 @@ namespace BravoNia.WindowRK
 
 				DetectCulture();
 
+				ScanSerialPorts();
+
 				// When a startup dialog is shown, test data is not loaded on this pass.
 				if (ShowStartupDialogs())
 				{

@@ -908,8 +908,8 @@ namespace BravoNia.WindowRK
                     if (connectedDeviceId == "com")
                     {
                         CommandState = 1;
-                        // The frame follows the Modbus read-holding-registers layout: unit 1,
-                        // function 3, start register in bytes 2 and 3, a count of five registers
+                        // The frame follows the Modbus read-holding-registers layout: unit (SendPortData
+                        // puts the chosen address there), function 3, start register in bytes 2 and 3, a count of five registers
                         // in bytes 4 and 5, and two trailing bytes left at zero here.
                         byte[] buf = { 0x01, 0x03, 0x00, 0x00, 0x00, 0x05, 0, 0 };
                         // The start register is 0x0050 plus five registers per channel, written

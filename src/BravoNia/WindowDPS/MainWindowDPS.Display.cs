@@ -37,10 +37,10 @@ namespace BravoNia.WindowDPS
             return value.ToString("F" + decimals).PadLeft(decimals > 0 ? width + 1 : width, '0');
         }
 
-        // raw / scale, formatted like GetJudgeValue; sign -1 marks a negative value.
+        // raw / scale, formatted like GetJudgeValue; every caller passes sign 1.
         private string FormatRegisterValue(int raw, double scale, int decimals, int width, int sign)
         {
-            return (sign < 0 ? "-" : "") + GetJudgeValue((raw / scale).ToString(), double.MaxValue, 0, decimals, width);
+            return GetJudgeValue((raw / scale).ToString(), double.MaxValue, 0, decimals, width);
         }
 
         private string FormatPower(string power)
@@ -59,8 +59,6 @@ namespace BravoNia.WindowDPS
         /// </summary>
         private void DrawScale(double minVoltage, double maxVoltage, double minCurrent, double maxCurrent)
         {
-            maxVoltageValue = maxVoltage;
-            maxCurrentValue = maxCurrent;
             VoltmeterCanvas.Children.Clear();
             DownloadVoltageMap(minVoltage, maxVoltage);
             CurrenterCanvas.Children.Clear();

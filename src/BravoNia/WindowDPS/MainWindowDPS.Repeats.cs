@@ -7,8 +7,8 @@ using System.Windows.Threading;
 
 namespace BravoNia.WindowDPS
 {
-    // Kept out of the build (BravoNia.csproj): repeats of QueueFrameUpdate, PostFrame and ApplyReadingFrame
-    // (MainWindowDPS.xaml.cs) under other names.
+    // Kept out of the build (BravoNia.csproj): repeats of QueueFrameUpdate, PostFrame, ApplyReadingFrame,
+    // HandleSettingsAck and ShowSettingsFrame (MainWindowDPS.xaml.cs) under other names.
     public partial class MainWindowDPS
     {
         private void DispatchPacketUpdate(byte[] a)
@@ -284,5 +284,116 @@ namespace BravoNia.WindowDPS
             {
             }
         }
+
+        #region 处理委托
+
+        /// <summary>
+        /// 异常控制器设置
+        /// </summary>
+        /// <param name="a"></param>
+        private void ControllerSetting(byte[] a)
+        {
+            try
+            {
+                // Only 8-byte replies count. Bytes 2 and 3 form a big-endian code, and only codes
+                // from 0x50 to 0xE0 copy the written values into the shown fields and turn the
+                // write buttons back on.
+                if (a.Length == 8)
+                {
+                    int setV = a[2] << 8 | a[3];
+                    if ((setV >= 0x50 && setV <= 0xE0))
+                    {
+                        qSYiMl6PZ3.VSETDataText.Text = qSYiMl6PZ3.VSETDataTextW.Text;
+                        qSYiMl6PZ3.ISETDataText.Text = qSYiMl6PZ3.ISETDataTextW.Text;
+                        qSYiMl6PZ3.SOVPDataText.Text = qSYiMl6PZ3.SOVPDataTextW.Text;
+                        qSYiMl6PZ3.SOCPDataText.Text = qSYiMl6PZ3.SOCPDataTextW.Text;
+                        qSYiMl6PZ3.SOPPDataText.Text = qSYiMl6PZ3.SOPPDataTextW.Text;
+                        qSYiMl6PZ3.BLEDDataText.Text = qSYiMl6PZ3.BLEDDataTextW.Text;
+                        qSYiMl6PZ3.MPREDataText.Text = qSYiMl6PZ3.MPREDataTextW.Text;
+                        qSYiMl6PZ3.SINTDataText.Text = qSYiMl6PZ3.SINTDataTextW.Text;
+                        qSYiMl6PZ3.SureButton.IsEnabled = true;
+                        qSYiMl6PZ3.WriteButtonBorder.IsEnabled = true;
+                        qSYiMl6PZ3.WriteButtonBorder.Background = ChangeSignalLamp("#2979ff");
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+
+        /// <summary>
+        /// 数据读取方法操作
+        /// </summary>
+        /// <param name="a"></param>
+        private void ControllerDataRead(byte[] a)
+        {
+            // Raw values are divided by 10 to the power of the decimal count. For example, 1234
+            // with 2 decimals becomes "12.34". This needs at least 19 bytes, and a shorter packet
+            // throws to the caller.
+            string voltageSettingTemp = ((a[3] << 8 | a[4])
+                / Math.Pow(10.0, voltageDecimal)).ToString($"f{voltageDecimal}");
+
+            string currentSettingTemp = ((a[5] << 8 | a[6])
+                / Math.Pow(10.0, currentDecimal)).ToString($"f{currentDecimal}");
+
+            string voltageOutTemp = ((a[7] << 8 | a[8])
+                / Math.Pow(10.0, voltageDecimal)).ToString($"f{voltageDecimal}");
+
+            string currentOutTemp = ((a[9] << 8 | a[10])
+                / Math.Pow(10.0, currentDecimal)).ToString($"f{currentDecimal}");
+
+            // Bytes 11 and 12 hold tenths. For example, 1234 becomes 123.4, clamped to 0..999.9
+            // and then cut to 5 characters.
+            string temperatureManagementTemp = GetJudgeValue((((a[11] << 8) | a[12]) / 10.0).ToString(), 999.9, 0, 1, 4);
+
+            if (temperatureManagementTemp.Length > 5)
+            {
+                temperatureManagementTemp = temperatureManagementTemp.Substring(0, 5);
+            }
+            string brightnessAdjustmentTemp = (a[13] << 8 | a[14]).ToString();
+            string infoPromptSoundTemp = (a[15] << 8 | a[16]).ToString();
+            string effectConductorTemp = (a[17] << 8 | a[18]).ToString();
+
+
+            // Each field and its W copy get the same clamped value, so ControllerSetting can later
+            // restore the shown fields from the W copies.
+            qSYiMl6PZ3.VSETDataText.Text = qSYiMl6PZ3.VSETDataTextW.Text =
+                GetJudgeValue(voltageSettingTemp, maxVoltageValue0, minVoltageValue0, voltageDecimal, 4);
+
+            qSYiMl6PZ3.ISETDataText.Text = qSYiMl6PZ3.ISETDataTextW.Text =
+                GetJudgeValue(currentSettingTemp, maxCurrentValue0, minCurrentValue0, currentDecimal, 4);
+
+            // The protection limits may go one voltage unit and 0.1 current unit above the set
+            // range, with 0 as the lower bound.
+            qSYiMl6PZ3.SOVPDataText.Text = qSYiMl6PZ3.SOVPDataTextW.Text =
+                GetJudgeValue(voltageOutTemp, maxVoltageValue0 + 1, 0, voltageDecimal, 4);
+
+            qSYiMl6PZ3.SOCPDataText.Text = qSYiMl6PZ3.SOCPDataTextW.Text =
+                GetJudgeValue(currentOutTemp, maxCurrentValue0 + 0.1, 0, currentDecimal, 4);
+
+            qSYiMl6PZ3.SOPPDataText.Text = qSYiMl6PZ3.SOPPDataTextW.Text =
+                temperatureManagementTemp;
+
+            qSYiMl6PZ3.BLEDDataText.Text = qSYiMl6PZ3.BLEDDataTextW.Text =
+                GetJudgeValue(brightnessAdjustmentTemp, 5, 0, 0, 1);
+
+            qSYiMl6PZ3.MPREDataText.Text = qSYiMl6PZ3.MPREDataTextW.Text =
+                GetJudgeValue(infoPromptSoundTemp, 1, 0, 0, 1);
+
+            qSYiMl6PZ3.SINTDataText.Text = qSYiMl6PZ3.SINTDataTextW.Text =
+                GetJudgeValue(effectConductorTemp, 1, 0, 0, 1);
+
+            qSYiMl6PZ3.DataNum.Content = "No." + gXZizgcLh6;
+            qSYiMl6PZ3.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            qSYiMl6PZ3.Owner = this;
+            // This blocks until the dialog closes. No further packets are handled in this method
+            // until then.
+            qSYiMl6PZ3.ShowDialog();
+        }
+
+
+        #endregion
     }
 }

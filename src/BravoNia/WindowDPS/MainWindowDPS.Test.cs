@@ -79,11 +79,8 @@ namespace BravoNia.WindowDPS
             CurrentScanningLamp.Background = ChangeSignalLamp("Red");
             ResetScanControls(false);
             CurrentScanBorder.BorderBrush = ChangeSignalLamp("Red");
-            ElectricCurrentRunBorder.Background = ChangeSignalLamp("DarkGray");
-            ElectricCurrentRunBorder.IsEnabled = false;
             ElectricCurrentStopBorder.Background = ChangeSignalLamp("Transparent");
             ElectricCurrentStopBorder.IsEnabled = true;
-            VoltageScanRunBorder.Background = ChangeSignalLamp("DarkGray");
             VoltageScanStopBorder.Background = ChangeSignalLamp("DarkGray");
             VoltageScanCanvas.IsEnabled = false;
             SendPortData(p1, false);

@@ -28,12 +28,6 @@ namespace BravoNia.WindowRK
             startFirmwareUpdate?.Invoke();
         }
 
-        //下次再说
-        private void OnNextButtonClick(object sender, RoutedEventArgs e)
-        {
-            Close();
-        }
-
         private void OnExitButtonClick(object sender, RoutedEventArgs e)
         {
             Close();

@@ -52,21 +52,12 @@ namespace BravoNia.WindowRK
         }
 
         /// <summary>
-        /// The request for the hex bytes in command, with the slave address in front and the CRC
-        /// behind; "" asks for the five identification registers from 0x0000.
+        /// The request that command "" stands for, the only one its caller passes: the five
+        /// identification registers from 0x0000, with the slave address in front and the CRC behind.
         /// </summary>
         private byte[] BuildCommandFrame(string command)
         {
-            if (command == "")
-            {
-                command = "0300000005";
-            }
-            byte[] frame = new byte[command.Length / 2 + 3];
-            frame[0] = (byte)slaveAddress;
-            for (int i = 0; i < command.Length / 2; i++)
-            {
-                frame[i + 1] = Convert.ToByte(command.Substring(i * 2, 2), 16);
-            }
+            byte[] frame = new byte[] { (byte)slaveAddress, 3, 0, 0, 0, 5, 0, 0 };
             WriteCrc(frame);
             return frame;
         }
@@ -90,20 +81,10 @@ namespace BravoNia.WindowRK
         /// </summary>
         public void OnlineCloseConfig()
         {
-            try
-            {
-                transferTimer.Stop();
-                sampleTimer.Stop();
-                timeoutTimer.Stop();
-                if (serial.IsOpen)
-                {
-                    serial.DiscardInBuffer();
-                    serial.Close();
-                }
-            }
-            catch (Exception)
-            {
-            }
+            transferTimer.Stop();
+            sampleTimer.Stop();
+            timeoutTimer.Stop();
+            EquipMultiControlAreaRetrievalResourceMemberInit();
             GoOffline();
         }
 
@@ -273,8 +254,7 @@ namespace BravoNia.WindowRK
         /// </summary>
         private void LoadTestingMultiControlUICtrol(bool on)
         {
-            byte[] frame = new byte[] { 1, 6, 0, 0x12, 0, (byte)(on ? 1 : 0), 0, 0 };
-            SendPortData(frame, false, true);
+            SendRegister(0x0012, on ? 1 : 0);
         }
 
         /// <summary>

@@ -250,14 +250,7 @@ namespace BravoNia.Window
 					this.NowCycleText.Text = this.NowStepsText.Text = StringResources.StringTable.Get(1450);
 					this.TestDataGrid.SelectedIndex = int.Parse(this.TestStartText.Text) - 1;
 					this.TestDataGrid.ScrollIntoView(int.Parse(this.TestStartText.Text) - 1);
-					if (showMessages)
-					{
-						AppendPatternText((this.FindResource(StringResources.StringTable.Get(6472))).ToString());
-					}
-					else
-					{
-						AppendPatternText((this.FindResource(StringResources.StringTable.Get(6472))).ToString());
-					}
+					AppendPatternText((this.FindResource(StringResources.StringTable.Get(6472))).ToString());
 					Style style = new Style();
 					// Polling is stopped around the port write so a poll does not interleave with
 					// the command. It is restarted afterwards.

@@ -121,14 +121,7 @@ namespace BravoNia.Window
                         return;
                     }
                     MarkStepsPending(int.Parse(TestStartText.Text), int.Parse(TestStopText.Text));
-                    if (showMessages)
-                    {
-                        AppendPatternText(this.FindResource("TestBegins").ToString());
-                    }
-                    else
-                    {
-                        AppendPatternText(this.FindResource("TestBegins").ToString());
-                    }
+                    AppendPatternText(this.FindResource("TestBegins").ToString());
                 }
                 // Polling is stopped while this step's setpoint frame is built and sent. It is
                 // started again after the send, or on completion.
@@ -271,14 +264,7 @@ namespace BravoNia.Window
                 NowCycleText.Text = GetJudgeValue("1", 200, 0, 0, 3);
                 currentStep = int.Parse(TestStartText.Text);
                 MarkStepsPending(int.Parse(TestStartText.Text), int.Parse(TestStopText.Text));
-                if (showMessages)
-                {
-                    AppendPatternText(this.FindResource("TestBegins").ToString());
-                }
-                else
-                {
-                    AppendPatternText(this.FindResource("TestBegins").ToString());
-                }
+                AppendPatternText(this.FindResource("TestBegins").ToString());
                 SetControlsEnabled(false);
                 // In this file #805A39 goes with disabled borders and #363639 with enabled ones.
                 AutomaticStartBorder.IsEnabled = false;
@@ -331,14 +317,7 @@ namespace BravoNia.Window
                         TestStartPauseBorder.Background = ChangeSignalLamp("#805A39");
                         CarryOnBorder.IsEnabled = true;
                         CarryOnBorder.Background = ChangeSignalLamp("#363639");
-                        if (showMessages)
-                        {
-                            AppendPatternText(this.FindResource("TestInitiated").ToString());
-                        }
-                        else
-                        {
-                            AppendPatternText(this.FindResource("TestInitiated").ToString());
-                        }
+                        AppendPatternText(this.FindResource("TestInitiated").ToString());
                         if (isAutoMode)
                         {
                             LoadComInterface(false);
@@ -399,14 +378,7 @@ namespace BravoNia.Window
                 TestStartPauseBorder.Background = ChangeSignalLamp("#363639");
                 CarryOnBorder.IsEnabled = false;
                 CarryOnBorder.Background = ChangeSignalLamp("#805A39");
-                if (showMessages)
-                {
-                    AppendPatternText(this.FindResource("Pause").ToString());
-                }
-                else
-                {
-                    AppendPatternText(this.FindResource("Pause").ToString());
-                }
+                AppendPatternText(this.FindResource("Pause").ToString());
                 pollTimer.Stop();
                 isPollRunning = false;
                 TestDataGrid.Items.Refresh();

@@ -20,22 +20,12 @@ internal static class ProjectFiles
         string project = Read("BravoNia.csproj");
         var removed = Regex.Matches(project, "<Compile Remove=\"([^\"]+)\"")
             .SelectMany(m => m.Groups[1].Value.Split(';'))
-            .Select(p => p.Replace('\\', '/'))
-            .ToArray();
+            .ToHashSet();
         return Directory.GetFiles(Src, "*.cs", SearchOption.AllDirectories)
             .Select(f => Path.GetRelativePath(Src, f).Replace('\\', '/'))
             .Where(f => !f.StartsWith("obj/") && !f.StartsWith("bin/"))
-            .Where(f => !removed.Any(p => Matches(f, p)))
+            .Where(f => !removed.Contains(f))
             .ToArray();
-    }
-
-    private static bool Matches(string file, string pattern)
-    {
-        if (pattern.EndsWith("/**"))
-        {
-            return file.StartsWith(pattern.Substring(0, pattern.Length - 2));
-        }
-        return file == pattern;
     }
 
     private static string FindRoot()

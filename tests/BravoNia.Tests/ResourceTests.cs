@@ -28,7 +28,7 @@ public class ResourceTests
 
     private static string[] Sources() => ProjectFiles.CompiledSources().Select(ProjectFiles.Read).ToArray();
 
-    private static Dictionary<string, string> Constants() => Sources()
+    private static Dictionary<string, string> Constants(string[] sources) => sources
         .Where(s => s.Contains("class STRING_VALUES"))
         .SelectMany(s => Regex.Matches(s, @"const\s+string\s+(\w+)\s*=\s*""([^""]*)"""))
         .GroupBy(m => m.Groups[1].Value)
@@ -42,10 +42,11 @@ public class ResourceTests
 
     private static (HashSet<string> Text, HashSet<string> Styles) CodeKeys()
     {
-        var constants = Constants();
+        string[] sources = Sources();
+        var constants = Constants(sources);
         var text = new HashSet<string>();
         var styles = new HashSet<string>();
-        foreach (string source in Sources())
+        foreach (string source in sources)
         {
             foreach (Match m in Lookup.Matches(source))
             {

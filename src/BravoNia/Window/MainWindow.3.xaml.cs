@@ -118,7 +118,7 @@ namespace BravoNia.Window
                             model.currentDecimal = 3;
                             model.voltageDecimal = 3;
                             model.powerDecimal = 3;
-                            model.maxCurrentValue = 12 + 0.1;
+                            model.maxCurrentValue = 6 + 0.1;
                             model.maxVoltageValue = 60 + 1;
 
                             model.minCurrentValue = 0;
@@ -133,7 +133,7 @@ namespace BravoNia.Window
                             model.currentDecimal = 3;
                             model.voltageDecimal = 3;
                             model.powerDecimal = 3;
-                            model.maxCurrentValue = 18 + 0.1;
+                            model.maxCurrentValue = 12 + 0.1;
                             model.maxVoltageValue = 60 + 1;
 
                             model.minCurrentValue = 0;

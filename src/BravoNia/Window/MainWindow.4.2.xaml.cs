@@ -544,6 +544,8 @@ namespace BravoNia.Window
                 MultipleCloseBorder.Background = ChangeSignalLamp("#FF1BA1E2");
                 MultipleBaudRateComBox.IsEnabled = true;
                 MultiplePortComBox.IsEnabled = true;
+                QuickSetCanvas.IsEnabled = true;
+                CustomSetCanvas.IsEnabled = true;
                 FeaturesCanvas.IsEnabled = true;
                 IsMultiPortRunning = false;
                 CheckSerialPortSearchMultiple = true;

@@ -104,10 +104,10 @@ namespace BravoNia.Window
 				{
 					MainWindow.wifiConfigFrame[9 + ssid.Length + k] = passwordBytes[k];
 				}
-				// The checksum is a plain int sum of every frame byte. It goes through a table
-				// format string and is parsed back as hex. SendRegisterPair needs the result
-				// within 0–255.
-				int checksum = MainWindow.wifiConfigFrame.Aggregate(0, (int current, byte item) => current + (int)item);
+				// The checksum is the low byte of the sum of every frame byte, so that it stays
+				// within 0–255 as SendRegisterPair needs. It goes through a table format string and
+				// is parsed back as hex.
+				int checksum = MainWindow.wifiConfigFrame.Aggregate(0, (int current, byte item) => current + (int)item) & 0xFF;
 				string checksumHex = string.Format(StringResources.StringTable.Get(6398), checksum);
 				string checksumText = Convert.ToInt32(checksumHex, 16).ToString();
 				SendRegisterPair(checksumText, StringResources.StringTable.Get(4812));

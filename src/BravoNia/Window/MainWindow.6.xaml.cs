@@ -681,6 +681,8 @@ namespace BravoNia.Window
                 MultipleCloseBorder.Background = ChangeSignalLamp("#363639");
                 MultipleBaudRateComBox.IsEnabled = true;
                 MultiplePortComBox.IsEnabled = true;
+                QuickSetCanvas.IsEnabled = true;
+                CustomSetCanvas.IsEnabled = true;
                 FeaturesCanvas.IsEnabled = true;
                 IsPolling = false;
                 isPortReady = true;

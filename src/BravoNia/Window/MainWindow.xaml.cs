@@ -30,11 +30,11 @@ namespace BravoNia.Window
             {
                 string[] portNames = SerialPort.GetPortNames();
 
-                // Removes the port from the given list and moves that list's selection back to its
-                // first entry.
-                void RemovePort(ComboBox comboBox)
+                // Removes the lost port (the main window's, unless another is named) from the given
+                // list and moves that list's selection back to its first entry.
+                void RemovePort(ComboBox comboBox, string portName = null)
                 {
-                    comboBox.Items.Remove(serialPort.PortName);
+                    comboBox.Items.Remove(portName ?? serialPort.PortName);
                     comboBox.SelectedIndex = 0;
                 }
 
@@ -58,18 +58,18 @@ namespace BravoNia.Window
                 else if (mainWindowDps.isOnline)
                 {
                     if (portNames.Contains(mainWindowDps.serial.PortName)) return;
-                    RemovePort(mainWindowDps.portNamesCombobox);
-                    RemovePort(portNamesCombobox);
-                    RemovePort(MultiplePortComBox);
+                    RemovePort(mainWindowDps.portNamesCombobox, mainWindowDps.serial.PortName);
+                    RemovePort(portNamesCombobox, mainWindowDps.serial.PortName);
+                    RemovePort(MultiplePortComBox, mainWindowDps.serial.PortName);
                     mainWindowDps.OnlineCloseConfig();
                     ShowInformation("PromptTitle", "SerialPortDisconnected");
                 }
                 else if (rkWindow.isOnline)
                 {
                     if (portNames.Contains(rkWindow.serial.PortName)) return;
-                    RemovePort(rkWindow.portNamesCombobox);
-                    RemovePort(portNamesCombobox);
-                    RemovePort(MultiplePortComBox);
+                    RemovePort(rkWindow.portNamesCombobox, rkWindow.serial.PortName);
+                    RemovePort(portNamesCombobox, rkWindow.serial.PortName);
+                    RemovePort(MultiplePortComBox, rkWindow.serial.PortName);
                     rkWindow.OnlineCloseConfig();
                     ShowInformation("PromptTitle", "SerialPortDisconnected");
                 }

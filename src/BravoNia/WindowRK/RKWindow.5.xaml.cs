@@ -506,6 +506,8 @@ namespace BravoNia.WindowRK
                 MultipleCloseBorder.Background = ChangeSignalLamp("#FF32b3de");
                 MultipleBaudRateComBox.IsEnabled = true;
                 MultiplePortComBox.IsEnabled = true;
+                QuickSetCanvas.IsEnabled = true;
+                CustomSetCanvas.IsEnabled = true;
                 FeaturesCanvas.IsEnabled = true;
                 isMultiSearching = false;
                 isMultiIdle = true;

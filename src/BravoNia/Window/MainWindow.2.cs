@@ -262,6 +262,7 @@ namespace BravoNia.Window
                 logoUpgradeWindow.imageImage.SetValue(Canvas.TopProperty, 183d);
                 logoUpgradeWindow.imageImage.Width = bitmap.Width;
                 logoUpgradeWindow.imageImage.Height = bitmap.Height;
+                bitmap.Dispose();
                 logoUpgradeWindow.imageImage.Source = new BitmapImage(new Uri(a));
                 logoUpgradeWindow.SelectFileName.Text = a.ToString();
                 imageProcessWindow.Hide();

@@ -324,7 +324,7 @@ namespace BravoNia.Window
                 //电池电压
                 this.BatteryVoltageText.Text = FormatValue(keepVoltage, Math.Pow(10, 2), 2, 4, 1);
                 // A sign of -1 marks a negative temperature. Below -40 both fields show NA. A
-                // negative value from -40 up to -1 writes nothing, so the previous text stays.
+                // negative value from -40 up to -1 is shown with its sign.
                 if (Temperature(prefixTemp) == -1)
                 {
                     int intsTwo = Fprefix * Temperature(prefixTemp);
@@ -332,6 +332,11 @@ namespace BravoNia.Window
                     {
                         this.BatteryTempC.Text = STRING_VALUES.NA;
                         this.BatteryTempF.Text = STRING_VALUES.NA;
+                    }
+                    else
+                    {
+                        this.BatteryTempC.Text = FormatValue(Fprefix, 1, 0, 2, Temperature(prefixTemp));
+                        this.BatteryTempF.Text = FormatValue(Ftemp, 1, 0, 3, Temperature(FtempSign));
                     }
                 }
                 else

@@ -62,7 +62,7 @@ namespace BravoNia.Window
 					runMode = -1;
 					NowCycleText.Text = NowStepsText.Text = StringResources.StringLookup.ReturnString(1450);
 					TestDataGrid.SelectedIndex = int.Parse(TestStartText.Text) - 1;
-					TestDataGrid.ScrollIntoView(int.Parse(TestStartText.Text) - 1);
+					TestDataGrid.ScrollIntoView(testDataList[int.Parse(TestStartText.Text) - 1]);
 					if (isNetworkMode)
 					{
 						WebsiteDataModel(this.FindResource(StringResources.StringLookup.ReturnString(6354)).ToString());
@@ -585,7 +585,7 @@ namespace BravoNia.Window
 					remainingCycles--;
 					if (remainingCycles != 0)
 					{
-						NowCycleText.Text = GetJudgeValue((int.Parse(NowCycleText.Text) + 1).ToString(), 200, 0, 0, 3);
+						NowCycleText.Text = GetJudgeValue((int.Parse(NowCycleText.Text) + 1).ToString(), 999, 0, 0, 3);
 					}
 					currentStep = int.Parse(TestStartText.Text);
 				}
@@ -759,7 +759,7 @@ namespace BravoNia.Window
 				{
 					// This is the cycle number shown to the user. With CycleTimes 5 and 3 cycles
 					// remaining it shows 3.
-					NowCycleText.Text = GetJudgeValue((int.Parse(CycleTimesText.Text) - remainingCycles + 1).ToString(), 200, 0, 0, 3);
+					NowCycleText.Text = GetJudgeValue((int.Parse(CycleTimesText.Text) - remainingCycles + 1).ToString(), 999, 0, 0, 3);
 				}
 				// The cursor has already wrapped to the start step with no cycles left, which
 				// means the sequence is complete. The timer is restarted so scanning goes on, and

@@ -216,9 +216,16 @@ namespace BravoNia.Window
                 pollingOctopusTimer.Interval = new TimeSpan(0, 0, 0, 1);
                 pollingOctopusTimer.Tick += PollingOctopusTimerEvent;
                 // Binds the UDP socket to every local interface on port 18266. If another process
-                // holds the port, Bind throws. Control then jumps to the empty catch, and the
-                // address lookup and slider handlers below are never attached.
-                skt.Bind(ep);
+                // holds the port, Bind throws; the user is told, and the address lookup and slider
+                // handlers below still run.
+                try
+                {
+                    skt.Bind(ep);
+                }
+                catch (System.Net.Sockets.SocketException ex)
+                {
+                    OpenADialogBox(StringResources.StringLookup.ReturnString(1136), ex.Message);
+                }
                 ipHostEntry = System.Net.Dns.GetHostByName(hostName);
                 System.Net.IPAddress[] ipAddress = ipHostEntry.AddressList;
                 // Takes the last address the host name resolves to as the local IP shown in the
@@ -453,8 +460,8 @@ namespace BravoNia.Window
                     USBSelect.IsEnabled = true;
                     WifiSelect.IsEnabled = false;
                     IsWifiOver = false;
-                    // int.Parse throws on a blank or non-numeric address. The empty catch then
-                    // leaves the port name and device state untouched, and nothing is sent.
+                    // int.Parse throws on a blank or non-numeric address. The catch then tells the
+                    // user and leaves the port name and device state untouched; nothing is sent.
                     DeviceAddress = int.Parse(SlaveAddress.Text);
                     SelectedPortName = portNamesCombobox.Text;
                     GetInformation();
@@ -469,6 +476,10 @@ namespace BravoNia.Window
                 {
                     CloseLoopStart();
                 }
+            }
+            catch (FormatException ex)
+            {
+                OpenADialogBox(StringResources.StringLookup.ReturnString(1136), ex.Message);
             }
             catch (Exception)
             {

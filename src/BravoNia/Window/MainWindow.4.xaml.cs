@@ -241,6 +241,7 @@ namespace BravoNia.Window
                 logoUpgradeWindow.imageImage.SetValue(Canvas.TopProperty, 183.0);
                 logoUpgradeWindow.imageImage.Width = bp.Width;
                 logoUpgradeWindow.imageImage.Height = bp.Height;
+                bp.Dispose();
                 // new Uri needs an absolute path. A relative one throws and is caught, and the
                 // picker window then stays open.
                 System.Uri uri = new Uri(pathFileName);

@@ -249,7 +249,7 @@ namespace BravoNia.Window
 					this.primaryTestMode = -1;
 					this.NowCycleText.Text = this.NowStepsText.Text = StringResources.StringTable.Get(1450);
 					this.TestDataGrid.SelectedIndex = int.Parse(this.TestStartText.Text) - 1;
-					this.TestDataGrid.ScrollIntoView(int.Parse(this.TestStartText.Text) - 1);
+					this.TestDataGrid.ScrollIntoView(this.testData[int.Parse(this.TestStartText.Text) - 1]);
 					AppendPatternText((this.FindResource(StringResources.StringTable.Get(6472))).ToString());
 					Style style = new Style();
 					// Polling is stopped around the port write so a poll does not interleave with
@@ -812,7 +812,7 @@ namespace BravoNia.Window
 					if (this.remainingCycles != 0)
 					{
 						// The cycle display advances only when another cycle will actually run.
-						this.NowCycleText.Text = this.GetJudgeValue((int.Parse(this.NowCycleText.Text) + 1).ToString(), 200.0, 0.0, 0, 3);
+						this.NowCycleText.Text = this.GetJudgeValue((int.Parse(this.NowCycleText.Text) + 1).ToString(), 999.0, 0.0, 0, 3);
 					}
 					this.currentStep = int.Parse(this.TestStartText.Text);
 				}

@@ -131,7 +131,7 @@ namespace BravoNia.Window
                 {
                     // The shown cycle is the total minus the remaining cycles plus one. With 5
                     // cycles and 3 remaining it shows 3.
-                    NowCycleText.Text = GetJudgeValue((int.Parse(CycleTimesText.Text) - remainingCycles + 1).ToString(), 200, 0, 0, 3) ;
+                    NowCycleText.Text = GetJudgeValue((int.Parse(CycleTimesText.Text) - remainingCycles + 1).ToString(), 999, 0, 0, 3) ;
                 }
                 // Completion is detected one call after the last step. The wrap at the end of this
                 // method sets remainingCycles to 0 and puts currentStep back on the start row, so

@@ -252,8 +252,8 @@ namespace BravoNia.Window
         }
 
         /// <summary>
-        /// Clears AutoScrollEnabled when the mouse button is released over the slider. PressSlider
-        /// sets it.
+        /// Attached to the button press: clears AutoScrollEnabled while the slider is dragged.
+        /// PressSlider sets it again.
         /// </summary>
         private void ReleaseSlider(object sender, MouseButtonEventArgs e)
         {
@@ -270,8 +270,8 @@ namespace BravoNia.Window
         }
 
         /// <summary>
-        /// Sets AutoScrollEnabled while the slider is pressed. The matching release handler clears
-        /// it.
+        /// Attached to the button release: sets AutoScrollEnabled again. The matching press
+        /// handler clears it.
         /// </summary>
         private void PressSlider(object sender, MouseButtonEventArgs e)
         {

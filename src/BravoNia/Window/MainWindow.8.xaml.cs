@@ -441,7 +441,11 @@ namespace BravoNia.Window
                         BatteryTempC.Text = LorneroStringLibrary.BatteryTempCText;
                         BatteryTempF.Text = LorneroStringLibrary.BatteryTempFText;
                     }
-
+                    else
+                    {
+                        BatteryTempC.Text = GetValueByDecimal((UInt16)((buff[65] << 8) + buff[66]), 1, 0, 2, decimalToSign((buff[63] << 8) + buff[64]));
+                        BatteryTempF.Text = GetValueByDecimal((UInt16)((buff[69] << 8) + buff[70]), 1, 0, 3, decimalToSign((buff[67] << 8) + buff[68]));
+                    }
                 }
                 else
                 {

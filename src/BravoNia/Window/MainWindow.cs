@@ -217,9 +217,16 @@ namespace BravoNia.Window
 				this.PollTimer.Tick += this.OnMultiPollTick;
 				this.retryTimer.Interval = new TimeSpan(0, 0, 0, 1);
 				this.retryTimer.Tick += this.OnRetryTick;
-				// If Bind throws (for example, port 18266 is already taken), the empty catch
-				// swallows it and nothing below runs: no local IP lookup and no slider handlers.
-				this.udpSocket.Bind(this.localEndPoint);
+				// If Bind throws (for example, port 18266 is already taken), the user is told and
+				// the local IP lookup and slider handlers below still run.
+				try
+				{
+					this.udpSocket.Bind(this.localEndPoint);
+				}
+				catch (SocketException ex)
+				{
+					this.ShowMessage(MainWindow._MessageBoxWarningTitle, ex.Message);
+				}
 				this.hostEntry = Dns.GetHostByName(this.hostName);
 				// Takes the last address in the host's list as the local IP. An empty list makes
 				// the index -1 and throws into the catch.
@@ -393,7 +400,7 @@ namespace BravoNia.Window
 					// this connection.
 					this.showMessages = false;
 					// int.Parse throws on empty or non-numeric text. The catch then skips opening
-					// the port and sending the first command.
+					// the port and sending the first command, and tells the user.
 					this.slaveAddress = int.Parse(this.SlaveAddress.Text.ToString());
 					this.SelectedPortName = this.portNamesCombobox.Text;
 					this.OpenSerialPort();
@@ -408,6 +415,10 @@ namespace BravoNia.Window
 					// A second click while connected closes the link instead of reconnecting.
 					this.CloseConnection();
 				}
+			}
+			catch (FormatException)
+			{
+				this.ShowMessage(MainWindow._MessageBoxWarningTitle, MainWindow._MessageBoxError);
 			}
 			catch (Exception)
 			{

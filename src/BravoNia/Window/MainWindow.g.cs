@@ -75,7 +75,9 @@ namespace BravoNia.Window {
                                 category.ProductType = selectedProduct.name;
                                 category.Num = 1;
                             }
-                            productCategories.Add(category);
+                            if (category.ProductType != null) {
+                                productCategories.Add(category);
+                            }
                             current = productCategories.Find(new System.Predicate<BravoNia.Model.MultiProductCategory>(MatchesSelectedCategory));
                             slaveAddress = frame[0].ToString().PadLeft(3, '0');
                             port = new BravoNia.Model.MultiplePortModel();
@@ -212,7 +214,7 @@ namespace BravoNia.Window {
                     port.OutputVoltage = FormatValue(outputVoltage, System.Math.Pow(10d, voltageDecimal), voltageDecimal, InputMode, 1);
                     port.OutputCurrent = FormatValue(outputCurrent, System.Math.Pow(10d, currentDecimal), currentDecimal, InputMode, 1);
                     port.OutputPower = FormatValue(outputPower, System.Math.Pow(10d, powerDecimal), powerDecimal, InputMode, 1);
-                    port.FirmwareVersion = StringResources.StringTable.GetString(3954) + (firmware / 100d).ToString().PadRight(4, '0');
+                    port.FirmwareVersion = StringResources.StringTable.GetString(3954) + (firmware / 100d).ToString("F2");
                     port.StatusStr = this.FindResource(StringResources.StringTable.GetString(7536)).ToString();
                     port.StatusStrColor = ChangeSignalLamp(StringResources.StringTable.GetString(550));
                     port.IsOpen = outputState;

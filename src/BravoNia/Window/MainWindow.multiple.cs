@@ -852,7 +852,7 @@ namespace BravoNia.Window
             }
             catch (Exception exc)
             {
-
+                ShowMessage(_MessageBoxWarningTitle, _MessageBoxError);
             }
         }
         /// <summary>
@@ -896,7 +896,7 @@ namespace BravoNia.Window
             }
             catch (Exception exc)
             {
-
+                ShowMessage(_MessageBoxWarningTitle, _MessageBoxError);
             }
         }
         #endregion

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.IO.Ports;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -638,7 +639,7 @@ namespace BravoNia.Window
         /// <summary>
         /// 开始升级固件
         /// </summary>
-        private void StartFirmwareUpgrade()
+        private async void StartFirmwareUpgrade()
         {
             try
             {
@@ -665,10 +666,10 @@ namespace BravoNia.Window
                     SendPortData(data, false, true);
                     //提示用户更改拨码开关
                     NoCloseConnectWindow(this.FindResource("BullhornString").ToString());
-                    // The notice is drawn first: Thread.Sleep then blocks the UI thread for the
-                    // full five seconds, and no window responds during that time.
+                    // The notice is drawn first; the windows go on responding during the five
+                    // seconds' wait.
                     this.Dispatcher.Invoke(new Action(delegate { }), DispatcherPriority.Background);
-                    Thread.Sleep(5000);
+                    await Task.Delay(5000);
                     // timerStatus becomes -1 only after the wait, so status polling stays paused
                     // from here on during the version read.
                     timerStatus = -1;

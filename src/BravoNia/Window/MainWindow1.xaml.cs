@@ -169,9 +169,9 @@ namespace BravoNia.Window
                multiplePortModel.OutputVoltage=NoTwoString(num4,System.Math.Pow(10.0,voltageDecimal),voltageDecimal,SignificantDigits,1);
                multiplePortModel.OutputCurrent=NoTwoString(num5,System.Math.Pow(10.0,currentDecimal),currentDecimal,SignificantDigits,1);
                multiplePortModel.OutputPower=NoTwoString(value,System.Math.Pow(10.0,powerDecimal),powerDecimal,SignificantDigits,1);
-               // Firmware is the raw value divided by 100 and right-padded to four characters. For
-               // example, raw 110 gives 1.1, which is padded to "V1.10".
-               multiplePortModel.FirmwareVersion="V"+(num/100.0).ToString().PadRight(4,'0');
+               // Firmware is the raw value divided by 100 with two decimals. For example, raw 110
+               // gives "V1.10".
+               multiplePortModel.FirmwareVersion="V"+(num/100.0).ToString("F2");
                multiplePortModel.StatusStr=FindResource("FFF42HO_CONNECT").ToString();
                multiplePortModel.StatusStrColor=ChangeSignalLamp("#FF1BA1E2");
                // IsOpen holds the raw 16-bit state. RefreshPortRow colours the lamp for 1 and 0

@@ -67,7 +67,7 @@ namespace BravoNia.WindowDPS
                     singleStepIdle = true;
                     NowCycleText.Text = NowStepsText.Text = "——";
                     TestDataGrid.SelectedIndex = int.Parse(TestStartText.Text) - 1;
-                    TestDataGrid.ScrollIntoView(int.Parse(TestStartText.Text) - 1);
+                    TestDataGrid.ScrollIntoView(testDataList[int.Parse(TestStartText.Text) - 1]);
                     PatternText.AppendText(this.FindResource("MainWindowTestRunning").ToString() + "\r");
                     PatternText.ScrollToEnd();
                     TestSingleButton.IsEnabled = true;
@@ -124,7 +124,7 @@ namespace BravoNia.WindowDPS
                 {
                     // The cycle number shown is the total minus the remaining plus one. With 5
                     // cycles and 3 remaining it shows 3.
-                    NowCycleText.Text = GetJudgeValue((int.Parse(CycleTimesText.Text) - remainingCycles + 1).ToString(), 200, 0, 0, 3);
+                    NowCycleText.Text = GetJudgeValue((int.Parse(CycleTimesText.Text) - remainingCycles + 1).ToString(), 999, 0, 0, 3);
                 }
                 // Both conditions together mean the last cycle has already been sent. The final
                 // wrap reset currentStep to the start row and took remainingCycles to zero, so the
@@ -187,13 +187,16 @@ namespace BravoNia.WindowDPS
             }
             catch (Exception e)
             {
+                readTimer.Start();
+                readTimerRunning = true;
                 // Only exceptions whose text names HandleProcessCorruptedStateExceptionsAttribute
-                // produce a message. All others are dropped without notice.
+                // produce this message. All others show the invalid number message.
                 if (e.ToString().Contains("HandleProcessCorruptedStateExceptionsAttribute"))
                 {
                     ShowMessage("PromptBox", "MainWindow29");
                     return;
                 }
+                ShowMessage("PromptBox", "数字无效");
             }
 
         }
@@ -456,7 +459,7 @@ namespace BravoNia.WindowDPS
                     singleStepIdle = true;
                     NowCycleText.Text = NowStepsText.Text = "——";
                     TestDataGrid.SelectedIndex = int.Parse(TestStartText.Text) - 1;
-                    TestDataGrid.ScrollIntoView(int.Parse(TestStartText.Text) - 1);
+                    TestDataGrid.ScrollIntoView(testDataList[int.Parse(TestStartText.Text) - 1]);
                     PatternText.AppendText(this.FindResource("MainWindowTestRunning").ToString() + "\r");
                     PatternText.ScrollToEnd();
                     TestSingleButton.IsEnabled = true;
@@ -515,7 +518,7 @@ namespace BravoNia.WindowDPS
                     remainingCycles -= 1;
                     if (remainingCycles != 0)
                     {
-                        NowCycleText.Text = GetJudgeValue((int.Parse(NowCycleText.Text) + 1).ToString(), 200, 0, 0, 3);
+                        NowCycleText.Text = GetJudgeValue((int.Parse(NowCycleText.Text) + 1).ToString(), 999, 0, 0, 3);
                     }
                     currentStep = int.Parse(TestStartText.Text);
                 }
@@ -554,6 +557,9 @@ namespace BravoNia.WindowDPS
             }
             catch (Exception)
             {
+                readTimer.Start();
+                readTimerRunning = true;
+                ShowMessage("PromptBox", "数字无效");
             }
         }
 
@@ -651,31 +657,39 @@ namespace BravoNia.WindowDPS
         /// </summary>
         private void StartVoltageScan()
         {
-            // This method has no catch of its own, so a parse failure here goes to the caller's
-            // handler.
+            // A parse failure here starts the read timer again and tells the user.
             readTimerRunning = false;
             readTimer.Stop();
             Thread.Sleep(300);
-            scanDelaySeconds = int.Parse(VScanDelayText.Text);
-            scanElapsedSeconds = 0;
-            // The scan starts at the start voltage with the given step and zero elapsed seconds.
-            // The first command sets the start voltage with the scan's output current.
-            scanCurrentVoltage = double.Parse(VScanStartVoltageText.Text);
-            scanVoltageStep = double.Parse(VScanProgressVoltageText.Text);
-            var p1 = BuildOutputCommand(VScanStartVoltageText.Text, VScanOutCurrentText.Text);
-            VoltageScanningLamp.Background = ChangeSignalLamp("Red");
-            ResetScanControls(false);
-            VoltageScanBorder.BorderBrush = ChangeSignalLamp("Red");
-            VoltageScanRunBorder.Background = ChangeSignalLamp("DarkGray");
-            VoltageScanRunBorder.IsEnabled = false;
-            VoltageScanStopBorder.Background = ChangeSignalLamp("Transparent");
-            VoltageScanStopBorder.IsEnabled = true;
-            ElectricCurrentRunBorder.Background = ChangeSignalLamp("DarkGray");
-            ElectricCurrentStopBorder.Background = ChangeSignalLamp("DarkGray");
-            CurrentScanCanvas.IsEnabled = false;
-            SendPortData(p1, false);
-            readTimer.Start();
-            readTimerRunning = true;
+            try
+            {
+                scanDelaySeconds = int.Parse(VScanDelayText.Text);
+                scanElapsedSeconds = 0;
+                // The scan starts at the start voltage with the given step and zero elapsed seconds.
+                // The first command sets the start voltage with the scan's output current.
+                scanCurrentVoltage = double.Parse(VScanStartVoltageText.Text);
+                scanVoltageStep = double.Parse(VScanProgressVoltageText.Text);
+                var p1 = BuildOutputCommand(VScanStartVoltageText.Text, VScanOutCurrentText.Text);
+                VoltageScanningLamp.Background = ChangeSignalLamp("Red");
+                ResetScanControls(false);
+                VoltageScanBorder.BorderBrush = ChangeSignalLamp("Red");
+                VoltageScanRunBorder.Background = ChangeSignalLamp("DarkGray");
+                VoltageScanRunBorder.IsEnabled = false;
+                VoltageScanStopBorder.Background = ChangeSignalLamp("Transparent");
+                VoltageScanStopBorder.IsEnabled = true;
+                ElectricCurrentRunBorder.Background = ChangeSignalLamp("DarkGray");
+                ElectricCurrentStopBorder.Background = ChangeSignalLamp("DarkGray");
+                CurrentScanCanvas.IsEnabled = false;
+                SendPortData(p1, false);
+                readTimer.Start();
+                readTimerRunning = true;
+            }
+            catch (Exception)
+            {
+                readTimer.Start();
+                readTimerRunning = true;
+                ShowMessage("PromptBox", "数字无效");
+            }
         }
 
         /// <summary>

@@ -106,7 +106,7 @@ namespace BravoNia.WindowDPS
             }
             catch (Exception ex)
             {
-
+                ShowMessage("PromptBox", "Scope_Outof_Max_Min");
             }
         }
         /// <summary>

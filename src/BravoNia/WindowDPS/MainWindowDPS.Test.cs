@@ -69,23 +69,32 @@ namespace BravoNia.WindowDPS
             readTimerRunning = false;
             readTimer.Stop();
             Thread.Sleep(300);
-            scanDelaySeconds = int.Parse(CScanDelayText.Text);
-            scanElapsedSeconds = 0;
-            // The current scan keeps its present point and step in the same fields as the
-            // voltage scan.
-            scanCurrentVoltage = double.Parse(CScanStartCurrentText.Text);
-            scanVoltageStep = double.Parse(CScanProgressCurrentText.Text);
-            var p1 = BuildOutputCommand(CScanOutVoltageText.Text, CScanStartCurrentText.Text);
-            CurrentScanningLamp.Background = ChangeSignalLamp("Red");
-            ResetScanControls(false);
-            CurrentScanBorder.BorderBrush = ChangeSignalLamp("Red");
-            ElectricCurrentStopBorder.Background = ChangeSignalLamp("Transparent");
-            ElectricCurrentStopBorder.IsEnabled = true;
-            VoltageScanStopBorder.Background = ChangeSignalLamp("DarkGray");
-            VoltageScanCanvas.IsEnabled = false;
-            SendPortData(p1, false);
-            readTimer.Start();
-            readTimerRunning = true;
+            try
+            {
+                scanDelaySeconds = int.Parse(CScanDelayText.Text);
+                scanElapsedSeconds = 0;
+                // The current scan keeps its present point and step in the same fields as the
+                // voltage scan.
+                scanCurrentVoltage = double.Parse(CScanStartCurrentText.Text);
+                scanVoltageStep = double.Parse(CScanProgressCurrentText.Text);
+                var p1 = BuildOutputCommand(CScanOutVoltageText.Text, CScanStartCurrentText.Text);
+                CurrentScanningLamp.Background = ChangeSignalLamp("Red");
+                ResetScanControls(false);
+                CurrentScanBorder.BorderBrush = ChangeSignalLamp("Red");
+                ElectricCurrentStopBorder.Background = ChangeSignalLamp("Transparent");
+                ElectricCurrentStopBorder.IsEnabled = true;
+                VoltageScanStopBorder.Background = ChangeSignalLamp("DarkGray");
+                VoltageScanCanvas.IsEnabled = false;
+                SendPortData(p1, false);
+                readTimer.Start();
+                readTimerRunning = true;
+            }
+            catch (Exception)
+            {
+                readTimer.Start();
+                readTimerRunning = true;
+                ShowMessage("PromptBox", "数字无效");
+            }
         }
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace BravoNia.WindowRK
                     this.runState = -1;
                     NowCycleText.Text = NowStepsText.Text = StringResources.StringTable.KYdFKtfv2M(1450);
                     TestDataGrid.SelectedIndex = int.Parse(TestStartText.Text) - 1;
-                    TestDataGrid.ScrollIntoView(int.Parse(TestStartText.Text) - 1);
+                    TestDataGrid.ScrollIntoView(testDataItems[int.Parse(TestStartText.Text) - 1]);
                     ShowLog(this.FindResource(StringResources.StringTable.KYdFKtfv2M(6472)).ToString());
                     // The poll timer is stopped before the frame is queued and restarted right
                     // after it.
@@ -96,7 +96,7 @@ namespace BravoNia.WindowRK
                     {
                         // NowCycleText advances only while cycles remain, so it never shows one
                         // past the last cycle.
-                        NowCycleText.Text = GetJudgeValue((int.Parse(NowCycleText.Text) + 1).ToString(), 200, 0, 0, 3);
+                        NowCycleText.Text = GetJudgeValue((int.Parse(NowCycleText.Text) + 1).ToString(), 999, 0, 0, 3);
                     }
                     this.currentStep = int.Parse(TestStartText.Text);
                 }
@@ -134,7 +134,8 @@ namespace BravoNia.WindowRK
             }
             catch(Exception)
             {
-
+                this.pollTimer.Start(); this.isPollTimerRunning = true;
+                ShowMessage("提示", "数字无效");
             }
         }
 
@@ -268,7 +269,7 @@ namespace BravoNia.WindowRK
                 this.pollTimer.Stop(); this.isPollTimerRunning = false;
                 if (this.cycleCount != 0)
                 {
-                    NowCycleText.Text = GetJudgeValue((int.Parse(this.CycleTimesText.Text) - this.cycleCount + 1).ToString(), 200, 0, 0, 3);
+                    NowCycleText.Text = GetJudgeValue((int.Parse(this.CycleTimesText.Text) - this.cycleCount + 1).ToString(), 999, 0, 0, 3);
                 }
                 // With no cycles left and currentStep back at the start row, the run is over; only
                 // polling resumes, and a message shows.

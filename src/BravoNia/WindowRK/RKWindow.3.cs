@@ -197,7 +197,7 @@ namespace BravoNia.WindowRK
                     multiple1.OutputVoltage = ConversionString(realVOutputSender, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
                     multiple1.OutputCurrent = ConversionString(realIOutputSender, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
                     multiple1.OutputPower = ConversionString(realPowerSender, Math.Pow(10, powerDecimal), powerDecimal, significantDigits, 1);
-                    multiple1.FirmwareVersion = "V" + (FirmwareVersion0 / 100.0).ToString().PadRight(4, '0');
+                    multiple1.FirmwareVersion = "V" + (FirmwareVersion0 / 100.0).ToString("F2");
                     multiple1.StatusStr = FindResource("NormalString").ToString();
                     multiple1.StatusStrColor = ChangeSignalLamp("#FF00FF21");
                     multiple1.IsOpen = IsOpen;

@@ -92,7 +92,7 @@ namespace BravoNia.WindowRK
                 isPollTimerRunning = false;
                 // currentStep is 1-based and the list is 0-based; starting at step 3 shows item
                 // index 2. A Delayed value that is not an integer makes int.Parse throw, and the
-                // catch then ends the start without a message.
+                // catch then starts the poll timer again and tells the user.
                 testDataItems[currentStep - 1].State = int.Parse(testDataItems[currentStep - 1].Delayed) + "  " + this.FindResource("RcStr4RunTestingtext1127").ToString();
                 TestDataGrid.Items.Refresh();
                 TestDataGrid.SelectedIndex = currentStep - 1;
@@ -105,11 +105,14 @@ namespace BravoNia.WindowRK
             }
             catch (Exception ex)
             {
+                pollTimer.Start();
+                isPollTimerRunning = true;
                 if (ex.ToString().Contains("PS500"))
                 {
                     ShowMessage("RcStr4title", "RcStr4readDeviceErrorMsg1127");
                     return;
                 }
+                ShowMessage("提示", "数字无效");
             }
         }
         private void OnPauseTestClick(object sender, RoutedEventArgs e)

@@ -407,8 +407,8 @@ namespace BravoNia.WindowRK
 				if (!isOnline)
 				{
 					skipStatusUpdate = false;
-					// int.Parse throws on non-numeric text, and the empty catch swallows it. In
-					// that case no frame is sent and the window stays offline.
+					// int.Parse throws on non-numeric text, and the catch tells the user. In that
+					// case no frame is sent and the window stays offline.
 					slaveAddress = int.Parse(SlaveAddress.Text.ToString());
 					// portName must be set before any port is opened, because OpenSerialPort reads
 					// it from this field rather than from the combobox.
@@ -425,6 +425,10 @@ namespace BravoNia.WindowRK
 				{
 					OnlineCloseConfig();
 				}
+			}
+			catch (FormatException)
+			{
+				ShowMessage("提示", "数字无效");
 			}
 			catch (Exception ex)
 			{

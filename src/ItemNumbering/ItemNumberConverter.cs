@@ -14,8 +14,9 @@ namespace ItemNumbering
             var i = values[0];
             //used to  convert the value of the cells to the index of the row
             var it = values[1] as System.Windows.Controls.ItemCollection;
-            // IndexOf returns -1 when the item is absent, giving 0, which the clamp raises to 1.
-            int index = it.IndexOf(i);
+            // IndexOf returns -1 when the item is absent, and so does a collection not yet bound,
+            // giving 0, which the clamp raises to 1.
+            int index = it?.IndexOf(i) ?? -1;
             return FormatItemNumber((index+1).ToString());
         }
 

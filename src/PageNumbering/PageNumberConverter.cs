@@ -9,8 +9,9 @@ public object Convert(object[]values,Type targetType,object parameter,CultureInf
 {
 object item = values[0];
 ItemCollection items = values[1] as ItemCollection;
-// An item not in the list gives -1, which becomes 0 and is clamped to page 001.
-int index = items.IndexOf(item);
+// An item not in the list, or no list bound yet, gives -1, which becomes 0 and is clamped to
+// page 001.
+int index = items?.IndexOf(item) ?? -1;
 return FormatPageNumber(((index + 1)).ToString());
 }
 

@@ -14,9 +14,9 @@ namespace App.ItemNumbering
             // First value is the item in the ItemsControl and the second one is the ItemsControl's item collection
             object item = values[0];
             System.Windows.Controls.ItemCollection items = values[1] as System.Windows.Controls.ItemCollection;
-            // IndexOf gives -1 when the item is absent, so the number becomes 0 and is clamped up
-            // to "001".
-            int index = items.IndexOf(item);
+            // IndexOf gives -1 when the item is absent, and so does a collection not yet bound, so
+            // the number becomes 0 and is clamped up to "001".
+            int index = items?.IndexOf(item) ?? -1;
             
             return FormatNumber((index + 1) .ToString());
         }

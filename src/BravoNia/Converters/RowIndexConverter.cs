@@ -15,9 +15,9 @@ namespace BravoNia.Converters
         {
             object UsersItem = values[0];
             System.Windows.Controls.ItemCollection CollectionItem = values[1] as System.Windows.Controls.ItemCollection;
-            // IndexOf returns -1 for an item not in the collection, so the number becomes 0 and is
-            // then raised to 1, giving "001".
-            int ItemIndex = CollectionItem.IndexOf(UsersItem);
+            // IndexOf returns -1 for an item not in the collection, and so does a collection not
+            // yet bound, so the number becomes 0 and is then raised to 1, giving "001".
+            int ItemIndex = CollectionItem?.IndexOf(UsersItem) ?? -1;
             string indexStr = (ItemIndex + 1).ToString();
             return TransFormToStr(indexStr);
         }

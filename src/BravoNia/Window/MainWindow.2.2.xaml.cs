@@ -71,7 +71,7 @@ namespace BravoNia.Window
             }
             catch (System.Exception)
             {
-                ;
+                UpgradeTimer.Start();
             }
         }
         private List<Model.ProductModel> BuildProductModels()
@@ -196,7 +196,7 @@ namespace BravoNia.Window
                         Model.TestDataModel dataModel = new Model.TestDataModel();
                         dataModel.Num = GetJudgeValue((j + 1).ToString(), 200, 1, 0, 3);
                         dataModel.Voltage = "0" + DecimalSeparator + "0";
-                        dataModel.Current = "0" + DecimalSeparator + "0.0";
+                        dataModel.Current = "0" + DecimalSeparator + "00";
                         dataModel.Delayed = "0.00";
                         dataModel.State = "";
                         TestDataList.Add(dataModel);

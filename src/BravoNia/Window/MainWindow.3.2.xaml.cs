@@ -457,10 +457,11 @@ namespace BravoNia.Window
 			try
 			{
 				// A maximum equal to the minimum is refused, because the dial would have a zero
-				// span. Even so, the scale below is still redrawn with the value as entered.
+				// span.
 				if (double.Parse(VoltageMaxText.Text) == minVoltageValue0)
 				{
 					OpenADialogBox(StringResources.StringLookup.ReturnString(1136), StringResources.StringLookup.ReturnString(6408));
+					return;
 				}
 				else
 				{
@@ -490,6 +491,7 @@ namespace BravoNia.Window
 			}
 			catch (Exception)
 			{
+				OpenADialogBox(StringResources.StringLookup.ReturnString(1882), StringResources.StringLookup.ReturnString(5396));
 			}
 		}
 		private void ApplyCurrentMax(object sender, RoutedEventArgs e)
@@ -501,6 +503,7 @@ namespace BravoNia.Window
 				if (double.Parse(CurrentMaxText.Text) == minCurrentValue0)
 				{
 					OpenADialogBox(StringResources.StringLookup.ReturnString(1136), StringResources.StringLookup.ReturnString(6408));
+					return;
 				}
 				else
 				{

@@ -331,13 +331,13 @@ namespace BravoNia.Window
                     judgingLanguages = "en.xaml";
                     LanguagePopup.English.IsChecked = true;
                 }
-                else if (INILanguage == "fr-FR" || INILanguage.Contains("Fr"))
+                else if (INILanguage == "fr-FR" || INILanguage.Contains("fr"))
                 {
                     true_string_b_flag = false;
                     judgingLanguages = "fr.xaml";
                     LanguagePopup.French.IsChecked = true;
                 }
-                else if (INILanguage == "de-DE" || INILanguage.Contains("De"))
+                else if (INILanguage == "de-DE" || INILanguage.Contains("de"))
                 {
                     true_string_b_flag = false;
                     judgingLanguages = "de.xaml";

@@ -113,8 +113,8 @@ namespace BravoNia.Window
                 scanTimer.Stop();
                 isScanActive = false;
                 // Delayed must parse as an integer, or the exception ends the start here, after
-                // the buttons have already been switched.
-                ThisTestDataModels[NowSteps - 1].State = int.Parse(ThisTestDataModels[NowSteps - 1].Delayed) + "TestDataState_DelayTime";
+                // the buttons have already been switched; the catch starts the timer again.
+                ThisTestDataModels[NowSteps - 1].State = int.Parse(ThisTestDataModels[NowSteps - 1].Delayed) + this.FindResource("TestDataState_DelayTime").ToString();
                 TestDataGrid.Items.Refresh();
                 TestDataGrid.SelectedIndex = NowSteps - 1;
                 NowStepsText.Text = GetJudgeValue(NowSteps.ToString(), 200, 0, 0, 3);
@@ -127,11 +127,9 @@ namespace BravoNia.Window
             }
             catch (Exception ex)
             {
-                if (ex.ToString().Contains("Msg1"))
-                {
-                    ShowMsgBox("Tips-title1", "Msg2");
-                    return;
-                }
+                scanTimer.Start();
+                isScanActive = true;
+                ShowMsgBox("Tips-title1", "Msg2");
             }
         }
 

@@ -676,11 +676,11 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				// A maximum equal to the minimum only shows a tip. The text is not validated, but
-				// the scale is still redrawn from it.
+				// A maximum equal to the minimum only shows a tip and is not applied.
 				if (double.Parse(this.VoltageMaxText.Text) == this.minVoltageValue0)
 				{
 					this.ShowMessage(StringResources.StringTable.Get(1136), StringResources.StringTable.Get(6526));
+					return;
 				}
 				else
 				{
@@ -712,6 +712,7 @@ namespace BravoNia.Window
 			}
 			catch (Exception)
 			{
+				this.ShowMessage(StringResources.StringTable.Get(1882), StringResources.StringTable.Get(5514));
 			}
 		}
 
@@ -723,6 +724,7 @@ namespace BravoNia.Window
 				if (double.Parse(this.CurrentMaxText.Text) == this.minCurrentValue0)
 				{
 					this.ShowMessage(StringResources.StringTable.Get(1136), StringResources.StringTable.Get(6526));
+					return;
 				}
 				else
 				{

@@ -667,7 +667,8 @@ namespace BravoNia.Window
             }
             catch (Exception)
             {
-
+                // The watchdog is started again, so its timeout still ends the upgrade.
+                updateTimer.Start();
             }
         }
     }

@@ -119,11 +119,11 @@ namespace BravoNia.WindowDPS
             try
             {
                 double maxValue = maxCurrentValue0;
-                // An IMAX equal to the device minimum shows a prompt and is kept as typed. The
-                // dial is still rebuilt with that value.
+                // An IMAX equal to the device minimum shows a prompt and is not applied.
                 if (double.Parse(CurrentMaxText.Text) == minCurrentValue0)
                 {
                     ShowMessage("PromptBox", "Min");
+                    return;
                 }
                 else
                 {

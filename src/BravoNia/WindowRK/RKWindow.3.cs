@@ -158,7 +158,7 @@ namespace BravoNia.WindowRK
                 // Serial is padded to 8 digits, so leading zeros survive in the display.
                 string SerialNumber0 = CombineBytes(buffer[3], buffer[4], buffer[5], buffer[6]).ToString().PadLeft(8, '0');
                 // Firmware is a big-endian 16-bit value shown with two decimals. For example, 120
-                // becomes 1.2, is padded to "1.20" and shown as "V1.20".
+                // is shown as "V1.20" and 100 as "V1.00".
                 int FirmwareVersion0 = (buffer[7] << 8) | buffer[8];
 
                 #region 获取电压电流值

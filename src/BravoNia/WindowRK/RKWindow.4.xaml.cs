@@ -142,6 +142,7 @@ namespace BravoNia.WindowRK
                 logoUpgradeWindow.imageImage.SetValue(Canvas.TopProperty, double.Parse("183"));
                 logoUpgradeWindow.imageImage.Width = Convert.ToDouble(bitmap.Width);
                 logoUpgradeWindow.imageImage.Height = Convert.ToDouble(bitmap.Height);
+                bitmap.Dispose();
                 // new Uri needs an absolute path. Otherwise this throws after the size is set, and
                 // the remaining steps, including hiding the process window, are skipped.
                 logoUpgradeWindow.imageImage.Source = new BitmapImage(new Uri(a));

@@ -552,7 +552,7 @@ namespace BravoNia.WindowRK
 
                         MultiQuickData data = new MultiQuickData();
                         data.Num = (w + 1).ToString();
-                        data.Voltage = "1." + decimalSeparator + "5";
+                        data.Voltage = "1" + decimalSeparator + "5";
                         data.Current = a;
                         quickDataItems.Add(data);
                     }

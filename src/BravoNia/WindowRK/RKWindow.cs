@@ -362,11 +362,11 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                // An entry equal to minVoltageValue0 only raises a warning and is not normalised;
-                // the scale is still redrawn from the text.
+                // An entry equal to minVoltageValue0 raises a warning and is not applied.
                 if (double.Parse(VoltageMaxText.Text) == this.minVoltageValue0)
                 {
                     ShowMessage(@"KYdFKtfv2M", @"A9yKCCeZNX15NJQ1SV5R1rW7l0hI4NqSqxAdrnN7");
+                    return;
                 }
                 else
                 {
@@ -390,8 +390,8 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                // Unlike the voltage handler, failures here show no message, and the poll timer
-                // restarts only after a successful send.
+                // A failure shows the voltage handler's message; the poll timer restarts only
+                // after a successful send.
                 CurrentSetText.Text = GetJudgeValue(CurrentSetText.Text, maxCurrentValue, minCurrentValue, currentDecimal, this.significantDigits);
                 CurrentIndicator.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
                 SendCurrentSetpoint(); isLocked = false;
@@ -399,7 +399,9 @@ namespace BravoNia.WindowRK
 
             }
             catch (Exception)
-            { }
+            {
+                ShowMessage(@"B9oKBurfQ7", @"O7SYjR8V4Ixm3EUsvq");
+            }
         }
 
         /// <summary>
@@ -414,6 +416,7 @@ namespace BravoNia.WindowRK
                 if (double.Parse(CurrentMaxText.Text) == this.minCurrentValue0)
                 {
                     ShowMessage(@"KYdFKtfv2M", @"GtHAb7t0tvksk3ULP9cLfaYn62T9GVX2nDb1");
+                    return;
                 }
                 else
                 {

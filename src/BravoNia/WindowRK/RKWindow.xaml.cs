@@ -570,6 +570,7 @@ namespace BravoNia.WindowRK
 
 				Style logoSilder = new Style();
 				logoSilder = (Style)FindResource("Slider4");
+				LogoUpgradeButton.Style = logoSilder;
 				UpdateUpgradeProgress(0.00, "fufWindow");
 				UpdateUpgradeProgress(0.00, "lfufWindow");
 				SetLogoButtonsEnabled(true);

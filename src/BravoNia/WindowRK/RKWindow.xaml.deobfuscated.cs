@@ -841,8 +841,8 @@ namespace BravoNia.WindowRK
                 if (serial.IsOpen)
                 {
                     // A zero or negative step is refused before anything is sent. If the step box
-                    // is not a number, the parse throws into the outer catch and no prompt
-                    // appears.
+                    // is not a number, the parse throws into the outer catch, which shows the
+                    // invalid number prompt.
                     if (double.Parse(VScanProgressVoltageText.Text) <= 0.0)
                     {
                         ShowMessage("错误", "变化电压不能为 0 ");
@@ -872,6 +872,9 @@ namespace BravoNia.WindowRK
             }
             catch (Exception)
             {
+                pollTimer.Start();
+                isPollTimerRunning = true;
+                ShowMessage("提示", "数字无效");
             }
         }
         /// <summary>
@@ -964,8 +967,8 @@ namespace BravoNia.WindowRK
         /// </summary>
         private void StartCurrentScan()
         {
-            // Unlike StartVoltageScan, failures here are swallowed inside. A parse error after the
-            // timer stops leaves it stopped and shows no prompt.
+            // Unlike StartVoltageScan, failures here are caught inside. A parse error after the
+            // timer stops starts it again and shows the invalid number prompt.
             try
             {
                 // The timer is stopped before the state reset, as in StartVoltageScan, and
@@ -1005,6 +1008,9 @@ namespace BravoNia.WindowRK
             }
             catch (Exception)
             {
+                pollTimer.Start();
+                isPollTimerRunning = true;
+                ShowMessage("提示", "数字无效");
             }
         }
         /// <summary>

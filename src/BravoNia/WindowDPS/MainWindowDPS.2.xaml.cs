@@ -661,6 +661,7 @@ namespace BravoNia.WindowDPS
             readTimerRunning = false;
             readTimer.Stop();
             Thread.Sleep(300);
+            byte[] p1;
             try
             {
                 scanDelaySeconds = int.Parse(VScanDelayText.Text);
@@ -669,27 +670,28 @@ namespace BravoNia.WindowDPS
                 // The first command sets the start voltage with the scan's output current.
                 scanCurrentVoltage = double.Parse(VScanStartVoltageText.Text);
                 scanVoltageStep = double.Parse(VScanProgressVoltageText.Text);
-                var p1 = BuildOutputCommand(VScanStartVoltageText.Text, VScanOutCurrentText.Text);
-                VoltageScanningLamp.Background = ChangeSignalLamp("Red");
-                ResetScanControls(false);
-                VoltageScanBorder.BorderBrush = ChangeSignalLamp("Red");
-                VoltageScanRunBorder.Background = ChangeSignalLamp("DarkGray");
-                VoltageScanRunBorder.IsEnabled = false;
-                VoltageScanStopBorder.Background = ChangeSignalLamp("Transparent");
-                VoltageScanStopBorder.IsEnabled = true;
-                ElectricCurrentRunBorder.Background = ChangeSignalLamp("DarkGray");
-                ElectricCurrentStopBorder.Background = ChangeSignalLamp("DarkGray");
-                CurrentScanCanvas.IsEnabled = false;
-                SendPortData(p1, false);
-                readTimer.Start();
-                readTimerRunning = true;
+                p1 = BuildOutputCommand(VScanStartVoltageText.Text, VScanOutCurrentText.Text);
             }
             catch (Exception)
             {
                 readTimer.Start();
                 readTimerRunning = true;
                 ShowMessage("PromptBox", "数字无效");
+                return;
             }
+            VoltageScanningLamp.Background = ChangeSignalLamp("Red");
+            ResetScanControls(false);
+            VoltageScanBorder.BorderBrush = ChangeSignalLamp("Red");
+            VoltageScanRunBorder.Background = ChangeSignalLamp("DarkGray");
+            VoltageScanRunBorder.IsEnabled = false;
+            VoltageScanStopBorder.Background = ChangeSignalLamp("Transparent");
+            VoltageScanStopBorder.IsEnabled = true;
+            ElectricCurrentRunBorder.Background = ChangeSignalLamp("DarkGray");
+            ElectricCurrentStopBorder.Background = ChangeSignalLamp("DarkGray");
+            CurrentScanCanvas.IsEnabled = false;
+            SendPortData(p1, false);
+            readTimer.Start();
+            readTimerRunning = true;
         }
 
         /// <summary>

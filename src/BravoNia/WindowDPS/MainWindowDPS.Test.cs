@@ -69,6 +69,7 @@ namespace BravoNia.WindowDPS
             readTimerRunning = false;
             readTimer.Stop();
             Thread.Sleep(300);
+            byte[] p1;
             try
             {
                 scanDelaySeconds = int.Parse(CScanDelayText.Text);
@@ -77,24 +78,25 @@ namespace BravoNia.WindowDPS
                 // voltage scan.
                 scanCurrentVoltage = double.Parse(CScanStartCurrentText.Text);
                 scanVoltageStep = double.Parse(CScanProgressCurrentText.Text);
-                var p1 = BuildOutputCommand(CScanOutVoltageText.Text, CScanStartCurrentText.Text);
-                CurrentScanningLamp.Background = ChangeSignalLamp("Red");
-                ResetScanControls(false);
-                CurrentScanBorder.BorderBrush = ChangeSignalLamp("Red");
-                ElectricCurrentStopBorder.Background = ChangeSignalLamp("Transparent");
-                ElectricCurrentStopBorder.IsEnabled = true;
-                VoltageScanStopBorder.Background = ChangeSignalLamp("DarkGray");
-                VoltageScanCanvas.IsEnabled = false;
-                SendPortData(p1, false);
-                readTimer.Start();
-                readTimerRunning = true;
+                p1 = BuildOutputCommand(CScanOutVoltageText.Text, CScanStartCurrentText.Text);
             }
             catch (Exception)
             {
                 readTimer.Start();
                 readTimerRunning = true;
                 ShowMessage("PromptBox", "数字无效");
+                return;
             }
+            CurrentScanningLamp.Background = ChangeSignalLamp("Red");
+            ResetScanControls(false);
+            CurrentScanBorder.BorderBrush = ChangeSignalLamp("Red");
+            ElectricCurrentStopBorder.Background = ChangeSignalLamp("Transparent");
+            ElectricCurrentStopBorder.IsEnabled = true;
+            VoltageScanStopBorder.Background = ChangeSignalLamp("DarkGray");
+            VoltageScanCanvas.IsEnabled = false;
+            SendPortData(p1, false);
+            readTimer.Start();
+            readTimerRunning = true;
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace BravoNia.Document
 
         public const string SoftWareName = "latestSoftVersion.json";
 
-        // The test table that the export writes with XmlSerializer (MainWindow.6.xaml.cs) and MainWindow.3.xaml.cs reads back.
+        // The test table that the export writes with XmlSerializer (MainWindow.TestRun.cs) and MainWindow.Toolbar.cs reads back.
         public const string DataXmlName = @"测试数据/测试数据.xml";
 
         // Decimal digits of a default current value.

@@ -12,7 +12,7 @@ using BravoNia.Model;
 namespace BravoNia.Window
 {
     /// <summary>
-    /// The main window's state. The child windows are declared in MainWindow.cs.
+    /// The main window's state. The child windows are declared in MainWindow.Startup.cs.
     /// </summary>
     public partial class MainWindow
     {

@@ -29,7 +29,7 @@ namespace BravoNia.Window
                     return;
                 }
                 commandTimer.Stop();
-                if (BLIU44MKHa == 0)
+                if (multipleOperation == 0)
                 {
                     ResetMultipleUiAsync(false);
                 }

@@ -10,7 +10,7 @@ namespace BravoNia.Window {
                     int count = serialPort.BytesToRead;
                     byte[] data = new byte[count];
                     serialPort.Read(data, 0, count);
-                    if (!(BLIU44MKHa == 1)) {
+                    if (!(multipleOperation == 1)) {
                         receiveBuffer = data;
                     } else {
                         altReceiveBuffer = data;

@@ -75,7 +75,7 @@ namespace BravoNia.Window
         private int IOUT_Range_Group;
         private int currentDecimalGroup;
         private int CommandState;
-        private int WXqbChfa5S;
+        private int groupNumber;
         private bool voltageSetPending;
         private bool currentSetPending;
         private bool voltageInputLocked;
@@ -141,7 +141,7 @@ namespace BravoNia.Window
         private DispatcherTimer reconnectTimer;
 
         // Multi-port (RS-485) mode
-        private int BLIU44MKHa;
+        private int multipleOperation;
         private bool IsPolling;
         private bool isPortReady;
         private bool isPollingActive;

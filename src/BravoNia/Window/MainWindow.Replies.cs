@@ -85,7 +85,7 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
                         text = this.FormatValue(num, Math.Pow(10.0, (double)this.currentDecimalGroup), this.currentDecimalGroup, this.InputMode, 1);
                         this.shortcutArrayWindow.SocpDataTextW.Text = text;
                         this.shortcutArrayWindow.s_ocpText.Text = text;
-                        this.shortcutArrayWindow.DataNum.Content = StringResources.StringTable.GetString(4066) + this.WXqbChfa5S.ToString();
+                        this.shortcutArrayWindow.DataNum.Content = StringResources.StringTable.GetString(4066) + this.groupNumber.ToString();
                         this.shortcutArrayWindow.Owner = this;
                         this.shortcutArrayWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
                         this.shortcutArrayWindow.ShowDialog();
@@ -167,7 +167,7 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
                         text = this.FormatValue(num, Math.Pow(10.0, (double)this.currentDecimal), this.currentDecimal, this.InputMode, 1);
                         this.shortcutArrayWindow.SocpDataTextW.Text = text;
                         this.shortcutArrayWindow.s_ocpText.Text = text;
-                        this.shortcutArrayWindow.DataNum.Content = StringResources.StringTable.GetString(4066) + this.WXqbChfa5S.ToString();
+                        this.shortcutArrayWindow.DataNum.Content = StringResources.StringTable.GetString(4066) + this.groupNumber.ToString();
                         this.shortcutArrayWindow.Owner = this;
                         this.shortcutArrayWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
                         this.shortcutArrayWindow.ShowDialog();

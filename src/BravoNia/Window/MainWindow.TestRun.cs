@@ -504,8 +504,8 @@ namespace BravoNia.Window
         {
             try
             {
-                // The operation code stays in BLIU44MKHa until ResetMultipleUi sets it back to -1.
-                BLIU44MKHa = value;
+                // The operation code stays in multipleOperation until ResetMultipleUi sets it back to -1.
+                multipleOperation = value;
                 isMultiBusy = true;
                 isPollingActive = false;
                 // Every multi-port control is disabled and both polling timers are stopped before
@@ -687,7 +687,7 @@ namespace BravoNia.Window
                 IsPolling = false;
                 isPortReady = true;
                 isPollingActive = false;
-                BLIU44MKHa = -1;
+                multipleOperation = -1;
                 PendingSetAddresses = new List<int>();
                 PendingFrame = new byte[64];
                 pollIndex = 0;

@@ -157,9 +157,9 @@ namespace BravoNia.Window
 
                 if (OUT_State == 0)
                 {
-                    // isAutoMode simply mirrors the output state reported by the device; 0 means
+                    // isOutputOn simply mirrors the output state reported by the device; 0 means
                     // the output is off.
-                    isAutoMode = false;
+                    isOutputOn = false;
                     Style style = new Style();
                     style = (Style)this.FindResource(STRING_VALUES.BUTTON_OPEN);
                     OpenButton.Style = style;
@@ -167,7 +167,7 @@ namespace BravoNia.Window
                 }
                 else
                 {
-                    isAutoMode = true;
+                    isOutputOn = true;
                     Style style = new Style();
                     style = (Style)this.FindResource(STRING_VALUES.BUTTON_CLOSE);
                     OpenButton.Style = style;

@@ -99,9 +99,9 @@ namespace BravoNia.Window
         private int pendingMode;
         private int secondaryStepCount;
         private int secondaryStepLimit;
-        // During a scan savedHeight holds the value now set and savedWidth the step.
-        private double savedWidth;
-        private double savedHeight;
+        // During a scan: the value now set and the step.
+        private double scanStep;
+        private double scanValue;
 
         // Updates and upgrades
         private LatestFirmVersionModel latestFirmVersion;
@@ -122,9 +122,9 @@ namespace BravoNia.Window
         private int slaveAddress;
         private bool isSerialConnected;
         private bool isSerialClosing;
-        private bool isSimulated;
-        private bool showMessages;
-        private bool isAutoMode;
+        private bool isWifiConnected;
+        private bool useWifi;
+        private bool isOutputOn;
         private bool isWifiLocked;
         private byte[] commandFrame;
         private int frameLength;

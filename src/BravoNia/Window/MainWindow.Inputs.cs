@@ -209,7 +209,7 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				if (this.serialPort.IsOpen || this.isSimulated)
+				if (this.serialPort.IsOpen || this.isWifiConnected)
 				{
 					// Resets the row of the last step that ran. After a finished run that is the
 					// stop step. Step 1 has no predecessor, so its own row is used.
@@ -259,7 +259,7 @@ namespace BravoNia.Window
 					style = (Style)this.FindResource(StringResources.StringTable.Get(1628));
 					this.OpenButton.Style = style;
 					this.OpenBorder.Background = ChangeSignalLamp(StringResources.StringTable.Get(600));
-					this.isAutoMode = false;
+					this.isOutputOn = false;
 					byte[] command = new byte[]
 					{
 						1,

@@ -82,10 +82,10 @@ namespace BravoNia.Window
         {
             try
             {
-                // showMessages picks the panel. False fills the main product panel and adjusts the
+                // useWifi picks the panel. False fills the main product panel and adjusts the
                 // controls; true only fills the Wi-Fi panel texts. val is "V0.00" when no version
                 // is passed.
-                if (!showMessages)
+                if (!useWifi)
                 {
                     
                     ProductNameText.Text = selectedProduct.name;

@@ -110,7 +110,7 @@ namespace BravoNia.Window
                 SeniorCanvas.IsEnabled = true;
                 OnlineBorder.Background = ChangeSignalLamp("#363639");
                 OnlineButton.Content = this.FindResource("FFF42HO_CONNECT").ToString();
-                isSimulated = false;
+                isWifiConnected = false;
                 wifiNetworkWindow.WifiNameText.IsReadOnly = false;
                 wifiNetworkWindow.WifiPasswordText.IsReadOnly = false;
                 WifiwifiConnectButton.IsEnabled = true;
@@ -175,7 +175,7 @@ namespace BravoNia.Window
                 {
                     responseTimer.Start();
                 }
-                if (showMessages)
+                if (useWifi)
                 {
                     foreach (Socket socket in clientSockets)
                     {
@@ -222,7 +222,7 @@ namespace BravoNia.Window
             {
                 // The identification reply that ParseDeviceInfo reads carries no CRC; it comes
                 // before polling starts. Bytes that never make a frame are dropped.
-                if (!isSerialConnected && !isSimulated && !isMoreMode && (receivedLength == 10 || receivedLength == 13))
+                if (!isSerialConnected && !isWifiConnected && !isMoreMode && (receivedLength == 10 || receivedLength == 13))
                 {
                     receivedLength = 0;
                     this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new MainWindow.FrameHandler(DispatchDeviceFrame), frame);
@@ -428,7 +428,7 @@ namespace BravoNia.Window
         /// </summary>
         private void OnOpenButtonClick(object sender, RoutedEventArgs e)
         {
-            LoadComInterface(!isAutoMode);
+            LoadComInterface(!isOutputOn);
         }
 
         /// <summary>

@@ -234,14 +234,14 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
                     // one queued action runs.
                     if ((a[4] << 8 | a[5]) == 0)
                     {
-                        this.isAutoMode = false;
+                        this.isOutputOn = false;
                         this.OpenBorder.Background = this.ChangeSignalLamp(StringResources.StringTable.GetString(600));
                         style = (Style)this.FindResource(StringResources.StringTable.GetString(1628));
                         this.OpenButton.Style = style;
                     }
                     else
                     {
-                        this.isAutoMode = true;
+                        this.isOutputOn = true;
                         this.OpenBorder.Background = this.ChangeSignalLamp(StringResources.StringTable.GetString(1480));
                         style = (Style)this.FindResource(StringResources.StringTable.GetString(4072));
                         this.OpenButton.Style = style;

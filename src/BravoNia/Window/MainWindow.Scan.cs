@@ -17,24 +17,24 @@ namespace BravoNia.Window
             try
             {
                 secondaryStepCount = 0;
-                savedHeight += savedWidth;
+                scanValue += scanStep;
                 if (pendingMode == 1)
                 {
-                    if (Math.Round(savedHeight, voltageDecimal) > double.Parse(VScanStopVoltageText.Text))
+                    if (Math.Round(scanValue, voltageDecimal) > double.Parse(VScanStopVoltageText.Text))
                     {
                         SendStop();
                         return;
                     }
-                    SendPortData(BuildSetpointFrame(FormatValue(savedHeight, 1.0, voltageDecimal, InputMode, 1), VScanOutCurrentText.Text), false, true);
+                    SendPortData(BuildSetpointFrame(FormatValue(scanValue, 1.0, voltageDecimal, InputMode, 1), VScanOutCurrentText.Text), false, true);
                 }
                 else
                 {
-                    if (Math.Round(savedHeight, currentDecimal) > double.Parse(CScanStopCurrentText.Text))
+                    if (Math.Round(scanValue, currentDecimal) > double.Parse(CScanStopCurrentText.Text))
                     {
                         SendStop();
                         return;
                     }
-                    SendPortData(BuildSetpointFrame(CScanOutVoltageText.Text, FormatValue(savedHeight, 1.0, currentDecimal, InputMode, 1)), false, true);
+                    SendPortData(BuildSetpointFrame(CScanOutVoltageText.Text, FormatValue(scanValue, 1.0, currentDecimal, InputMode, 1)), false, true);
                 }
             }
             catch (Exception)

@@ -1336,9 +1336,9 @@ namespace BravoNia.Window
         {
             try
             {
-                // A scan can start only with the port open or in demo mode. Otherwise a message is
+                // A scan can start only with the port open or the Wi-Fi link up. Otherwise a message is
                 // shown and nothing changes.
-                if (serialPort.IsOpen || isSimulated)
+                if (serialPort.IsOpen || isWifiConnected)
                 {
                     // A zero or negative step would never advance the scan, so it is refused
                     // before any state changes.
@@ -1353,7 +1353,7 @@ namespace BravoNia.Window
                     pendingMode = 1;
                     // If the output is not yet running, LoadComInterface(true) is called instead of
                     // ExecutePendingFirst. Only when it is already running does the scan begin here.
-                    if (!isAutoMode)
+                    if (!isOutputOn)
                     {
                         LoadComInterface(true);
                     }
@@ -1385,9 +1385,9 @@ namespace BravoNia.Window
             secondaryStepLimit = int.Parse(VScanDelayText.Text);
             // Every new scan restarts from step 0, even if a previous scan was stopped part-way.
             secondaryStepCount = 0;
-            savedHeight = double.Parse(VScanStartVoltageText.Text);
-            // savedWidth takes the step size from the progress box, not the stop value.
-            savedWidth = double.Parse(VScanProgressVoltageText.Text);
+            scanValue = double.Parse(VScanStartVoltageText.Text);
+            // scanStep takes the step size from the progress box, not the stop value.
+            scanStep = double.Parse(VScanProgressVoltageText.Text);
             // The first frame sets the start voltage together with the fixed output current.
             byte[] sendBytes = BuildSetpointFrame(VScanStartVoltageText.Text, VScanOutCurrentText.Text);
             VoltageScanningLamp.Background = ChangeSignalLamp(StringLookup.PeCew8rt4g(634));
@@ -1418,9 +1418,9 @@ namespace BravoNia.Window
         {
             try
             {
-                if (serialPort.IsOpen || isSimulated)
+                if (serialPort.IsOpen || isWifiConnected)
                 {
-                    // Stopping needs the same open-port or demo-mode condition as starting.
+                    // Stopping needs the same open-port or Wi-Fi condition as starting.
                     SendStop();
                 }
                 else
@@ -1444,7 +1444,7 @@ namespace BravoNia.Window
         {
             try
             {
-                if (serialPort.IsOpen || isSimulated)
+                if (serialPort.IsOpen || isWifiConnected)
                 {
                     if (double.Parse(CScanProgressCurrentText.Text) <= 0.0d)
                     {
@@ -1452,7 +1452,7 @@ namespace BravoNia.Window
                         return;
                     }
                     pendingMode = 2;
-                    if (!isAutoMode)
+                    if (!isOutputOn)
                     {
                         LoadComInterface(true);
                     }
@@ -1485,10 +1485,10 @@ namespace BravoNia.Window
                 //先运用数值
                 secondaryStepLimit = int.Parse(CScanDelayText.Text);
                 secondaryStepCount = 0;
-                savedHeight = double.Parse(CScanStartCurrentText.Text);
+                scanValue = double.Parse(CScanStartCurrentText.Text);
                 // As with the voltage scan, this holds the step size, here taken from the step
                 // current box.
-                savedWidth = double.Parse(CScanProgressCurrentText.Text);
+                scanStep = double.Parse(CScanProgressCurrentText.Text);
                 // The first frame pairs the fixed output voltage with the start current.
                 byte[] sendBytes = BuildSetpointFrame(CScanOutVoltageText.Text, CScanStartCurrentText.Text);
                 CurrentScanningLamp.Background = ChangeSignalLamp(StringLookup.PeCew8rt4g(634));
@@ -1519,7 +1519,7 @@ namespace BravoNia.Window
         {
             try
             {
-                if (serialPort.IsOpen || isSimulated)
+                if (serialPort.IsOpen || isWifiConnected)
                 {
                     // One SendStop serves both scan kinds.
                     SendStop();

@@ -114,13 +114,13 @@ namespace BravoNia.Window
 			this.primaryStepCount = 0;
 			this.primaryTestMode = -1;
 			this.hostName = Dns.GetHostName();
-			this.showMessages = false;
-			this.isSimulated = false;
+			this.useWifi = false;
+			this.isWifiConnected = false;
 			this.udpSendThread = new Thread(new ThreadStart(this.SendIpUdpData));
 			this.clientSockets = new List<Socket>();
 			this.isWifiLocked = false;
 			this.isSerialConnected = false;
-			this.isAutoMode = false;
+			this.isOutputOn = false;
 			this.serialPort = new SerialPort();
 			this.SelectedPortName = "";
 			this.slaveAddress = int.Parse(StringResources.StringTable.GetString(1320));
@@ -135,8 +135,8 @@ namespace BravoNia.Window
 			this.isTracking = false;
 			this.savedTop = 0.0;
 			this.savedLeft = 0.0;
-			this.savedWidth = 0.0;
-			this.savedHeight = 0.0;
+			this.scanStep = 0.0;
+			this.scanValue = 0.0;
 			this.pendingMode = -1;
 			this.secondaryStepCount = 0;
 			this.secondaryStepLimit = 0;
@@ -396,9 +396,9 @@ namespace BravoNia.Window
 				{
 					this.USBSelect.IsEnabled = true;
 					this.WifiSelect.IsEnabled = false;
-					// Clearing showMessages makes UpdateConnectionState take the serial branch for
+					// Clearing useWifi makes UpdateConnectionState take the serial branch for
 					// this connection.
-					this.showMessages = false;
+					this.useWifi = false;
 					// int.Parse throws on empty or non-numeric text. The catch then skips opening
 					// the port and sending the first command, and tells the user.
 					this.slaveAddress = int.Parse(this.SlaveAddress.Text.ToString());
@@ -429,10 +429,10 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				// showMessages picks the transport here: false locks the serial controls, true
+				// useWifi picks the transport here: false locks the serial controls, true
 				// locks the Wi-Fi controls. Only the serial branch sets isSerialConnected, so the
 				// USB button's connect/disconnect toggle reflects serial state only.
-				if (!this.showMessages)
+				if (!this.useWifi)
 				{
 					// Controls stay disabled until the connection is closed elsewhere.
 					this.isSerialConnected = true;
@@ -451,8 +451,8 @@ namespace BravoNia.Window
 				}
 				else
 				{
-					// isSimulated is the Wi-Fi link's counterpart of an open serial port.
-					this.isSimulated = true;
+					// isWifiConnected is the Wi-Fi link's counterpart of an open serial port.
+					this.isWifiConnected = true;
 					this.AllCanvas.IsEnabled = false;
 					this.wifiNetworkWindow.WifiNameText.IsReadOnly = true;
 					this.wifiNetworkWindow.WifiPasswordText.IsReadOnly = true;

@@ -63,12 +63,12 @@ namespace BravoNia.Window
             try
             {
                 TestDataGrid.Items.Refresh();
-                if (serialPort.IsOpen || isSimulated)
+                if (serialPort.IsOpen || isWifiConnected)
                 {
                     // 2 marks step mode. Pause acts only in modes 1 and 3, so a stepped run cannot
                     // be paused.
                     primaryTestMode = 2;
-                    if (!isAutoMode)
+                    if (!isOutputOn)
                     {
                         LoadComInterface(true);
                     }
@@ -210,7 +210,7 @@ namespace BravoNia.Window
             try
             {
                 TestDataGrid.Items.Refresh();
-                if (serialPort.IsOpen || isSimulated)
+                if (serialPort.IsOpen || isWifiConnected)
                 {
                     foreach (var item in testData)
                     {
@@ -227,7 +227,7 @@ namespace BravoNia.Window
                     }
                     // 1 marks a started run, which pause accepts.
                     primaryTestMode = 1;
-                    if (!isAutoMode)
+                    if (!isOutputOn)
                     {
                         LoadComInterface(true);
                     }
@@ -310,7 +310,7 @@ namespace BravoNia.Window
                 if (primaryTestMode == 1 || primaryTestMode == 3)
                 {
                     primaryTestMode = 4;
-                    if (serialPort.IsOpen || isSimulated)
+                    if (serialPort.IsOpen || isWifiConnected)
                     {
                         AutomaticStartBorder.IsEnabled = false;
                         TestStartPauseBorder.IsEnabled = false;
@@ -318,7 +318,7 @@ namespace BravoNia.Window
                         CarryOnBorder.IsEnabled = true;
                         CarryOnBorder.Background = ChangeSignalLamp("#363639");
                         AppendPatternText(this.FindResource("TestInitiated").ToString());
-                        if (isAutoMode)
+                        if (isOutputOn)
                         {
                             LoadComInterface(false);
                         }
@@ -346,9 +346,9 @@ namespace BravoNia.Window
                 {
                     // 3 lets a resumed run be paused again.
                     primaryTestMode = 3;
-                    if (serialPort.IsOpen || isSimulated)
+                    if (serialPort.IsOpen || isWifiConnected)
                     {
-                        if (!isAutoMode)
+                        if (!isOutputOn)
                         {
                             LoadComInterface(true);
                         }

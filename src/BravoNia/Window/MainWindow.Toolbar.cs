@@ -490,7 +490,7 @@ namespace BravoNia.Window
                     // is loaded and the multi-device view is shown.
                     initCurPort();
                     // The bus is reached over the serial port, also after a Wi-Fi link.
-                    showMessages = false;
+                    useWifi = false;
                     LoadMultipleConfiguration();
                     Style style = new Style();
                     style = (Style)this.FindResource("FirmUpgradeButton");

@@ -88,11 +88,11 @@ namespace BravoNia.Window
         {
             try
             {
-                if (!isSimulated)
+                if (!isWifiConnected)
                 {
                     USBSelect.IsEnabled = false;
                     WifiSelect.IsEnabled = true;
-                    showMessages = true;
+                    useWifi = true;
                     slaveAddress = int.Parse(WifiSlaveAddress.Text);
                     responseTimer.Interval = TimeSpan.FromSeconds(1);
                     // The five identification registers from 0x0000 (15-byte reply).

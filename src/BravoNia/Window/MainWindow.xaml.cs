@@ -388,7 +388,7 @@ namespace BravoNia.Window
         {
             try
             {
-                if (isSerialConnected || isSimulated)
+                if (isSerialConnected || isWifiConnected)
                 {
                     if (isPollRunning)
                     {
@@ -404,7 +404,7 @@ namespace BravoNia.Window
                 }
                 else
                 {
-                    // The poll stops itself once there is neither a real nor a simulated
+                    // The poll stops itself once there is neither a serial nor a Wi-Fi
                     // connection. isPollRunning is cleared, so polling only resumes when something
                     // starts the timer again.
                     pollTimer.Stop();

@@ -443,7 +443,7 @@ namespace BravoNia.Window
                     // limit is touched, so the previous product's scaling stays in place.
                     if (selectedProduct == null)
                     {
-                        initCurPort();
+                        ResetConnection();
                         ShowMessage(STRING_VALUES.WRONG, STRING_VALUES.PRODUCT_NOT_FOUND);
                         return;
                     }
@@ -456,7 +456,7 @@ namespace BravoNia.Window
                     minCurrentValue = selectedProduct.minCurrentValue;
                     minVoltageValue = selectedProduct.minVoltageValue;
 
-                    loadCalibrationValue();
+                    FinishConnection();
 
                     AllCanvas.IsEnabled = true;
                     BasicCanvas.IsEnabled = false;
@@ -565,11 +565,11 @@ namespace BravoNia.Window
                     double percentage = 100;
                     UpdateUpgradeProgress(percentage, STRING_VALUES.USB_UPDATA_FILE);
 
-                    sendUpDateEndCommand(true);
+                    FinishUpgrade(true);
 
                     System.Threading.Thread.Sleep(STRING_VALUES._3000);
 
-                    initCurPort();
+                    ResetConnection();
                 }
                 else
                 {
@@ -643,11 +643,11 @@ namespace BravoNia.Window
                     double percentage = 100;
                     UpdateUpgradeProgress(percentage, STRING_VALUES.WIFI_UPDATA_FILE);
 
-                    sendUpDateEndCommand(true);
+                    FinishUpgrade(true);
 
                     System.Threading.Thread.Sleep(STRING_VALUES._3000);
                     //再次发送查询编号指令
-                    initCurPort();
+                    ResetConnection();
                 }
                 else
                 {

@@ -19,7 +19,7 @@ namespace BravoNia.Window
         /// Fills the port lists with the ports present now and starts the watch that
         /// CheckSerialPortChanged keeps on them.
         /// </summary>
-        private void TestSerialPortName()
+        private void FillPortLists()
         {
             try
             {
@@ -65,7 +65,7 @@ namespace BravoNia.Window
         /// Sets the baud rate and opens the port if it is closed. False when the text is no baud
         /// rate or the port cannot be opened.
         /// </summary>
-        private bool GetBaudRate(string baudRate)
+        private bool OpenAtBaudRate(string baudRate)
         {
             try
             {
@@ -134,7 +134,7 @@ namespace BravoNia.Window
         /// <summary>
         /// Closes the link and puts every display back to its start values.
         /// </summary>
-        private void initCurPort()
+        private void ResetConnection()
         {
             CloseConnection();
             ResetDisplayValues();
@@ -300,7 +300,7 @@ namespace BravoNia.Window
         /// Finishes a connection identified by ParseDeviceInfo, then reads the brightness; its
         /// 7-byte reply starts the polling.
         /// </summary>
-        private void loadCalibrationValue()
+        private void FinishConnection()
         {
             ApplyProductLimits();
             SendPortData(new byte[] { 1, 3, 0, 72, 0, 1, 0, 0 }, true, true);
@@ -361,7 +361,7 @@ namespace BravoNia.Window
         /// Ends an upgrade: the dialogs are given back, the user is told, and the supply is
         /// connected again when it has restarted.
         /// </summary>
-        private void sendUpDateEndCommand(bool reconnect)
+        private void FinishUpgrade(bool reconnect)
         {
             timerStatus = 0;
             SetFirmwareButtonsEnabled(true);
@@ -376,7 +376,7 @@ namespace BravoNia.Window
         /// <summary>
         /// First step of an upgrade: polling stops and the transfer starts from byte 0.
         /// </summary>
-        private void UpCheckFrim()
+        private void PrepareUpgrade()
         {
             pollTimer.Stop();
             isPollRunning = false;
@@ -387,7 +387,7 @@ namespace BravoNia.Window
         /// <summary>
         /// Switches the output on or off (register 18). The echo runs what waits for it.
         /// </summary>
-        private void LoadComInterface(bool on)
+        private void SetOutput(bool on)
         {
             SendRegister(18, on ? 1 : 0);
         }
@@ -428,7 +428,7 @@ namespace BravoNia.Window
         /// </summary>
         private void OnOpenButtonClick(object sender, RoutedEventArgs e)
         {
-            LoadComInterface(!isOutputOn);
+            SetOutput(!isOutputOn);
         }
 
         /// <summary>

@@ -108,7 +108,7 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
                         this.selectedProduct = this.productList.Find(this.MatchesProductCode);
                         if (this.selectedProduct == null)
                         {
-                            this.initCurPort();
+                            this.ResetConnection();
                             this.ShowMessage(StringResources.StringTable.GetString(1136), StringResources.StringTable.GetString(3968));
                         }
                         else

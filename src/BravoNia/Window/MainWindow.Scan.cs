@@ -58,7 +58,7 @@ namespace BravoNia.Window
             ElectricCurrentRunBorder.IsEnabled = true;
             ElectricCurrentStopBorder.IsEnabled = false;
             SetControlsEnabled(true);
-            LoadComInterface(false);
+            SetOutput(false);
         }
     }
 }

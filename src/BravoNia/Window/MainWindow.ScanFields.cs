@@ -1347,15 +1347,15 @@ namespace BravoNia.Window
                         ShowMessage(StringLookup.PeCew8rt4g(1136), StringLookup.PeCew8rt4g(8584));
                         return;
                     }
-                    // pendingMode is set before LoadComInterface so that the code run through
-                    // LoadComInterface(true) can see which scan was requested: 1 for voltage, 2 for
+                    // pendingMode is set before SetOutput so that the code run through
+                    // SetOutput(true) can see which scan was requested: 1 for voltage, 2 for
                     // current.
                     pendingMode = 1;
-                    // If the output is not yet running, LoadComInterface(true) is called instead of
+                    // If the output is not yet running, SetOutput(true) is called instead of
                     // ExecutePendingFirst. Only when it is already running does the scan begin here.
                     if (!isOutputOn)
                     {
-                        LoadComInterface(true);
+                        SetOutput(true);
                     }
                     else
                     {
@@ -1454,7 +1454,7 @@ namespace BravoNia.Window
                     pendingMode = 2;
                     if (!isOutputOn)
                     {
-                        LoadComInterface(true);
+                        SetOutput(true);
                     }
                     else
                     {

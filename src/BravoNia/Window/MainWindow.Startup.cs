@@ -197,7 +197,7 @@ namespace BravoNia.Window
 				this.OutCurrentZero12ACanvas.Visibility = Visibility.Hidden;
 				this.OutCurrentScale12AGrid.Visibility = Visibility.Hidden;
 				this.OutCurrentScale12ACanvas.Visibility = Visibility.Hidden;
-				this.TestSerialPortName();
+				this.FillPortLists();
 				this.responseTimer.Interval = TimeSpan.FromSeconds((double)1);
 				this.responseTimer.Tick += this.OnResponseTick;
 				this.pollTimer.Interval = new TimeSpan(0, 0, 0, 1);
@@ -447,7 +447,7 @@ namespace BravoNia.Window
 					// Passes 255 and 1 in the positions that take the maximum and minimum
 					// elsewhere, with 0 decimals and width 3.
 					this.SlaveAddress.Text = this.GetJudgeValue(this.SlaveAddress.Text, 255.0, 1.0, 0, 3);
-					this.GetBaudRate(this.baudRateCombobox.Text);
+					this.OpenAtBaudRate(this.baudRateCombobox.Text);
 				}
 				else
 				{

@@ -70,7 +70,7 @@ namespace BravoNia.Window
                     primaryTestMode = 2;
                     if (!isOutputOn)
                     {
-                        LoadComInterface(true);
+                        SetOutput(true);
                     }
                     else
                     {
@@ -229,7 +229,7 @@ namespace BravoNia.Window
                     primaryTestMode = 1;
                     if (!isOutputOn)
                     {
-                        LoadComInterface(true);
+                        SetOutput(true);
                     }
                     else
                     {
@@ -320,7 +320,7 @@ namespace BravoNia.Window
                         AppendPatternText(this.FindResource("TestInitiated").ToString());
                         if (isOutputOn)
                         {
-                            LoadComInterface(false);
+                            SetOutput(false);
                         }
                         // The poll timer keeps running during the pause.
                         pollTimer.Start();
@@ -350,7 +350,7 @@ namespace BravoNia.Window
                     {
                         if (!isOutputOn)
                         {
-                            LoadComInterface(true);
+                            SetOutput(true);
                         }
                         else
                         {
@@ -530,7 +530,7 @@ namespace BravoNia.Window
                 switch (value)
                 {
                     case 0:
-                        if (GetBaudRate(MultipleBaudRateComBox.Text))
+                        if (OpenAtBaudRate(MultipleBaudRateComBox.Text))
                         {
                             if (AutoScrollEnabled)
                             {
@@ -561,7 +561,7 @@ namespace BravoNia.Window
                     case 1:
                         if (IsPolling)
                         {
-                            if (GetBaudRate(MultipleBaudRateComBox.Text))
+                            if (OpenAtBaudRate(MultipleBaudRateComBox.Text))
                             {
                                 MultipleOnlineBorder.IsEnabled = false;
                                 MultipleOnlineBorder.Background = ChangeSignalLamp("#3675C6");

@@ -488,7 +488,7 @@ namespace BravoNia.Window
                     isMoreMode = true;
                     // Voltage and current reading stops before the saved multi-port configuration
                     // is loaded and the multi-device view is shown.
-                    initCurPort();
+                    ResetConnection();
                     // The bus is reached over the serial port, also after a Wi-Fi link.
                     useWifi = false;
                     LoadMultipleConfiguration();

@@ -644,7 +644,7 @@ namespace BravoNia.Window
             try
             {
 
-                UpCheckFrim();
+                PrepareUpgrade();
                 SetFirmwareButtonsEnabled(false);
                 UpdateUpgradeProgress(0, "ProgressBarOne");
                 upgradeLength = HttpDownloadFile(latestFirmVersion.DownloadUri, upgradeBytes);

@@ -377,7 +377,7 @@ namespace BravoNia.Window
 
                     if (secondaryStepCount >= secondaryStepLimit)
                     {
-                        endBatteryImportData();
+                        AdvanceScanStep();
                     }
                 }
 

@@ -205,7 +205,7 @@ namespace BravoNia.Window
 			e.Handled = new Regex(StringResources.StringTable.Get(6450)).IsMatch(e.Text);
 		}
 
-		private void StartTestSequence()
+		private void EndTestSequence()
 		{
 			try
 			{
@@ -824,7 +824,7 @@ namespace BravoNia.Window
 				}
 				if (this.remainingCycles == 0)
 				{
-					this.StartTestSequence();
+					this.EndTestSequence();
 				}
 				else
 				{

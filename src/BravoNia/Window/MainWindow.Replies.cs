@@ -249,11 +249,11 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
                         // match in this chain runs.
                         if (this.pendingMode == 1)
                         {
-                            this.ExecutePendingFirst();
+                            this.StartVoltageScan();
                         }
                         else if (this.pendingMode == 2)
                         {
-                            this.ExecutePendingSecond();
+                            this.StartCurrentScan();
                         }
                         else if (this.primaryTestMode == 1)
                         {

@@ -3,8 +3,8 @@ using System;
 namespace BravoNia.Window
 {
     /// <summary>
-    /// The steps of the voltage and current scans that ExecutePendingFirst and
-    /// ExecutePendingSecond start.
+    /// The steps of the voltage and current scans that StartVoltageScan and
+    /// StartCurrentScan start.
     /// </summary>
     public partial class MainWindow
     {
@@ -12,7 +12,7 @@ namespace BravoNia.Window
         /// The step's delay is over: the next value (one step further) is sent, or the scan ends
         /// past its stop value.
         /// </summary>
-        private void endBatteryImportData()
+        private void AdvanceScanStep()
         {
             try
             {

@@ -1352,14 +1352,14 @@ namespace BravoNia.Window
                     // current.
                     pendingMode = 1;
                     // If the output is not yet running, SetOutput(true) is called instead of
-                    // ExecutePendingFirst. Only when it is already running does the scan begin here.
+                    // StartVoltageScan. Only when it is already running does the scan begin here.
                     if (!isOutputOn)
                     {
                         SetOutput(true);
                     }
                     else
                     {
-                        ExecutePendingFirst();
+                        StartVoltageScan();
                     }
                 }
                 else
@@ -1374,7 +1374,7 @@ namespace BravoNia.Window
         /// <summary>
         /// 开始扫描
         /// </summary>
-        private void ExecutePendingFirst()
+        private void StartVoltageScan()
         {
             // isPollRunning is false for the whole reset and set true only after the timer
             // restarts, so the flag never reads true while the values are half-initialised.
@@ -1458,7 +1458,7 @@ namespace BravoNia.Window
                     }
                     else
                     {
-                        ExecutePendingSecond();
+                        StartCurrentScan();
                     }
                 }
                 else
@@ -1473,7 +1473,7 @@ namespace BravoNia.Window
         /// <summary>
         /// 开始扫描
         /// </summary>
-        private void ExecutePendingSecond()
+        private void StartCurrentScan()
         {
             try
             {

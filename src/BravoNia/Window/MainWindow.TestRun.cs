@@ -398,11 +398,11 @@ namespace BravoNia.Window
         /// <summary>
         /// 取消测试
         /// </summary>
-        private void OnAuxiliaryClick(object sender, RoutedEventArgs e)
+        private void OnCancelTestClick(object sender, RoutedEventArgs e)
         {
             try
             {
-                StartTestSequence();
+                EndTestSequence();
             }
             catch (Exception) { }
         }

@@ -281,7 +281,7 @@ namespace BravoNia.Window {
                         break;
                     case 4:
                         textBox.Name = StringResources.StringTable.GetString(7872) + port.GridNum.ToString();
-                        textBox.KeyDown += new System.Windows.Input.KeyEventHandler(OnVoltageKeyDown);
+                        textBox.KeyDown += new System.Windows.Input.KeyEventHandler(OnRemarksKeyDown);
                         textBox.LostFocus += new System.Windows.RoutedEventHandler(OnRemarksChanged);
                         textBox.MouseDoubleClick += new System.Windows.Input.MouseButtonEventHandler(OnRemarksDoubleClick);
                         textBox.Text = port.RemarksString;

@@ -614,14 +614,14 @@ namespace BravoNia.Window
         /// <summary>
         /// 按键按下事件，回车切换焦点
         /// </summary>
-        private void OnCurrentKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void OnMultipleSetKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == System.Windows.Input.Key.Enter)
             {
                 try
                 {
 
-                    // Enter in the current box moves focus to MultiVsetText0.
+                    // Enter in either set box moves focus to MultiVsetText0.
                     MultiVsetText0.Focus();
                 }
                 catch
@@ -634,7 +634,7 @@ namespace BravoNia.Window
         /// <summary>
         /// 按键按下事件，回车切换焦点
         /// </summary>
-        private void OnVoltageKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void OnRemarksKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == System.Windows.Input.Key.Enter)
             {

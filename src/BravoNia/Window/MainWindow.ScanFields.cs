@@ -253,9 +253,9 @@ namespace BravoNia.Window
 
         /// <summary>
         /// Attached to the button press: clears AutoScrollEnabled while the slider is dragged.
-        /// PressSlider sets it again.
+        /// OnSliderMouseUp sets it again.
         /// </summary>
-        private void ReleaseSlider(object sender, MouseButtonEventArgs e)
+        private void OnSliderMouseDown(object sender, MouseButtonEventArgs e)
         {
             try
             {
@@ -273,7 +273,7 @@ namespace BravoNia.Window
         /// Attached to the button release: sets AutoScrollEnabled again. The matching press
         /// handler clears it.
         /// </summary>
-        private void PressSlider(object sender, MouseButtonEventArgs e)
+        private void OnSliderMouseUp(object sender, MouseButtonEventArgs e)
         {
             try
             {

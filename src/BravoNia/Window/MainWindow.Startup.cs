@@ -236,10 +236,10 @@ namespace BravoNia.Window
 				// Sliders mark mouse button events as handled internally, so handledEventsToo must
 				// be true or these handlers never fire.
 				this.BrightSlider.AddHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(this.BrightSlider_Change), true);
-				this.HorizontalSlider.AddHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(this.PressSlider), true);
-				this.HorizontalSlider.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(this.ReleaseSlider), true);
-				this.VerticalSlider.AddHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(this.PressSlider), true);
-				this.VerticalSlider.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(this.ReleaseSlider), true);
+				this.HorizontalSlider.AddHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(this.OnSliderMouseUp), true);
+				this.HorizontalSlider.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(this.OnSliderMouseDown), true);
+				this.VerticalSlider.AddHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(this.OnSliderMouseUp), true);
+				this.VerticalSlider.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(this.OnSliderMouseDown), true);
 			}
 			catch (Exception)
 			{

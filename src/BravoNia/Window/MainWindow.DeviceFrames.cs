@@ -129,7 +129,7 @@ namespace BravoNia.Window
                 dataModel.OutVoltage = this.outVoltage.Text.ToString();
 
                 int outCurrentNum = a[17] << 8 | a[18];       //读取输出电流
-                double outputPower = PowerNum(a[19], a[20], a[21], a[22]);               //输出功率
+                double outputPower = BytesToNumber(a[19], a[20], a[21], a[22]);               //输出功率
                 int valueOfIN = a[23] << 8 | a[24];           //输入电压
                 int NORMAL_OR_STOP = a[25] << 8 | a[26];      //是否锁定
                 int Industry_Light_Flag = a[27] << 8 | a[28] ; //工作状态指示灯
@@ -308,8 +308,8 @@ namespace BravoNia.Window
                 int Fprefix = a[65] << 8 | a[66];             //电池温度摄氏度
                 int FtempSign = a[67] << 8 | a[68];           //电池温度华氏度符号
                 int Ftemp = a[69] << 8 | a[70];               //电池温度华氏度
-                double batteryAH = PowerNum(a[71], a[72], a[73], a[74]);             //电池安时AH
-                double batteryWH = PowerNum(a[75], a[76], a[77], a[78]);             //电池能量WH
+                double batteryAH = BytesToNumber(a[71], a[72], a[73], a[74]);             //电池安时AH
+                double batteryWH = BytesToNumber(a[75], a[76], a[77], a[78]);             //电池能量WH
 
                 if (END_VOLTAGE == 0) //电池是否放电结束
                 {
@@ -433,7 +433,7 @@ namespace BravoNia.Window
                     // give 0x2710 = 10000, stored as the string "10000".
                     productCode = (uint32 | a[7]).ToString();
                     //产品编号
-                    powerText = PowerNum(a[6], a[5], a[4], a[3]).ToString().PadLeft(8, '0');
+                    powerText = BytesToNumber(a[6], a[5], a[4], a[3]).ToString().PadLeft(8, '0');
 
 
                     //判断查询型号
@@ -514,7 +514,7 @@ namespace BravoNia.Window
                 // The timer stops on every reply. The branches that send a block set a 5 s
                 // interval and start it again; any other reply (an echo) leaves it waiting.
                 responseTimer.Stop();
-                string nowRec = getReceivebyte(a);
+                string nowRec = ToHexString(a);
                 // The start acknowledgement sends the first block only when nothing has been sent
                 // yet (offset 0).
                 if (nowRec == STRING_VALUES.DATA_WRITE_START && upgradeOffset == 0)
@@ -600,7 +600,7 @@ namespace BravoNia.Window
                 }
 
                 responseTimer.Stop();
-                string nowRec = getReceivebyte(a);
+                string nowRec = ToHexString(a);
 
                 if (nowRec == STRING_VALUES.USERMCU_UPDATE_START && parameterFileOffset == 0)
                 {

@@ -196,20 +196,20 @@ namespace BravoNia.Window
                 languageWindow.changeWindowLanguage += new LanguageWindow.ChangeWindowLanguage(OnChangeWindowLanguage);
 
                 imageProcessWindow.selectPicture += new ImageProcessWindow.SelectPicture(ShowSelectedPicture);
-                startWindow.changeRDwindow += new StartWindow.ChangeRDwindow(ShowModelSelection);
+                startWindow.changeRDwindow += new StartWindow.ChangeRDwindow(ShowMainWindow);
                 startWindow.changeDPSwindow += new StartWindow.ChangeDPSwindow(OpenDpsWindow);
                 startWindow.changeRKwindow += new StartWindow.ChangeRKwindow(OpenRkWindow);
                 startWindow.changeDPSSoftwindow += new StartWindow.ChangeDPSSoftwindow(ShowDpsWindow);
                 startWindow.changeRKSoftwindow += new StartWindow.ChangeRKSoftwindow(ShowRkWindow);
 
                 mainWindowDps.changLanguage += new MainWindowDPS.ChangLanguage(ApplyDpsLanguage);
-                mainWindowDps.changewindow += new MainWindowDPS.Changewindow(ShowModelSelection);
-                mainWindowDps.changewindowrd += new MainWindowDPS.Changewindowrd(ShowModelSelection);
+                mainWindowDps.changewindow += new MainWindowDPS.Changewindow(ShowMainWindow);
+                mainWindowDps.changewindowrd += new MainWindowDPS.Changewindowrd(ShowMainWindow);
                 mainWindowDps.changewindowrk += new MainWindowDPS.Changewindowrk(OpenRkWindow);
                 mainWindowDps.showLanguagePage += new MainWindowDPS.ChangLanguage(ShowLanguageDialog);
 
                 rkWindow.changLanguage += new RKWindow.ChangLanguage(ApplyRkLanguage);
-                rkWindow.changewindowrd += new RKWindow.Changewindowrd(ShowModelSelection);
+                rkWindow.changewindowrd += new RKWindow.Changewindowrd(ShowMainWindow);
                 rkWindow.changewindowdps += new RKWindow.Changewindowdps(OpenDpsWindow);
                 rkWindow.showLanguagePage += new RKWindow.ChangLanguage(ShowLanguageDialog);
 

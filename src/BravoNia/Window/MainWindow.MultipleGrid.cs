@@ -369,7 +369,7 @@ namespace BravoNia.Window
                 // The row number in the control name is 1-based, while multiplePorts is 0-based,
                 // so row 1 maps to index 0. A result below 0 means the name gave no usable row,
                 // and the event is ignored.
-                int number = GetNumberInt(checkBox.Name) - 1;
+                int number = GetTrailingNumber(checkBox.Name) - 1;
                 if (number < 0) return;
 
                 multiplePorts[number].isRead = true;
@@ -389,7 +389,7 @@ namespace BravoNia.Window
             {
                 CheckBox checkBox = sender as CheckBox;
                 // Same index mapping as the checked handler: the name's row number minus 1.
-                int number = GetNumberInt(checkBox.Name) - 1;
+                int number = GetTrailingNumber(checkBox.Name) - 1;
                 if (number < 0) return;
 
                 multiplePorts[number].isRead = false;
@@ -409,7 +409,7 @@ namespace BravoNia.Window
                 CheckBox checkBox = sender as CheckBox;
                 // Same index mapping. The isSet flag decides which units GetSetSlaveAddresses
                 // includes.
-                int number = GetNumberInt(checkBox.Name) - 1;
+                int number = GetTrailingNumber(checkBox.Name) - 1;
                 if (number < 0) return;
 
                 multiplePorts[number].isSet = true;
@@ -431,7 +431,7 @@ namespace BravoNia.Window
                 CheckBox checkBox = sender as CheckBox;
                 // Same index mapping. Clearing isSet removes this unit from the next setpoint
                 // send.
-                int number = GetNumberInt(checkBox.Name) - 1;
+                int number = GetTrailingNumber(checkBox.Name) - 1;
                 if (number < 0) return;
 
                 multiplePorts[number].isSet = false;
@@ -451,7 +451,7 @@ namespace BravoNia.Window
             {
                 TextBox textBox = sender as TextBox;
                 // Same index mapping. The remark text is stored on the model for that row.
-                int number = GetNumberInt(textBox.Name) - 1;
+                int number = GetTrailingNumber(textBox.Name) - 1;
                 if (number < 0) return;
 
                 multiplePorts[number].RemarksString = textBox.Text.ToString();

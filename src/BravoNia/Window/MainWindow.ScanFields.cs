@@ -364,7 +364,7 @@ namespace BravoNia.Window
         }
 
         //显示主窗口
-        private void ShowModelSelection()
+        private void ShowMainWindow()
         {
             // A missing model file leaves the label as it is; the window is shown all the same.
             try
@@ -402,7 +402,7 @@ namespace BravoNia.Window
                 isChildWindowActive = true;
                 Hide();
                 startWindow.Hide();
-                OtherWindowColor();
+                ClearStartWindowChoice();
                 // Owner must be set before showing, or CenterOwner has nothing to centre on.
                 mainWindowDps.Owner = this;
                 mainWindowDps.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -422,7 +422,7 @@ namespace BravoNia.Window
                 isChildWindowActive = true;
                 Hide();
                 startWindow.Hide();
-                OtherWindowColor();
+                ClearStartWindowChoice();
                 rkWindow.Owner = this;
                 rkWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 rkWindow.ShowDialog();

@@ -540,7 +540,7 @@ namespace BravoNia.Window
                     // The flag is cleared first so each pending request is handled once, even if a
                     // later step throws.
                     isProcessCheckPending = false;
-                    if (IsValidProcessId(8080))
+                    if (IsPortInUse(8080))
                     {
                         // A non-numeric processIdText makes Parse throw, and an id with no running
                         // process makes GetProcessById throw. Both end in the empty catch, so no
@@ -579,7 +579,7 @@ namespace BravoNia.Window
                     // above threw and no early return was taken.
                     if (processIdText == "1024")
                     {
-                        Test();
+                        HidePortInfoWindow();
                     }
                 }
             }

@@ -665,7 +665,7 @@ namespace BravoNia.Window
                     byte[] data = new byte[] { 1, 6, 1, 0, 22, 1, 0, 0 };
                     SendPortData(data, false, true);
                     //提示用户更改拨码开关
-                    NoCloseConnectWindow(this.FindResource("BullhornString").ToString());
+                    ShowTimedNotice(this.FindResource("BullhornString").ToString());
                     // The notice is drawn first; the windows go on responding during the five
                     // seconds' wait.
                     this.Dispatcher.Invoke(new Action(delegate { }), DispatcherPriority.Background);

@@ -433,7 +433,7 @@ namespace BravoNia.Window
                     // give 0x2710 = 10000, stored as the string "10000".
                     productCode = (uint32 | a[7]).ToString();
                     //产品编号
-                    powerText = BytesToNumber(a[6], a[5], a[4], a[3]).ToString().PadLeft(8, '0');
+                    deviceSerialNumber = BytesToNumber(a[6], a[5], a[4], a[3]).ToString().PadLeft(8, '0');
 
 
                     //判断查询型号

@@ -57,7 +57,7 @@ namespace BravoNia.Window
         private List<ProductModel> productList;
         private ProductModel selectedProduct;
         private string productCode;
-        private string powerText;
+        private string deviceSerialNumber;
         private string currentFirmwareVersion;
         private int currentDecimal;
         private int voltageDecimal;

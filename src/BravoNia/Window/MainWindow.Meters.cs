@@ -89,7 +89,7 @@ namespace BravoNia.Window
                 {
                     
                     ProductNameText.Text = selectedProduct.name;
-                    SerialNumberText.Text = powerText;
+                    SerialNumberText.Text = deviceSerialNumber;
                     FirmVersionNumberText.Text = val;
                     CheckFirmwareUpdate();
                     
@@ -154,7 +154,7 @@ namespace BravoNia.Window
                 else
                 {
                     WifiProductNameText.Text = selectedProduct.name;
-                    WifiSerialNumberText.Text = powerText;
+                    WifiSerialNumberText.Text = deviceSerialNumber;
                     WifiFirmVersionNumberText.Text = val;
                 }
             }

@@ -102,7 +102,7 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
                         this.currentFirmwareVersion = StringResources.StringTable.GetString(3954) + ((double)((int)a[9] << 8 | (int)a[10]) / 100.0).ToString(StringResources.StringTable.GetString(3960)).Replace(StringResources.StringTable.GetString(1422), StringResources.StringTable.GetString(1314));
                         // Four bytes a[5..8] are combined and padded to 8 digits, so a value of
                         // 1500 becomes "00001500".
-                        this.powerText = this.BytesToNumber(a[5], a[6], a[7], a[8]).ToString().PadLeft(8, '0');
+                        this.deviceSerialNumber = this.BytesToNumber(a[5], a[6], a[7], a[8]).ToString().PadLeft(8, '0');
                         // An unknown product code drops the connection. No limits or decimals are
                         // changed in that case.
                         this.selectedProduct = this.productList.Find(this.MatchesProductCode);

@@ -313,12 +313,12 @@ namespace BravoNia.Window
 
                 if (END_VOLTAGE == 0) //电池是否放电结束
                 {
-                    this.PatteryState.Text = this.FindResource(STRING_VALUES.DISCHARGED).ToString();
+                    this.BatteryState.Text = this.FindResource(STRING_VALUES.DISCHARGED).ToString();
                     this.BatteryLamp.Background = ChangeSignalLamp(STRING_VALUES.COLOR_RED);
                 }
                 else
                 {
-                    this.PatteryState.Text = this.FindResource(STRING_VALUES.DISCHARGING).ToString();
+                    this.BatteryState.Text = this.FindResource(STRING_VALUES.DISCHARGING).ToString();
                     this.BatteryLamp.Background = ChangeSignalLamp(STRING_VALUES.COLOR_BLACK);
                 }
                 //电池电压

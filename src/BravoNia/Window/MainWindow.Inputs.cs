@@ -534,34 +534,6 @@ namespace BravoNia.Window
 			}
 		}
 
-		private void OnReturnKeyFocusVoltageAlt(object sender , KeyEventArgs e)
-		{
-			if (e.Key == Key.Return)
-			{
-				try
-				{
-					this.inVoltage.Focus();
-				}
-				catch
-				{
-				}
-			}
-		}
-
-		private void OnReturnKeyFocusVoltageThird(object sender , KeyEventArgs e)
-		{
-			if (e.Key == Key.Return)
-			{
-				try
-				{
-					this.inVoltage.Focus();
-				}
-				catch
-				{
-				}
-			}
-		}
-
 		private void TestStopTextLostFocus(object sender , RoutedEventArgs e)
 		{
 			try

@@ -177,7 +177,7 @@ namespace BravoNia.Window {
             }
         }
         private void HandleSimpleStatus(byte[] frame) {
-            MainWindow.ShortFrameFilter filter = new MainWindow.ShortFrameFilter();
+            MainWindow.StatusFrameFilter filter = new MainWindow.StatusFrameFilter();
             filter.Frame = frame;
             try {
                 if (filter.Frame.Length == 8) {

@@ -74,16 +74,6 @@ namespace BravoNia.Window
             }
         }
 
-        private class ShortFrameFilter
-        {
-            public byte[] Frame;
-
-            public bool Matches(MultiplePortModel m)
-            {
-                return (m.SlaveAddress ?? "") == Frame[0].ToString().PadLeft(3, '0');
-            }
-        }
-
         private class DeviceFrameFilter
         {
             public string SlaveAddress;

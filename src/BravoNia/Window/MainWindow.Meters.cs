@@ -30,13 +30,13 @@ namespace BravoNia.Window
                 // set before an exception stays visible.
                 softWindow.versionData.Text = "";
                 softWindow.DownloadAddressText.Text = "";
-                string getJson = StringResources.StringTable.KYdFKtfv2M(5104);
+                string url = StringResources.StringTable.KYdFKtfv2M(5104);
                 // Set before the request, so this text remains if GetJsonURL or the
                 // deserialization throws.
                 softWindow.LatestSoftVersionText.Text = StringResources.StringTable.KYdFKtfv2M(1696);
-                string revertJson = GetJsonURL(getJson);
-                JavaScriptSerializer json = new JavaScriptSerializer();
-                latestSoftVersion = json.Deserialize<LatestFirmVersionModel>(revertJson);
+                string result = GetJsonURL(url);
+                JavaScriptSerializer serializer = new JavaScriptSerializer();
+                latestSoftVersion = serializer.Deserialize<LatestFirmVersionModel>(result);
                 // A null Version, DownloadUri or UpdateContent throws here and is caught, leaving
                 // the fields after it empty.
                 softWindow.LatestSoftVersionText.Text = StringResources.StringTable.KYdFKtfv2M(3954) + latestSoftVersion.Version.ToString();
@@ -322,16 +322,16 @@ namespace BravoNia.Window
         /// One flag drives all three firmware dialog buttons. Passing false also disables its Exit
         /// button; passing true also gives back the borders that StartFirmwareUpgrade disables.
         /// </summary>
-        private void SetFirmwareButtonsEnabled(bool again)
+        private void SetFirmwareButtonsEnabled(bool enabled)
         {
             try
             {
-                firmWareWindow.NowButton.IsEnabled = again;
-                firmWareWindow.NextButton.IsEnabled = again;
-                firmWareWindow.ExitButton.IsEnabled = again;
-                firmWareWindow.NowBorder.IsEnabled = again;
-                firmWareWindow.NextBorder.IsEnabled = again;
-                firmWareWindow.NowBorder.Background = firmWareWindow.NextBorder.Background = again ? null : ChangeSignalLamp("DisableLampBorder");
+                firmWareWindow.NowButton.IsEnabled = enabled;
+                firmWareWindow.NextButton.IsEnabled = enabled;
+                firmWareWindow.ExitButton.IsEnabled = enabled;
+                firmWareWindow.NowBorder.IsEnabled = enabled;
+                firmWareWindow.NextBorder.IsEnabled = enabled;
+                firmWareWindow.NowBorder.Background = firmWareWindow.NextBorder.Background = enabled ? null : ChangeSignalLamp("DisableLampBorder");
             }
             catch (Exception ex)
             {
@@ -342,15 +342,15 @@ namespace BravoNia.Window
         /// Same rule for the logo dialog: file selection, import, processing, cancel and exit
         /// change together.
         /// </summary>
-        private void SetLogoButtonsEnabled(bool again)
+        private void SetLogoButtonsEnabled(bool enabled)
         {
             try
             {
-                logoUpgradeWindow.SelectFileButton.IsEnabled = again;
-                logoUpgradeWindow.LogoImportButton.IsEnabled = again;
-                logoUpgradeWindow.ImageProcessingButton.IsEnabled = again;
-                logoUpgradeWindow.CancelButton.IsEnabled = again;
-                logoUpgradeWindow.ExitButton.IsEnabled = again;
+                logoUpgradeWindow.SelectFileButton.IsEnabled = enabled;
+                logoUpgradeWindow.LogoImportButton.IsEnabled = enabled;
+                logoUpgradeWindow.ImageProcessingButton.IsEnabled = enabled;
+                logoUpgradeWindow.CancelButton.IsEnabled = enabled;
+                logoUpgradeWindow.ExitButton.IsEnabled = enabled;
             }
             catch (Exception ex)
             {
@@ -358,10 +358,10 @@ namespace BravoNia.Window
         }
 
         //升级进度
-        private void UpdateUpgradeProgress(double again, string operationType)
+        private void UpdateUpgradeProgress(double percent, string operationType)
         {
             // operationType selects the firmware or the logo dialog; any other value changes
-            // nothing. again is a percentage. Exactly 100 shows the completion text, exactly 0
+            // nothing. Exactly 100 shows the completion text, exactly 0
             // clears the status, and a negative value shows 0 percent with an empty status.
             // Everything else, including values above 100, shows the in-progress text. The test is
             // exact, so 99.999 still counts as in progress.
@@ -371,17 +371,17 @@ namespace BravoNia.Window
                 {
                     // ProgressBar coerces Value into its Minimum to Maximum range, so an
                     // out-of-range value only moves the bar to the nearer end.
-                    firmWareWindow.UpProgressBar.Value = again;
-                    firmWareWindow.UpFirmUpPercent.Content = again.ToString(StringResources.StringTable.KYdFKtfv2M(1442)) + StringResources.StringTable.KYdFKtfv2M(5480);
-                    if (again == 100)
+                    firmWareWindow.UpProgressBar.Value = percent;
+                    firmWareWindow.UpFirmUpPercent.Content = percent.ToString(StringResources.StringTable.KYdFKtfv2M(1442)) + StringResources.StringTable.KYdFKtfv2M(5480);
+                    if (percent == 100)
                     {
                         firmWareWindow.UpStateLable.Content = (this.FindResource(StringResources.StringTable.KYdFKtfv2M(5486)));
                     }
-                    else if (again == 0)
+                    else if (percent == 0)
                     {
                         firmWareWindow.UpStateLable.Content = "";
                     }
-                    else if (again < 0)
+                    else if (percent < 0)
                     {
                         firmWareWindow.UpFirmUpPercent.Content = (0.ToString(StringResources.StringTable.KYdFKtfv2M(1442)) + StringResources.StringTable.KYdFKtfv2M(5480));
 
@@ -394,17 +394,17 @@ namespace BravoNia.Window
                 }
                 else if (operationType == StringResources.StringTable.KYdFKtfv2M(1858))
                 {
-                    logoUpgradeWindow.UpProgressBar.Value = again;
-                    logoUpgradeWindow.UpFirmUpPercent.Content = again.ToString(StringResources.StringTable.KYdFKtfv2M(1442)) + StringResources.StringTable.KYdFKtfv2M(5480);
-                    if (again == 100)
+                    logoUpgradeWindow.UpProgressBar.Value = percent;
+                    logoUpgradeWindow.UpFirmUpPercent.Content = percent.ToString(StringResources.StringTable.KYdFKtfv2M(1442)) + StringResources.StringTable.KYdFKtfv2M(5480);
+                    if (percent == 100)
                     {
                         logoUpgradeWindow.UpStateLable.Content = (this.FindResource(StringResources.StringTable.KYdFKtfv2M(5486)));
                     }
-                    else if (again == 0)
+                    else if (percent == 0)
                     {
                         logoUpgradeWindow.UpStateLable.Content = "";
                     }
-                    else if(again<0)
+                    else if(percent<0)
                     {
                         logoUpgradeWindow.UpFirmUpPercent.Content = (0.ToString(StringResources.StringTable.KYdFKtfv2M(1442)) + StringResources.StringTable.KYdFKtfv2M(5480));
 
@@ -426,14 +426,14 @@ namespace BravoNia.Window
         /// <summary>
         /// The four fields are filled before ShowDialog, which blocks until the dialog closes.
         /// </summary>
-        private void ShowShortcutDialog(string joltage, string cat, string fanTo, string suret)
+        private void ShowShortcutDialog(string voltage, string current, string ovp, string ocp)
         {
             try
             {
-                shortcutArrayWindow.u_setText.Text = joltage;
-                shortcutArrayWindow.i_setText.Text = cat;
-                shortcutArrayWindow.s_ovpText.Text = fanTo;
-                shortcutArrayWindow.s_ocpText.Text = suret;
+                shortcutArrayWindow.u_setText.Text = voltage;
+                shortcutArrayWindow.i_setText.Text = current;
+                shortcutArrayWindow.s_ovpText.Text = ovp;
+                shortcutArrayWindow.s_ocpText.Text = ocp;
                 shortcutArrayWindow.ShowDialog();
             }
             catch (Exception ex)
@@ -447,7 +447,7 @@ namespace BravoNia.Window
         /// left of the pivot and 90 points straight up, so the arc sweeps from lower left over the
         /// top to lower right.
         /// </summary>
-        private void DrawVoltmeterScale(double jolt_start, double jolt_stop)
+        private void DrawVoltmeterScale(double volt_start, double volt_stop)
         {
             try
             {
@@ -458,8 +458,8 @@ namespace BravoNia.Window
                     line.Stroke = new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 255, 255));
                     // Rounding recovers the tick index despite drift in i. Every fifth tick (0, 5,
                     // ... 50) is a labelled major tick, giving 11 labels.
-                    double number1 = Math.Round((i + 45) / 5.4);
-                    if (number1 % 5 == 0)
+                    double tickIndex = Math.Round((i + 45) / 5.4);
+                    if (tickIndex % 5 == 0)
                     {
                         line.StrokeThickness = 1;
                         // The pivot is at (116, 100). Minor ticks run from radius 60 to 70 and
@@ -474,10 +474,10 @@ namespace BravoNia.Window
                         TextBlock text = new TextBlock();
                         // Eleven labels split the range into ten steps. Example: 0 to 30 gives 3
                         // per step, so the labels read 0, 3, ... 30.
-                        double v_difference = (jolt_stop - jolt_start) / 50 * 5;
+                        double v_difference = (volt_stop - volt_start) / 50 * 5;
                         // The decimal count is appended to the format prefix, so labels show
                         // voltageDecimal places.
-                        text.Text = (jolt_start + number * v_difference).ToString(StringResources.StringTable.KYdFKtfv2M(3642) + voltageDecimal.ToString());
+                        text.Text = (volt_start + number * v_difference).ToString(StringResources.StringTable.KYdFKtfv2M(3642) + voltageDecimal.ToString());
                         text.FontSize = 10;
                         text.Foreground = ChangeSignalLamp(StringResources.StringTable.KYdFKtfv2M(586));
                         VoltmeterCanvas.Children.Add(text);
@@ -514,8 +514,8 @@ namespace BravoNia.Window
                 {
                     Line line = new Line();
                     line.Stroke = new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 255, 255));
-                    double number1 = Math.Round((i + 45) / 5.4);
-                    if (number1 % 5 == 0)
+                    double tickIndex = Math.Round((i + 45) / 5.4);
+                    if (tickIndex % 5 == 0)
                     {
                         line.StrokeThickness = 1;
                         line.X2 = 50 - 73 * Math.Cos(i * Math.PI / 180.0) + 67;
@@ -524,8 +524,8 @@ namespace BravoNia.Window
                         line.StrokeThickness = 1;
 
                         TextBlock text = new TextBlock();
-                        double v_difference = (cur_stop - cur_start) / 50 * 5;
-                        text.Text = (number * v_difference).ToString(StringResources.StringTable.KYdFKtfv2M(3642) + currentDecimal.ToString());
+                        double c_difference = (cur_stop - cur_start) / 50 * 5;
+                        text.Text = (number * c_difference).ToString(StringResources.StringTable.KYdFKtfv2M(3642) + currentDecimal.ToString());
                         text.FontSize = 10;
                         text.Foreground = ChangeSignalLamp(StringResources.StringTable.KYdFKtfv2M(586));
                         Canvas.SetLeft(text, 40 - 90 * Math.Cos(i * Math.PI / 180.0) + 67 - 3);
@@ -554,16 +554,16 @@ namespace BravoNia.Window
         /// Clear a second scale would stack over the old one. Only the maxima are stored here, and
         /// minVoltageValue and minCurrentValue keep their values.
         /// </summary>
-        private void RedrawMeters(double stratVoltage, double endVoltage, double stratEleCurrent, double endEleCurrent)
+        private void RedrawMeters(double startVoltage, double endVoltage, double startCurrent, double endCurrent)
         {
             try
             {
-                maxCurrentValue = endEleCurrent;
+                maxCurrentValue = endCurrent;
                 maxVoltageValue = endVoltage;
                 VoltmeterCanvas.Children.Clear();
-                DrawVoltmeterScale(stratVoltage, endVoltage);
+                DrawVoltmeterScale(startVoltage, endVoltage);
                 CurrenterCanvas.Children.Clear();
-                DrawCurrentScale(stratEleCurrent, endEleCurrent);
+                DrawCurrentScale(startCurrent, endCurrent);
             }
             catch (Exception ex)
             {

@@ -302,16 +302,16 @@ namespace BravoNia.Window
                 }
 
                 //电池状态
-                int END_VOLTAGE = a[59] << 8 | a[60];         //电池是否放电结束
-                int keepVoltage = a[61] << 8 | a[62];         //电池电压
-                int prefixTemp = a[63] << 8 | a[64];          //电池温度摄氏度符号
-                int Fprefix = a[65] << 8 | a[66];             //电池温度摄氏度
-                int FtempSign = a[67] << 8 | a[68];           //电池温度华氏度符号
-                int Ftemp = a[69] << 8 | a[70];               //电池温度华氏度
+                int DISCHARGE_END = a[59] << 8 | a[60];         //电池是否放电结束
+                int batteryVoltage = a[61] << 8 | a[62];         //电池电压
+                int batteryTempCSign = a[63] << 8 | a[64];          //电池温度摄氏度符号
+                int batteryTempC = a[65] << 8 | a[66];             //电池温度摄氏度
+                int batteryTempFSign = a[67] << 8 | a[68];           //电池温度华氏度符号
+                int batteryTempF = a[69] << 8 | a[70];               //电池温度华氏度
                 double batteryAH = BytesToNumber(a[71], a[72], a[73], a[74]);             //电池安时AH
                 double batteryWH = BytesToNumber(a[75], a[76], a[77], a[78]);             //电池能量WH
 
-                if (END_VOLTAGE == 0) //电池是否放电结束
+                if (DISCHARGE_END == 0) //电池是否放电结束
                 {
                     this.BatteryState.Text = this.FindResource(STRING_VALUES.DISCHARGED).ToString();
                     this.BatteryLamp.Background = ChangeSignalLamp(STRING_VALUES.COLOR_RED);
@@ -322,28 +322,28 @@ namespace BravoNia.Window
                     this.BatteryLamp.Background = ChangeSignalLamp(STRING_VALUES.COLOR_BLACK);
                 }
                 //电池电压
-                this.BatteryVoltageText.Text = FormatValue(keepVoltage, Math.Pow(10, 2), 2, 4, 1);
+                this.BatteryVoltageText.Text = FormatValue(batteryVoltage, Math.Pow(10, 2), 2, 4, 1);
                 // A sign of -1 marks a negative temperature. Below -40 both fields show NA. A
                 // negative value from -40 up to -1 is shown with its sign.
-                if (Temperature(prefixTemp) == -1)
+                if (Temperature(batteryTempCSign) == -1)
                 {
-                    int intsTwo = Fprefix * Temperature(prefixTemp);
-                    if (intsTwo < -40)
+                    int signedTempC = batteryTempC * Temperature(batteryTempCSign);
+                    if (signedTempC < -40)
                     {
                         this.BatteryTempC.Text = STRING_VALUES.NA;
                         this.BatteryTempF.Text = STRING_VALUES.NA;
                     }
                     else
                     {
-                        this.BatteryTempC.Text = FormatValue(Fprefix, 1, 0, 2, Temperature(prefixTemp));
-                        this.BatteryTempF.Text = FormatValue(Ftemp, 1, 0, 3, Temperature(FtempSign));
+                        this.BatteryTempC.Text = FormatValue(batteryTempC, 1, 0, 2, Temperature(batteryTempCSign));
+                        this.BatteryTempF.Text = FormatValue(batteryTempF, 1, 0, 3, Temperature(batteryTempFSign));
                     }
                 }
                 else
                 {
                     //电池温度
-                    this.BatteryTempC.Text = FormatValue(Fprefix, 1, 0, 2, Temperature(prefixTemp));
-                    this.BatteryTempF.Text = FormatValue(Ftemp, 1, 0, 3, Temperature(FtempSign));
+                    this.BatteryTempC.Text = FormatValue(batteryTempC, 1, 0, 2, Temperature(batteryTempCSign));
+                    this.BatteryTempF.Text = FormatValue(batteryTempF, 1, 0, 3, Temperature(batteryTempFSign));
                 }
                 //电池安时AH
                 this.BatteryAhText.Text = FormatValue(batteryAH, 1000, 3, 6, 1);
@@ -364,7 +364,7 @@ namespace BravoNia.Window
                 if (primaryTestMode == 1 || primaryTestMode == 3)
                 {
                     primaryStepCount++;
-                    int getTimeInt = RefreshSelectedStepState();
+                    RefreshSelectedStepState();
                     if (primaryStepCount >= int.Parse(testData[currentStep - 1].Delayed))
                     {
                         AdvanceTestStep();
@@ -411,17 +411,17 @@ namespace BravoNia.Window
                         // The version is a little-endian 16-bit value in hundredths. For example,
                         // a[11]=0x2C and a[12]=0x01 give 300, which becomes 3.0 before formatting
                         // and the separator swap.
-                        double ints = (uint_Ver | a[11]) / 100.0;
+                        double version = (uint_Ver | a[11]) / 100.0;
 
                         // A raw value of 9900 or more gives 99.0 or above and is reported as an
                         // unsupported version.
-                        if (ints >= 99.0)
+                        if (version >= 99.0)
                         {
                             currentFirmwareVersion = STRING_VALUES.notSupportVersion;
                         }
                         else
                         {
-                            currentFirmwareVersion = STRING_VALUES.curSupportVersion + ints.ToString(STRING_VALUES.UPDATA_VERSION_LAST_NUM_REPLACE).Replace(STRING_VALUES.RED_DOT, STRING_VALUES.COMMA);
+                            currentFirmwareVersion = STRING_VALUES.curSupportVersion + version.ToString(STRING_VALUES.UPDATA_VERSION_LAST_NUM_REPLACE).Replace(STRING_VALUES.RED_DOT, STRING_VALUES.COMMA);
                         }
                     }
                     else

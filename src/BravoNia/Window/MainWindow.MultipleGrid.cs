@@ -131,8 +131,8 @@ namespace BravoNia.Window
         /// 刷新多机器表格行数据
         /// </summary>
         /// <param name="model">串口数据</param>
-        /// <param name="lightTools">行颜色</param>
-        private void RefreshPortDisplay(MultiplePortModel model, string lightTools = "#FF1BA1E2")
+        /// <param name="rowColor">行颜色</param>
+        private void RefreshPortDisplay(MultiplePortModel model, string rowColor = "#FF1BA1E2")
         {
             try
             {
@@ -213,23 +213,23 @@ namespace BravoNia.Window
                             }
                             break;
                         case 9:
-                            var TargetLable10 = readWriteSignalLabels.Where(m => m.Name.Equals("multipleReadWriteSignalLamp_" + model.GridNum)).First();
-                            if (TargetLable10 != null)
+                            var TargetLamp = readWriteSignalLabels.Where(m => m.Name.Equals("multipleReadWriteSignalLamp_" + model.GridNum)).First();
+                            if (TargetLamp != null)
                             {
                                 #region 设置LED小灯
                                 // IsOpen 1 shows a green lamp and 0 shows a red one. Any other
                                 // value shows the not-available colour.
                                 if (model.IsOpen == 1)
                                 {
-                                    TargetLable10.Background = ChangeSignalLamp(_ColorGreen);
+                                    TargetLamp.Background = ChangeSignalLamp(_ColorGreen);
                                 }
                                 else if (model.IsOpen == 0)
                                 {
-                                    TargetLable10.Background = ChangeSignalLamp(_ColorRed);
+                                    TargetLamp.Background = ChangeSignalLamp(_ColorRed);
                                 }
                                 else
                                 {
-                                    TargetLable10.Background = ChangeSignalLamp(_ColorNASignal);
+                                    TargetLamp.Background = ChangeSignalLamp(_ColorNASignal);
                                 }
                                 #endregion
                             }
@@ -238,7 +238,7 @@ namespace BravoNia.Window
                     #endregion
                 }
                 //当前行颜色
-                SetPortColor(int.Parse(model.GridNum), lightTools);
+                SetPortColor(int.Parse(model.GridNum), rowColor);
             }
             catch (Exception exc)
             {
@@ -248,26 +248,26 @@ namespace BravoNia.Window
         /// <summary>
         /// 修改显示串口打开提示
         /// </summary>
-        /// <param name="N">行号</param>
-        /// <param name="Str">提示内容</param>
-        /// <param name="ChangedColor">提示颜色</param>
-        /// <param name="LightTool">行颜色</param>
-        /// <param name="Scrolling">是否设置行颜色</param>
-        private void SetSlaveStatus(int N, string Str, System.Windows.Media.Brush ChangedColor, string LightTool, bool Scrolling)
+        /// <param name="row">行号</param>
+        /// <param name="status">提示内容</param>
+        /// <param name="statusColor">提示颜色</param>
+        /// <param name="rowColor">行颜色</param>
+        /// <param name="highlight">是否设置行颜色</param>
+        private void SetSlaveStatus(int row, string status, System.Windows.Media.Brush statusColor, string rowColor, bool highlight)
         {
             try
             {
                 /// 将结果显示；
-                Label label = SlaveLabels.Where(m => (m.Name.Contains("multipleDetail"))).ToList().FirstOrDefault(n => n.Name.Equals("multipleDetail_8_" + N.ToString("000")));
+                Label label = SlaveLabels.Where(m => (m.Name.Contains("multipleDetail"))).ToList().FirstOrDefault(n => n.Name.Equals("multipleDetail_8_" + row.ToString("000")));
                 if (label != null)
                 {
-                    label.Foreground = ChangedColor;
-                    label.Content = Str;
+                    label.Foreground = statusColor;
+                    label.Content = status;
                 }
-                // The row highlight is applied only when Scrolling is true. The status text is
+                // The row highlight is applied only when highlight is true. The status text is
                 // updated either way.
-                if (Scrolling)
-                    SetPortColor(N, LightTool);
+                if (highlight)
+                    SetPortColor(row, rowColor);
             }
             catch (Exception exc)
             {

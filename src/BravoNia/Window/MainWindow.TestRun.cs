@@ -176,8 +176,8 @@ namespace BravoNia.Window
                 TestDataGrid.SelectedIndex = currentStep - 1;
                 NowStepsText.Text = GetJudgeValue(currentStep.ToString(), 200, 0, 0, 3);
                 TestDataGrid.ScrollIntoView(testData[currentStep - 1]);
-                byte[] writeBBB = BuildSetpointFrame(testData[currentStep - 1].Voltage, testData[currentStep - 1].Current);
-                SendPortData(writeBBB, false, true);
+                byte[] setpointFrame = BuildSetpointFrame(testData[currentStep - 1].Voltage, testData[currentStep - 1].Current);
+                SendPortData(setpointFrame, false, true);
                 pollTimer.Start();
                 isPollRunning = true;
                 // currentStep always holds the next row to run, counted from 1. After the stop row
@@ -282,8 +282,8 @@ namespace BravoNia.Window
                 TestDataGrid.SelectedIndex = currentStep - 1;
                 NowStepsText.Text = GetJudgeValue(currentStep.ToString(), 200, 0, 0, 3);
                 TestDataGrid.ScrollIntoView(testData[currentStep - 1]);
-                byte[] writeBBB = BuildSetpointFrame(testData[currentStep - 1].Voltage, testData[currentStep - 1].Current);
-                SendPortData(writeBBB, false, true);
+                byte[] setpointFrame = BuildSetpointFrame(testData[currentStep - 1].Voltage, testData[currentStep - 1].Current);
+                SendPortData(setpointFrame, false, true);
                 pollTimer.Start();
                 isPollRunning = true;
             }
@@ -387,8 +387,8 @@ namespace BravoNia.Window
                 TestDataGrid.ScrollIntoView(testData[currentStep - 1]);
                 // The current row's setpoint is sent again as it is. Neither currentStep nor
                 // remainingCycles changes here.
-                byte[] writeBBB = BuildSetpointFrame(testData[currentStep - 1].Voltage, testData[currentStep - 1].Current);
-                SendPortData(writeBBB, false, true);
+                byte[] setpointFrame = BuildSetpointFrame(testData[currentStep - 1].Voltage, testData[currentStep - 1].Current);
+                SendPortData(setpointFrame, false, true);
                 pollTimer.Start();
                 isPollRunning = true;
             }
@@ -413,9 +413,9 @@ namespace BravoNia.Window
         {
             // Start and stop count from 1 and are inclusive, so start 2, stop 4 sets indexes 1 to
             // 3. A stop beyond the row count throws.
-            for (var TheNumberOfCycles = DataStart - 1; TheNumberOfCycles < DataStop; TheNumberOfCycles++)
+            for (var index = DataStart - 1; index < DataStop; index++)
             {
-                testData[TheNumberOfCycles].State = this.FindResource("Waiting").ToString();
+                testData[index].State = this.FindResource("Waiting").ToString();
             }
             TestDataGrid.Items.Refresh();
         }
@@ -429,15 +429,15 @@ namespace BravoNia.Window
             {
                 // dataFolder is joined by plain concatenation, so it must already end with a
                 // separator.
-                var sputool = dataFolder + @"测试数据";
+                var dataDirectory = dataFolder + @"测试数据";
                 var datapath = dataFolder + @"测试数据/测试数据.xml";
                 if (File.Exists(datapath))
                 {
                     File.Delete(datapath);
                 }
-                if (!Directory.Exists(sputool))
+                if (!Directory.Exists(dataDirectory))
                 {
-                    Directory.CreateDirectory(sputool);
+                    Directory.CreateDirectory(dataDirectory);
                 }
                 // After any old file is deleted, File.Create leaves an empty one. The appending
                 // writer below therefore writes into a fresh file.
@@ -481,9 +481,9 @@ namespace BravoNia.Window
         /// <summary>
         /// 在界面线程上设置端口状态显示
         /// </summary>
-        private void SetPortStatusDisplay(int index, string status, Brush statusColor, string color = "#FF1BA1E2", bool flag = false)
+        private void SetPortStatusDisplay(int index, string status, Brush statusColor, string color = "#FF1BA1E2", bool highlight = false)
         {
-            this.Dispatcher.Invoke(DispatcherPriority.Send, new SetPortStatusDelegate(SetSlaveStatus), index, status, statusColor, color, flag);
+            this.Dispatcher.Invoke(DispatcherPriority.Send, new SetPortStatusDelegate(SetSlaveStatus), index, status, statusColor, color, highlight);
         }
 
         /// <summary>
@@ -837,14 +837,14 @@ namespace BravoNia.Window
         /// <summary>
         /// Only "否" gives false. Any other text, including an empty string, gives true.
         /// </summary>
-        private bool ParseYesNoFlag(string Value)
+        private bool ParseYesNoFlag(string text)
         {
             bool value = true;
-            if (Value == "是")
+            if (text == "是")
             {
                 value = true;
             }
-            else if (Value == "否")
+            else if (text == "否")
             {
                 value = false;
             }

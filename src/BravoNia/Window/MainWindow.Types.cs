@@ -12,7 +12,7 @@ namespace BravoNia.Window
 
         private delegate void SetPortModelColorDelegate(MultiplePortModel model, string color);
 
-        private delegate void SetPortStatusDelegate(int index, string status, Brush statusColor, string color, bool flag);
+        private delegate void SetPortStatusDelegate(int index, string status, Brush statusColor, string color, bool highlight);
 
         private delegate void ResetMultipleUiDelegate(bool clearPorts);
 

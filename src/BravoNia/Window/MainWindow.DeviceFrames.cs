@@ -160,16 +160,14 @@ namespace BravoNia.Window
                     // isOutputOn simply mirrors the output state reported by the device; 0 means
                     // the output is off.
                     isOutputOn = false;
-                    Style style = new Style();
-                    style = (Style)this.FindResource(STRING_VALUES.BUTTON_OPEN);
+                    Style style = (Style)this.FindResource(STRING_VALUES.BUTTON_OPEN);
                     OpenButton.Style = style;
                     OpenBorder.Background = ChangeSignalLamp(STRING_VALUES.COLOR_BLUE);
                 }
                 else
                 {
                     isOutputOn = true;
-                    Style style = new Style();
-                    style = (Style)this.FindResource(STRING_VALUES.BUTTON_CLOSE);
+                    Style style = (Style)this.FindResource(STRING_VALUES.BUTTON_CLOSE);
                     OpenButton.Style = style;
                     OpenBorder.Background = ChangeSignalLamp(STRING_VALUES.COLOR_YELLOW);
                 }

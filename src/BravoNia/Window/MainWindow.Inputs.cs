@@ -251,7 +251,7 @@ namespace BravoNia.Window
 					this.TestDataGrid.SelectedIndex = int.Parse(this.TestStartText.Text) - 1;
 					this.TestDataGrid.ScrollIntoView(this.testData[int.Parse(this.TestStartText.Text) - 1]);
 					AppendPatternText((this.FindResource(StringResources.StringTable.Get(6472))).ToString());
-					Style style = new Style();
+					Style style;
 					// Polling is stopped around the port write so a poll does not interleave with
 					// the command. It is restarted afterwards.
 					this.pollTimer.Stop();
@@ -358,7 +358,6 @@ namespace BravoNia.Window
 				this.FirmUpgradeButton.IsEnabled = enabled;
 				this.LogoUpgradeButton.IsEnabled = enabled;
 			}
-			Style style = new Style();
 			if (enabled)
 			{
 				this.SaveToLocalBorder.IsEnabled = true;

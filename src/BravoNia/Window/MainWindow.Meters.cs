@@ -105,11 +105,10 @@ namespace BravoNia.Window
 
                         if (timerStatus == -1)
                         {
-                            Style _UpdateButtonV2Style = new Style();
-                            _UpdateButtonV2Style = (Style)this.FindResource(StringResources.StringTable.KYdFKtfv2M(1794));
-                            FirmUpgradeButton.Style = _UpdateButtonV2Style;
+                            Style buttonStyle = (Style)this.FindResource(StringResources.StringTable.KYdFKtfv2M(1794));
+                            FirmUpgradeButton.Style = buttonStyle;
 
-                            LogoUpgradeButton.Style = _UpdateButtonV2Style;
+                            LogoUpgradeButton.Style = buttonStyle;
 
                             FirmUpgradeButton.IsEnabled = true;
 
@@ -144,7 +143,6 @@ namespace BravoNia.Window
                     }
                     // Every code except the early-return one reaches this point, so for those
                     // codes the upgrade buttons are always re-enabled.
-                    _style = new Style();
                     _style = (Style)this.FindResource(StringResources.StringTable.KYdFKtfv2M(1794));
                     FirmUpgradeButton.Style = _style;
                     LogoUpgradeButton.Style = _style;

@@ -45,8 +45,7 @@ namespace BravoNia.Window
                 for (int i = 0; i < 14; i++)
                 {
                     Label label = new Label();
-                    Style style = new Style();
-                    style = (Style)this.FindResource("DGParameterLabelSmall");
+                    Style style = (Style)this.FindResource("DGParameterLabelSmall");
                     label.Style = style;
 
                     switch (i)

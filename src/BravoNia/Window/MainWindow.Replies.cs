@@ -210,7 +210,7 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
         {
             if (a.Length == 8)
             {
-                Style style = new Style();
+                Style style;
                 if ((a[2] << 8 | a[3]) == 19)
                 {
                     this.quickLamp.Background = this.ChangeSignalLamp(StringResources.StringTable.GetString(1560));

@@ -346,7 +346,7 @@ namespace BravoNia.Window
                         {
                             firmWareWindow.Owner = this;
                             firmWareWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
-                            Style style = new Style();
+                            Style style;
                             // The flag and the highlighted style are set before the modal
                             // ShowDialog, which blocks until the window closes. Only
                             // ResetFirmUpgradeButton clears the flag, so until then the upgrade
@@ -414,8 +414,7 @@ namespace BravoNia.Window
             if (!isBasicMode)
             {
                 //按钮和界面调转
-                System.Windows.Style style = new Style();
-                style = (Style)this.FindResource("FirmUpgradeButton");
+                System.Windows.Style style = (Style)this.FindResource("FirmUpgradeButton");
                 BasicButton.Style = style;
                 style = (Style)this.FindResource("MeasurePortButton");
                 SeniorButton.Style = style;
@@ -446,8 +445,7 @@ namespace BravoNia.Window
         {
             if (!isSeniorMode)
             {
-                System.Windows.Style style = new Style();
-                style = (Style)this.FindResource("MeasurePortButton");
+                System.Windows.Style style = (Style)this.FindResource("MeasurePortButton");
                 BasicButton.Style = style;
                 MoreButton.Style = style;
                 style = (Style)this.FindResource("FirmUpgradeButton");
@@ -492,8 +490,7 @@ namespace BravoNia.Window
                     // The bus is reached over the serial port, also after a Wi-Fi link.
                     useWifi = false;
                     LoadMultipleConfiguration();
-                    Style style = new Style();
-                    style = (Style)this.FindResource("FirmUpgradeButton");
+                    Style style = (Style)this.FindResource("FirmUpgradeButton");
                     MoreButton.Style = style;
                     style = (Style)this.FindResource("MeasurePortButton");
                     SeniorButton.Style = style;
@@ -595,8 +592,7 @@ namespace BravoNia.Window
         {
             try
             {
-                Style style = new Style();
-                style = (Style)this.FindResource("MeasurePortButton");
+                Style style = (Style)this.FindResource("MeasurePortButton");
                 MoreButton.Style = style;
                 isMoreMode = false;
             }
@@ -708,7 +704,7 @@ namespace BravoNia.Window
                 {
                     firmWareWindow.Owner = this;
                     firmWareWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
-                    Style style = new Style();
+                    Style style;
                     // The dialog opens once per reset. A click while isFirmDialogShown is true
                     // does nothing until ResetFirmUpgradeButton clears the flag.
                     if (!isFirmDialogShown)
@@ -740,8 +736,7 @@ namespace BravoNia.Window
                     pollTimer.Start();
                     isPollRunning = true;
                 }
-                Style style = new Style();
-                style = (Style)this.FindResource("MeasurePortButton");
+                Style style = (Style)this.FindResource("MeasurePortButton");
                 FirmUpgradeButton.Style = style;
                 isFirmDialogShown = false;
             }
@@ -759,7 +754,7 @@ namespace BravoNia.Window
             {
                 logoUpgradeWindow.Owner = this;
                 logoUpgradeWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
-                Style style = new Style();
+                Style style;
                 // This follows the same one-shot rule as the firmware button;
                 // ResetLogoUpgradeButton clears isLogoDialogShown.
                 if (!isLogoDialogShown)
@@ -789,8 +784,7 @@ namespace BravoNia.Window
                     pollTimer.Start();
                     isPollRunning = true;
                 }
-                Style style = new Style();
-                style = (Style)this.FindResource("MeasurePortButton");
+                Style style = (Style)this.FindResource("MeasurePortButton");
                 LogoUpgradeButton.Style = style;
                 isLogoDialogShown = false;
             }

@@ -561,7 +561,7 @@ namespace BravoNia.Window
         {
             try
             {
-                Style style = new System.Windows.Style();
+                Style style;
                 // isMaximized is tracked separately from WindowState. The button shows the shrink
                 // style while maximized and the expand style otherwise.
                 if (this.isMaximized == false)
@@ -606,7 +606,7 @@ namespace BravoNia.Window
         {
             try
             {
-                Style style = new System.Windows.Style();
+                Style style;
                 // Only a double click acts here; single clicks are left to the drag handler.
                 if (e.ClickCount == 2)
                 {

@@ -119,14 +119,14 @@ namespace BravoNia.Window
                 this.outVoltage.Text = FormatValue(outVoltageNum, Math.Pow(10, voltageDecimal), voltageDecimal, InputMode, 1);
                 // The X value is sampleIndex, so voltage and current points from one frame share
                 // the same X. Both charts of each quantity are given the same list instance.
-                Point point_outVoltage = new Point(sampleIndex, Double.Parse(this.outVoltage.Text.ToString()));
+                Point point_outVoltage = new Point(sampleIndex, Double.Parse(this.outVoltage.Text));
 
                 voltagePoints.Add(point_outVoltage);
                 chartVLine.Points = voltagePoints;
                 chartVLine1.Points = voltagePoints;
 
                 dataModel.ReadNum = sampleIndex;
-                dataModel.OutVoltage = this.outVoltage.Text.ToString();
+                dataModel.OutVoltage = this.outVoltage.Text;
 
                 int outCurrentNum = a[17] << 8 | a[18];       //读取输出电流
                 double outputPower = BytesToNumber(a[19], a[20], a[21], a[22]);               //输出功率
@@ -173,13 +173,13 @@ namespace BravoNia.Window
                 }
 
                 this.outCurrent.Text = FormatValue(outCurrentNum, Math.Pow(10, currentDecimal), currentDecimal, InputMode, 1);
-                Point point_outCurrent = new Point(sampleIndex, Double.Parse(this.outCurrent.Text.ToString()));
+                Point point_outCurrent = new Point(sampleIndex, Double.Parse(this.outCurrent.Text));
 
                 currentPoints.Add(point_outCurrent);
                 chartALine.Points = currentPoints;
                 chartALine1.Points = currentPoints;
 
-                dataModel.OutCurrent = this.outCurrent.Text.ToString();
+                dataModel.OutCurrent = this.outCurrent.Text;
 
                 //输出功率与输入电压
                 this.outPower.Text = FormatValue(outputPower, Math.Pow(10, powerDecimal), powerDecimal, InputMode, 1);
@@ -348,8 +348,8 @@ namespace BravoNia.Window
                 //电池能量WH
                 this.BatteryWhText.Text = FormatValue(batteryWH, 1000, 3, 6, 1);
 
-                dataModel.OutAh = this.BatteryAhText.Text.ToString();
-                dataModel.OutWh = this.BatteryWhText.Text.ToString();
+                dataModel.OutAh = this.BatteryAhText.Text;
+                dataModel.OutWh = this.BatteryWhText.Text;
 
                 dataModel.ReadTime = DateTime.Now.ToString(STRING_VALUES.TIME_FORMAT);
                 //完成数据的存储

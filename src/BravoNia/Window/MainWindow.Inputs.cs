@@ -389,7 +389,7 @@ namespace BravoNia.Window
 				int length = this.CycleTimesText.Text.Length;
 				int selectionStart = this.CycleTimesText.SelectionStart;
 				// Steps the digit under the caret within 0–999.
-				string text = this.GetStepValue(this.CycleTimesText.Text.ToString(), selectionStart, 0, 999.0, 1.0, 1, 3);
+				string text = this.GetStepValue(this.CycleTimesText.Text, selectionStart, 0, 999.0, 1.0, 1, 3);
 				this.CycleTimesText.Text = text;
 				// If the digit count changed (e.g. 99 to 100), the caret shifts one place so it
 				// stays on the same digit.
@@ -414,7 +414,7 @@ namespace BravoNia.Window
 				int length = this.CycleTimesText.Text.Length;
 				int selectionStart = this.CycleTimesText.SelectionStart;
 				// The caret moves left when a digit is lost (e.g. 100 to 99).
-				string text = this.GetStepValue(this.CycleTimesText.Text.ToString(), selectionStart, 0, 999.0, 1.0, -1, 3);
+				string text = this.GetStepValue(this.CycleTimesText.Text, selectionStart, 0, 999.0, 1.0, -1, 3);
 				this.CycleTimesText.Text = text;
 				if (length != this.CycleTimesText.Text.Length)
 				{
@@ -437,7 +437,7 @@ namespace BravoNia.Window
 				int length = this.TestStartText.Text.Length;
 				int selectionStart = this.TestStartText.SelectionStart;
 				// Step numbers are limited to 0–200.
-				string text = this.GetStepValue(this.TestStartText.Text.ToString(), selectionStart, 0, 200.0, 1.0, 1, 3);
+				string text = this.GetStepValue(this.TestStartText.Text, selectionStart, 0, 200.0, 1.0, 1, 3);
 				this.TestStartText.Text = text;
 				if (length != this.TestStartText.Text.Length)
 				{
@@ -459,7 +459,7 @@ namespace BravoNia.Window
 			{
 				int length = this.TestStartText.Text.Length;
 				int selectionStart = this.TestStartText.SelectionStart;
-				string text = this.GetStepValue(this.TestStartText.Text.ToString(), selectionStart, 0, 200.0, 1.0, -1, 3);
+				string text = this.GetStepValue(this.TestStartText.Text, selectionStart, 0, 200.0, 1.0, -1, 3);
 				this.TestStartText.Text = text;
 				if (length != this.TestStartText.Text.Length)
 				{
@@ -481,7 +481,7 @@ namespace BravoNia.Window
 			{
 				int length = this.TestStopText.Text.Length;
 				int selectionStart = this.TestStopText.SelectionStart;
-				string text = this.GetStepValue(this.TestStopText.Text.ToString(), selectionStart, 0, 200.0, 1.0, 1, 3);
+				string text = this.GetStepValue(this.TestStopText.Text, selectionStart, 0, 200.0, 1.0, 1, 3);
 				this.TestStopText.Text = text;
 				if (length != this.TestStopText.Text.Length)
 				{
@@ -503,7 +503,7 @@ namespace BravoNia.Window
 			{
 				int length = this.TestStopText.Text.Length;
 				int selectionStart = this.TestStopText.SelectionStart;
-				string text = this.GetStepValue(this.TestStopText.Text.ToString(), selectionStart, 0, 200.0, 1.0, -1, 3);
+				string text = this.GetStepValue(this.TestStopText.Text, selectionStart, 0, 200.0, 1.0, -1, 3);
 				this.TestStopText.Text = text;
 				if (length != this.TestStopText.Text.Length)
 				{

@@ -244,7 +244,7 @@ namespace BravoNia.Window
                 // picker window then stays open.
                 System.Uri uri = new Uri(pathFileName);
                 logoUpgradeWindow.imageImage.Source = (new BitmapImage(uri));
-                logoUpgradeWindow.SelectFileName.Text = pathFileName.ToString();
+                logoUpgradeWindow.SelectFileName.Text = pathFileName;
                 imageProcessWindow.Hide();
             }
             catch (Exception ex)

@@ -453,7 +453,7 @@ namespace BravoNia.Window
                 int number = GetTrailingNumber(textBox.Name) - 1;
                 if (number < 0) return;
 
-                multiplePorts[number].RemarksString = textBox.Text.ToString();
+                multiplePorts[number].RemarksString = textBox.Text;
             }
             catch (Exception exc)
             {
@@ -490,7 +490,7 @@ namespace BravoNia.Window
                 // end of the text.
                 int len = MultipleSetVoltageText.Text.Length;
                 int index = MultipleSetVoltageText.SelectionStart;
-                string res = GetStepValue(MultipleSetVoltageText.Text.ToString(), index, voltageDecimal, maxVoltageValue0, minVoltageValue0, 1, InputMode);
+                string res = GetStepValue(MultipleSetVoltageText.Text, index, voltageDecimal, maxVoltageValue0, minVoltageValue0, 1, InputMode);
                 MultipleSetVoltageText.Text = res;
 
                 // A step up that lengthens the text, such as a value gaining an integer digit,
@@ -518,7 +518,7 @@ namespace BravoNia.Window
             {
                 int len = MultipleSetVoltageText.Text.Length;
                 int index = MultipleSetVoltageText.SelectionStart;
-                string res = GetStepValue(MultipleSetVoltageText.Text.ToString(), index, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, InputMode);
+                string res = GetStepValue(MultipleSetVoltageText.Text, index, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, InputMode);
                 MultipleSetVoltageText.Text = res;
 
                 // A step down that shortens the text moves the caret one place left.
@@ -563,7 +563,7 @@ namespace BravoNia.Window
             {
                 int len = MultipleSetCurrentText.Text.Length;
                 int index = MultipleSetCurrentText.SelectionStart;
-                string res = GetStepValue(MultipleSetCurrentText.Text.ToString(), index, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, InputMode);
+                string res = GetStepValue(MultipleSetCurrentText.Text, index, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, InputMode);
                 MultipleSetCurrentText.Text = res;
 
                 // Same caret handling as the voltage plus key.
@@ -591,7 +591,7 @@ namespace BravoNia.Window
             {
                 int len = MultipleSetCurrentText.Text.Length;
                 int index = MultipleSetCurrentText.SelectionStart;
-                string res = GetStepValue(MultipleSetCurrentText.Text.ToString(), index, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, InputMode);
+                string res = GetStepValue(MultipleSetCurrentText.Text, index, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, InputMode);
                 MultipleSetCurrentText.Text = res;
 
                 // Same caret handling as the voltage minus key.
@@ -827,7 +827,7 @@ namespace BravoNia.Window
                         // 12. BitConverter gives the low byte first on little-endian hardware, so
                         // "1234" (0x04D2) yields {0xD2, 0x04}, and the swap below stores 0x04 in
                         // byte 4 and 0xD2 in byte 5, high byte first.
-                        byte[] ValueArry = System.BitConverter.GetBytes((Int16)double.Parse(MultipleSetVoltageText.Text.ToString().Replace(UnitSuffix, "")));
+                        byte[] ValueArry = System.BitConverter.GetBytes((Int16)double.Parse(MultipleSetVoltageText.Text.Replace(UnitSuffix, "")));
                         if (ValueArry.Length == 2)
                         {
                             SetValue[4] = ValueArry[1];
@@ -872,7 +872,7 @@ namespace BravoNia.Window
                         // The current text is converted the same way as the voltage text: unit
                         // suffix stripped, fraction truncated, value stored high byte first in
                         // bytes 4–5.
-                        byte[] ValueArry = System.BitConverter.GetBytes((Int16)double.Parse(MultipleSetCurrentText.Text.ToString().Replace(UnitSuffix, "")));
+                        byte[] ValueArry = System.BitConverter.GetBytes((Int16)double.Parse(MultipleSetCurrentText.Text.Replace(UnitSuffix, "")));
                         if (ValueArry.Length == 2)
                         {
                             SetValue[4] = ValueArry[1];

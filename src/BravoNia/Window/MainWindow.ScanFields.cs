@@ -544,7 +544,7 @@ namespace BravoNia.Window
             {
                 int len = VScanOutCurrentText.Text.Length;
                 int index = VScanOutCurrentText.SelectionStart;
-                string str = GetStepValue(VScanOutCurrentText.Text.ToString(), index, currentDecimal,
+                string str = GetStepValue(VScanOutCurrentText.Text, index, currentDecimal,
                 maxCurrentValue0, minCurrentValue0, 1, InputMode);
                 VScanOutCurrentText.Text = str;
                 // If stepping adds a character (for example, a carry that turns four characters
@@ -570,7 +570,7 @@ namespace BravoNia.Window
             {
                 int len = VScanOutCurrentText.Text.Length;
                 int index = VScanOutCurrentText.SelectionStart;
-                string str = GetStepValue(VScanOutCurrentText.Text.ToString(), index, currentDecimal,
+                string str = GetStepValue(VScanOutCurrentText.Text, index, currentDecimal,
                 maxCurrentValue0, minCurrentValue0, -1, InputMode);
                 VScanOutCurrentText.Text = str;
                 if (len != VScanOutCurrentText.Text.Length)
@@ -620,7 +620,7 @@ namespace BravoNia.Window
                 }
                 int len = VScanStartVoltageText.Text.Length;
                 int index = VScanStartVoltageText.SelectionStart;
-                string str = GetStepValue(VScanStartVoltageText.Text.ToString(), index, voltageDecimal,
+                string str = GetStepValue(VScanStartVoltageText.Text, index, voltageDecimal,
                 tempMax, minVoltageValue0, 1, InputMode);
                 VScanStartVoltageText.Text = str;
                 if (len != VScanStartVoltageText.Text.Length)
@@ -645,7 +645,7 @@ namespace BravoNia.Window
                 // input-voltage cap.
                 int len = VScanStartVoltageText.Text.Length;
                 int index = VScanStartVoltageText.SelectionStart;
-                string str = GetStepValue(VScanStartVoltageText.Text.ToString(), index, voltageDecimal,
+                string str = GetStepValue(VScanStartVoltageText.Text, index, voltageDecimal,
                 maxVoltageValue0, minVoltageValue0, -1, InputMode);
                 VScanStartVoltageText.Text = str;
                 if (len != VScanStartVoltageText.Text.Length)
@@ -688,7 +688,7 @@ namespace BravoNia.Window
                 }
                 int len = VScanStopVoltageText.Text.Length;
                 int index = VScanStopVoltageText.SelectionStart;
-                string str = GetStepValue(VScanStopVoltageText.Text.ToString(), index, voltageDecimal,
+                string str = GetStepValue(VScanStopVoltageText.Text, index, voltageDecimal,
                 tempMax, minVoltageValue0, 1, InputMode);
                 VScanStopVoltageText.Text = str;
                 if (len != VScanStopVoltageText.Text.Length)
@@ -711,7 +711,7 @@ namespace BravoNia.Window
             {
                 int len = VScanStopVoltageText.Text.Length;
                 int index = VScanStopVoltageText.SelectionStart;
-                string str = GetStepValue(VScanStopVoltageText.Text.ToString(), index, voltageDecimal,
+                string str = GetStepValue(VScanStopVoltageText.Text, index, voltageDecimal,
                 maxVoltageValue0, minVoltageValue0, -1, InputMode);
                 VScanStopVoltageText.Text = str;
                 if (len != VScanStopVoltageText.Text.Length)
@@ -754,7 +754,7 @@ namespace BravoNia.Window
                 }
                 int len = VScanProgressVoltageText.Text.Length;
                 int index = VScanProgressVoltageText.SelectionStart;
-                string str = GetStepValue(VScanProgressVoltageText.Text.ToString(), index, voltageDecimal,
+                string str = GetStepValue(VScanProgressVoltageText.Text, index, voltageDecimal,
                 tempMax, minVoltageValue0, 1, InputMode);
                 VScanProgressVoltageText.Text = str;
                 if (len != VScanProgressVoltageText.Text.Length)
@@ -777,7 +777,7 @@ namespace BravoNia.Window
             {
                 int len = VScanProgressVoltageText.Text.Length;
                 int index = VScanProgressVoltageText.SelectionStart;
-                string str = GetStepValue(VScanProgressVoltageText.Text.ToString(), index, voltageDecimal,
+                string str = GetStepValue(VScanProgressVoltageText.Text, index, voltageDecimal,
                 maxVoltageValue0, minVoltageValue0, -1, InputMode);
                 VScanProgressVoltageText.Text = str;
                 if (len != VScanProgressVoltageText.Text.Length)
@@ -801,7 +801,7 @@ namespace BravoNia.Window
                 int len = VScanDelayText.Text.Length;
                 int index = VScanDelayText.SelectionStart;
                 // Delay is a whole number, no decimal places, kept between 1 and 9999.
-                string str = GetStepValue(VScanDelayText.Text.ToString(), index, 0,
+                string str = GetStepValue(VScanDelayText.Text, index, 0,
                 9999, 1, 1, InputMode);
                 VScanDelayText.Text = str;
                 if (len != VScanDelayText.Text.Length)
@@ -824,7 +824,7 @@ namespace BravoNia.Window
             {
                 int len = VScanDelayText.Text.Length;
                 int index = VScanDelayText.SelectionStart;
-                string str = GetStepValue(VScanDelayText.Text.ToString(), index, 0,
+                string str = GetStepValue(VScanDelayText.Text, index, 0,
                   9999, 1, -1, InputMode);
                 VScanDelayText.Text = str;
                 if (len != VScanDelayText.Text.Length)
@@ -866,7 +866,7 @@ namespace BravoNia.Window
                 }
                 int len = CScanOutVoltageText.Text.Length;
                 int index = CScanOutVoltageText.SelectionStart;
-                string str = GetStepValue(CScanOutVoltageText.Text.ToString(), index, voltageDecimal,
+                string str = GetStepValue(CScanOutVoltageText.Text, index, voltageDecimal,
                 tempMax, minVoltageValue0, 1, InputMode);
                 CScanOutVoltageText.Text = str;
                 if (len != CScanOutVoltageText.Text.Length)
@@ -889,7 +889,7 @@ namespace BravoNia.Window
             {
                 int len = CScanOutVoltageText.Text.Length;
                 int index = CScanOutVoltageText.SelectionStart;
-                string str = GetStepValue(CScanOutVoltageText.Text.ToString(), index, voltageDecimal,
+                string str = GetStepValue(CScanOutVoltageText.Text, index, voltageDecimal,
                 maxVoltageValue0, minVoltageValue0, -1, InputMode);
                 CScanOutVoltageText.Text = str;
                 if (len != CScanOutVoltageText.Text.Length)
@@ -914,7 +914,7 @@ namespace BravoNia.Window
                 int index = CScanStartCurrentText.SelectionStart;
                 // Current fields use currentDecimal and the model's current limits. There is no
                 // input-dependent cap.
-                string str = GetStepValue(CScanStartCurrentText.Text.ToString(), index, currentDecimal,
+                string str = GetStepValue(CScanStartCurrentText.Text, index, currentDecimal,
                 maxCurrentValue0, minCurrentValue0, 1, InputMode);
                 CScanStartCurrentText.Text = str;
                 if (len != CScanStartCurrentText.Text.Length)
@@ -937,7 +937,7 @@ namespace BravoNia.Window
             {
                 int len = CScanStartCurrentText.Text.Length;
                 int index = CScanStartCurrentText.SelectionStart;
-                string str = GetStepValue(CScanStartCurrentText.Text.ToString(), index, currentDecimal,
+                string str = GetStepValue(CScanStartCurrentText.Text, index, currentDecimal,
                 maxCurrentValue0, minCurrentValue0, -1, InputMode);
                 CScanStartCurrentText.Text = str;
                 if (len != CScanStartCurrentText.Text.Length)
@@ -960,7 +960,7 @@ namespace BravoNia.Window
             {
                 int len = CScanStopCurrentText.Text.Length;
                 int index = CScanStopCurrentText.SelectionStart;
-                string str = GetStepValue(CScanStopCurrentText.Text.ToString(), index, currentDecimal,
+                string str = GetStepValue(CScanStopCurrentText.Text, index, currentDecimal,
                 maxCurrentValue0, minCurrentValue0, 1, InputMode);
                 CScanStopCurrentText.Text = str;
                 if (len != CScanStopCurrentText.Text.Length)
@@ -983,7 +983,7 @@ namespace BravoNia.Window
             {
                 int len = CScanStopCurrentText.Text.Length;
                 int index = CScanStopCurrentText.SelectionStart;
-                string str = GetStepValue(CScanStopCurrentText.Text.ToString(), index, currentDecimal,
+                string str = GetStepValue(CScanStopCurrentText.Text, index, currentDecimal,
                 maxCurrentValue0, minCurrentValue0, -1, InputMode);
                 CScanStopCurrentText.Text = str;
                 if (len != CScanStopCurrentText.Text.Length)
@@ -1006,7 +1006,7 @@ namespace BravoNia.Window
             {
                 int len = CScanProgressCurrentText.Text.Length;
                 int index = CScanProgressCurrentText.SelectionStart;
-                string str = GetStepValue(CScanProgressCurrentText.Text.ToString(), index, currentDecimal,
+                string str = GetStepValue(CScanProgressCurrentText.Text, index, currentDecimal,
                 maxCurrentValue0, minCurrentValue0, 1, InputMode);
                 CScanProgressCurrentText.Text = str;
                 if (len != CScanProgressCurrentText.Text.Length)
@@ -1029,7 +1029,7 @@ namespace BravoNia.Window
             {
                 int len = CScanProgressCurrentText.Text.Length;
                 int index = CScanProgressCurrentText.SelectionStart;
-                string str = GetStepValue(CScanProgressCurrentText.Text.ToString(), index, currentDecimal,
+                string str = GetStepValue(CScanProgressCurrentText.Text, index, currentDecimal,
                 maxCurrentValue0, minCurrentValue0, -1, InputMode);
                 CScanProgressCurrentText.Text = str;
                 if (len != CScanProgressCurrentText.Text.Length)
@@ -1053,7 +1053,7 @@ namespace BravoNia.Window
                 int len = CScanDelayText.Text.Length;
                 int index = CScanDelayText.SelectionStart;
                 // Same 1 to 9999 whole-number range as the voltage-scan delay.
-                string str = GetStepValue(CScanDelayText.Text.ToString(), index, 0,
+                string str = GetStepValue(CScanDelayText.Text, index, 0,
                 9999, 1, 1, InputMode);
                 CScanDelayText.Text = str;
                 if (len != CScanDelayText.Text.Length)
@@ -1076,7 +1076,7 @@ namespace BravoNia.Window
             {
                 int len = CScanDelayText.Text.Length;
                 int index = CScanDelayText.SelectionStart;
-                string str = GetStepValue(CScanDelayText.Text.ToString(), index, 0,
+                string str = GetStepValue(CScanDelayText.Text, index, 0,
                 9999, 1, -1, InputMode);
                 CScanDelayText.Text = str;
                 if (len != CScanDelayText.Text.Length)

@@ -401,7 +401,7 @@ namespace BravoNia.Window
 					this.useWifi = false;
 					// int.Parse throws on empty or non-numeric text. The catch then skips opening
 					// the port and sending the first command, and tells the user.
-					this.slaveAddress = int.Parse(this.SlaveAddress.Text.ToString());
+					this.slaveAddress = int.Parse(this.SlaveAddress.Text);
 					this.SelectedPortName = this.portNamesCombobox.Text;
 					this.OpenSerialPort();
 					this.isFirstConnect = true;

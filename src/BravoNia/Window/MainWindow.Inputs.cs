@@ -83,7 +83,7 @@ namespace BravoNia.Window
 				// followed by password bytes.
 				MainWindow.wifiConfigFrame[0] = (byte)frameLength;
 				MainWindow.wifiConfigFrame[1] = (byte)ssid.Length;
-				MainWindow.wifiConfigFrame[2] = (byte)int.Parse(Tool.Tool.CRC8(passwordBytes).ToString());
+				MainWindow.wifiConfigFrame[2] = Tool.Tool.CRC8(passwordBytes);
 				MainWindow.wifiConfigFrame[3] = (byte)int.Parse(StringResources.StringTable.Get(6388));
 				MainWindow.wifiConfigFrame[4] = 0;
 				// If the local address has fewer than four dot-separated parts, nothing after the
@@ -107,7 +107,7 @@ namespace BravoNia.Window
 				// The checksum is the low byte of the sum of every frame byte, so that it stays
 				// within 0–255 as SendRegisterPair needs. It goes through a table format string and
 				// is parsed back as hex.
-				int checksum = MainWindow.wifiConfigFrame.Aggregate(0, (int current, byte item) => current + (int)item) & 0xFF;
+				int checksum = MainWindow.wifiConfigFrame.Aggregate(0, (int current, byte item) => current + item) & 0xFF;
 				string checksumHex = string.Format(StringResources.StringTable.Get(6398), checksum);
 				string checksumText = Convert.ToInt32(checksumHex, 16).ToString();
 				SendRegisterPair(checksumText, StringResources.StringTable.Get(4812));
@@ -310,8 +310,8 @@ namespace BravoNia.Window
 			};
 			try
 			{
-				byte[] voltageBytes = BitConverter.GetBytes((short)(double.Parse(voltage) * Math.Pow(10.0, (double)this.voltageDecimal) + 0.5));
-				byte[] currentBytes = BitConverter.GetBytes((short)(double.Parse(current) * Math.Pow(10.0, (double)this.currentDecimal) + 0.5));
+				byte[] voltageBytes = BitConverter.GetBytes((short)(double.Parse(voltage) * Math.Pow(10.0, this.voltageDecimal) + 0.5));
+				byte[] currentBytes = BitConverter.GetBytes((short)(double.Parse(current) * Math.Pow(10.0, this.currentDecimal) + 0.5));
 				// If either value fails to parse, the frame is returned with zero setpoints.
 				if (voltageBytes.Length == 2 && currentBytes.Length == 2)
 				{

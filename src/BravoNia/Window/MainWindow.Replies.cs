@@ -70,19 +70,19 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
                             this.shortcutArrayWindow.GroupIoutRangeButton.Content = StringResources.StringTable.GetString(4052);
                         }
                         num = ((a[3] << 8) | a[4]);
-                        string text = this.FormatValue(num, Math.Pow(10.0, (double)this.voltageDecimal), this.voltageDecimal, this.InputMode, 1);
+                        string text = this.FormatValue(num, Math.Pow(10.0, this.voltageDecimal), this.voltageDecimal, this.InputMode, 1);
                         this.shortcutArrayWindow.UsetDataTextW.Text = text;
                         this.shortcutArrayWindow.u_setText.Text = text;
                         num = ((a[5] << 8) | a[6]);
-                        text = this.FormatValue(num, Math.Pow(10.0, (double)this.currentDecimalGroup), this.currentDecimalGroup, this.InputMode, 1);
+                        text = this.FormatValue(num, Math.Pow(10.0, this.currentDecimalGroup), this.currentDecimalGroup, this.InputMode, 1);
                         this.shortcutArrayWindow.IsetDataTextW.Text = text;
                         this.shortcutArrayWindow.i_setText.Text = text;
                         num = ((a[7] << 8) | a[8]);
-                        text = this.FormatValue(num, Math.Pow(10.0, (double)this.voltageDecimal), this.voltageDecimal, this.InputMode, 1);
+                        text = this.FormatValue(num, Math.Pow(10.0, this.voltageDecimal), this.voltageDecimal, this.InputMode, 1);
                         this.shortcutArrayWindow.SovpDataTextW.Text = text;
                         this.shortcutArrayWindow.s_ovpText.Text = text;
                         num = ((a[9] << 8) | a[10]);
-                        text = this.FormatValue(num, Math.Pow(10.0, (double)this.currentDecimalGroup), this.currentDecimalGroup, this.InputMode, 1);
+                        text = this.FormatValue(num, Math.Pow(10.0, this.currentDecimalGroup), this.currentDecimalGroup, this.InputMode, 1);
                         this.shortcutArrayWindow.SocpDataTextW.Text = text;
                         this.shortcutArrayWindow.s_ocpText.Text = text;
                         this.shortcutArrayWindow.DataNum.Content = StringResources.StringTable.GetString(4066) + this.groupNumber.ToString();
@@ -99,7 +99,7 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
                         this.productCode = (a[3] << 8 | a[4]).ToString();
                         // Firmware word a[9..10] is shown divided by 100, so 0x00,0x7B (123)
                         // becomes 1.23 before the format string and replacement are applied.
-                        this.currentFirmwareVersion = StringResources.StringTable.GetString(3954) + ((double)((int)a[9] << 8 | (int)a[10]) / 100.0).ToString(StringResources.StringTable.GetString(3960)).Replace(StringResources.StringTable.GetString(1422), StringResources.StringTable.GetString(1314));
+                        this.currentFirmwareVersion = StringResources.StringTable.GetString(3954) + ((a[9] << 8 | a[10]) / 100.0).ToString(StringResources.StringTable.GetString(3960)).Replace(StringResources.StringTable.GetString(1422), StringResources.StringTable.GetString(1314));
                         // Four bytes a[5..8] are combined and padded to 8 digits, so a value of
                         // 1500 becomes "00001500".
                         this.deviceSerialNumber = this.BytesToNumber(a[5], a[6], a[7], a[8]).ToString().PadLeft(8, '0');
@@ -152,19 +152,19 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
                         this.shortcutArrayWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
                         this.shortcutArrayWindow.GroupIoutRangeButtonBorder.Visibility = System.Windows.Visibility.Collapsed;
                         int num = ((a[3] << 8) | a[4]);
-                        string text = this.FormatValue(num, Math.Pow(10.0, (double)this.voltageDecimal), this.voltageDecimal, this.InputMode, 1);
+                        string text = this.FormatValue(num, Math.Pow(10.0, this.voltageDecimal), this.voltageDecimal, this.InputMode, 1);
                         this.shortcutArrayWindow.UsetDataTextW.Text = text;
                         this.shortcutArrayWindow.u_setText.Text = text;
                         num = ((a[5] << 8) | a[6]);
-                        text = this.FormatValue(num, Math.Pow(10.0, (double)this.currentDecimal), this.currentDecimal, this.InputMode, 1);
+                        text = this.FormatValue(num, Math.Pow(10.0, this.currentDecimal), this.currentDecimal, this.InputMode, 1);
                         this.shortcutArrayWindow.IsetDataTextW.Text = text;
                         this.shortcutArrayWindow.i_setText.Text = text;
                         num = ((a[7] << 8) | a[8]);
-                        text = this.FormatValue(num, Math.Pow(10.0, (double)this.voltageDecimal), this.voltageDecimal, this.InputMode, 1);
+                        text = this.FormatValue(num, Math.Pow(10.0, this.voltageDecimal), this.voltageDecimal, this.InputMode, 1);
                         this.shortcutArrayWindow.SovpDataTextW.Text = text;
                         this.shortcutArrayWindow.s_ovpText.Text = text;
                         num = ((a[9] << 8) | a[10]);
-                        text = this.FormatValue(num, Math.Pow(10.0, (double)this.currentDecimal), this.currentDecimal, this.InputMode, 1);
+                        text = this.FormatValue(num, Math.Pow(10.0, this.currentDecimal), this.currentDecimal, this.InputMode, 1);
                         this.shortcutArrayWindow.SocpDataTextW.Text = text;
                         this.shortcutArrayWindow.s_ocpText.Text = text;
                         this.shortcutArrayWindow.DataNum.Content = StringResources.StringTable.GetString(4066) + this.groupNumber.ToString();
@@ -178,16 +178,16 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
                         // and 0 decimals.
                         if (a.Length == 25)
                         {
-                            this.OutVoltageZeroText.Text = this.FormatValue((int)a[3] << 8 | (int)a[4], 1.0, 0, 4, 1);
-                            this.OutVoltageScaleText.Text = this.FormatValue((int)a[5] << 8 | (int)a[6], 1.0, 0, 4, 1);
-                            this.BackVoltageZeroText.Text = this.FormatValue((int)a[7] << 8 | (int)a[8], 1.0, 0, 4, 1);
-                            this.BackVoltageScaleText.Text = this.FormatValue((int)a[9] << 8 | (int)a[10], 1.0, 0, 4, 1);
-                            this.OutCurrentZeroText.Text = this.FormatValue((int)a[11] << 8 | (int)a[12], 1.0, 0, 4, 1);
-                            this.OutCurrentScaleText.Text = this.FormatValue((int)a[13] << 8 | (int)a[14], 1.0, 0, 4, 1);
-                            this.BackCurrentZeroText.Text = this.FormatValue((int)a[15] << 8 | (int)a[16], 1.0, 0, 4, 1);
-                            this.BackCurrentScaleText.Text = this.FormatValue((int)a[17] << 8 | (int)a[18], 1.0, 0, 4, 1);
-                            this.OutCurrentZero12AText.Text = this.FormatValue((int)a[19] << 8 | (int)a[20], 1.0, 0, 4, 1);
-                            this.OutCurrentScale12AText.Text = this.FormatValue((int)a[21] << 8 | (int)a[22], 1.0, 0, 4, 1);
+                            this.OutVoltageZeroText.Text = this.FormatValue(a[3] << 8 | a[4], 1.0, 0, 4, 1);
+                            this.OutVoltageScaleText.Text = this.FormatValue(a[5] << 8 | a[6], 1.0, 0, 4, 1);
+                            this.BackVoltageZeroText.Text = this.FormatValue(a[7] << 8 | a[8], 1.0, 0, 4, 1);
+                            this.BackVoltageScaleText.Text = this.FormatValue(a[9] << 8 | a[10], 1.0, 0, 4, 1);
+                            this.OutCurrentZeroText.Text = this.FormatValue(a[11] << 8 | a[12], 1.0, 0, 4, 1);
+                            this.OutCurrentScaleText.Text = this.FormatValue(a[13] << 8 | a[14], 1.0, 0, 4, 1);
+                            this.BackCurrentZeroText.Text = this.FormatValue(a[15] << 8 | a[16], 1.0, 0, 4, 1);
+                            this.BackCurrentScaleText.Text = this.FormatValue(a[17] << 8 | a[18], 1.0, 0, 4, 1);
+                            this.OutCurrentZero12AText.Text = this.FormatValue(a[19] << 8 | a[20], 1.0, 0, 4, 1);
+                            this.OutCurrentScale12AText.Text = this.FormatValue(a[21] << 8 | a[22], 1.0, 0, 4, 1);
                             this.CheckLamp.Background = this.ChangeSignalLamp(StringResources.StringTable.GetString(1560));
                             this.pollTimer.Start();
                             this.isPollRunning = true;
@@ -271,7 +271,7 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
                 }
                 else if ((a[2] << 8 | a[3]) == 72)
                 {
-                    int value = (int)a[4] << 8 | (int)a[5];
+                    int value = a[4] << 8 | a[5];
                     this.BrightSlider.Value = value;
                 }
             }
@@ -350,13 +350,13 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
             {
                 if (frame.Length == 8)
                 {
-                    if ((UInt16)(frame[2] << 8 | frame[3]) == 0x45)
+                    if ((frame[2] << 8 | frame[3]) == 0x45)
                     {
                         owner.meanTiming.IsChecked = false;
 
                         owner.scanTiming.IsChecked = false;
                     }
-                    else if ((UInt16)((frame[2] << 8) + frame[3]) == 0x38)
+                    else if (((frame[2] << 8) + frame[3]) == 0x38)
                     {
                         owner.wifiFYState_yq = true;
                     }

@@ -135,7 +135,7 @@ namespace BravoNia.Window
             {
                 //向左
                 HorizontalSlider.Value += 1;
-                double temp = (double)HorizontalSlider.Value / 20;
+                double temp = HorizontalSlider.Value / 20;
                 // Slider units back to pixels: a value of 5 gives 324 * 5 / 20 = 81.
                 MultScrollViewer.ScrollToHorizontalOffset(324 * temp);
             }
@@ -152,7 +152,7 @@ namespace BravoNia.Window
             try
             {
                 HorizontalSlider.Value -= 1;
-                double temp = (double)HorizontalSlider.Value / 20;
+                double temp = HorizontalSlider.Value / 20;
                 MultScrollViewer.ScrollToHorizontalOffset(324 * temp);
             }
             catch (Exception)
@@ -167,7 +167,7 @@ namespace BravoNia.Window
             try
             {
                 VerticalSlider.Value -= 1;
-                double temp = (double)VerticalSlider.Value / 20;
+                double temp = VerticalSlider.Value / 20;
                 // A slider value of 5 gives 799 * 5 / 20 = 199.75.
                 MultScrollViewer.ScrollToVerticalOffset(799 * temp);
             }
@@ -183,7 +183,7 @@ namespace BravoNia.Window
             try
             {
                 VerticalSlider.Value += 1;
-                double temp = (double)VerticalSlider.Value / 20;
+                double temp = VerticalSlider.Value / 20;
                 MultScrollViewer.ScrollToVerticalOffset(799 * temp);
             }
             catch (Exception)
@@ -199,7 +199,7 @@ namespace BravoNia.Window
         {
             try
             {
-                double temp = (double)HorizontalSlider.Value / 20;
+                double temp = HorizontalSlider.Value / 20;
                 MultScrollViewer.ScrollToHorizontalOffset(324 * temp);
             }
             catch (Exception)
@@ -212,7 +212,7 @@ namespace BravoNia.Window
         {
             try
             {
-                double temp = (double)VerticalSlider.Value / 20;
+                double temp = VerticalSlider.Value / 20;
                 MultScrollViewer.ScrollToVerticalOffset(799 * temp);
             }
             catch (Exception)

@@ -198,7 +198,7 @@ namespace BravoNia.Window
 				this.OutCurrentScale12AGrid.Visibility = Visibility.Hidden;
 				this.OutCurrentScale12ACanvas.Visibility = Visibility.Hidden;
 				this.FillPortLists();
-				this.responseTimer.Interval = TimeSpan.FromSeconds((double)1);
+				this.responseTimer.Interval = TimeSpan.FromSeconds(1);
 				this.responseTimer.Tick += this.OnResponseTick;
 				this.pollTimer.Interval = new TimeSpan(0, 0, 0, 1);
 				this.pollTimer.Tick += this.OnPollTick;
@@ -296,31 +296,31 @@ namespace BravoNia.Window
 				{
 					this.useCommaSeparator = false;
 					this.languageCode = StringResources.StringTable.GetString(882);
-					this.languageWindow.Chinese.IsChecked = new bool?(true);
+					this.languageWindow.Chinese.IsChecked = true;
 				}
 				else if (this.cultureName == StringResources.StringTable.GetString(1368) || this.cultureName.Contains(StringResources.StringTable.GetString(1376)))
 				{
 					this.useCommaSeparator = true;
 					this.languageCode = StringResources.StringTable.GetString(864);
-					this.languageWindow.English.IsChecked = new bool?(true);
+					this.languageWindow.English.IsChecked = true;
 				}
 				else if (this.cultureName == StringResources.StringTable.GetString(1386) || this.cultureName.Contains(StringResources.StringTable.GetString(1394)))
 				{
 					this.useCommaSeparator = false;
 					this.languageCode = StringResources.StringTable.GetString(900);
-					this.languageWindow.French.IsChecked = new bool?(true);
+					this.languageWindow.French.IsChecked = true;
 				}
 				else if (this.cultureName == StringResources.StringTable.GetString(1404) || this.cultureName.Contains(StringResources.StringTable.GetString(1412)))
 				{
 					this.useCommaSeparator = false;
 					this.languageCode = StringResources.StringTable.GetString(916);
-					this.languageWindow.German.IsChecked = new bool?(true);
+					this.languageWindow.German.IsChecked = true;
 				}
 				else
 				{
 					this.useCommaSeparator = false;
 					this.languageCode = StringResources.StringTable.GetString(864);
-					this.languageWindow.English.IsChecked = new bool?(true);
+					this.languageWindow.English.IsChecked = true;
 				}
 				// The UI starts in the resource-882 language, which is also the constructor's
 				// default, so ChangeLanguage runs only for other languages.
@@ -407,7 +407,7 @@ namespace BravoNia.Window
 					this.isFirstConnect = true;
 					byte[] array = this.BuildCommand(StringResources.StringTable.GetString(1460));
 					// Restores the 1 s interval set at load before the first command goes out.
-					this.responseTimer.Interval = TimeSpan.FromSeconds((double)1);
+					this.responseTimer.Interval = TimeSpan.FromSeconds(1);
 					this.SendPortData(array, true, false);
 				}
 				else

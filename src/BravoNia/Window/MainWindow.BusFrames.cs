@@ -65,8 +65,7 @@ namespace BravoNia.Window {
                                 int index = productCategories.FindIndex(new System.Predicate<BravoNia.Model.MultiProductCategory>(MatchesSelectedCategory));
                                 if (!(index < 0)) {
                                     BravoNia.Model.MultiProductCategory existing = productCategories[index];
-                                    value = existing.Num;
-                                    existing.Num = value + 1;
+                                    existing.Num++;
                                 } else {
                                     category.ProductType = selectedProduct.name;
                                     category.Num = 1;
@@ -139,13 +138,8 @@ namespace BravoNia.Window {
                         for (int i = 0; i < 6; i++) {
                             int slot = int.Parse(quickDataItems[i].Num);
                             if (slot >= 1 && !(slot > 6)) {
-                                BravoNia.Model.MultiQuickData item = quickDataItems[i];
-                                string judged;
-                                voltageBoxes[slot - 1].Text = judged = GetJudgeValue(quickDataItems[i].Voltage, maxVoltageValue0, minVoltageValue0, voltageDecimal, InputMode);
-                                item.Voltage = judged;
-                                item = quickDataItems[i];
-                                currentBoxes[slot - 1].Text = judged = GetJudgeValue(quickDataItems[i].Current, maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
-                                item.Current = judged;
+                                voltageBoxes[slot - 1].Text = quickDataItems[i].Voltage = GetJudgeValue(quickDataItems[i].Voltage, maxVoltageValue0, minVoltageValue0, voltageDecimal, InputMode);
+                                currentBoxes[slot - 1].Text = quickDataItems[i].Current = GetJudgeValue(quickDataItems[i].Current, maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
                             }
                         }
                     }

@@ -169,27 +169,22 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				byte[] packet = new byte[1];
 				byte[] crcInput = new byte[2];
-				string highNibbles = "";
-				string crcHex = "";
-				string indexText = index;
-				string valueHex = "";
 				// value must be 0–255 so that valueHex has exactly two digits for the nibble split
 				// below.
-				valueHex = Convert.ToString(int.Parse(value), 16).PadLeft(2, '0');
+				string valueHex = Convert.ToString(int.Parse(value), 16).PadLeft(2, '0');
 				crcInput[0] = (byte)Convert.ToInt32(valueHex, 16);
-				crcInput[1] = (byte)int.Parse(indexText);
-				crcHex = Tool.Tool.CRC8(crcInput).ToString();
+				crcInput[1] = (byte)int.Parse(index);
+				string crcHex = Tool.Tool.CRC8(crcInput).ToString();
 				// Padding to two digits assumes the CRC fits in one byte.
 				crcHex = Convert.ToString(int.Parse(crcHex), 16).PadLeft(2, '0');
-				highNibbles = crcHex.Substring(0, 1) + valueHex.Substring(0, 1);
+				string highNibbles = crcHex.Substring(0, 1) + valueHex.Substring(0, 1);
 				valueHex = crcHex.Substring(1, 1) + valueHex.Substring(1, 1);
-				packet = new byte[40 + Convert.ToInt32(highNibbles, 16)];
+				byte[] packet = new byte[40 + Convert.ToInt32(highNibbles, 16)];
 				// Only the first packet of the three advances the address, so all three go to the
 				// same address.
 				SendUdpPacket(packet, true);
-				packet = new byte[296 + int.Parse(indexText)];
+				packet = new byte[296 + int.Parse(index)];
 				SendUdpPacket(packet, false);
 				packet = new byte[40 + Convert.ToInt32(valueHex, 16)];
 				SendUdpPacket(packet, false);

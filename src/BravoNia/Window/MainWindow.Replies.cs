@@ -317,13 +317,12 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
     /// </summary>
     private void QueueFrameProcessing(byte[] a)
     {
-        object[] args = new object[0];
         MainWindow.FrameState state = new MainWindow.FrameState();
         state.owner = this;
         state.frame = a;
         try
         {
-            this.Dispatcher.BeginInvoke(new Action(state.Process), args);
+            this.Dispatcher.BeginInvoke(new Action(state.Process));
         }
         catch (Exception)
         {

@@ -38,8 +38,7 @@ namespace BravoNia.Window
                     {
                         // This frame differs from the one in DisableOutput only in the sixth byte:
                         // 0x01 here, 0x00 there.
-                        byte[] arr = { 0x00, 0x06,0x00,0x12,0x00,0x01,0x00, 0x00 };
-                        PendingFrame = arr;
+                        PendingFrame = new byte[] { 0x00, 0x06,0x00,0x12,0x00,0x01,0x00, 0x00 };
                         // Enable passes 2 and disable passes 6. Keep each value paired with its
                         // frame.
                         StartMultipleOperation(2);
@@ -78,8 +77,7 @@ namespace BravoNia.Window
                     PendingSetAddresses = GetSetSlaveAddresses();
                     if (PendingSetAddresses.Count > 0)
                     {
-                        byte[] arr = {0x00, 0x06,0x00,0x12,0x00,0x00, 0x00, 0x00 };
-                        PendingFrame = arr;
+                        PendingFrame = new byte[] {0x00, 0x06,0x00,0x12,0x00,0x00, 0x00, 0x00 };
                         StartMultipleOperation(6);
                     }
                     else

@@ -545,8 +545,7 @@ namespace BravoNia.Window
                             ClearMultiPortGrid();
                             productCategories.Clear();
                             SearchBorder.Background = ChangeSignalLamp("#3675C6");
-                            byte[] PortAddress = new byte[] { 0x00, 0x03, 0x00, 0x00, 0x00, 0x01, 0x00, 0x00 };
-                            PendingFrame = PortAddress;
+                            PendingFrame = new byte[] { 0x00, 0x03, 0x00, 0x00, 0x00, 0x01, 0x00, 0x00 };
                             //扫描1到32号地址
                             PendingSetAddresses = new List<int>();
                             // Addresses 1 to 32 inclusive are queued. PendingFrame and this list

@@ -625,7 +625,6 @@ namespace BravoNia.Window
                     }
                     else
                     {
-                        this.WindowState = WindowState.Normal;
                         this.WindowState = WindowState.Normal;//双击窗口默认化大小
                         style = (Style)this.FindResource("ExpandRoundButton");
                         this.isMaximized = false;

@@ -552,7 +552,7 @@ namespace BravoNia.Window
                     // Checked after advancing, so 100 % is shown once the offset is within one
                     // block of the end. With 1024 bytes this happens after the block at offset
                     // 896.
-                    if (upgradeOffset >= (upgradeLength - 64))
+                    if (upgradeOffset >= (upgradeLength - STRING_VALUES._64))
                     {
                         UpdateUpgradeProgress(100, STRING_VALUES.USB_UPDATA_FILE);
                     }
@@ -628,7 +628,7 @@ namespace BravoNia.Window
 
                     // Here the check comes before the offset advances, unlike the firmware path.
                     // With 1024 bytes, 100 % is shown while the block at offset 960 is sent.
-                    if (parameterFileOffset >= parameterFileLength - 64)
+                    if (parameterFileOffset >= parameterFileLength - STRING_VALUES._64)
                     {
                         UpdateUpgradeProgress(100, STRING_VALUES.WIFI_UPDATA_FILE);
                     }

@@ -645,7 +645,7 @@ namespace BravoNia.Window
 
                 PrepareUpgrade();
                 SetFirmwareButtonsEnabled(false);
-                UpdateUpgradeProgress(0, "ProgressBarOne");
+                UpdateUpgradeProgress(0, STRING_VALUES.USB_UPDATA_FILE);
                 upgradeLength = HttpDownloadFile(latestFirmVersion.DownloadUri, upgradeBytes);
                 // This is reached only if HttpDownloadFile returned without throwing. On an
                 // exception the flag stays false, none of the device steps below run and the

@@ -145,8 +145,8 @@ namespace BravoNia.Window
                         List<TextBox> boxes = FindVisualChild<TextBox>(MultiQuickCanvas);
                         TextBox voltageBox = boxes.Where(PredicateCache.ElementSelectors.IsVoltageBox).ToArray()[slot - 1];
                         TextBox currentBox = boxes.Where(PredicateCache.ElementSelectors.IsCurrentBox).ToArray()[slot - 1];
-                        voltageBox.Text = GetJudgeValue(voltageBox.Text, maxVoltageValue0, minVoltageValue0, voltageDecimal, InputMode);
-                        currentBox.Text = GetJudgeValue(currentBox.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+                        voltageBox.Text = GetJudgeValue(voltageBox.Text, maxVoltageValue0, minVoltageValue0, voltageDecimal, displayDigits);
+                        currentBox.Text = GetJudgeValue(currentBox.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, displayDigits);
                         PendingFrame = BuildSetpointFrame(voltageBox.Text, currentBox.Text);
                         StartMultipleOperation(5);
                     }

@@ -127,10 +127,10 @@ namespace BravoNia.Window {
                     maxVoltageValue = maxVoltageValue0 = product.maxVoltageValue;
                     minCurrentValue0 = product.minCurrentValue;
                     minVoltageValue0 = product.minVoltageValue;
-                    InputMode = product.significantDigits;
-                    zeros = 0.ToString().PadLeft(InputMode, '0');
-                    MultipleSetVoltageText.Text = zeros.Insert(InputMode - voltageDecimal, UnitSuffix);
-                    MultipleSetCurrentText.Text = zeros.Insert(InputMode - currentDecimal, UnitSuffix);
+                    displayDigits = product.significantDigits;
+                    zeros = 0.ToString().PadLeft(displayDigits, '0');
+                    MultipleSetVoltageText.Text = zeros.Insert(displayDigits - voltageDecimal, decimalSeparator);
+                    MultipleSetCurrentText.Text = zeros.Insert(displayDigits - currentDecimal, decimalSeparator);
                     boxes = FindVisualChild<System.Windows.Controls.TextBox>(MultiQuickCanvas);
                     voltageBoxes = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(boxes, new System.Func<System.Windows.Controls.TextBox, bool>(MainWindow.PredicateCache.ElementSelectors.IsVoltageBox)));
                     currentBoxes = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(boxes, new System.Func<System.Windows.Controls.TextBox, bool>(MainWindow.PredicateCache.ElementSelectors.IsCurrentBox)));
@@ -138,8 +138,8 @@ namespace BravoNia.Window {
                         for (int i = 0; i < 6; i++) {
                             int slot = int.Parse(quickDataItems[i].Num);
                             if (slot >= 1 && !(slot > 6)) {
-                                voltageBoxes[slot - 1].Text = quickDataItems[i].Voltage = GetJudgeValue(quickDataItems[i].Voltage, maxVoltageValue0, minVoltageValue0, voltageDecimal, InputMode);
-                                currentBoxes[slot - 1].Text = quickDataItems[i].Current = GetJudgeValue(quickDataItems[i].Current, maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+                                voltageBoxes[slot - 1].Text = quickDataItems[i].Voltage = GetJudgeValue(quickDataItems[i].Voltage, maxVoltageValue0, minVoltageValue0, voltageDecimal, displayDigits);
+                                currentBoxes[slot - 1].Text = quickDataItems[i].Current = GetJudgeValue(quickDataItems[i].Current, maxCurrentValue0, minCurrentValue0, currentDecimal, displayDigits);
                             }
                         }
                     }
@@ -202,12 +202,12 @@ namespace BravoNia.Window {
                 if (port != null) {
                     port.SlaveAddress = filter.SlaveAddress;
                     port.SerialNumber = serialNumber.PadLeft(8, '0');
-                    port.Vset = FormatValue(voltageSet, System.Math.Pow(10d, voltageDecimal), voltageDecimal, InputMode, 1);
-                    port.Iset = FormatValue(currentSet, System.Math.Pow(10d, currentDecimal), currentDecimal, InputMode, 1);
+                    port.Vset = FormatValue(voltageSet, System.Math.Pow(10d, voltageDecimal), voltageDecimal, displayDigits, 1);
+                    port.Iset = FormatValue(currentSet, System.Math.Pow(10d, currentDecimal), currentDecimal, displayDigits, 1);
                     port.InputVoltage = FormatValue(inputVoltage, System.Math.Pow(10d, 2d), 2, 4, 1);
-                    port.OutputVoltage = FormatValue(outputVoltage, System.Math.Pow(10d, voltageDecimal), voltageDecimal, InputMode, 1);
-                    port.OutputCurrent = FormatValue(outputCurrent, System.Math.Pow(10d, currentDecimal), currentDecimal, InputMode, 1);
-                    port.OutputPower = FormatValue(outputPower, System.Math.Pow(10d, powerDecimal), powerDecimal, InputMode, 1);
+                    port.OutputVoltage = FormatValue(outputVoltage, System.Math.Pow(10d, voltageDecimal), voltageDecimal, displayDigits, 1);
+                    port.OutputCurrent = FormatValue(outputCurrent, System.Math.Pow(10d, currentDecimal), currentDecimal, displayDigits, 1);
+                    port.OutputPower = FormatValue(outputPower, System.Math.Pow(10d, powerDecimal), powerDecimal, displayDigits, 1);
                     port.FirmwareVersion = StringResources.StringTable.GetString(3954) + (firmware / 100d).ToString("F2");
                     port.StatusStr = this.FindResource(StringResources.StringTable.GetString(7536)).ToString();
                     port.StatusStrColor = ChangeSignalLamp(StringResources.StringTable.GetString(550));

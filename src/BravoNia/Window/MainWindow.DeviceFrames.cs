@@ -47,7 +47,7 @@ namespace BravoNia.Window
                     {
                         // Compares the typed set value with the value the device reports. Only a
                         // positive difference (typed higher) can trigger the revert below.
-                        var subTraction = Double.Parse(this.VoltageSetText.Text) - Double.Parse(FormatValue(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, InputMode, 1));
+                        var subTraction = Double.Parse(this.VoltageSetText.Text) - Double.Parse(FormatValue(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, displayDigits, 1));
 
                         // The threshold is half the meter span. With max 61 and min 0 it is 30.5,
                         // so typing 40 while the device reports 5 (difference 35) reverts the box
@@ -56,7 +56,7 @@ namespace BravoNia.Window
                         if (subTraction > (maxVoltageValue - minVoltageValue) * 0.5)
                         {
 
-                            this.VoltageSetText.Text = FormatValue(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, InputMode, 1);
+                            this.VoltageSetText.Text = FormatValue(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, displayDigits, 1);
 
                             // Keeps the needle scale from exceeding the maximum shown in
                             // VoltageMaxText.
@@ -78,7 +78,7 @@ namespace BravoNia.Window
                     {
                         if (!voltageSetPending)
                         {
-                            this.VoltageSetText.Text = FormatValue(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, InputMode, 1);
+                            this.VoltageSetText.Text = FormatValue(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, displayDigits, 1);
                             this.voltageNeedleRotate.Angle = CalculateNeedleAngle(maxVoltageValue, minVoltageValue, Double.Parse(this.VoltageSetText.Text));
                         }
                     }
@@ -91,11 +91,11 @@ namespace BravoNia.Window
                         // Same half-span rule as the voltage set value. With 0 to 12.1 A, the
                         // typed value may exceed the reported one by up to 6.05 before it is
                         // reverted.
-                        var subTraction2 = Double.Parse(this.CurrentSetText.Text) - Double.Parse(FormatValue(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, InputMode, 1));
+                        var subTraction2 = Double.Parse(this.CurrentSetText.Text) - Double.Parse(FormatValue(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, displayDigits, 1));
 
                         if (subTraction2 > (maxCurrentValue - minCurrentValue) * 0.5)
                         {
-                            this.CurrentSetText.Text = FormatValue(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, InputMode, 1);
+                            this.CurrentSetText.Text = FormatValue(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, displayDigits, 1);
                             this.currentNeedleRotate.Angle = CalculateNeedleAngle(maxCurrentValue, minCurrentValue, Double.Parse(this.CurrentSetText.Text));
                             ShowMessage(STRING_VALUES.WRONG, STRING_VALUES.HANDLE_DELAY);
                         }
@@ -109,14 +109,14 @@ namespace BravoNia.Window
                     {
                         if (!currentSetPending)
                         {
-                            this.CurrentSetText.Text = FormatValue(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, InputMode, 1);
+                            this.CurrentSetText.Text = FormatValue(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, displayDigits, 1);
                             this.currentNeedleRotate.Angle = CalculateNeedleAngle(maxCurrentValue, minCurrentValue, Double.Parse(this.CurrentSetText.Text));
                         }
                     }
                 }
 
                 //读取输出电压
-                this.outVoltage.Text = FormatValue(outVoltageNum, Math.Pow(10, voltageDecimal), voltageDecimal, InputMode, 1);
+                this.outVoltage.Text = FormatValue(outVoltageNum, Math.Pow(10, voltageDecimal), voltageDecimal, displayDigits, 1);
                 // The X value is sampleIndex, so voltage and current points from one frame share
                 // the same X. Both charts of each quantity are given the same list instance.
                 Point point_outVoltage = new Point(sampleIndex, Double.Parse(this.outVoltage.Text));
@@ -172,7 +172,7 @@ namespace BravoNia.Window
                     OpenBorder.Background = ChangeSignalLamp(STRING_VALUES.COLOR_YELLOW);
                 }
 
-                this.outCurrent.Text = FormatValue(outCurrentNum, Math.Pow(10, currentDecimal), currentDecimal, InputMode, 1);
+                this.outCurrent.Text = FormatValue(outCurrentNum, Math.Pow(10, currentDecimal), currentDecimal, displayDigits, 1);
                 Point point_outCurrent = new Point(sampleIndex, Double.Parse(this.outCurrent.Text));
 
                 currentPoints.Add(point_outCurrent);
@@ -182,7 +182,7 @@ namespace BravoNia.Window
                 dataModel.OutCurrent = this.outCurrent.Text;
 
                 //输出功率与输入电压
-                this.outPower.Text = FormatValue(outputPower, Math.Pow(10, powerDecimal), powerDecimal, InputMode, 1);
+                this.outPower.Text = FormatValue(outputPower, Math.Pow(10, powerDecimal), powerDecimal, displayDigits, 1);
                 // Input voltage always uses a scale of 100 and two decimals, independent of
                 // voltageDecimal. The same applies to battery voltage below.
                 this.inVoltage.Text = FormatValue(valueOfIN, Math.Pow(10, 2), 2, 4, 1);
@@ -276,7 +276,7 @@ namespace BravoNia.Window
                             minVoltageValue0 = 0;
 
                             this.IoutRangeButton.Content = STRING_VALUES.MIDDLE_RANGE;
-                            CurrentMaxText.Text = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue, currentDecimal, InputMode);
+                            CurrentMaxText.Text = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue, currentDecimal, displayDigits);
                             RedrawMeters(0, maxVoltageValue0, 0, maxCurrentValue0);
                         }
                         else
@@ -293,7 +293,7 @@ namespace BravoNia.Window
                             minVoltageValue0 = 0;
 
                             this.IoutRangeButton.Content = STRING_VALUES.HIGH_RANGE;
-                            CurrentMaxText.Text = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue, currentDecimal, InputMode);
+                            CurrentMaxText.Text = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue, currentDecimal, displayDigits);
                             RedrawMeters(0, maxVoltageValue0, 0, maxCurrentValue0);
                         }
                     }

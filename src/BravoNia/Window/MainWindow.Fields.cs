@@ -50,8 +50,8 @@ namespace BravoNia.Window
         // Language and number format
         private string languageCode;
         private string cultureName;
-        private string UnitSuffix;
-        private int InputMode;
+        private string decimalSeparator;
+        private int displayDigits;
 
         // Product, limits and displays
         private List<ProductModel> productList;

@@ -600,7 +600,7 @@ namespace BravoNia.Window
 				{
 					limit = this.maxVoltageValue;
 				}
-				this.VoltageSetText.Text = this.GetJudgeValue(this.VoltageSetText.Text, limit, this.minVoltageValue, this.voltageDecimal, this.InputMode);
+				this.VoltageSetText.Text = this.GetJudgeValue(this.VoltageSetText.Text, limit, this.minVoltageValue, this.voltageDecimal, this.displayDigits);
 				this.voltageNeedleRotate.Angle = this.CalculateNeedleAngle(this.maxVoltageValue, this.minVoltageValue, double.Parse(this.VoltageSetText.Text));
 				this.SendVoltageSetting();
 				this.voltageInputLocked = false;
@@ -650,7 +650,7 @@ namespace BravoNia.Window
 				}
 				else
 				{
-					this.VoltageMaxText.Text = this.GetJudgeValue(this.VoltageMaxText.Text, this.maxVoltageValue0, this.minVoltageValue, this.voltageDecimal, this.InputMode);
+					this.VoltageMaxText.Text = this.GetJudgeValue(this.VoltageMaxText.Text, this.maxVoltageValue0, this.minVoltageValue, this.voltageDecimal, this.displayDigits);
 				}
 				this.VoltmeterCanvas.Children.Clear();
 				this.DrawVoltmeterScale(this.minVoltageValue, double.Parse(this.VoltageMaxText.Text));
@@ -669,7 +669,7 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				this.CurrentSetText.Text = this.GetJudgeValue(this.CurrentSetText.Text, this.maxCurrentValue, this.minCurrentValue, this.currentDecimal, this.InputMode);
+				this.CurrentSetText.Text = this.GetJudgeValue(this.CurrentSetText.Text, this.maxCurrentValue, this.minCurrentValue, this.currentDecimal, this.displayDigits);
 				this.currentNeedleRotate.Angle = this.CalculateNeedleAngle(this.maxCurrentValue, this.minCurrentValue, double.Parse(this.CurrentSetText.Text));
 				this.SendCurrentSetting();
 				this.currentInputLocked = false;
@@ -694,7 +694,7 @@ namespace BravoNia.Window
 				}
 				else
 				{
-					this.CurrentMaxText.Text = this.GetJudgeValue(this.CurrentMaxText.Text, limit, this.minCurrentValue, this.currentDecimal, this.InputMode);
+					this.CurrentMaxText.Text = this.GetJudgeValue(this.CurrentMaxText.Text, limit, this.minCurrentValue, this.currentDecimal, this.displayDigits);
 				}
 				this.CurrenterCanvas.Children.Clear();
 				this.DrawCurrentScale(this.minCurrentValue, double.Parse(this.CurrentMaxText.Text));
@@ -746,15 +746,15 @@ namespace BravoNia.Window
 				// Column 0 is voltage, 1 is current and 2 is the step delay (1–9999).
 				if (this.editingColumnIndex == 0)
 				{
-					text = this.GetJudgeValue(text, voltageLimit, this.minVoltageValue0, this.voltageDecimal, this.InputMode);
+					text = this.GetJudgeValue(text, voltageLimit, this.minVoltageValue0, this.voltageDecimal, this.displayDigits);
 				}
 				else if (this.editingColumnIndex == 1)
 				{
-					text = this.GetJudgeValue(text, this.maxCurrentValue0, this.minCurrentValue, this.currentDecimal, this.InputMode);
+					text = this.GetJudgeValue(text, this.maxCurrentValue0, this.minCurrentValue, this.currentDecimal, this.displayDigits);
 				}
 				else if (this.editingColumnIndex == 2)
 				{
-					text = this.GetJudgeValue(text, 9999.0, 1.0, 0, this.InputMode);
+					text = this.GetJudgeValue(text, 9999.0, 1.0, 0, this.displayDigits);
 				}
 				(e.EditingElement as TextBox).Text = text;
 			}

@@ -264,36 +264,36 @@ namespace BravoNia.Window
             try
             {
                 ApplyProductModel(selectedProduct.name);
-                // "0" is padded to InputMode digits, and the unit suffix is then inserted at
-                // InputMode minus the decimal count. Example: InputMode 4 and two decimals give
-                // "00" + UnitSuffix + "00". A decimal count above InputMode or below zero makes
+                // "0" is padded to displayDigits digits, and the decimal separator is then inserted at
+                // displayDigits minus the decimal count. Example: displayDigits 4 and two decimals give
+                // "00" + decimalSeparator + "00". A decimal count above displayDigits or below zero makes
                 // Insert throw, and the rest of the reset is skipped.
-                string _str = 0.ToString().PadLeft(InputMode, '0');
+                string _str = 0.ToString().PadLeft(displayDigits, '0');
                 RedrawMeters(0, maxVoltageValue0, 0, maxCurrentValue0);
-                CurrentMaxText.Text = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue, currentDecimal, InputMode);
-                VoltageMaxText.Text = GetJudgeValue(maxVoltageValue0.ToString(), maxVoltageValue0, minVoltageValue, voltageDecimal, InputMode);
-                VoltageSetText.Text = _str.Insert(InputMode - voltageDecimal, UnitSuffix);
-                CurrentSetText.Text = _str.Insert(InputMode - currentDecimal, UnitSuffix);
-                BatteryVoltageText.Text = StringResources.StringTable.KYdFKtfv2M(1442) + UnitSuffix + StringResources.StringTable.KYdFKtfv2M(1442);
+                CurrentMaxText.Text = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue, currentDecimal, displayDigits);
+                VoltageMaxText.Text = GetJudgeValue(maxVoltageValue0.ToString(), maxVoltageValue0, minVoltageValue, voltageDecimal, displayDigits);
+                VoltageSetText.Text = _str.Insert(displayDigits - voltageDecimal, decimalSeparator);
+                CurrentSetText.Text = _str.Insert(displayDigits - currentDecimal, decimalSeparator);
+                BatteryVoltageText.Text = StringResources.StringTable.KYdFKtfv2M(1442) + decimalSeparator + StringResources.StringTable.KYdFKtfv2M(1442);
                 // 40 degrees is the needle's rest position, the low end of the 40 to 320 sweep
                 // used by the drag handlers.
                 voltageNeedleRotate.Angle = 40;
                 currentNeedleRotate.Angle = 40;
                 BrightSlider.Value = 0;
-                VScanStartVoltageText.Text = VScanStopVoltageText.Text = VScanProgressVoltageText.Text = CScanOutVoltageText.Text = _str.Insert(InputMode - voltageDecimal, UnitSuffix);
-                VScanOutCurrentText.Text = CScanStartCurrentText.Text = CScanStopCurrentText.Text = CScanProgressCurrentText.Text = _str.Insert(InputMode - currentDecimal, UnitSuffix);
-                inVoltage.Text = outVoltage.Text = _str.Insert(InputMode - voltageDecimal, UnitSuffix);
-                outCurrent.Text = _str.Insert(InputMode - currentDecimal, UnitSuffix);
-                shortcutArrayWindow.u_setText.Text = shortcutArrayWindow.UsetDataTextW.Text = shortcutArrayWindow.s_ovpText.Text = shortcutArrayWindow.SovpDataTextW.Text = _str.Insert(InputMode - voltageDecimal, UnitSuffix);
-                shortcutArrayWindow.i_setText.Text = shortcutArrayWindow.IsetDataTextW.Text = shortcutArrayWindow.s_ocpText.Text = shortcutArrayWindow.SocpDataTextW.Text = _str.Insert(InputMode - currentDecimal, UnitSuffix);
-                MultipleSetVoltageText.Text = _str.Insert(InputMode - voltageDecimal, UnitSuffix);
-                MultipleSetCurrentText.Text = _str.Insert(InputMode - currentDecimal, UnitSuffix);
+                VScanStartVoltageText.Text = VScanStopVoltageText.Text = VScanProgressVoltageText.Text = CScanOutVoltageText.Text = _str.Insert(displayDigits - voltageDecimal, decimalSeparator);
+                VScanOutCurrentText.Text = CScanStartCurrentText.Text = CScanStopCurrentText.Text = CScanProgressCurrentText.Text = _str.Insert(displayDigits - currentDecimal, decimalSeparator);
+                inVoltage.Text = outVoltage.Text = _str.Insert(displayDigits - voltageDecimal, decimalSeparator);
+                outCurrent.Text = _str.Insert(displayDigits - currentDecimal, decimalSeparator);
+                shortcutArrayWindow.u_setText.Text = shortcutArrayWindow.UsetDataTextW.Text = shortcutArrayWindow.s_ovpText.Text = shortcutArrayWindow.SovpDataTextW.Text = _str.Insert(displayDigits - voltageDecimal, decimalSeparator);
+                shortcutArrayWindow.i_setText.Text = shortcutArrayWindow.IsetDataTextW.Text = shortcutArrayWindow.s_ocpText.Text = shortcutArrayWindow.SocpDataTextW.Text = _str.Insert(displayDigits - currentDecimal, decimalSeparator);
+                MultipleSetVoltageText.Text = _str.Insert(displayDigits - voltageDecimal, decimalSeparator);
+                MultipleSetCurrentText.Text = _str.Insert(displayDigits - currentDecimal, decimalSeparator);
                 for (int i = 0; i < testData.Count; i++)
                 {
                     // Stored rows are run again through GetJudgeValue with this model's limits and
                     // decimal layout.
-                    testData[i].Voltage = GetJudgeValue(testData[i].Voltage, maxVoltageValue0, minVoltageValue0, voltageDecimal, InputMode);
-                    testData[i].Current = GetJudgeValue(testData[i].Current, maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+                    testData[i].Voltage = GetJudgeValue(testData[i].Voltage, maxVoltageValue0, minVoltageValue0, voltageDecimal, displayDigits);
+                    testData[i].Current = GetJudgeValue(testData[i].Current, maxCurrentValue0, minCurrentValue0, currentDecimal, displayDigits);
                 }
                 // Items.Refresh regenerates the rows so the rewritten values appear.
                 TestDataGrid.Items.Refresh();
@@ -638,7 +638,7 @@ namespace BravoNia.Window
                         _newAngle = 40;
                         voltageNeedleRotate.Angle = _newAngle;
                         _currentValue = minVoltageValue;
-                        VoltageSetText.Text = FormatValue(_currentValue, 1, voltageDecimal, InputMode, 1);
+                        VoltageSetText.Text = FormatValue(_currentValue, 1, voltageDecimal, displayDigits, 1);
                     }
                     if (_currentValue >= _maxvoltage)
                     {
@@ -647,7 +647,7 @@ namespace BravoNia.Window
                         _newAngle = CalculateNeedleAngle(maxVoltageValue, minVoltageValue, _maxvoltage);
                         voltageNeedleRotate.Angle = _newAngle;
                         _currentValue = _maxvoltage;
-                        VoltageSetText.Text = FormatValue(_currentValue, 1, voltageDecimal, InputMode, 1);
+                        VoltageSetText.Text = FormatValue(_currentValue, 1, voltageDecimal, displayDigits, 1);
                     }
                     // A move of 140 degrees or more upward in one step is treated as the pointer
                     // crossing the bottom gap from the low end, so the needle stays where it was.
@@ -661,7 +661,7 @@ namespace BravoNia.Window
                     {
                         voltageNeedleRotate.Angle = _newAngle;
                     }
-                    VoltageSetText.Text = FormatValue(_currentValue, 1, voltageDecimal, InputMode, 1);
+                    VoltageSetText.Text = FormatValue(_currentValue, 1, voltageDecimal, displayDigits, 1);
                 }
             }
             catch (Exception ex)
@@ -708,14 +708,14 @@ namespace BravoNia.Window
                         _newAngle = 40;
                         _currentValue = minCurrentValue;
                         currentNeedleRotate.Angle = _newAngle;
-                        CurrentSetText.Text = FormatValue(_currentValue, 1, currentDecimal, InputMode, 1);
+                        CurrentSetText.Text = FormatValue(_currentValue, 1, currentDecimal, displayDigits, 1);
                     }
                     if (_currentValue >= maxCurrentValue)
                     {
                         _newAngle = 320;
                         _currentValue = maxCurrentValue;
                         currentNeedleRotate.Angle = 320;
-                        CurrentSetText.Text = FormatValue(_currentValue, 1, currentDecimal, InputMode, 1);
+                        CurrentSetText.Text = FormatValue(_currentValue, 1, currentDecimal, displayDigits, 1);
                     }
                     // Same guard as the voltage knob: an upward jump of 140 degrees or more keeps
                     // the old angle and value.
@@ -728,7 +728,7 @@ namespace BravoNia.Window
                     {
                         currentNeedleRotate.Angle = _newAngle;
                     }
-                    CurrentSetText.Text = FormatValue(_currentValue, 1, currentDecimal, InputMode, 1);
+                    CurrentSetText.Text = FormatValue(_currentValue, 1, currentDecimal, displayDigits, 1);
 
                 }
             }

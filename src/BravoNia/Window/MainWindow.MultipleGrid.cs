@@ -470,7 +470,7 @@ namespace BravoNia.Window
             {
                 // The text is replaced by GetJudgeValue's result, using the voltage limits and
                 // decimal count. A failure shows an error box instead of being swallowed.
-                MultipleSetVoltageText.Text = GetJudgeValue(MultipleSetVoltageText.Text, maxVoltageValue0, minVoltageValue0, voltageDecimal, InputMode);
+                MultipleSetVoltageText.Text = GetJudgeValue(MultipleSetVoltageText.Text, maxVoltageValue0, minVoltageValue0, voltageDecimal, displayDigits);
             }
             catch
             {
@@ -490,7 +490,7 @@ namespace BravoNia.Window
                 // end of the text.
                 int len = MultipleSetVoltageText.Text.Length;
                 int index = MultipleSetVoltageText.SelectionStart;
-                string res = GetStepValue(MultipleSetVoltageText.Text, index, voltageDecimal, maxVoltageValue0, minVoltageValue0, 1, InputMode);
+                string res = GetStepValue(MultipleSetVoltageText.Text, index, voltageDecimal, maxVoltageValue0, minVoltageValue0, 1, displayDigits);
                 MultipleSetVoltageText.Text = res;
 
                 // A step up that lengthens the text, such as a value gaining an integer digit,
@@ -518,7 +518,7 @@ namespace BravoNia.Window
             {
                 int len = MultipleSetVoltageText.Text.Length;
                 int index = MultipleSetVoltageText.SelectionStart;
-                string res = GetStepValue(MultipleSetVoltageText.Text, index, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, InputMode);
+                string res = GetStepValue(MultipleSetVoltageText.Text, index, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, displayDigits);
                 MultipleSetVoltageText.Text = res;
 
                 // A step down that shortens the text moves the caret one place left.
@@ -546,7 +546,7 @@ namespace BravoNia.Window
             {
                 // The current limits and current decimal count are used here, in the same way as
                 // the voltage check.
-                MultipleSetCurrentText.Text = GetJudgeValue(MultipleSetCurrentText.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+                MultipleSetCurrentText.Text = GetJudgeValue(MultipleSetCurrentText.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, displayDigits);
             }
             catch
             {
@@ -563,7 +563,7 @@ namespace BravoNia.Window
             {
                 int len = MultipleSetCurrentText.Text.Length;
                 int index = MultipleSetCurrentText.SelectionStart;
-                string res = GetStepValue(MultipleSetCurrentText.Text, index, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, InputMode);
+                string res = GetStepValue(MultipleSetCurrentText.Text, index, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, displayDigits);
                 MultipleSetCurrentText.Text = res;
 
                 // Same caret handling as the voltage plus key.
@@ -591,7 +591,7 @@ namespace BravoNia.Window
             {
                 int len = MultipleSetCurrentText.Text.Length;
                 int index = MultipleSetCurrentText.SelectionStart;
-                string res = GetStepValue(MultipleSetCurrentText.Text, index, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, InputMode);
+                string res = GetStepValue(MultipleSetCurrentText.Text, index, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, displayDigits);
                 MultipleSetCurrentText.Text = res;
 
                 // Same caret handling as the voltage minus key.
@@ -822,12 +822,12 @@ namespace BravoNia.Window
                         // 4–5 receive the setpoint, and byte 0 and the last two bytes stay zero
                         // here.
                         byte[] SetValue = new byte[] { 0x00, 0x06, 0x00, 0x08, 0x00, 0x00, 0, 0 };
-                        // The setpoint text is read with UnitSuffix removed, parsed as a double
+                        // The setpoint text is read with decimalSeparator removed, parsed as a double
                         // and cast to Int16, which drops any fraction toward zero: "12.7" becomes
                         // 12. BitConverter gives the low byte first on little-endian hardware, so
                         // "1234" (0x04D2) yields {0xD2, 0x04}, and the swap below stores 0x04 in
                         // byte 4 and 0xD2 in byte 5, high byte first.
-                        byte[] ValueArry = System.BitConverter.GetBytes((Int16)double.Parse(MultipleSetVoltageText.Text.Replace(UnitSuffix, "")));
+                        byte[] ValueArry = System.BitConverter.GetBytes((Int16)double.Parse(MultipleSetVoltageText.Text.Replace(decimalSeparator, "")));
                         if (ValueArry.Length == 2)
                         {
                             SetValue[4] = ValueArry[1];
@@ -869,10 +869,10 @@ namespace BravoNia.Window
                         // Current frame: same layout as the voltage frame, but bytes 2–3 name
                         // register 0x0009.
                         byte[] SetValue = new byte[] { 0x00, 0x06, 0x00, 0x09, 0x00, 0x00, 0, 0 };
-                        // The current text is converted the same way as the voltage text: unit
-                        // suffix stripped, fraction truncated, value stored high byte first in
+                        // The current text is converted the same way as the voltage text: decimal
+                        // separator stripped, fraction truncated, value stored high byte first in
                         // bytes 4–5.
-                        byte[] ValueArry = System.BitConverter.GetBytes((Int16)double.Parse(MultipleSetCurrentText.Text.Replace(UnitSuffix, "")));
+                        byte[] ValueArry = System.BitConverter.GetBytes((Int16)double.Parse(MultipleSetCurrentText.Text.Replace(decimalSeparator, "")));
                         if (ValueArry.Length == 2)
                         {
                             SetValue[4] = ValueArry[1];

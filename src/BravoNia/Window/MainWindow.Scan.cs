@@ -25,7 +25,7 @@ namespace BravoNia.Window
                         SendStop();
                         return;
                     }
-                    SendPortData(BuildSetpointFrame(FormatValue(scanValue, 1.0, voltageDecimal, InputMode, 1), VScanOutCurrentText.Text), false, true);
+                    SendPortData(BuildSetpointFrame(FormatValue(scanValue, 1.0, voltageDecimal, displayDigits, 1), VScanOutCurrentText.Text), false, true);
                 }
                 else
                 {
@@ -34,7 +34,7 @@ namespace BravoNia.Window
                         SendStop();
                         return;
                     }
-                    SendPortData(BuildSetpointFrame(CScanOutVoltageText.Text, FormatValue(scanValue, 1.0, currentDecimal, InputMode, 1)), false, true);
+                    SendPortData(BuildSetpointFrame(CScanOutVoltageText.Text, FormatValue(scanValue, 1.0, currentDecimal, displayDigits, 1)), false, true);
                 }
             }
             catch (Exception)

@@ -543,7 +543,7 @@ namespace BravoNia.Window
                 int len = VScanOutCurrentText.Text.Length;
                 int index = VScanOutCurrentText.SelectionStart;
                 string str = GetStepValue(VScanOutCurrentText.Text, index, currentDecimal,
-                maxCurrentValue0, minCurrentValue0, 1, InputMode);
+                maxCurrentValue0, minCurrentValue0, 1, displayDigits);
                 VScanOutCurrentText.Text = str;
                 // If stepping adds a character (for example, a carry that turns four characters
                 // into five), the digit under the caret has moved one place right. The decrease
@@ -569,7 +569,7 @@ namespace BravoNia.Window
                 int len = VScanOutCurrentText.Text.Length;
                 int index = VScanOutCurrentText.SelectionStart;
                 string str = GetStepValue(VScanOutCurrentText.Text, index, currentDecimal,
-                maxCurrentValue0, minCurrentValue0, -1, InputMode);
+                maxCurrentValue0, minCurrentValue0, -1, displayDigits);
                 VScanOutCurrentText.Text = str;
                 if (len != VScanOutCurrentText.Text.Length)
                 {
@@ -619,7 +619,7 @@ namespace BravoNia.Window
                 int len = VScanStartVoltageText.Text.Length;
                 int index = VScanStartVoltageText.SelectionStart;
                 string str = GetStepValue(VScanStartVoltageText.Text, index, voltageDecimal,
-                tempMax, minVoltageValue0, 1, InputMode);
+                tempMax, minVoltageValue0, 1, displayDigits);
                 VScanStartVoltageText.Text = str;
                 if (len != VScanStartVoltageText.Text.Length)
                 {
@@ -644,7 +644,7 @@ namespace BravoNia.Window
                 int len = VScanStartVoltageText.Text.Length;
                 int index = VScanStartVoltageText.SelectionStart;
                 string str = GetStepValue(VScanStartVoltageText.Text, index, voltageDecimal,
-                maxVoltageValue0, minVoltageValue0, -1, InputMode);
+                maxVoltageValue0, minVoltageValue0, -1, displayDigits);
                 VScanStartVoltageText.Text = str;
                 if (len != VScanStartVoltageText.Text.Length)
                 {
@@ -687,7 +687,7 @@ namespace BravoNia.Window
                 int len = VScanStopVoltageText.Text.Length;
                 int index = VScanStopVoltageText.SelectionStart;
                 string str = GetStepValue(VScanStopVoltageText.Text, index, voltageDecimal,
-                tempMax, minVoltageValue0, 1, InputMode);
+                tempMax, minVoltageValue0, 1, displayDigits);
                 VScanStopVoltageText.Text = str;
                 if (len != VScanStopVoltageText.Text.Length)
                 {
@@ -710,7 +710,7 @@ namespace BravoNia.Window
                 int len = VScanStopVoltageText.Text.Length;
                 int index = VScanStopVoltageText.SelectionStart;
                 string str = GetStepValue(VScanStopVoltageText.Text, index, voltageDecimal,
-                maxVoltageValue0, minVoltageValue0, -1, InputMode);
+                maxVoltageValue0, minVoltageValue0, -1, displayDigits);
                 VScanStopVoltageText.Text = str;
                 if (len != VScanStopVoltageText.Text.Length)
                 {
@@ -753,7 +753,7 @@ namespace BravoNia.Window
                 int len = VScanProgressVoltageText.Text.Length;
                 int index = VScanProgressVoltageText.SelectionStart;
                 string str = GetStepValue(VScanProgressVoltageText.Text, index, voltageDecimal,
-                tempMax, minVoltageValue0, 1, InputMode);
+                tempMax, minVoltageValue0, 1, displayDigits);
                 VScanProgressVoltageText.Text = str;
                 if (len != VScanProgressVoltageText.Text.Length)
                 {
@@ -776,7 +776,7 @@ namespace BravoNia.Window
                 int len = VScanProgressVoltageText.Text.Length;
                 int index = VScanProgressVoltageText.SelectionStart;
                 string str = GetStepValue(VScanProgressVoltageText.Text, index, voltageDecimal,
-                maxVoltageValue0, minVoltageValue0, -1, InputMode);
+                maxVoltageValue0, minVoltageValue0, -1, displayDigits);
                 VScanProgressVoltageText.Text = str;
                 if (len != VScanProgressVoltageText.Text.Length)
                 {
@@ -800,7 +800,7 @@ namespace BravoNia.Window
                 int index = VScanDelayText.SelectionStart;
                 // Delay is a whole number, no decimal places, kept between 1 and 9999.
                 string str = GetStepValue(VScanDelayText.Text, index, 0,
-                9999, 1, 1, InputMode);
+                9999, 1, 1, displayDigits);
                 VScanDelayText.Text = str;
                 if (len != VScanDelayText.Text.Length)
                 {
@@ -823,7 +823,7 @@ namespace BravoNia.Window
                 int len = VScanDelayText.Text.Length;
                 int index = VScanDelayText.SelectionStart;
                 string str = GetStepValue(VScanDelayText.Text, index, 0,
-                  9999, 1, -1, InputMode);
+                  9999, 1, -1, displayDigits);
                 VScanDelayText.Text = str;
                 if (len != VScanDelayText.Text.Length)
                 {
@@ -865,7 +865,7 @@ namespace BravoNia.Window
                 int len = CScanOutVoltageText.Text.Length;
                 int index = CScanOutVoltageText.SelectionStart;
                 string str = GetStepValue(CScanOutVoltageText.Text, index, voltageDecimal,
-                tempMax, minVoltageValue0, 1, InputMode);
+                tempMax, minVoltageValue0, 1, displayDigits);
                 CScanOutVoltageText.Text = str;
                 if (len != CScanOutVoltageText.Text.Length)
                 {
@@ -888,7 +888,7 @@ namespace BravoNia.Window
                 int len = CScanOutVoltageText.Text.Length;
                 int index = CScanOutVoltageText.SelectionStart;
                 string str = GetStepValue(CScanOutVoltageText.Text, index, voltageDecimal,
-                maxVoltageValue0, minVoltageValue0, -1, InputMode);
+                maxVoltageValue0, minVoltageValue0, -1, displayDigits);
                 CScanOutVoltageText.Text = str;
                 if (len != CScanOutVoltageText.Text.Length)
                 {
@@ -913,7 +913,7 @@ namespace BravoNia.Window
                 // Current fields use currentDecimal and the model's current limits. There is no
                 // input-dependent cap.
                 string str = GetStepValue(CScanStartCurrentText.Text, index, currentDecimal,
-                maxCurrentValue0, minCurrentValue0, 1, InputMode);
+                maxCurrentValue0, minCurrentValue0, 1, displayDigits);
                 CScanStartCurrentText.Text = str;
                 if (len != CScanStartCurrentText.Text.Length)
                 {
@@ -936,7 +936,7 @@ namespace BravoNia.Window
                 int len = CScanStartCurrentText.Text.Length;
                 int index = CScanStartCurrentText.SelectionStart;
                 string str = GetStepValue(CScanStartCurrentText.Text, index, currentDecimal,
-                maxCurrentValue0, minCurrentValue0, -1, InputMode);
+                maxCurrentValue0, minCurrentValue0, -1, displayDigits);
                 CScanStartCurrentText.Text = str;
                 if (len != CScanStartCurrentText.Text.Length)
                 {
@@ -959,7 +959,7 @@ namespace BravoNia.Window
                 int len = CScanStopCurrentText.Text.Length;
                 int index = CScanStopCurrentText.SelectionStart;
                 string str = GetStepValue(CScanStopCurrentText.Text, index, currentDecimal,
-                maxCurrentValue0, minCurrentValue0, 1, InputMode);
+                maxCurrentValue0, minCurrentValue0, 1, displayDigits);
                 CScanStopCurrentText.Text = str;
                 if (len != CScanStopCurrentText.Text.Length)
                 {
@@ -982,7 +982,7 @@ namespace BravoNia.Window
                 int len = CScanStopCurrentText.Text.Length;
                 int index = CScanStopCurrentText.SelectionStart;
                 string str = GetStepValue(CScanStopCurrentText.Text, index, currentDecimal,
-                maxCurrentValue0, minCurrentValue0, -1, InputMode);
+                maxCurrentValue0, minCurrentValue0, -1, displayDigits);
                 CScanStopCurrentText.Text = str;
                 if (len != CScanStopCurrentText.Text.Length)
                 {
@@ -1005,7 +1005,7 @@ namespace BravoNia.Window
                 int len = CScanProgressCurrentText.Text.Length;
                 int index = CScanProgressCurrentText.SelectionStart;
                 string str = GetStepValue(CScanProgressCurrentText.Text, index, currentDecimal,
-                maxCurrentValue0, minCurrentValue0, 1, InputMode);
+                maxCurrentValue0, minCurrentValue0, 1, displayDigits);
                 CScanProgressCurrentText.Text = str;
                 if (len != CScanProgressCurrentText.Text.Length)
                 {
@@ -1028,7 +1028,7 @@ namespace BravoNia.Window
                 int len = CScanProgressCurrentText.Text.Length;
                 int index = CScanProgressCurrentText.SelectionStart;
                 string str = GetStepValue(CScanProgressCurrentText.Text, index, currentDecimal,
-                maxCurrentValue0, minCurrentValue0, -1, InputMode);
+                maxCurrentValue0, minCurrentValue0, -1, displayDigits);
                 CScanProgressCurrentText.Text = str;
                 if (len != CScanProgressCurrentText.Text.Length)
                 {
@@ -1052,7 +1052,7 @@ namespace BravoNia.Window
                 int index = CScanDelayText.SelectionStart;
                 // Same 1 to 9999 whole-number range as the voltage-scan delay.
                 string str = GetStepValue(CScanDelayText.Text, index, 0,
-                9999, 1, 1, InputMode);
+                9999, 1, 1, displayDigits);
                 CScanDelayText.Text = str;
                 if (len != CScanDelayText.Text.Length)
                 {
@@ -1075,7 +1075,7 @@ namespace BravoNia.Window
                 int len = CScanDelayText.Text.Length;
                 int index = CScanDelayText.SelectionStart;
                 string str = GetStepValue(CScanDelayText.Text, index, 0,
-                9999, 1, -1, InputMode);
+                9999, 1, -1, displayDigits);
                 CScanDelayText.Text = str;
                 if (len != CScanDelayText.Text.Length)
                 {
@@ -1100,7 +1100,7 @@ namespace BravoNia.Window
             try
             {
                 VScanOutCurrentText.Text = GetJudgeValue(VScanOutCurrentText.Text,
-                    maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+                    maxCurrentValue0, minCurrentValue0, currentDecimal, displayDigits);
             }
             catch
             {
@@ -1135,7 +1135,7 @@ namespace BravoNia.Window
                 }
                 // A value above the input-dependent ceiling is brought back within range here, not
                 // when the scan starts.
-                VScanStartVoltageText.Text = GetJudgeValue(VScanStartVoltageText.Text, maxSetValue, minVoltageValue0, voltageDecimal, InputMode);
+                VScanStartVoltageText.Text = GetJudgeValue(VScanStartVoltageText.Text, maxSetValue, minVoltageValue0, voltageDecimal, displayDigits);
             }
             catch
             {
@@ -1164,7 +1164,7 @@ namespace BravoNia.Window
                         }
                     }
                 }
-                VScanStopVoltageText.Text = GetJudgeValue(VScanStopVoltageText.Text, maxSetValue, minVoltageValue0, voltageDecimal, InputMode);
+                VScanStopVoltageText.Text = GetJudgeValue(VScanStopVoltageText.Text, maxSetValue, minVoltageValue0, voltageDecimal, displayDigits);
             }
             catch
             {
@@ -1193,7 +1193,7 @@ namespace BravoNia.Window
                         }
                     }
                 }
-                VScanProgressVoltageText.Text = GetJudgeValue(VScanProgressVoltageText.Text, maxSetValue, minVoltageValue0, voltageDecimal, InputMode);
+                VScanProgressVoltageText.Text = GetJudgeValue(VScanProgressVoltageText.Text, maxSetValue, minVoltageValue0, voltageDecimal, displayDigits);
             }
             catch
             {
@@ -1212,7 +1212,7 @@ namespace BravoNia.Window
             {
                 // The arguments are ordered max, min, decimals: 9999 max, 1 min, and 0 decimals,
                 // so the delay is always a whole number.
-                VScanDelayText.Text = GetJudgeValue(VScanDelayText.Text, 9999.0, 1.0, 0, InputMode);
+                VScanDelayText.Text = GetJudgeValue(VScanDelayText.Text, 9999.0, 1.0, 0, displayDigits);
             }
             catch
             {
@@ -1244,7 +1244,7 @@ namespace BravoNia.Window
                         }
                     }
                 }
-                CScanOutVoltageText.Text = GetJudgeValue(CScanOutVoltageText.Text, maxSetValue, minVoltageValue0, voltageDecimal, InputMode);
+                CScanOutVoltageText.Text = GetJudgeValue(CScanOutVoltageText.Text, maxSetValue, minVoltageValue0, voltageDecimal, displayDigits);
             }
             catch
             {
@@ -1263,7 +1263,7 @@ namespace BravoNia.Window
             {
                 // The start current is checked only against the device range, not against the stop
                 // value.
-                CScanStartCurrentText.Text = GetJudgeValue(CScanStartCurrentText.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+                CScanStartCurrentText.Text = GetJudgeValue(CScanStartCurrentText.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, displayDigits);
             }
             catch
             {
@@ -1280,7 +1280,7 @@ namespace BravoNia.Window
         {
             try
             {
-                CScanStopCurrentText.Text = GetJudgeValue(CScanStopCurrentText.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+                CScanStopCurrentText.Text = GetJudgeValue(CScanStopCurrentText.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, displayDigits);
             }
             catch
             {
@@ -1297,7 +1297,7 @@ namespace BravoNia.Window
         {
             try
             {
-                CScanProgressCurrentText.Text = GetJudgeValue(CScanProgressCurrentText.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+                CScanProgressCurrentText.Text = GetJudgeValue(CScanProgressCurrentText.Text, maxCurrentValue0, minCurrentValue0, currentDecimal, displayDigits);
             }
             catch
             {
@@ -1314,7 +1314,7 @@ namespace BravoNia.Window
         {
             try
             {
-                CScanDelayText.Text = GetJudgeValue(CScanDelayText.Text, 9999.0, 1.0, 0, InputMode);
+                CScanDelayText.Text = GetJudgeValue(CScanDelayText.Text, 9999.0, 1.0, 0, displayDigits);
             }
             catch
             {

@@ -95,9 +95,9 @@ namespace BravoNia.Window
 			this.IOUT_Range = 1;
 			this.IOUT_Range_Group = 1;
 			this.currentDecimalGroup = 3;
-			// InputMode serves as the digit width of the zero-filled display strings, so every
+			// displayDigits serves as the digit width of the zero-filled display strings, so every
 			// decimal count must stay at or below it.
-			this.InputMode = 4;
+			this.displayDigits = 4;
 			this.voltageSetPending = false;
 			this.currentSetPending = false;
 			this.voltageInputLocked = false;
@@ -108,7 +108,7 @@ namespace BravoNia.Window
 			this.sampleIndex = 1;
 			this.languageCode = StringResources.StringTable.GetString(882);
 			this.cultureName = "";
-			this.UnitSuffix = StringResources.StringTable.GetString(1314);
+			this.decimalSeparator = StringResources.StringTable.GetString(1314);
 			this.isNewRun = true;
 			this.remainingCycles = 1;
 			this.primaryStepCount = 0;
@@ -344,7 +344,7 @@ namespace BravoNia.Window
 			// must bring the meters up to date.
 			if (this.useCommaSeparator)
 			{
-				this.UnitSuffix = StringResources.StringTable.GetString(1422);
+				this.decimalSeparator = StringResources.StringTable.GetString(1422);
 				this.ResetDisplayValues();
 				return;
 			}
@@ -358,30 +358,30 @@ namespace BravoNia.Window
 			try
 			{
 				this.RedrawMeters(0.0, 10.0, 0.0, 5.0);
-				// With InputMode 4 this gives "0000". Inserting UnitSuffix at InputMode minus the
-				// decimal count gives "00" + UnitSuffix + "00" for 2 decimals and "0" + UnitSuffix
-				// + "000" for 3. A decimal count above InputMode makes Insert throw, and the catch
+				// With displayDigits 4 this gives "0000". Inserting decimalSeparator at displayDigits minus the
+				// decimal count gives "00" + decimalSeparator + "00" for 2 decimals and "0" + decimalSeparator
+				// + "000" for 3. A decimal count above displayDigits makes Insert throw, and the catch
 				// then leaves every later field unset.
-				string text = 0.ToString().PadLeft(this.InputMode, '0');
-				this.CurrentMaxText.Text = this.GetJudgeValue(StringResources.StringTable.GetString(1428), this.maxCurrentValue0, this.minCurrentValue, this.currentDecimal, this.InputMode);
-				this.VoltageMaxText.Text = this.GetJudgeValue(StringResources.StringTable.GetString(1434), this.maxVoltageValue0, this.minVoltageValue, this.voltageDecimal, this.InputMode);
-				this.VoltageSetText.Text = text.Insert(this.InputMode - this.voltageDecimal, this.UnitSuffix);
-				this.CurrentSetText.Text = text.Insert(this.InputMode - this.currentDecimal, this.UnitSuffix);
-				this.BatteryVoltageText.Text = StringResources.StringTable.GetString(1442) + this.UnitSuffix + StringResources.StringTable.GetString(1442);
-				this.BatteryAhText.Text = (this.BatteryWhText.Text = StringResources.StringTable.GetString(1450) + this.UnitSuffix + StringResources.StringTable.GetString(1450));
-				this.inVoltage.Text = (this.outVoltage.Text = text.Insert(this.InputMode - this.voltageDecimal, this.UnitSuffix));
-				this.outCurrent.Text = text.Insert(this.InputMode - this.currentDecimal, this.UnitSuffix);
-				this.outPower.Text = text.Insert(this.InputMode - this.powerDecimal, this.UnitSuffix);
-				this.VScanStartVoltageText.Text = (this.VScanStopVoltageText.Text = text.Insert(this.InputMode - this.voltageDecimal, this.UnitSuffix));
-				this.VScanProgressVoltageText.Text = (this.CScanOutVoltageText.Text = text.Insert(this.InputMode - this.voltageDecimal, this.UnitSuffix));
-				this.VScanOutCurrentText.Text = (this.CScanStartCurrentText.Text = text.Insert(this.InputMode - this.currentDecimal, this.UnitSuffix));
-				this.CScanStopCurrentText.Text = (this.CScanProgressCurrentText.Text = text.Insert(this.InputMode - this.currentDecimal, this.UnitSuffix));
-				this.shortcutArrayWindow.u_setText.Text = (this.shortcutArrayWindow.s_ovpText.Text = text.Insert(this.InputMode - this.voltageDecimal, this.UnitSuffix));
-				this.shortcutArrayWindow.i_setText.Text = (this.shortcutArrayWindow.s_ocpText.Text = text.Insert(this.InputMode - this.currentDecimal, this.UnitSuffix));
-				this.shortcutArrayWindow.UsetDataTextW.Text = (this.shortcutArrayWindow.SovpDataTextW.Text = text.Insert(this.InputMode - this.voltageDecimal, this.UnitSuffix));
-				this.shortcutArrayWindow.IsetDataTextW.Text = (this.shortcutArrayWindow.SocpDataTextW.Text = text.Insert(this.InputMode - this.currentDecimal, this.UnitSuffix));
-				this.MultipleSetVoltageText.Text = text.Insert(this.InputMode - this.voltageDecimal, this.UnitSuffix);
-				this.MultipleSetCurrentText.Text = text.Insert(this.InputMode - this.currentDecimal, this.UnitSuffix);
+				string text = 0.ToString().PadLeft(this.displayDigits, '0');
+				this.CurrentMaxText.Text = this.GetJudgeValue(StringResources.StringTable.GetString(1428), this.maxCurrentValue0, this.minCurrentValue, this.currentDecimal, this.displayDigits);
+				this.VoltageMaxText.Text = this.GetJudgeValue(StringResources.StringTable.GetString(1434), this.maxVoltageValue0, this.minVoltageValue, this.voltageDecimal, this.displayDigits);
+				this.VoltageSetText.Text = text.Insert(this.displayDigits - this.voltageDecimal, this.decimalSeparator);
+				this.CurrentSetText.Text = text.Insert(this.displayDigits - this.currentDecimal, this.decimalSeparator);
+				this.BatteryVoltageText.Text = StringResources.StringTable.GetString(1442) + this.decimalSeparator + StringResources.StringTable.GetString(1442);
+				this.BatteryAhText.Text = (this.BatteryWhText.Text = StringResources.StringTable.GetString(1450) + this.decimalSeparator + StringResources.StringTable.GetString(1450));
+				this.inVoltage.Text = (this.outVoltage.Text = text.Insert(this.displayDigits - this.voltageDecimal, this.decimalSeparator));
+				this.outCurrent.Text = text.Insert(this.displayDigits - this.currentDecimal, this.decimalSeparator);
+				this.outPower.Text = text.Insert(this.displayDigits - this.powerDecimal, this.decimalSeparator);
+				this.VScanStartVoltageText.Text = (this.VScanStopVoltageText.Text = text.Insert(this.displayDigits - this.voltageDecimal, this.decimalSeparator));
+				this.VScanProgressVoltageText.Text = (this.CScanOutVoltageText.Text = text.Insert(this.displayDigits - this.voltageDecimal, this.decimalSeparator));
+				this.VScanOutCurrentText.Text = (this.CScanStartCurrentText.Text = text.Insert(this.displayDigits - this.currentDecimal, this.decimalSeparator));
+				this.CScanStopCurrentText.Text = (this.CScanProgressCurrentText.Text = text.Insert(this.displayDigits - this.currentDecimal, this.decimalSeparator));
+				this.shortcutArrayWindow.u_setText.Text = (this.shortcutArrayWindow.s_ovpText.Text = text.Insert(this.displayDigits - this.voltageDecimal, this.decimalSeparator));
+				this.shortcutArrayWindow.i_setText.Text = (this.shortcutArrayWindow.s_ocpText.Text = text.Insert(this.displayDigits - this.currentDecimal, this.decimalSeparator));
+				this.shortcutArrayWindow.UsetDataTextW.Text = (this.shortcutArrayWindow.SovpDataTextW.Text = text.Insert(this.displayDigits - this.voltageDecimal, this.decimalSeparator));
+				this.shortcutArrayWindow.IsetDataTextW.Text = (this.shortcutArrayWindow.SocpDataTextW.Text = text.Insert(this.displayDigits - this.currentDecimal, this.decimalSeparator));
+				this.MultipleSetVoltageText.Text = text.Insert(this.displayDigits - this.voltageDecimal, this.decimalSeparator);
+				this.MultipleSetCurrentText.Text = text.Insert(this.displayDigits - this.currentDecimal, this.decimalSeparator);
 			}
 			catch (Exception)
 			{

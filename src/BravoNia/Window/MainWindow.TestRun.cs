@@ -714,10 +714,10 @@ namespace BravoNia.Window
                     // and the maximum allowed current.
                     for (int i = 0; i < 6; i++)
                     {
-                        string MaxTemp = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue0, currentDecimal, InputMode);
+                        string MaxTemp = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue0, currentDecimal, displayDigits);
                         MultiQuickData MoreDxSetData = new MultiQuickData();
                         MoreDxSetData.Num = (i + 1).ToString();
-                        MoreDxSetData.Voltage = "0" + UnitSuffix + "00";
+                        MoreDxSetData.Voltage = "0" + decimalSeparator + "00";
                         MoreDxSetData.Current = MaxTemp;
                         quickDataItems.Add(MoreDxSetData);
                     }

@@ -220,42 +220,42 @@ namespace BravoNia.Window
                         // The row number passed in is one-based, from 1 to 200.
                         model.Num = GetJudgeValue((i + 1).ToString(), 200, 1, 0, 3);
                         // The switch below assigns Voltage for every modValue from 0 to 9.
-                        model.Voltage = "0" + UnitSuffix + "0";
-                        model.Current = "0" + UnitSuffix + MyDocument.currentUint;
+                        model.Voltage = "0" + decimalSeparator + "0";
+                        model.Current = "0" + decimalSeparator + MyDocument.currentUint;
                         model.Delayed = "0000";
                         model.State = "";
                         testData.Add(model);
                         switch (modValue)
                         {
                             case 0:
-                                model.Voltage = "0" + UnitSuffix + "0";
+                                model.Voltage = "0" + decimalSeparator + "0";
                                 break;
                             case 1:
-                                model.Voltage = "1" + UnitSuffix + "0";
+                                model.Voltage = "1" + decimalSeparator + "0";
                                 break;
                             case 2:
-                                model.Voltage = "2.0" + UnitSuffix + "0";
+                                model.Voltage = "2.0" + decimalSeparator + "0";
                                 break;
                             case 3:
-                                model.Voltage = "2.5" + UnitSuffix + "0";
+                                model.Voltage = "2.5" + decimalSeparator + "0";
                                 break;
                             case 4:
-                                model.Voltage = "4.0" + UnitSuffix + "0";
+                                model.Voltage = "4.0" + decimalSeparator + "0";
                                 break;
                             case 5:
-                                model.Voltage = "5.0" + UnitSuffix + "0";
+                                model.Voltage = "5.0" + decimalSeparator + "0";
                                 break;
                             case 6:
-                                model.Voltage = "4.0" + UnitSuffix + "0";
+                                model.Voltage = "4.0" + decimalSeparator + "0";
                                 break;
                             case 7:
-                                model.Voltage = "2.5" + UnitSuffix + "0";
+                                model.Voltage = "2.5" + decimalSeparator + "0";
                                 break;
                             case 8:
-                                model.Voltage = "2.0" + UnitSuffix + "0";
+                                model.Voltage = "2.0" + decimalSeparator + "0";
                                 break;
                             case 9:
-                                model.Voltage = "1" + UnitSuffix + "0";
+                                model.Voltage = "1" + decimalSeparator + "0";
                                 break;
                         }
                     }

@@ -44,7 +44,7 @@ namespace BravoNia.Window
         }
 
         /// <summary>
-        /// Reads the next unit of the poll round (18 registers); after the last one PollTimer
+        /// Reads the next unit of the poll round (18 registers); after the last one multiPollTimer
         /// closes the round.
         /// </summary>
         private void OnOnlineTick(object sender, EventArgs e)
@@ -59,7 +59,7 @@ namespace BravoNia.Window
                 if (pollIndex >= onlinePorts.Count)
                 {
                     onlineTimer.Stop();
-                    PollTimer.Start();
+                    multiPollTimer.Start();
                     return;
                 }
                 slaveAddress = onlinePorts[pollIndex];
@@ -79,7 +79,7 @@ namespace BravoNia.Window
         {
             try
             {
-                PollTimer.Stop();
+                multiPollTimer.Stop();
                 foreach (MultiplePortModel port in multiplePorts)
                 {
                     if (port.isRead && !pendingPorts.Contains(int.Parse(port.SlaveAddress)))

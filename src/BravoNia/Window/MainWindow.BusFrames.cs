@@ -107,7 +107,7 @@ namespace BravoNia.Window {
         }
         private void UpdateModelName(System.Collections.Generic.List<BravoNia.Model.MultiplePortModel> ports) {
             try {
-                CurrentPortName = ports[0].ProductModelName;
+                CurrentModelName = ports[0].ProductModelName;
             } catch (System.Exception) {
             }
         }

@@ -151,7 +151,7 @@ namespace BravoNia.Window
         private Border highlightBorder;
         private byte[] PendingFrame;
         private int pollIndex;
-        private string CurrentPortName;
+        private string CurrentModelName;
         private byte[] readRequestTemplate;
         private List<int> onlinePorts;
         private int foundCount;
@@ -163,7 +163,7 @@ namespace BravoNia.Window
         private List<MultiQuickData> quickDataItems;
         private DispatcherTimer onlineTimer;
         private DispatcherTimer commandTimer;
-        private DispatcherTimer PollTimer;
+        private DispatcherTimer multiPollTimer;
         private DispatcherTimer retryTimer;
         private List<Label> SlaveLabels;
         private List<Label> LampLabels;

@@ -712,9 +712,9 @@ namespace BravoNia.Window
                             // The poll timer is stopped before the model names and product model
                             // are updated. IsPolling and IsMultiPortStarted are set before
                             // StartMultipleOperation(1) runs.
-                            PollTimer.Stop();
+                            multiPollTimer.Stop();
                             UpdateModelName(multList);
-                            ApplyProductModel(CurrentPortName);
+                            ApplyProductModel(CurrentModelName);
                             IsPolling = true;
                             IsMultiPortStarted = true;
                             StartMultipleOperation(1);

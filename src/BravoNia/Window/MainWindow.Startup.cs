@@ -160,7 +160,7 @@ namespace BravoNia.Window
 			this.highlightBorder = new Border();
 			this.PendingFrame = new byte[64];
 			this.pollIndex = 0;
-			this.CurrentPortName = "";
+			this.CurrentModelName = "";
 			this.readRequestTemplate = new byte[] { 0, 3, 0, 1, 0, 18, 0, 0 };
 			this.onlinePorts = new List<int>();
 			this.foundCount = 0;
@@ -172,7 +172,7 @@ namespace BravoNia.Window
 			this.quickDataItems = new List<MultiQuickData>();
 			this.onlineTimer = new DispatcherTimer();
 			this.commandTimer = new DispatcherTimer();
-			this.PollTimer = new DispatcherTimer();
+			this.multiPollTimer = new DispatcherTimer();
 			this.retryTimer = new DispatcherTimer();
 			this.SlaveLabels = new List<Label>();
 			this.LampLabels = new List<Label>();
@@ -188,7 +188,7 @@ namespace BravoNia.Window
 			this.InitializeComponent();
 		}
 
-		private void OnWindowLoaded(object a, RoutedEventArgs b)
+		private void OnWindowLoaded(object sender, RoutedEventArgs e)
 		{
 			try
 			{
@@ -213,8 +213,8 @@ namespace BravoNia.Window
 				this.commandTimer.Tick += this.OnCommandTick;
 				this.onlineTimer.Interval = new TimeSpan(0, 0, 0, 0, 300);
 				this.onlineTimer.Tick += this.OnOnlineTick;
-				this.PollTimer.Interval = new TimeSpan(0, 0, 0, 1);
-				this.PollTimer.Tick += this.OnMultiPollTick;
+				this.multiPollTimer.Interval = new TimeSpan(0, 0, 0, 1);
+				this.multiPollTimer.Tick += this.OnMultiPollTick;
 				this.retryTimer.Interval = new TimeSpan(0, 0, 0, 1);
 				this.retryTimer.Tick += this.OnRetryTick;
 				// If Bind throws (for example, port 18266 is already taken), the user is told and
@@ -246,7 +246,7 @@ namespace BravoNia.Window
 			}
 		}
 
-		private void OnWindowContentRendered(object a, EventArgs b)
+		private void OnWindowContentRendered(object sender, EventArgs e)
 		{
 			try
 			{
@@ -388,7 +388,7 @@ namespace BravoNia.Window
 			}
 		}
 
-		private void OnUsbConnectClick(object a, RoutedEventArgs b)
+		private void OnUsbConnectClick(object sender, RoutedEventArgs e)
 		{
 			try
 			{

@@ -520,7 +520,7 @@ namespace BravoNia.Window
                 MultipleOpenBorder.IsEnabled = false;
                 MultipleCloseBorder.IsEnabled = false;
                 onlineTimer.Stop();
-                PollTimer.Stop();
+                multiPollTimer.Stop();
                 if (AutoScrollEnabled)
                 {
                     MultScrollViewer.ScrollToVerticalOffset(0);
@@ -661,7 +661,7 @@ namespace BravoNia.Window
                 StopMultipleScan();
                 onlineTimer.Stop();
                 commandTimer.Stop();
-                PollTimer.Stop();
+                multiPollTimer.Stop();
                 retryTimer.Stop();
                 // Without clearPorts the found ports and the grid are kept, and only the run state
                 // is reset.

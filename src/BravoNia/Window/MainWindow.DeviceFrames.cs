@@ -47,13 +47,13 @@ namespace BravoNia.Window
                     {
                         // Compares the typed set value with the value the device reports. Only a
                         // positive difference (typed higher) can trigger the revert below.
-                        var subTraction = Double.Parse(this.VoltageSetText.Text) - Double.Parse(FormatValue(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, displayDigits, 1));
+                        var voltageDifference = Double.Parse(this.VoltageSetText.Text) - Double.Parse(FormatValue(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, displayDigits, 1));
 
                         // The threshold is half the meter span. With max 61 and min 0 it is 30.5,
                         // so typing 40 while the device reports 5 (difference 35) reverts the box
                         // and shows the delay message. Any smaller gap is accepted as applied, and
                         // the pending flag is cleared.
-                        if (subTraction > (maxVoltageValue - minVoltageValue) * 0.5)
+                        if (voltageDifference > (maxVoltageValue - minVoltageValue) * 0.5)
                         {
 
                             this.VoltageSetText.Text = FormatValue(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, displayDigits, 1);
@@ -91,9 +91,9 @@ namespace BravoNia.Window
                         // Same half-span rule as the voltage set value. With 0 to 12.1 A, the
                         // typed value may exceed the reported one by up to 6.05 before it is
                         // reverted.
-                        var subTraction2 = Double.Parse(this.CurrentSetText.Text) - Double.Parse(FormatValue(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, displayDigits, 1));
+                        var currentDifference = Double.Parse(this.CurrentSetText.Text) - Double.Parse(FormatValue(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, displayDigits, 1));
 
-                        if (subTraction2 > (maxCurrentValue - minCurrentValue) * 0.5)
+                        if (currentDifference > (maxCurrentValue - minCurrentValue) * 0.5)
                         {
                             this.CurrentSetText.Text = FormatValue(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, displayDigits, 1);
                             this.currentNeedleRotate.Angle = CalculateNeedleAngle(maxCurrentValue, minCurrentValue, Double.Parse(this.CurrentSetText.Text));
@@ -398,18 +398,18 @@ namespace BravoNia.Window
                 // handled; any other length is ignored without a message.
                 if (a.Length == 13 || a.Length == 10)
                 {
-                    UInt32 uint32 = a[8];
-                    uint32 <<= 8;
+                    UInt32 codeHigh = a[8];
+                    codeHigh <<= 8;
 
                     if (a.Length == 13)
                     {
-                        UInt32 uint_Ver = a[12];
-                        uint_Ver <<= 8;
+                        UInt32 versionHigh = a[12];
+                        versionHigh <<= 8;
 
                         // The version is a little-endian 16-bit value in hundredths. For example,
                         // a[11]=0x2C and a[12]=0x01 give 300, which becomes 3.0 before formatting
                         // and the separator swap.
-                        double version = (uint_Ver | a[11]) / 100.0;
+                        double version = (versionHigh | a[11]) / 100.0;
 
                         // A raw value of 9900 or more gives 99.0 or above and is reported as an
                         // unsupported version.
@@ -429,7 +429,7 @@ namespace BravoNia.Window
                     // The product code is read low byte a[7] then high byte a[8], the reverse of
                     // the big-endian pairs in the live frame. For example, a[7]=0x10 and a[8]=0x27
                     // give 0x2710 = 10000, stored as the string "10000".
-                    productCode = (uint32 | a[7]).ToString();
+                    productCode = (codeHigh | a[7]).ToString();
                     //产品编号
                     deviceSerialNumber = BytesToNumber(a[6], a[5], a[4], a[3]).ToString().PadLeft(8, '0');
 

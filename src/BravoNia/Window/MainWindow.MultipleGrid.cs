@@ -821,21 +821,21 @@ namespace BravoNia.Window
                         // Voltage frame: byte 1 is 0x06 and bytes 2–3 name register 0x0008. Bytes
                         // 4–5 receive the setpoint, and byte 0 and the last two bytes stay zero
                         // here.
-                        byte[] SetValue = new byte[] { 0x00, 0x06, 0x00, 0x08, 0x00, 0x00, 0, 0 };
+                        byte[] frame = new byte[] { 0x00, 0x06, 0x00, 0x08, 0x00, 0x00, 0, 0 };
                         // The setpoint text is read with decimalSeparator removed, parsed as a double
                         // and cast to Int16, which drops any fraction toward zero: "12.7" becomes
                         // 12. BitConverter gives the low byte first on little-endian hardware, so
                         // "1234" (0x04D2) yields {0xD2, 0x04}, and the swap below stores 0x04 in
                         // byte 4 and 0xD2 in byte 5, high byte first.
-                        byte[] ValueArry = System.BitConverter.GetBytes((Int16)double.Parse(MultipleSetVoltageText.Text.Replace(decimalSeparator, "")));
-                        if (ValueArry.Length == 2)
+                        byte[] valueBytes = System.BitConverter.GetBytes((Int16)double.Parse(MultipleSetVoltageText.Text.Replace(decimalSeparator, "")));
+                        if (valueBytes.Length == 2)
                         {
-                            SetValue[4] = ValueArry[1];
-                            SetValue[5] = ValueArry[0];
+                            frame[4] = valueBytes[1];
+                            frame[5] = valueBytes[0];
                         }
                         // PendingFrame and PendingSetAddresses must both be assigned before
                         // StartMultipleOperation(3) is called.
-                        PendingFrame = SetValue;
+                        PendingFrame = frame;
                         StartMultipleOperation(3);
                     }
                     else
@@ -868,19 +868,19 @@ namespace BravoNia.Window
                     {
                         // Current frame: same layout as the voltage frame, but bytes 2–3 name
                         // register 0x0009.
-                        byte[] SetValue = new byte[] { 0x00, 0x06, 0x00, 0x09, 0x00, 0x00, 0, 0 };
+                        byte[] frame = new byte[] { 0x00, 0x06, 0x00, 0x09, 0x00, 0x00, 0, 0 };
                         // The current text is converted the same way as the voltage text: decimal
                         // separator stripped, fraction truncated, value stored high byte first in
                         // bytes 4–5.
-                        byte[] ValueArry = System.BitConverter.GetBytes((Int16)double.Parse(MultipleSetCurrentText.Text.Replace(decimalSeparator, "")));
-                        if (ValueArry.Length == 2)
+                        byte[] valueBytes = System.BitConverter.GetBytes((Int16)double.Parse(MultipleSetCurrentText.Text.Replace(decimalSeparator, "")));
+                        if (valueBytes.Length == 2)
                         {
-                            SetValue[4] = ValueArry[1];
-                            SetValue[5] = ValueArry[0];
+                            frame[4] = valueBytes[1];
+                            frame[5] = valueBytes[0];
                         }
                         // The frame and the target addresses are stored before
                         // StartMultipleOperation(4) is called.
-                        PendingFrame = SetValue;
+                        PendingFrame = frame;
                         StartMultipleOperation(4);
                     }
                     else

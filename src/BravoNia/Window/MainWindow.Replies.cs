@@ -127,7 +127,7 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
                             // this method can stop the response timer, clear the flag and
                             // re-enable the canvas.
                             this.isAwaitingReply = true;
-                            byte[] a2 = new byte[]
+                            byte[] request = new byte[]
                             {
                                 1,
                                 3,
@@ -138,7 +138,7 @@ public partial class MainWindow : System.Windows.Window, System.Windows.Markup.I
                                 0,
                                 0
                             };
-                            this.SendPortData(a2, true, true);
+                            this.SendPortData(request, true, true);
                         }
                     }
                 }

@@ -714,11 +714,11 @@ namespace BravoNia.Window
                     // and the maximum allowed current.
                     for (int i = 0; i < 6; i++)
                     {
-                        string MaxTemp = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue0, currentDecimal, displayDigits);
+                        string maxCurrent = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue0, currentDecimal, displayDigits);
                         MultiQuickData MoreDxSetData = new MultiQuickData();
                         MoreDxSetData.Num = (i + 1).ToString();
                         MoreDxSetData.Voltage = "0" + decimalSeparator + "00";
-                        MoreDxSetData.Current = MaxTemp;
+                        MoreDxSetData.Current = maxCurrent;
                         quickDataItems.Add(MoreDxSetData);
                     }
                 }
@@ -727,8 +727,8 @@ namespace BravoNia.Window
                     // A Temp1 entry missing Num, Voltage or Current throws and stops loading the
                     // remaining entries.
                     XElement xel = XElement.Load(dataFolder + @"Data\" + @"MoreDxSetData.xml");
-                    var tempxelss = from a in xel.Elements("Temp1") select a;
-                    foreach (var xe in tempxelss)
+                    var entries = from a in xel.Elements("Temp1") select a;
+                    foreach (var xe in entries)
                     {
                         MultiQuickData mqus = new MultiQuickData();
                         mqus.Num = xe.Element("Num").Value;
@@ -788,8 +788,8 @@ namespace BravoNia.Window
                                 MultScrollViewer.ScrollToVerticalOffset(0);
                             }
                             XElement xel = XElement.Load(dataFolder + @"Data\" + @"MultipleMOModels.xml");
-                            var tempxelss = from a in xel.Elements("Temp1") select a;
-                            foreach (var xe in tempxelss)
+                            var entries = from a in xel.Elements("Temp1") select a;
+                            foreach (var xe in entries)
                             {
                                 MultiplePortModel mpm = new MultiplePortModel();
                                 // GridNum is the running count plus one, padded to three digits; a

@@ -661,8 +661,8 @@ namespace BravoNia.Window
                 if (timerStatus == 1)
                 {
                     //进入bootloader
-                    byte[] data = new byte[] { 1, 6, 1, 0, 22, 1, 0, 0 };
-                    SendPortData(data, false, true);
+                    byte[] loaderCommand = new byte[] { 1, 6, 1, 0, 22, 1, 0, 0 };
+                    SendPortData(loaderCommand, false, true);
                     //提示用户更改拨码开关
                     ShowTimedNotice(this.FindResource("BullhornString").ToString());
                     // The notice is drawn first; the windows go on responding during the five
@@ -673,18 +673,18 @@ namespace BravoNia.Window
                     // from here on during the version read.
                     timerStatus = -1;
                     //读取固件版本
-                    byte[] data3 = ReadSoftVersionData(InstructionsReadVersion);
+                    byte[] versionRequest = ReadSoftVersionData(InstructionsReadVersion);
                     // The interval is set before the send, so it is already in place when the
                     // reply to this request is awaited.
                     responseTimer.Interval = TimeSpan.FromSeconds(5);
-                    SendPortData(data3, true, false);
+                    SendPortData(versionRequest, true, false);
                 }
                 else if (timerStatus == -1)
                 {
                     //读取固件版本
-                    byte[] data2 = ReadSoftVersionData(InstructionsReadVersion);
+                    byte[] versionRequest = ReadSoftVersionData(InstructionsReadVersion);
                     responseTimer.Interval = TimeSpan.FromSeconds(5);
-                    SendPortData(data2, true, false);
+                    SendPortData(versionRequest, true, false);
                 }
                 else
                 {

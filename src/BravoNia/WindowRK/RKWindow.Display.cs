@@ -763,45 +763,6 @@ namespace BravoNia.WindowRK
         }
 
         /// <summary>
-        /// 回车后焦点转到输入电压
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        private void FocusVoltageInputOnEnter(object sender, KeyEventArgs e)
-        {
-            // Only Return moves focus, and other keys are left alone.
-            if (e.Key == Key.Return)
-            {
-                try
-                {
-                    inVoltage.Focus();
-                }
-                catch
-                {
-                }
-            }
-        }
-
-        /// <summary>
-        /// 回车后焦点转到输入电压
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        private void FocusVoltageInputOnEnterAlt(object sender, KeyEventArgs e)
-        {
-            if (e.Key == Key.Return)
-            {
-                try
-                {
-                    inVoltage.Focus();  
-                }
-                catch
-                {
-                }
-            }
-        }
-
-        /// <summary>
         /// 电源一按钮
         /// </summary>
         /// <param name="sender"></param>

@@ -809,25 +809,6 @@ namespace BravoNia.WindowRK
             }
         }
         /// <summary>
-        /// Moves focus to the input voltage box when Enter is pressed.
-        /// </summary>
-        /// <param name="sender">The sender.</param>
-        /// <param name="e">The <see cref="KeyEventArgs"/> instance containing the event data.</param>
-        private void OnInVoltageKeyDown(object sender, KeyEventArgs e)
-        {
-            // Only Return is handled; other keys pass through untouched.
-            if (e.Key == Key.Return)
-            {
-                try
-                {
-                    inVoltage.Focus();
-                }
-                catch
-                {
-                }
-            }
-        }
-        /// <summary>
         /// Starts the voltage scan.
         /// </summary>
         /// <param name="sender">The sender.</param>

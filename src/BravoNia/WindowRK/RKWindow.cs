@@ -236,23 +236,6 @@ namespace BravoNia.WindowRK
         private void OnReturnKeyFocusInVoltage(object sender, System.Windows.Input.KeyEventArgs e)
         {
             // Only Return is handled; it moves focus to inVoltage, so the edited box loses focus.
-            // The three handlers are identical.
-            if (e.Key == System.Windows.Input.Key.Return)
-            {
-                try { inVoltage.Focus(); }
-                catch { }
-            }
-        }
-        private void OnReturnKeyFocusInVoltage2(object sender, System.Windows.Input.KeyEventArgs e)
-        {
-            if (e.Key == System.Windows.Input.Key.Return)
-            {
-                try { inVoltage.Focus(); }
-                catch { }
-            }
-        }
-        private void OnReturnKeyFocusInVoltage3(object sender, System.Windows.Input.KeyEventArgs e)
-        {
             if (e.Key == System.Windows.Input.Key.Return)
             {
                 try { inVoltage.Focus(); }

@@ -103,7 +103,7 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// Attached to the button release: the grid scrolls to the unit being read again.
         /// </summary>
-        private void OnSliderMouseDown(object sender, MouseButtonEventArgs e)
+        private void OnSliderMouseUp(object sender, MouseButtonEventArgs e)
         {
             try
             {
@@ -119,7 +119,7 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// Attached to the button press: the grid stays where the user scrolls it.
         /// </summary>
-        private void OnSliderMouseUp(object sender, MouseButtonEventArgs e)
+        private void OnSliderMouseDown(object sender, MouseButtonEventArgs e)
         {
             try
             {

@@ -230,10 +230,10 @@ namespace BravoNia.WindowRK
 				// Passing true for handledEventsToo lets these handlers run even after the slider
 				// has already marked the mouse button event as handled.
 				BrightSlider.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(BrightSlider_Change), true);
-				HorizontalSlider.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(OnSliderMouseDown), true);
-				HorizontalSlider.AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnSliderMouseUp), true);
-				VerticalSlider.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(OnSliderMouseDown), true);
-				VerticalSlider.AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnSliderMouseUp), true);
+				HorizontalSlider.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(OnSliderMouseUp), true);
+				HorizontalSlider.AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnSliderMouseDown), true);
+				VerticalSlider.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(OnSliderMouseUp), true);
+				VerticalSlider.AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnSliderMouseDown), true);
 
 			}
 			catch (Exception ex)

@@ -52,8 +52,8 @@ namespace BravoNia.WindowRK
         /// </summary>
         private void OnSetTextGotFocus(object sender, RoutedEventArgs e)
         {
-            isPanelLocked = sender == VoltageSetText;
-            isLocked = sender == CurrentSetText;
+            isEditingVoltageSet = sender == VoltageSetText;
+            isEditingCurrentSet = sender == CurrentSetText;
         }
 
         private void OnSlaveAddressAddClick(object sender, RoutedEventArgs e)

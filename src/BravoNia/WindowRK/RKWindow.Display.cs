@@ -502,7 +502,7 @@ namespace BravoNia.WindowRK
             {
                 if (e.LeftButton == MouseButtonState.Pressed)
                 {
-                    isDirty = true;
+                    isVoltageSetChanged = true;
 
                     //获取最大电压减去当前输入电压-1
                     double maxVoltageX = maxVoltageValue;
@@ -603,7 +603,7 @@ namespace BravoNia.WindowRK
             {
                 if (e.LeftButton == MouseButtonState.Pressed)
                 {
-                    isScanning = true;
+                    isCurrentSetChanged = true;
                     //鼠标现在位置
                     var currentPoint = Mouse.GetPosition(CurrenterCanvas);
                     //指针中心坐标
@@ -688,7 +688,7 @@ namespace BravoNia.WindowRK
                 {
                     maxVoltageValue = Convert.ToDouble(VoltageMaxText.Text);
                 }
-                isDirty = true;
+                isVoltageSetChanged = true;
 
                 double oldAngle = VoltageIndicator.Angle;
                 // A wheel notch of 120 turns the pointer 120 / 42.8571 ≈ 2.8 degrees, one
@@ -733,7 +733,7 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                isScanning = true;
+                isCurrentSetChanged = true;
 
                 double oldAngle = CurrentIndicator.Angle;
                 double newAngle = CurrentIndicator.Angle + e.Delta / 42.8571;

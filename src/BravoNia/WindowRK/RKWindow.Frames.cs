@@ -310,9 +310,9 @@ namespace BravoNia.WindowRK
                 int outVoltageValue = data[15] << 8 | data[16];
                 SystemTempC.Text = ConversionString(systemTempC, 1, 0, 2, ConversionStrValue(num));
                 SystemTempF.Text = ConversionString(systemTempF, 1, 0, 3, ConversionStrValue(numF));
-                if (isPanelLocked == false)
+                if (isEditingVoltageSet == false)
                 {
-                    if (isDirty == true)
+                    if (isVoltageSetChanged == true)
                     {
                         // The difference is signed, so only a screen value above the device
                         // set-point by more than half the span counts as rejected. With a 0 to 61
@@ -333,23 +333,23 @@ namespace BravoNia.WindowRK
                         else
                         {
                             SendVoltageSetpoint();
-                            isDirty = false;
+                            isVoltageSetChanged = false;
                         }
                     }
                     else
                     {
-                        if (isDirty == false)
+                        if (isVoltageSetChanged == false)
                         {
                             VoltageSetText.Text = ConversionString(voltageSetValue, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
                             VoltageIndicator.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
                         }
                     }
                 }
-                // Current follows the same rule as voltage, but is gated by isLocked and uses
-                // isScanning as its pending-edit flag.
-                if (isLocked == false)
+                // Current follows the same rule as voltage, but is gated by isEditingCurrentSet and uses
+                // isCurrentSetChanged as its pending-edit flag.
+                if (isEditingCurrentSet == false)
                 {
-                    if (isScanning == true)
+                    if (isCurrentSetChanged == true)
                     {
                         if ((double.Parse(CurrentSetText.Text) - double.Parse(ConversionString(electricitySetValue, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1))) > (maxCurrentValue - minCurrentValue) * 0.5)
                         {
@@ -360,12 +360,12 @@ namespace BravoNia.WindowRK
                         else
                         {
                             SendCurrentSetpoint();
-                            isScanning = false;
+                            isCurrentSetChanged = false;
                         }
                     }
                     else
                     {
-                        if (isScanning == false)
+                        if (isCurrentSetChanged == false)
                         {
                             CurrentSetText.Text = ConversionString(electricitySetValue, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
                             CurrentIndicator.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));

@@ -306,9 +306,9 @@ namespace BravoNia.WindowRK
                 // The needle uses the dial's full scale and the normalised text, so it must follow
                 // the assignment above.
                 VoltageIndicator.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
-                // isDirty and isPanelLocked are cleared only after the send, so an exception
+                // isVoltageSetChanged and isEditingVoltageSet are cleared only after the send, so an exception
                 // above leaves them set.
-                SendVoltageSetpoint(); isDirty = false; isPanelLocked = false;
+                SendVoltageSetpoint(); isVoltageSetChanged = false; isEditingVoltageSet = false;
             }
             catch
             { ShowMessage(@"B9oKBurfQ7", @"O7SYjR8V4Ixm3EUsvq"); }
@@ -377,7 +377,7 @@ namespace BravoNia.WindowRK
                 // after a successful send.
                 CurrentSetText.Text = GetJudgeValue(CurrentSetText.Text, maxCurrentValue, minCurrentValue, currentDecimal, this.significantDigits);
                 CurrentIndicator.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
-                SendCurrentSetpoint(); isLocked = false;
+                SendCurrentSetpoint(); isEditingCurrentSet = false;
                 this.pollTimer.Start(); this.isPollTimerRunning = true;
 
             }

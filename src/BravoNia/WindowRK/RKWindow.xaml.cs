@@ -103,10 +103,10 @@ namespace BravoNia.WindowRK
 		//设置面板
 
 		int significantDigits = 4;
-		private bool isDirty = false;
-		private bool isScanning = false;
-		private bool isPanelLocked = false;
-		private bool isLocked = false;
+		private bool isVoltageSetChanged = false;
+		private bool isCurrentSetChanged = false;
+		private bool isEditingVoltageSet = false;
+		private bool isEditingCurrentSet = false;
 		private int sampleCount = 0;
 		private PointCollection leftScanPoints = new PointCollection();
 		private PointCollection rightScanPoints = new PointCollection();
@@ -535,7 +535,7 @@ namespace BravoNia.WindowRK
 				connectedDeviceId = "";
 				productCode = "---";
 				currentFirmwareVersion = "---";
-				isPanelLocked = isLocked = false;
+				isEditingVoltageSet = isEditingCurrentSet = false;
 				isPollingPaused = false;
 				productNameKey = "";
 

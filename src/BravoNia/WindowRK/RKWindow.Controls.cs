@@ -19,7 +19,7 @@ namespace BravoNia.WindowRK
         {
             if (serial.IsOpen)
             {
-                LoadTestingMultiControlUICtrol(!isAutomatic);
+                SwitchOutput(!isOutputEnabled);
             }
             else
             {
@@ -285,7 +285,7 @@ namespace BravoNia.WindowRK
         /// </summary>
         private void ResetOutputState()
         {
-            isAutomatic = false;
+            isOutputEnabled = false;
             OpenButton.Style = (Style)this.FindResource("OpenButton");
             OpenBorder.Background = ChangeSignalLamp("#FF666666");
         }
@@ -296,7 +296,7 @@ namespace BravoNia.WindowRK
         private void StopPortData()
         {
             ResetRunState();
-            LoadTestingMultiControlUICtrol(false);
+            SwitchOutput(false);
         }
 
         /// <summary>

@@ -201,14 +201,14 @@ namespace BravoNia.WindowRK
                             // only then is an automated run moved on.
                             if ((data[4] << 8 | data[5]) == 0x0000)
                             {
-                                isAutomatic = false;
+                                isOutputEnabled = false;
                                 OpenBorder.Background = ChangeSignalLamp("#FF666666");
                                 style = (Style)this.FindResource("OpenButton");
                                 OpenButton.Style = style;
                             }
                             else
                             {
-                                isAutomatic = true;
+                                isOutputEnabled = true;
                                 OpenBorder.Background = ChangeSignalLamp("#FFE12121");
                                 style = (Style)this.FindResource("LockOpenButton");
                                 OpenButton.Style = style;
@@ -407,7 +407,7 @@ namespace BravoNia.WindowRK
                 // value on, whatever the last write echo set.
                 if (softProtectState == 0)
                 {
-                    isAutomatic = false;
+                    isOutputEnabled = false;
                     Style style = new Style();
                     style = (Style)this.FindResource("OpenButton");
                     OpenButton.Style = style;
@@ -415,7 +415,7 @@ namespace BravoNia.WindowRK
                 }
                 else
                 {
-                    isAutomatic = true;
+                    isOutputEnabled = true;
                     Style style = new Style();
                     style = (Style)this.FindResource("LockOpenButton");
                     OpenButton.Style = style;

@@ -252,7 +252,7 @@ namespace BravoNia.WindowRK
         /// Switches the output on or off (register 0x0012). The echo goes to HandleCommandFrame,
         /// which carries on a pending run or scan.
         /// </summary>
-        private void LoadTestingMultiControlUICtrol(bool on)
+        private void SwitchOutput(bool on)
         {
             SendRegister(0x0012, on ? 1 : 0);
         }

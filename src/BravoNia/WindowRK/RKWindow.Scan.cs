@@ -831,14 +831,14 @@ namespace BravoNia.WindowRK
                     else
                     {
                         // This is set before either branch, so it already reads 1 when
-                        // LoadTestingMultiControlUICtrol or StartVoltageScan runs. The current scan
+                        // SwitchOutput or StartVoltageScan runs. The current scan
                         // uses 2.
                         lastSelectedIndex = 1;
-                        // Outside automatic mode, LoadTestingMultiControlUICtrol(true) is called
+                        // With the output off, SwitchOutput(true) is called
                         // instead of starting the scan directly.
-                        if (!isAutomatic)
+                        if (!isOutputEnabled)
                         {
-                            LoadTestingMultiControlUICtrol(true);
+                            SwitchOutput(true);
                         }
                         else
                         {
@@ -924,9 +924,9 @@ namespace BravoNia.WindowRK
                         // A value of 2 marks the current scan and is set before either branch
                         // runs.
                         lastSelectedIndex = 2;
-                        if (!isAutomatic)
+                        if (!isOutputEnabled)
                         {
-                            LoadTestingMultiControlUICtrol(true);
+                            SwitchOutput(true);
                         }
                         else
                         {

@@ -43,9 +43,9 @@ namespace BravoNia.WindowRK
                         return;
                     }
                     runState = 1;
-                    if (!isAutomatic)
+                    if (!isOutputEnabled)
                     {
-                        LoadTestingMultiControlUICtrol(true);
+                        SwitchOutput(true);
                     }
                     else
                     {
@@ -135,9 +135,9 @@ namespace BravoNia.WindowRK
                         {
                             ShowLog(this.FindResource("RcStr4safeTipBtnCurcuitTestStr1205").ToString());
                         }
-                        if (isAutomatic == true)
+                        if (isOutputEnabled == true)
                         {
-                            LoadTestingMultiControlUICtrol(false);
+                            SwitchOutput(false);
                         }
                         // The poll timer keeps running while paused.
                         pollTimer.Start();
@@ -166,9 +166,9 @@ namespace BravoNia.WindowRK
                     runState = 3;
                     if (serial.IsOpen)
                     {
-                        if (!isAutomatic)
+                        if (!isOutputEnabled)
                         {
-                            LoadTestingMultiControlUICtrol(true);
+                            SwitchOutput(true);
                         }
                         else
                         {

@@ -64,7 +64,7 @@ namespace BravoNia.WindowRK
                     this.pollTimer.Stop(); this.isPollTimerRunning = false;
                     OpenButton.Style = (System.Windows.Style)this.FindResource(StringResources.StringTable.KYdFKtfv2M(1628));
                     OpenBorder.Background = ChangeSignalLamp(@"O7SYjR8V4Ixm3EUsvq");
-                    this.isAutomatic = false;
+                    this.isOutputEnabled = false;
                     byte[] outputOffFrame = new byte[] { 0x01, 0x06, 0x00, 0x12, 0x00, 0x00, 0x00, 0x00 };
                     SendPortData(outputOffFrame, false, true);
                     this.pollTimer.Start(); this.isPollTimerRunning = true;
@@ -216,10 +216,10 @@ namespace BravoNia.WindowRK
                 TestDataGrid.Items.Refresh();
                 if (this.serial.IsOpen)
                 {
-                    // isAutomatic decides between LoadTestingMultiControlUICtrol for the first
+                    // isOutputEnabled decides between SwitchOutput for the first
                     // start and ResumeTest afterwards.
                     this.runState = 2;
-                    if (!this.isAutomatic) { LoadTestingMultiControlUICtrol(true); }
+                    if (!this.isOutputEnabled) { SwitchOutput(true); }
                     else { ResumeTest(); }
                 }
                 else

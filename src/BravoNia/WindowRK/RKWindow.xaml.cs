@@ -120,7 +120,7 @@ namespace BravoNia.WindowRK
 		private int runState = -1;
 		private bool skipStatusUpdate = false;
 		public bool isOnline = false;
-		private bool isAutomatic = false;
+		private bool isOutputEnabled = false;
 		public SerialPort serial = new SerialPort();
 		private string portName = "";
 		/// <summary>

@@ -79,11 +79,11 @@ namespace BravoNia.WindowRK
         }
 
         /// <summary>
-        /// Ends the running list test (StartTest resets it and switches the output off).
+        /// Ends the running list test (StopTest resets it and switches the output off).
         /// </summary>
         private void OnStopTestClick(object sender, RoutedEventArgs e)
         {
-            StartTest();
+            StopTest();
         }
 
         /// <summary>

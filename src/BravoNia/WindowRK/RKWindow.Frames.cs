@@ -235,7 +235,7 @@ namespace BravoNia.WindowRK
                                 }
                                 else if (runState == 3)
                                 {
-                                    ResumeTest2();
+                                    ResumePausedStep();
                                 }
                             }
                             break;

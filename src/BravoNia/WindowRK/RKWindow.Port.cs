@@ -217,7 +217,7 @@ namespace BravoNia.WindowRK
         }
 
         /// <summary>
-        /// Step clock of the run started by OnStartTestClicked (runState 2): counts the seconds
+        /// Step clock of the run started by OnManualStartTestClick (runState 2): counts the seconds
         /// of the current row and sends the next row once its delay is over.
         /// </summary>
         private void OnSampleTimerTick(object sender, EventArgs e)
@@ -235,7 +235,7 @@ namespace BravoNia.WindowRK
                     cycleStepIndex = 0;
                     if (cycleCount == 0 && currentStep == int.Parse(TestStartText.Text))
                     {
-                        StartTest();
+                        StopTest();
                     }
                     else
                     {

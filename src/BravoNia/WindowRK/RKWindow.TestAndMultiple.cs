@@ -172,7 +172,7 @@ namespace BravoNia.WindowRK
                         }
                         else
                         {
-                            ResumeTest2();
+                            ResumePausedStep();
                         }
                     }
                     else
@@ -191,7 +191,7 @@ namespace BravoNia.WindowRK
         /// Resends the setpoint of the current step without touching the cycle counter or the step
         /// states, so the run continues from the step it was paused on.
         /// </summary>
-        private void ResumeTest2()
+        private void ResumePausedStep()
         {
             try
             {

@@ -12,7 +12,7 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// 结束自动测试并复位运行状态
         /// </summary>
-        private void StartTest()
+        private void StopTest()
         {
             try
             {
@@ -49,8 +49,8 @@ namespace BravoNia.WindowRK
                     CarryOnBorder.IsEnabled = false;
                     this.currentStep = 0;
                     this.cycleStepIndex = 0;
-                    this.errorCode = 0;
-                    this.statusBuffer = new byte[13];
+                    this.stepDelay = 0;
+                    this.stepFrame = new byte[13];
                     // With isPowerOn true, the next ResumeTest treats the run as fresh: it clears
                     // the states, checks the ranges and resets currentStep to the start row.
                     this.isPowerOn = true;
@@ -88,7 +88,7 @@ namespace BravoNia.WindowRK
                 this.pollTimer.Stop(); this.isPollTimerRunning = false;
                 this.cycleStepIndex = 0;
                 // Past the stop row the run wraps to the start row and one cycle is used up. When
-                // the count reaches 0 the test ends through StartTest and no frame is sent.
+                // the count reaches 0 the test ends through StopTest and no frame is sent.
                 if (currentStep + 1 > int.Parse(TestStopText.Text))
                 {
                     this.cycleCount--;
@@ -106,7 +106,7 @@ namespace BravoNia.WindowRK
                 }
                 if (this.cycleCount == 0)
                 {
-                    this.StartTest();
+                    this.StopTest();
                 }
                 else
                 {
@@ -125,10 +125,10 @@ namespace BravoNia.WindowRK
                     TestDataGrid.Items.Refresh(); TestDataGrid.SelectedIndex = this.currentStep - 1;
                     NowStepsText.Text = GetJudgeValue(this.currentStep.ToString(), 200, 0, 0, 3);
                     TestDataGrid.ScrollIntoView(testDataItems[this.currentStep - 1]);
-                    // errorCode receives the step's delay in the units of the Delayed column.
-                    this.errorCode = int.Parse(testDataItems[this.currentStep - 1].Delayed);
-                    this.statusBuffer = BuildSetpointFrame(testDataItems[this.currentStep - 1].Voltage, testDataItems[this.currentStep - 1].Current);
-                    SendPortData(this.statusBuffer, false, true); this.pollTimer.Start();
+                    // stepDelay receives the step's delay in the units of the Delayed column.
+                    this.stepDelay = int.Parse(testDataItems[this.currentStep - 1].Delayed);
+                    this.stepFrame = BuildSetpointFrame(testDataItems[this.currentStep - 1].Voltage, testDataItems[this.currentStep - 1].Current);
+                    SendPortData(this.stepFrame, false, true); this.pollTimer.Start();
                     this.isPollTimerRunning = true;
                 }
             }
@@ -168,9 +168,9 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                // The first call only bumps retryIndex; the automatic panel appears from the
+                // The first call only bumps automaticSelectCount; the automatic panel appears from the
                 // second call on.
-                if (this.retryIndex >= 1)
+                if (this.automaticSelectCount >= 1)
                 {
                     AutomaticCanvas.Visibility = System.Windows.Visibility.Visible;
                     ManualCanvas.Visibility = System.Windows.Visibility.Hidden;
@@ -179,7 +179,7 @@ namespace BravoNia.WindowRK
                 }
                 else
                 {
-                    this.retryIndex++;
+                    this.automaticSelectCount++;
                 }
             }
             catch
@@ -209,7 +209,7 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// 自动开始循环运行
         /// </summary>
-        private void OnStartTestClicked(object sender, System.Windows.RoutedEventArgs e)
+        private void OnManualStartTestClick(object sender, System.Windows.RoutedEventArgs e)
         {
             try
             {
@@ -311,7 +311,7 @@ namespace BravoNia.WindowRK
                 SendPortData(setpointFrame, false, true);
                 pollTimer.Start(); this.isPollTimerRunning = true;
                 // currentStep advances after the send, so between calls it names the next step;
-                // StartTest's -2 offset depends on this. Past the stop row it wraps to the start
+                // StopTest's -2 offset depends on this. Past the stop row it wraps to the start
                 // row and uses up one cycle.
                 if (this.currentStep + 1 > int.Parse(TestStopText.Text))
                 {

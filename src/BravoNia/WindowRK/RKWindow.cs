@@ -423,7 +423,7 @@ namespace BravoNia.WindowRK
             {
                 // DisplayIndex picks the rule in ValidateCellEdit, so reordering columns changes
                 // which limit a cell gets.
-                selectedPortIndex = TestDataGrid.CurrentColumn.DisplayIndex;
+                editColumnIndex = TestDataGrid.CurrentColumn.DisplayIndex;
             }
             catch (Exception)
             {
@@ -452,7 +452,7 @@ namespace BravoNia.WindowRK
                 // A non-TextBox editor gives null here; the exception is swallowed and the cell
                 // keeps what was typed.
                 string inputStr = ((e.EditingElement as System.Windows.Controls.TextBox).Text);
-                switch (selectedPortIndex)
+                switch (editColumnIndex)
                 {
                     case 0:
                         inputStr = GetJudgeValue(inputStr, maxVInput, minVoltageValue0, this.voltageDecimal, this.significantDigits);

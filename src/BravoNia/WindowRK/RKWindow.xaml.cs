@@ -49,7 +49,7 @@ namespace BravoNia.WindowRK
 		private bool isLogoWindowShown = false;
 		private bool isTestDataReady = false;
 		private bool isFirmwareChecked = false;
-		private int selectedPortIndex = -1;
+		private int editColumnIndex = -1;
 
 		// 多路异常恢复
 		private bool isDeviceLocked = false;
@@ -130,8 +130,8 @@ namespace BravoNia.WindowRK
 		private List<ProductModel> products = new List<ProductModel>();
 		private ProductModel currentProduct = new ProductModel();
 		private bool isVerbose = false;
-		private byte[] statusBuffer = new byte[13];
-		private int errorCode = 0;
+		private byte[] stepFrame = new byte[13];
+		private int stepDelay = 0;
 		private int currentStep = 0;
 		private bool isPollTimerRunning = true;
 		private bool isSaving = false;
@@ -151,7 +151,7 @@ namespace BravoNia.WindowRK
 
 		/*60秒倒计时*/
 		private int timeoutSeconds = 60;
-		private int retryIndex = 0;
+		private int automaticSelectCount = 0;
 
 		private bool isMultiSearching = false;
 		private bool isMultiIdle = true;
@@ -262,7 +262,7 @@ namespace BravoNia.WindowRK
 					return;
 				}
 
-				LoadTestData2();
+				InitTestGrid();
 			}
 			catch (Exception ex)
 			{
@@ -270,7 +270,7 @@ namespace BravoNia.WindowRK
 		}
 
         /*				 测试组初始化（用于按键区测试）        */
-        private void LoadTestData2()
+        private void InitTestGrid()
 		{
 			products = CreateProductModels();
 			testDataItems = LoadTestData();
@@ -286,7 +286,7 @@ namespace BravoNia.WindowRK
         //									全匹配模式对应（区分中英文）				//
         private void DetectCulture()
 		{
-			// Culture detection runs only while isTestDataReady is false. LoadTestData2 clears the
+			// Culture detection runs only while isTestDataReady is false. InitTestGrid clears the
 			// flag after loading, so a later pass detects the culture again.
 			if (!isTestDataReady)
 			{
@@ -584,8 +584,8 @@ namespace BravoNia.WindowRK
 
 				NowCycleText.Text = NowStepsText.Text = "--";
 				// Reallocated at the same 13-byte size as the field initializer.
-				statusBuffer = new byte[13];
-				errorCode = 0;
+				stepFrame = new byte[13];
+				stepDelay = 0;
 				currentStep = 0;
 
 				//初始化从机和主机应答判断为接收

@@ -258,11 +258,11 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// Puts the scan controls back after a scan and forgets the scan.
         /// </summary>
-        private void ResetRunState()
+        private void ResetScanState()
         {
-            lastSelectedIndex = -1;
-            sequenceNumber = 0;
-            pendingCommand = 0;
+            activeScan = -1;
+            scanReadingCount = 0;
+            scanReadingsPerStep = 0;
             VoltageScanningLamp.Background = ChangeSignalLamp(DisabledColor);
             CurrentScanningLamp.Background = ChangeSignalLamp(DisabledColor);
             VoltageScanBorder.BorderBrush = ChangeSignalLamp(EnabledColor);
@@ -293,39 +293,39 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// Ends a scan: the output goes off and the scan controls come back.
         /// </summary>
-        private void StopPortData()
+        private void StopScan()
         {
-            ResetRunState();
+            ResetScanState();
             SwitchOutput(false);
         }
 
         /// <summary>
-        /// Next scan step, after pendingCommand readouts at the current one. savedHeight holds
-        /// the value sent last and savedWidth the step; past the stop value the scan ends.
+        /// Next scan step, after scanReadingsPerStep readouts at the current one. scanValue holds
+        /// the value sent last and scanStep the step; past the stop value the scan ends.
         /// </summary>
-        private void ClickDownStepCall()
+        private void NextScanStep()
         {
             try
             {
-                sequenceNumber = 0;
-                savedHeight = Math.Round(savedHeight + savedWidth, lastSelectedIndex == 1 ? voltageDecimal : currentDecimal);
-                if (lastSelectedIndex == 1)
+                scanReadingCount = 0;
+                scanValue = Math.Round(scanValue + scanStep, activeScan == 1 ? voltageDecimal : currentDecimal);
+                if (activeScan == 1)
                 {
-                    if (savedHeight > double.Parse(VScanStopVoltageText.Text))
+                    if (scanValue > double.Parse(VScanStopVoltageText.Text))
                     {
-                        StopPortData();
+                        StopScan();
                         return;
                     }
-                    SendPortData(BuildSetpointFrame(ChangeValue(savedHeight, voltageDecimal, significantDigits), VScanOutCurrentText.Text), false, true);
+                    SendPortData(BuildSetpointFrame(ChangeValue(scanValue, voltageDecimal, significantDigits), VScanOutCurrentText.Text), false, true);
                 }
-                else if (lastSelectedIndex == 2)
+                else if (activeScan == 2)
                 {
-                    if (savedHeight > double.Parse(CScanStopCurrentText.Text))
+                    if (scanValue > double.Parse(CScanStopCurrentText.Text))
                     {
-                        StopPortData();
+                        StopScan();
                         return;
                     }
-                    SendPortData(BuildSetpointFrame(CScanOutVoltageText.Text, ChangeValue(savedHeight, currentDecimal, significantDigits)), false, true);
+                    SendPortData(BuildSetpointFrame(CScanOutVoltageText.Text, ChangeValue(scanValue, currentDecimal, significantDigits)), false, true);
                 }
             }
             catch (Exception)

@@ -213,14 +213,14 @@ namespace BravoNia.WindowRK
                                 style = (Style)this.FindResource("LockOpenButton");
                                 OpenButton.Style = style;
 
-                                // Order matters: a scan selected in lastSelectedIndex wins over
+                                // Order matters: a scan selected in activeScan wins over
                                 // the step test state in runState.
-                                if (lastSelectedIndex == 1)
+                                if (activeScan == 1)
                                 {
                                     StartVoltageScan();
 
                                 }
-                                else if (lastSelectedIndex == 2)
+                                else if (activeScan == 2)
                                 {
                                     StartCurrentScan();
                                 }
@@ -534,7 +534,7 @@ namespace BravoNia.WindowRK
                 // ReadNum match for each frame.
                 currentScanStep++;
                 // Only runState 1 and 3 count frames toward the step delay. Scans count separately
-                // until sequenceNumber reaches pendingCommand.
+                // until scanReadingCount reaches scanReadingsPerStep.
                 if (runState == 1 || runState == 3)
                 {
                     cycleStepIndex++;
@@ -548,12 +548,12 @@ namespace BravoNia.WindowRK
                         AdvanceTestStep();
                     }
                 }
-                else if (lastSelectedIndex == 1 || lastSelectedIndex == 2)
+                else if (activeScan == 1 || activeScan == 2)
                 {
-                    sequenceNumber++;
-                    if (sequenceNumber >= pendingCommand)
+                    scanReadingCount++;
+                    if (scanReadingCount >= scanReadingsPerStep)
                     {
-                        ClickDownStepCall();
+                        NextScanStep();
                     }
                 }
             }

@@ -833,7 +833,7 @@ namespace BravoNia.WindowRK
                         // This is set before either branch, so it already reads 1 when
                         // SwitchOutput or StartVoltageScan runs. The current scan
                         // uses 2.
-                        lastSelectedIndex = 1;
+                        activeScan = 1;
                         // With the output off, SwitchOutput(true) is called
                         // instead of starting the scan directly.
                         if (!isOutputEnabled)
@@ -870,13 +870,13 @@ namespace BravoNia.WindowRK
             pollTimer.Stop();
             // The delay is parsed as an integer. If this throws, the timer is already stopped, no
             // frame has been sent, and the exception propagates to the caller.
-            pendingCommand = int.Parse(VScanDelayText.Text);
-            // sequenceNumber restarts at 0 for every scan.
-            sequenceNumber = 0;
-            // savedHeight takes the start value and savedWidth the step. The current scan reuses
+            scanReadingsPerStep = int.Parse(VScanDelayText.Text);
+            // scanReadingCount restarts at 0 for every scan.
+            scanReadingCount = 0;
+            // scanValue takes the start value and scanStep the step. The current scan reuses
             // the same two fields for its start current and step.
-            savedHeight = double.Parse(VScanStartVoltageText.Text);
-            savedWidth = double.Parse(VScanProgressVoltageText.Text);
+            scanValue = double.Parse(VScanStartVoltageText.Text);
+            scanStep = double.Parse(VScanProgressVoltageText.Text);
             // The first frame pairs the start voltage with the fixed output current.
             byte[] outputMessage = BuildSetpointFrame(VScanStartVoltageText.Text, VScanOutCurrentText.Text);
             // The lamp and border switch to the scanning colour before the send, so they show the
@@ -923,7 +923,7 @@ namespace BravoNia.WindowRK
                     {
                         // A value of 2 marks the current scan and is set before either branch
                         // runs.
-                        lastSelectedIndex = 2;
+                        activeScan = 2;
                         if (!isOutputEnabled)
                         {
                             SwitchOutput(true);
@@ -958,12 +958,12 @@ namespace BravoNia.WindowRK
                 pollTimer.Stop();
                 // The delay must be a whole number for int.Parse. The validator and the step
                 // buttons keep it within 1 to 9999 with no decimals.
-                pendingCommand = int.Parse(CScanDelayText.Text);
-                sequenceNumber = 0;
-                // The start current goes into savedHeight and the step current into savedWidth,
+                scanReadingsPerStep = int.Parse(CScanDelayText.Text);
+                scanReadingCount = 0;
+                // The start current goes into scanValue and the step current into scanStep,
                 // the same fields the voltage scan uses.
-                savedHeight = double.Parse(CScanStartCurrentText.Text);
-                savedWidth = double.Parse(CScanProgressCurrentText.Text);
+                scanValue = double.Parse(CScanStartCurrentText.Text);
+                scanStep = double.Parse(CScanProgressCurrentText.Text);
                 // The first frame pairs the fixed output voltage with the start current, the
                 // reverse of the voltage scan.
                 byte[] outputMessage = BuildSetpointFrame(CScanOutVoltageText.Text, CScanStartCurrentText.Text);
@@ -1003,10 +1003,10 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                // Both stop buttons call StopPortData, and stopping requires the port to be open.
+                // Both stop buttons call StopScan, and stopping requires the port to be open.
                 if (serial.IsOpen)
                 {
-                    StopPortData();
+                    StopScan();
                 }
                 else
                 {
@@ -1029,7 +1029,7 @@ namespace BravoNia.WindowRK
                 // Same stop path as the voltage scan; the open-port check is the only guard.
                 if (serial.IsOpen)
                 {
-                    StopPortData();
+                    StopScan();
                 }
                 else
                 {
@@ -1043,40 +1043,40 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// Enables or disables the test and scan controls.
         /// </summary>
-        /// <param name="b">if set to <c>true</c> the controls can be used.</param>
-        //设置控件的状态 b true 可点击状态   b false 为不可点击状态
-        private void SetScanControlsEnabled(bool b)
+        /// <param name="enabled">if set to <c>true</c> the controls can be used.</param>
+        //设置控件的状态 enabled true 可点击状态   enabled false 为不可点击状态
+        private void SetScanControlsEnabled(bool enabled)
         {
             // Pass false to lock these controls, true to release them. The scan add canvases, the
             // test grid and the upgrade buttons all follow the flag.
-            TestDataGrid.IsEnabled = b;
-            TestSelectCanvas.IsEnabled = b;
-            SaveToLocalBorder.IsEnabled = b;
-            AutomaticStartBorder.IsEnabled = b;
-            TestSingleBorder.IsEnabled = b;
-            OnlineBorder.IsEnabled = b;
-            VoltageScanCanvasAdd.IsEnabled = b;
-            CurrentScanCanvasAdd.IsEnabled = b;
-            OpenBorder.IsEnabled = b;
-            BasicButton.IsEnabled = b;
-            if (b)//如果是可以状态
+            TestDataGrid.IsEnabled = enabled;
+            TestSelectCanvas.IsEnabled = enabled;
+            SaveToLocalBorder.IsEnabled = enabled;
+            AutomaticStartBorder.IsEnabled = enabled;
+            TestSingleBorder.IsEnabled = enabled;
+            OnlineBorder.IsEnabled = enabled;
+            VoltageScanCanvasAdd.IsEnabled = enabled;
+            CurrentScanCanvasAdd.IsEnabled = enabled;
+            OpenBorder.IsEnabled = enabled;
+            BasicButton.IsEnabled = enabled;
+            if (enabled)//如果是可以状态
             {
                 // When enabling, the upgrade buttons come back only with the port open and a
                 // device identified. Otherwise they keep whatever state they already had.
                 if (serial.IsOpen && connectedDeviceId != NoDeviceId)
                 {
-                    FirmUpgradeButton.IsEnabled = b;
-                    LogoUpgradeButton.IsEnabled = b;
+                    FirmUpgradeButton.IsEnabled = enabled;
+                    LogoUpgradeButton.IsEnabled = enabled;
                 }
             }
             else
             {
                 // Disabling always turns the upgrade buttons off, whatever the port or device
                 // state.
-                FirmUpgradeButton.IsEnabled = b;
-                LogoUpgradeButton.IsEnabled = b;
+                FirmUpgradeButton.IsEnabled = enabled;
+                LogoUpgradeButton.IsEnabled = enabled;
             }
-            if (b)//如果是可以状态
+            if (enabled)//如果是可以状态
             {
                 // Only these three borders are recoloured; the other controls change through
                 // IsEnabled alone.

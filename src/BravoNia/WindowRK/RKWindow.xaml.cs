@@ -137,11 +137,11 @@ namespace BravoNia.WindowRK
 		private bool isSaving = false;
 		private double windowTop = 0;
 		private double windowLeft = 0;
-		private double savedWidth = 0;
-		private double savedHeight = 0;
-		private int lastSelectedIndex = -1;
-		private int sequenceNumber = 0;
-		private int pendingCommand = 0;
+		private double scanStep = 0;
+		private double scanValue = 0;
+		private int activeScan = -1;
+		private int scanReadingCount = 0;
+		private int scanReadingsPerStep = 0;
 		DispatcherTimer connectTimer = new DispatcherTimer();
 		DispatcherTimer transferTimer = new DispatcherTimer();
 		DispatcherTimer pollTimer = new DispatcherTimer();
@@ -506,7 +506,7 @@ namespace BravoNia.WindowRK
 				// isVerbose is true only across the resets and dial angles below. An exception
 				// before it is cleared again leaves it true, because the catch does nothing.
 				isVerbose = true;
-				ResetRunState();
+				ResetScanState();
 				ResetOutputState();
 				isFirmwareWindowShown = false;
 				isLogoWindowShown = false;

@@ -247,7 +247,7 @@ namespace BravoNia.WindowRK
                 MultiplePortCanvas.Visibility = Visibility.Visible;
                 isBasicMode = false;
                 isSeniorMode = false;
-                isModeSwitchPending = true;
+                isMultiPortView = true;
                 LoadMultiPortData();
             }
             catch (Exception)

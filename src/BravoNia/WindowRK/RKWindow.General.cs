@@ -432,7 +432,7 @@ namespace BravoNia.WindowRK
                 SeniorButton.Style = style;
 
                 // Leaving the multi-port view stops its bus work and frees the port; the rows stay.
-                if (isModeSwitchPending)
+                if (isMultiPortView)
                 {
                     ResetSearchUi(false);
                 }
@@ -443,8 +443,8 @@ namespace BravoNia.WindowRK
 
                 isSeniorMode = false;
                 isBasicMode = true;
-                // Switching in either direction clears any pending mode switch.
-                isModeSwitchPending = false;
+                // Switching in either direction leaves the multi-port view.
+                isMultiPortView = false;
             }
         }
 
@@ -465,7 +465,7 @@ namespace BravoNia.WindowRK
                 SeniorButton.Style = style;
 
                 // Leaving the multi-port view stops its bus work and frees the port; the rows stay.
-                if (isModeSwitchPending)
+                if (isMultiPortView)
                 {
                     ResetSearchUi(false);
                 }
@@ -475,7 +475,7 @@ namespace BravoNia.WindowRK
                 BasicCanvas.Visibility = Visibility.Hidden;
                 isSeniorMode = true;
                 isBasicMode = false;
-                isModeSwitchPending = false;
+                isMultiPortView = false;
             }
         }
 

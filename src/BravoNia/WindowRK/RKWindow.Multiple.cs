@@ -20,7 +20,7 @@ namespace BravoNia.WindowRK
         /// Receive thread of the multi-port view: hands each reply to its handler on the UI
         /// thread.
         /// </summary>
-        private void OnLegacySerialDataReceived(object sender, SerialDataReceivedEventArgs e)
+        private void OnMultiSerialDataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             byte[] frame = ReadSerialData();
             if (Array.TrueForAll(frame, b => b == 0) || !IsCrcValid(frame))
@@ -41,7 +41,7 @@ namespace BravoNia.WindowRK
             }
             else if (frame[1] == 0x10 && frame.Length == 8)
             {
-                Dispatcher.BeginInvoke(DispatcherPriority.Send, new FrameHandler(MarkPortNotResponding), frame);
+                Dispatcher.BeginInvoke(DispatcherPriority.Send, new FrameHandler(MarkPortWritten), frame);
             }
         }
 
@@ -84,7 +84,7 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// Closes the bus port; every multi-port operation opens it again.
         /// </summary>
-        private void EquipMultiControlAreaRetrievalResourceMemberInit()
+        private void ClosePort()
         {
             try
             {
@@ -130,23 +130,23 @@ namespace BravoNia.WindowRK
         }
 
         /// <summary>
-        /// Sends the frame in data to the next address in indexList (search and the commands to
+        /// Sends scanFrame to the next address in scanAddresses (search and the commands to
         /// all units). After the last one, online reading goes on, or the search ends.
         /// </summary>
         private void OnScanTimerTick(object sender, EventArgs e)
         {
             try
             {
-                if (portIndex2 < indexList.Count)
+                if (scanAddressIndex < scanAddresses.Count)
                 {
-                    slaveAddress = indexList[portIndex2];
-                    portIndex2++;
-                    SendPortData(data, false, true);
+                    slaveAddress = scanAddresses[scanAddressIndex];
+                    scanAddressIndex++;
+                    SendPortData(scanFrame, false, true);
                 }
                 else
                 {
                     scanTimer.Stop();
-                    portIndex2 = 0;
+                    scanAddressIndex = 0;
                     HandleMultiState(multiSearchMode != 0 && isMultiSearching ? 1 : 0);
                 }
             }
@@ -159,15 +159,15 @@ namespace BravoNia.WindowRK
         /// Online reading: asks the next unit to read for its 18 registers from 0x0001
         /// (ParseDeviceReport). After the last one the round is checked (OnPortStatusTimerTick).
         /// </summary>
-        private void OnQuickSetTimerTick(object sender, EventArgs e)
+        private void OnReadRoundTimerTick(object sender, EventArgs e)
         {
             try
             {
-                if (quickIndex < quickAddresses.Count)
+                if (readIndex < readAddresses.Count)
                 {
-                    slaveAddress = quickAddresses[quickIndex];
-                    MultiplePortModel port = multiPorts.Find(t => t.SlaveAddress == quickAddresses[quickIndex].ToString().PadLeft(3, '0'));
-                    quickIndex++;
+                    slaveAddress = readAddresses[readIndex];
+                    MultiplePortModel port = multiPorts.Find(t => t.SlaveAddress == readAddresses[readIndex].ToString().PadLeft(3, '0'));
+                    readIndex++;
                     SendPortData(queryFrame, false, true);
                     if (port != null)
                     {
@@ -176,7 +176,7 @@ namespace BravoNia.WindowRK
                 }
                 else
                 {
-                    quickSetTimer.Stop();
+                    readRoundTimer.Stop();
                     portStatusTimer.Start();
                 }
             }
@@ -201,10 +201,10 @@ namespace BravoNia.WindowRK
                     SetLabelStatus(int.Parse(port.GridNum), port.StatusStr, port.StatusStrColor, "#FF1BA1E2", false);
                 }
                 multiPortIds = new List<int>();
-                quickIndex = 0;
+                readIndex = 0;
                 if (isMultiSearching)
                 {
-                    quickSetTimer.Start();
+                    readRoundTimer.Start();
                 }
             }
             catch (Exception)
@@ -216,9 +216,9 @@ namespace BravoNia.WindowRK
         /// A second after the search sent its last request: the search ends and the found units
         /// stay in the grid.
         /// </summary>
-        private void OnSearchRetryTimerTick(object sender, EventArgs e)
+        private void OnSearchEndTimerTick(object sender, EventArgs e)
         {
-            searchRetryTimer.Stop();
+            searchEndTimer.Stop();
             ResetSearchUi(false);
         }
 
@@ -319,7 +319,7 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// Return ends editing a remark; OnRemarksChanged keeps it when the box loses focus.
         /// </summary>
-        private void PwdKey_Enter(object sender, KeyEventArgs e)
+        private void OnRemarkKeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Return)
             {
@@ -327,7 +327,7 @@ namespace BravoNia.WindowRK
             }
         }
 
-        private void dataGridRemark_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        private void OnRemarkMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             ((TextBox)sender).SelectAll();
         }
@@ -404,14 +404,14 @@ namespace BravoNia.WindowRK
                 ShowMessage("Tips", "请先打开串口连接并开启数据显示");
                 return;
             }
-            indexList = GetSetSlaveAddresses();
-            if (indexList.Count == 0)
+            scanAddresses = GetSetSlaveAddresses();
+            if (scanAddresses.Count == 0)
             {
                 ShowMessage("Tips", "串口列表为空");
                 return;
             }
-            data = frame;
-            portIndex2 = 0;
+            scanFrame = frame;
+            scanAddressIndex = 0;
             SetMultiMode(mode);
         }
 
@@ -455,7 +455,7 @@ namespace BravoNia.WindowRK
 
         /// <summary>
         /// Quick setting: the voltage and current of preset Tag go to every ticked unit in one
-        /// write (MarkPortNotResponding shows each answer).
+        /// write (MarkPortWritten shows each answer).
         /// </summary>
         private void OnQuickSetClick(object sender, RoutedEventArgs e)
         {

@@ -128,7 +128,7 @@ namespace BravoNia.WindowRK
         /// 读取返回的多功能设置代码
         /// </summary>
         /// <param name="buffer"></param>
-        private void MarkPortNotResponding(byte[] buffer)
+        private void MarkPortWritten(byte[] buffer)
         {
             try
             {
@@ -301,9 +301,9 @@ namespace BravoNia.WindowRK
                             break;
                         case 4:
                             textBox.Name = "ms1Remarks" + multipleModel.GridNum.ToString();
-                            textBox.KeyDown += new System.Windows.Input.KeyEventHandler(PwdKey_Enter);
+                            textBox.KeyDown += new System.Windows.Input.KeyEventHandler(OnRemarkKeyDown);
                             textBox.LostFocus += new RoutedEventHandler(OnRemarksChanged);
-                            textBox.MouseDoubleClick += new System.Windows.Input.MouseButtonEventHandler(dataGridRemark_MouseDoubleClick);
+                            textBox.MouseDoubleClick += new System.Windows.Input.MouseButtonEventHandler(OnRemarkMouseDoubleClick);
                             textBox.Text = multipleModel.RemarksString;
                             remarkTextBoxes.Add(textBox);
                             break;

@@ -84,7 +84,7 @@ namespace BravoNia.WindowRK
             transferTimer.Stop();
             sampleTimer.Stop();
             timeoutTimer.Stop();
-            EquipMultiControlAreaRetrievalResourceMemberInit();
+            ClosePort();
             GoOffline();
         }
 

@@ -323,7 +323,7 @@ namespace BravoNia.WindowRK
             {
                 multiSearchMode = multi;
                 isMultiMode = true;
-                isQuickRunning = false;
+                isReadRoundRunning = false;
                 QuickSetCanvas.IsEnabled = false;
                 CustomSetCanvas.IsEnabled = false;
                 FeaturesCanvas.IsEnabled = false;
@@ -333,14 +333,14 @@ namespace BravoNia.WindowRK
                 MultipleOnlineBorder.IsEnabled = false;
                 MultipleOpenBorder.IsEnabled = false;
                 MultipleCloseBorder.IsEnabled = false;
-                quickSetTimer.Stop();
+                readRoundTimer.Stop();
                 portStatusTimer.Stop();
                 // Scrolling back to the top happens only when scrollResetEnabled is set.
                 if (scrollResetEnabled)
                 {
                     MultScrollViewer.ScrollToVerticalOffset(0d);
                 }
-                // multi selects the mode: 0 starts a full rescan, 1 starts quick setting only
+                // multi selects the mode: 0 starts a full rescan, 1 starts the reading round only
                 // while a search is active, and 2 to 6 light their own button and start scanTimer.
                 // The controls disabled above are re-enabled by ResetSearchUi, or by
                 // HandleMultiState(1) once a search is active.
@@ -364,12 +364,12 @@ namespace BravoNia.WindowRK
                             multiCategories.Clear();
                             SearchBorder.Background = ChangeSignalLamp("#FFFF8C00");
                             byte[] ss = new byte[] { 0x00, 0x03, 0X00, 0x00, 0x00, 0x01, 0x00, 0x00 };
-                            data = ss;
-                            indexList = new List<int>();
+                            scanFrame = ss;
+                            scanAddresses = new List<int>();
                             // Fills the list with the values 1 to 32 before scanTimer starts.
                             for (int i = 1; i <= 32; i++)
                             {
-                                indexList.Add(i);
+                                scanAddresses.Add(i);
                             }
                             scanTimer.Start();
                         }
@@ -383,7 +383,7 @@ namespace BravoNia.WindowRK
                                 MultipleOnlineBorder.Background = ChangeSignalLamp("#FFFF8C00");
                                 MultipleOnlineButton.Content = this.FindResource("RcStr4SearchingHexin1201").ToString();
                                 // This path is reached only while isMultiSearching is true, so
-                                // HandleMultiState takes its quick-set branch.
+                                // HandleMultiState takes its reading-round branch.
                                 HandleMultiState(1);
                                 break;
                             }
@@ -459,18 +459,18 @@ namespace BravoNia.WindowRK
                             MultipleOpenBorder.IsEnabled = true;
                             MultipleCloseBorder.IsEnabled = true;
                             MultipleOnlineBorder.IsEnabled = true;
-                            // Quick setting restarts from the first address returned by
+                            // The reading round restarts from the first address returned by
                             // GetReadSlaveAddresses.
-                            quickIndex = 0;
-                            isQuickRunning = true;
-                            quickAddresses = new List<int>();
-                            quickAddresses = GetReadSlaveAddresses();
-                            quickSetTimer.Start();
+                            readIndex = 0;
+                            isReadRoundRunning = true;
+                            readAddresses = new List<int>();
+                            readAddresses = GetReadSlaveAddresses();
+                            readRoundTimer.Start();
                         }
                         break;
                     default:
-                        // Any id other than 1 only starts the retry timer.
-                        searchRetryTimer.Start();
+                        // Any id other than 1 only starts the search end timer.
+                        searchEndTimer.Start();
                         break;
                 }
             }
@@ -489,11 +489,11 @@ namespace BravoNia.WindowRK
                 // All four timers are stopped before their lists and indices are cleared. The unit
                 // list and grid are cleared only when clear is true. multiSearchMode -1 marks that
                 // no mode is active.
-                EquipMultiControlAreaRetrievalResourceMemberInit();
-                quickSetTimer.Stop();
+                ClosePort();
+                readRoundTimer.Stop();
                 scanTimer.Stop();
                 portStatusTimer.Stop();
-                searchRetryTimer.Stop();
+                searchEndTimer.Stop();
                 if (clear)
                 {
                     multiPorts.Clear();
@@ -514,13 +514,13 @@ namespace BravoNia.WindowRK
                 FeaturesCanvas.IsEnabled = true;
                 isMultiSearching = false;
                 isMultiIdle = true;
-                isQuickRunning = false;
+                isReadRoundRunning = false;
                 multiSearchMode = -1;
-                indexList = new List<int>();
-                data = new byte[64];
-                quickIndex = 0;
-                quickAddresses = new List<int>();
-                portIndex2 = 0;
+                scanAddresses = new List<int>();
+                scanFrame = new byte[64];
+                readIndex = 0;
+                readAddresses = new List<int>();
+                scanAddressIndex = 0;
                 multiPortIds = new List<int>();
                 MultipleLoading.Visibility = Visibility.Hidden;
                 SearchBorder.IsEnabled = true;

@@ -42,7 +42,7 @@ namespace BravoNia.WindowRK
 		WifiNetWorkWindow wifiNetWorkWindow = new WifiNetWorkWindow();
 		private bool isBasicMode = true;
 		private bool isSeniorMode = false;
-		private bool isModeSwitchPending = false;
+		private bool isMultiPortView = false;
 		private bool isPollingPaused = false;
 		private string productNameKey = "";
 		private bool isFirmwareWindowShown = false;
@@ -155,32 +155,32 @@ namespace BravoNia.WindowRK
 
 		private bool isMultiSearching = false;
 		private bool isMultiIdle = true;
-		private bool isQuickRunning = false;
+		private bool isReadRoundRunning = false;
 		byte[] rxBuffer = new byte[1];
 		public int multiPortIndex = 0;
 		byte[] txBuffer = new byte[1];
 		public int txIndex = 0;
 		private int multiSearchMode = -1;
 
-		List<int> indexList = new List<int>();
+		List<int> scanAddresses = new List<int>();
 		Border borderError = new Border();
 
-		public byte[] data = new byte[64];
-		int quickIndex = 0;
+		public byte[] scanFrame = new byte[64];
+		int readIndex = 0;
 		private string lastResponse = "";
 		private byte[] queryFrame = new byte[] { 0, 3, 0, 1, 0, 18, 0, 0 };
-		private List<int> quickAddresses = new List<int>();
-		private int portIndex2 = 0;
+		private List<int> readAddresses = new List<int>();
+		private int scanAddressIndex = 0;
 		private bool isChannelEnabled = true;
 		private bool isMultiMode = true;
 		private List<MultiplePortModel> multiPorts = new List<MultiplePortModel>();
 		private List<int> multiPortIds = new List<int>();
 		private List<MultiProductCategory> multiCategories = new List<MultiProductCategory>();
 		private List<MultiQuickData> quickDataItems = new List<MultiQuickData>();
-		DispatcherTimer quickSetTimer = new DispatcherTimer();
+		DispatcherTimer readRoundTimer = new DispatcherTimer();
 		DispatcherTimer scanTimer = new DispatcherTimer();
 		DispatcherTimer portStatusTimer = new DispatcherTimer();
-		DispatcherTimer searchRetryTimer = new DispatcherTimer();
+		DispatcherTimer searchEndTimer = new DispatcherTimer();
 		private List<Label> dataLabels = new List<Label>();
 		private List<Label> lampLabels = new List<Label>();
 		private List<CheckBox> checkBoxes = new List<CheckBox>();
@@ -196,7 +196,7 @@ namespace BravoNia.WindowRK
 
         /// <summary>
         /// Only sets intervals and subscribes handlers; no timer is started here. Calling it twice
-        /// would subscribe every Tick handler a second time. Scan and quick-set tick every 300 ms,
+        /// would subscribe every Tick handler a second time. Scan and read-round timers tick every 300 ms,
         /// timeout every 3 s, the rest every 1 s.
         /// </summary>
         private void InitTimers(object sender, RoutedEventArgs e)
@@ -218,14 +218,14 @@ namespace BravoNia.WindowRK
 				scanTimer.Interval = new TimeSpan(0, 0, 0, 0, 300);
 				scanTimer.Tick += new EventHandler(OnScanTimerTick);
 
-				quickSetTimer.Interval = new TimeSpan(0, 0, 0, 0, 300);
-				quickSetTimer.Tick += new EventHandler(OnQuickSetTimerTick);
+				readRoundTimer.Interval = new TimeSpan(0, 0, 0, 0, 300);
+				readRoundTimer.Tick += new EventHandler(OnReadRoundTimerTick);
 
 				portStatusTimer.Interval = new TimeSpan(0, 0, 0, 1);
 				portStatusTimer.Tick += new EventHandler(OnPortStatusTimerTick);
 
-				searchRetryTimer.Interval = new TimeSpan(0, 0, 0, 1);
-				searchRetryTimer.Tick += new EventHandler(OnSearchRetryTimerTick);
+				searchEndTimer.Interval = new TimeSpan(0, 0, 0, 1);
+				searchEndTimer.Tick += new EventHandler(OnSearchEndTimerTick);
 
 				// Passing true for handledEventsToo lets these handlers run even after the slider
 				// has already marked the mouse button event as handled.
@@ -656,13 +656,13 @@ namespace BravoNia.WindowRK
 				serial.Encoding = Encoding.Default;
 
 				/*使用事件触发的方式来接收数据 */
-				if (!isModeSwitchPending)
+				if (!isMultiPortView)
 				{
 					serial.DataReceived += new SerialDataReceivedEventHandler(OnSerialDataReceived);
 				}
 				else
 				{
-					serial.DataReceived += new SerialDataReceivedEventHandler(OnLegacySerialDataReceived);
+					serial.DataReceived += new SerialDataReceivedEventHandler(OnMultiSerialDataReceived);
 				}
 				serial.Open();
 				// Discarding right after Open drops any bytes the driver buffered before this
@@ -674,9 +674,9 @@ namespace BravoNia.WindowRK
 			}
 			catch (Exception ex)
 			{
-				// A failed open while a mode switch is pending resets the search UI instead of
+				// A failed open in the multi-port view resets the search UI instead of
 				// running the normal offline teardown.
-				if (!isModeSwitchPending)
+				if (!isMultiPortView)
 				{
 					OnlineCloseConfig();
 				}

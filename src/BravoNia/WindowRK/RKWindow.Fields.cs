@@ -13,9 +13,9 @@ namespace BravoNia.WindowRK
         public delegate void Changewindowrd();
         public delegate void Changewindowdps();
         private delegate void FrameHandler(byte[] data);
-        private delegate void PortLabelUpdater(int multi, string color);
+        private delegate void PortLabelUpdater(int row, string color);
         private delegate void PortModelUpdater(MultiplePortModel model, string color);
-        private delegate void GridRowUpdater(int multi, string type, Brush contentColor, string color, bool scanEquipAddress);
+        private delegate void GridRowUpdater(int row, string text, Brush textColor, string rowColor, bool recolorRow);
         private delegate void SearchResetHandler(bool clear);
 
         public event ChangLanguage changLanguage;

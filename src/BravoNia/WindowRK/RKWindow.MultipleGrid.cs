@@ -16,13 +16,13 @@ namespace BravoNia.WindowRK
     public partial class RKWindow : System.Windows.Window
     {
         #region 读取多功能设置
-        private void LoadProductSettings(string path)
+        private void LoadProductSettings(string productType)
         {
             try
             {
-                // path is compared with productType, not a file. When no model matches, every
-                // limit and text stays as it was.
-                ProductModel newProduct = products.Find(t => t.productType == path);
+                // productType names a model, not a file. When no model matches, every limit and
+                // text stays as it was.
+                ProductModel newProduct = products.Find(t => t.productType == productType);
                 if (newProduct != null)
                 {
                     currentDecimal = newProduct.currentDecimal;
@@ -136,10 +136,10 @@ namespace BravoNia.WindowRK
                 // inspected.
                 if (buffer.Length == 8)
                 {
-                    MultiplePortModel multiple0 = multiPorts.Where(t => t.SlaveAddress == buffer[0].ToString().PadLeft(3, '0')).FirstOrDefault();
-                    multiple0.StatusStr = FindResource("OperateString").ToString();
-                    multiple0.StatusStrColor = ChangeSignalLamp("#FF00FF21");
-                    SetLabelStatus(int.Parse(multiple0.GridNum), multiple0.StatusStr, multiple0.StatusStrColor, "Status", true);//读/设
+                    MultiplePortModel multiple = multiPorts.Where(t => t.SlaveAddress == buffer[0].ToString().PadLeft(3, '0')).FirstOrDefault();
+                    multiple.StatusStr = FindResource("OperateString").ToString();
+                    multiple.StatusStrColor = ChangeSignalLamp("#FF00FF21");
+                    SetLabelStatus(int.Parse(multiple.GridNum), multiple.StatusStr, multiple.StatusStrColor, "Status", true);//读/设
                 }
             }
             catch (Exception)
@@ -154,12 +154,12 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                int x = buffer[0];
+                int slave = buffer[0];
                 // Serial is padded to 8 digits, so leading zeros survive in the display.
-                string SerialNumber0 = CombineBytes(buffer[3], buffer[4], buffer[5], buffer[6]).ToString().PadLeft(8, '0');
+                string serialNumber = CombineBytes(buffer[3], buffer[4], buffer[5], buffer[6]).ToString().PadLeft(8, '0');
                 // Firmware is a big-endian 16-bit value shown with two decimals. For example, 120
                 // is shown as "V1.20" and 100 as "V1.00".
-                int FirmwareVersion0 = (buffer[7] << 8) | buffer[8];
+                int firmwareVersion = (buffer[7] << 8) | buffer[8];
 
                 #region 获取电压电流值
                 // Every field is big-endian. The highest index read is 38, so a reply shorter than
@@ -176,34 +176,34 @@ namespace BravoNia.WindowRK
                 int IsOpen = (buffer[37] << 8 | buffer[38]);
                 #endregion
 
-                string number1 = x.ToString().PadLeft(3, '0');
+                string paddedSlave = slave.ToString().PadLeft(3, '0');
                 // The model is looked up by the padded address, so rows must store SlaveAddress in
                 // the same three-digit form.
-                MultiplePortModel multiple1 = multiPorts.Where(t => t.SlaveAddress == number1).FirstOrDefault();
+                MultiplePortModel multiple = multiPorts.Where(t => t.SlaveAddress == paddedSlave).FirstOrDefault();
                 // The address is recorded before the row lookup, so it is added even when no row
                 // has that address.
-                multiPortIds.Add(int.Parse(number1));
+                multiPortIds.Add(int.Parse(paddedSlave));
 
-                if (multiple1 != null)
+                if (multiple != null)
                 {
-                    multiple1.SlaveAddress = number1;
-                    multiple1.SerialNumber = SerialNumber0.ToString().PadLeft(8, '0');
+                    multiple.SlaveAddress = paddedSlave;
+                    multiple.SerialNumber = serialNumber.ToString().PadLeft(8, '0');
                     // Raw counts are passed with a divisor of 10^decimals. For example, raw 1234
                     // with voltageDecimal 2 uses divisor 100, giving 12.34.
-                    multiple1.Vset = ConversionString(realVOutSetSender, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
-                    multiple1.Iset = ConversionString(realIOutSetSender, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
+                    multiple.Vset = ConversionString(realVOutSetSender, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
+                    multiple.Iset = ConversionString(realIOutSetSender, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
                     // Input voltage always uses 2 decimals and 4 digits, whatever model is loaded.
-                    multiple1.InputVoltage = ConversionString(InputVoltage, Math.Pow(10, 2), 2, 4, 1);
-                    multiple1.OutputVoltage = ConversionString(realVOutputSender, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
-                    multiple1.OutputCurrent = ConversionString(realIOutputSender, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
-                    multiple1.OutputPower = ConversionString(realPowerSender, Math.Pow(10, powerDecimal), powerDecimal, significantDigits, 1);
-                    multiple1.FirmwareVersion = "V" + (FirmwareVersion0 / 100.0).ToString("F2");
-                    multiple1.StatusStr = FindResource("NormalString").ToString();
-                    multiple1.StatusStrColor = ChangeSignalLamp("#FF00FF21");
-                    multiple1.IsOpen = IsOpen;
+                    multiple.InputVoltage = ConversionString(InputVoltage, Math.Pow(10, 2), 2, 4, 1);
+                    multiple.OutputVoltage = ConversionString(realVOutputSender, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
+                    multiple.OutputCurrent = ConversionString(realIOutputSender, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
+                    multiple.OutputPower = ConversionString(realPowerSender, Math.Pow(10, powerDecimal), powerDecimal, significantDigits, 1);
+                    multiple.FirmwareVersion = "V" + (firmwareVersion / 100.0).ToString("F2");
+                    multiple.StatusStr = FindResource("NormalString").ToString();
+                    multiple.StatusStrColor = ChangeSignalLamp("#FF00FF21");
+                    multiple.IsOpen = IsOpen;
                     // The status is set to Normal in green on every successful parse. Output state
                     // travels separately in IsOpen.
-                    UpdatePortModelAsync(multiple1, "Status");
+                    UpdatePortModelAsync(multiple, "Status");
                 }
             }
             catch (Exception)
@@ -418,13 +418,13 @@ namespace BravoNia.WindowRK
         #endregion
 
         #region 设置界面数据
-        private void RefreshPortValues(MultiplePortModel multipleModels2, string labelCollor = "#FF1BA1E2")
+        private void RefreshPortValues(MultiplePortModel model, string labelColor = "#FF1BA1E2")
         {
             try
             {
                 // Only the labels of this unit's row are scanned; their names end in GridNum.
-                List<Label> multiLabelOkak = dataLabels.Where(t => t.Name.Contains(multipleModels2.GridNum)).ToList();
-                List<Label> isHigeLavelsOkak = lampLabels.Where(t => t.Name.Contains(multipleModels2.GridNum)).ToList();
+                List<Label> rowLabels = dataLabels.Where(t => t.Name.Contains(model.GridNum)).ToList();
+                List<Label> rowLamps = lampLabels.Where(t => t.Name.Contains(model.GridNum)).ToList();
                 for (int i = 0; i < 10; i++)
                 {
                     #region 扫描控件 操作
@@ -434,89 +434,89 @@ namespace BravoNia.WindowRK
                             // First throws when nothing matches, never returning null. The outer
                             // catch then ends the update, leaving later fields and the row color
                             // unchanged.
-                            Label vset = multiLabelOkak.Where(t => t.Name.Contains("Vset")).First();
+                            Label vset = rowLabels.Where(t => t.Name.Contains("Vset")).First();
                             if (vset != null)
                             {
-                                vset.Content = multipleModels2.Vset;
+                                vset.Content = model.Vset;
                             }
                             break;
 
                         case 1:
-                            Label iset = multiLabelOkak.Where(t => t.Name.Contains("Iset")).First();
+                            Label iset = rowLabels.Where(t => t.Name.Contains("Iset")).First();
                             if (iset != null)
                             {
-                                iset.Content = multipleModels2.Iset;
+                                iset.Content = model.Iset;
                             }
                             break;
                         case 2:
-                            Label outVoltage = multiLabelOkak.Where(t => t.Name.Contains("OutputVoltage")).First();
+                            Label outVoltage = rowLabels.Where(t => t.Name.Contains("OutputVoltage")).First();
                             if (outVoltage != null)
                             {
-                                outVoltage.Content = multipleModels2.OutputVoltage;
+                                outVoltage.Content = model.OutputVoltage;
                             }
                             break;
                         case 3:
-                            Label outCurrent = multiLabelOkak.Where(t => t.Name.Contains("OutputCurrent")).First();
+                            Label outCurrent = rowLabels.Where(t => t.Name.Contains("OutputCurrent")).First();
                             if (outCurrent != null)
                             {
-                                outCurrent.Content = multipleModels2.OutputCurrent;
+                                outCurrent.Content = model.OutputCurrent;
                             }
                             break;
                         case 4:
-                            Label outPower = multiLabelOkak.Where(t => t.Name.Contains("OutputPower")).First();
+                            Label outPower = rowLabels.Where(t => t.Name.Contains("OutputPower")).First();
                             if (outPower != null)
                             {
-                                outPower.Content = multipleModels2.OutputPower;
+                                outPower.Content = model.OutputPower;
                             }
                             break;
                         case 5:
-                            Label inVoltage = multiLabelOkak.Where(t => t.Name.Contains("InputVoltage")).First();
+                            Label inVoltage = rowLabels.Where(t => t.Name.Contains("InputVoltage")).First();
                             if (inVoltage != null)
                             {
-                                inVoltage.Content = multipleModels2.InputVoltage;
+                                inVoltage.Content = model.InputVoltage;
                             }
                             break;
                         case 6:
-                            Label serialNumber = multiLabelOkak.Where(t => t.Name.Contains("SerialNumber")).First();
+                            Label serialNumber = rowLabels.Where(t => t.Name.Contains("SerialNumber")).First();
                             if (serialNumber != null)
                             {
-                                serialNumber.Content = multipleModels2.SerialNumber;
+                                serialNumber.Content = model.SerialNumber;
                             }
                             break;
                         case 7:
-                            Label firmwareVersion = multiLabelOkak.Where(t => t.Name.Contains("FirmwareVersion")).First();
+                            Label firmwareVersion = rowLabels.Where(t => t.Name.Contains("FirmwareVersion")).First();
                             if (firmwareVersion != null)
                             {
-                                firmwareVersion.Content = multipleModels2.FirmwareVersion;
+                                firmwareVersion.Content = model.FirmwareVersion;
                             }
                             break;
                         case 8:
                             // Contains("Status") matches the "Status" + GridNum label names built
                             // in ShowMultipleData.
-                            Label statusStr = multiLabelOkak.Where(t => t.Name.Contains("Status")).First();
+                            Label statusStr = rowLabels.Where(t => t.Name.Contains("Status")).First();
                             if (statusStr != null)
                             {
-                                statusStr.Foreground = multipleModels2.StatusStrColor;
-                                statusStr.Content = multipleModels2.StatusStr;
+                                statusStr.Foreground = model.StatusStrColor;
+                                statusStr.Content = model.StatusStr;
                             }
                             break;
                         case 9:
-                            Label isHigeLavel = isHigeLavelsOkak.Where(t => t.Name.Contains("OpenLamp")).First();
-                            if (isHigeLavel != null)
+                            Label openLamp = rowLamps.Where(t => t.Name.Contains("OpenLamp")).First();
+                            if (openLamp != null)
                             {
                                 // Lamp colors: 1 is blue, 0 is dark red, and any other value is
                                 // gray.
-                                if (multipleModels2.IsOpen == 1)
+                                if (model.IsOpen == 1)
                                 {
-                                    isHigeLavel.Background = ChangeSignalLamp("#FF0000FF");
+                                    openLamp.Background = ChangeSignalLamp("#FF0000FF");
                                 }
-                                else if (multipleModels2.IsOpen == 0)
+                                else if (model.IsOpen == 0)
                                 {
-                                    isHigeLavel.Background = ChangeSignalLamp("#FF990000");
+                                    openLamp.Background = ChangeSignalLamp("#FF990000");
                                 }
                                 else
                                 {
-                                    isHigeLavel.Background = ChangeSignalLamp("#FF808080");
+                                    openLamp.Background = ChangeSignalLamp("#FF808080");
                                 }
                             }
                             break;
@@ -525,7 +525,7 @@ namespace BravoNia.WindowRK
                 }
                 // The row color is applied only after every field is written. An exception above
                 // skips it.
-                SetPortLabelColor(int.Parse(multipleModels2.GridNum), labelCollor);
+                SetPortLabelColor(int.Parse(model.GridNum), labelColor);
             }
             catch (Exception)
             {
@@ -535,29 +535,29 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// 修改单个Label 
         /// </summary>
-        /// <param name="i">读取到的值</param>
-        /// <param name="s">内容</param>
-        /// <param name="yesDie">是否设置结果</param>
-        private void SetLabelStatus(int i, string s, Brush b, string s2, bool yesDie)
+        /// <param name="row">读取到的值</param>
+        /// <param name="text">内容</param>
+        /// <param name="recolorRow">是否设置结果</param>
+        private void SetLabelStatus(int row, string text, Brush textColor, string rowColor, bool recolorRow)
         {
             try
             {
                 #region STATUS 操作
                 // Row names end in the three-digit GridNum, so row 1 is "Status001".
-                Label labelStatus = dataLabels.Where(t => t.Name == ("Status" + i.ToString().PadLeft(3, '0'))).FirstOrDefault();
+                Label labelStatus = dataLabels.Where(t => t.Name == ("Status" + row.ToString().PadLeft(3, '0'))).FirstOrDefault();
                 if (labelStatus != null)
                 {
-                    labelStatus.Foreground = b;
-                    labelStatus.Content = s;
+                    labelStatus.Foreground = textColor;
+                    labelStatus.Content = text;
                 }
                 #endregion
 
                 #region SET操作
-                // yesDie also recolors the whole row with s2. When it is false, only the status
+                // recolorRow also recolors the whole row with rowColor. When it is false, only the status
                 // text and color change.
-                if (yesDie)
+                if (recolorRow)
                 {
-                    SetPortLabelColor(i, s2);
+                    SetPortLabelColor(row, rowColor);
                 }
                 #endregion
             }

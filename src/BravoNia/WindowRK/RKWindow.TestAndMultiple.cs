@@ -275,53 +275,53 @@ namespace BravoNia.WindowRK
             }
         }
         #region 界面刷新
-        private void SetPortLabelColor(int multi, string color = "#FF1BA1E2")
+        private void SetPortLabelColor(int row, string color = "#FF1BA1E2")
         {
             // Dispatcher.Invoke runs the delegate on the UI thread at Send priority and blocks the
             // caller until it has finished, so these wrappers can be called from any thread.
-            this.Dispatcher.Invoke(DispatcherPriority.Send, new PortLabelUpdater(UpdateRowHighlight), multi, new object[] { color });
+            this.Dispatcher.Invoke(DispatcherPriority.Send, new PortLabelUpdater(UpdateRowHighlight), row, new object[] { color });
         }
 
         /// <summary>
         /// 更新多网格产品列表的控件信息
         /// </summary>
-        /// <param name="pro"></param>
+        /// <param name="model"></param>
         /// <param name="color"></param>
-        private void UpdatePortModelAsync(Model.MultiplePortModel pro, string color = "#FF1BA1E2")
+        private void UpdatePortModelAsync(Model.MultiplePortModel model, string color = "#FF1BA1E2")
         {
-            this.Dispatcher.Invoke(DispatcherPriority.Send, new PortModelUpdater(RefreshPortValues), pro, new object[] { color });
+            this.Dispatcher.Invoke(DispatcherPriority.Send, new PortModelUpdater(RefreshPortValues), model, new object[] { color });
         }
         /// <summary>
         /// 多网格控制界面按钮状态以及相关属性的设置
         /// </summary>
-        /// <param name="multi"></param>
-        /// <param name="type"></param>
-        /// <param name="contentColor"></param>
-        /// <param name="color"></param>
-        /// <param name="scanEquipAddress"></param>
-        private void SetLabelStatusAsync(int multi, string type, Brush contentColor, string color = "#FF1BA1E2", bool scanEquipAddress = false)
+        /// <param name="row"></param>
+        /// <param name="text"></param>
+        /// <param name="textColor"></param>
+        /// <param name="rowColor"></param>
+        /// <param name="recolorRow"></param>
+        private void SetLabelStatusAsync(int row, string text, Brush textColor, string rowColor = "#FF1BA1E2", bool recolorRow = false)
         {
-            this.Dispatcher.Invoke(DispatcherPriority.Send, new GridRowUpdater(SetLabelStatus), multi, new object[] { type, contentColor, color, scanEquipAddress });
+            this.Dispatcher.Invoke(DispatcherPriority.Send, new GridRowUpdater(SetLabelStatus), row, new object[] { text, textColor, rowColor, recolorRow });
         }
         /// <summary>
         /// 按钮状态切换刷新的公共方法
         /// </summary>
-        /// <param name="boolean"></param>
-        private void ResetSearchUiAsync(bool boolean = false)
+        /// <param name="clear"></param>
+        private void ResetSearchUiAsync(bool clear = false)
         {
-            this.Dispatcher.Invoke(DispatcherPriority.Send, new SearchResetHandler(ResetSearchUi), boolean);
+            this.Dispatcher.Invoke(DispatcherPriority.Send, new SearchResetHandler(ResetSearchUi), clear);
         }
         #endregion
         #region 多网格 专属
         /// <summary>
         /// 多网格控制界面点击按钮使能状态
         /// </summary>
-        /// <param name="multi"></param>
-        private void SetMultiMode(int multi)
+        /// <param name="mode"></param>
+        private void SetMultiMode(int mode)
         {
             try
             {
-                multiSearchMode = multi;
+                multiSearchMode = mode;
                 isMultiMode = true;
                 isReadRoundRunning = false;
                 QuickSetCanvas.IsEnabled = false;
@@ -340,11 +340,11 @@ namespace BravoNia.WindowRK
                 {
                     MultScrollViewer.ScrollToVerticalOffset(0d);
                 }
-                // multi selects the mode: 0 starts a full rescan, 1 starts the reading round only
+                // The mode: 0 starts a full rescan, 1 starts the reading round only
                 // while a search is active, and 2 to 6 light their own button and start scanTimer.
                 // The controls disabled above are re-enabled by ResetSearchUi, or by
                 // HandleMultiState(1) once a search is active.
-                switch (multi)
+                switch (mode)
                 {
                     case 0:
                         if (OpenSerialPort(baudRateCombobox.Text))
@@ -428,13 +428,12 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// 串口 设备在线 状态处理
         /// </summary>
-        /// <param name="Threadid"></param>
-        private void HandleMultiState(int Threadid)
+        /// <param name="state"></param>
+        private void HandleMultiState(int state)
         {
             try
             {
-                int switchID = Threadid;
-                switch (switchID)
+                switch (state)
                 {
                     case 1:
                         // Without an active search, every known unit is marked offline and the
@@ -548,12 +547,12 @@ namespace BravoNia.WindowRK
                     // maximum current passed through GetJudgeValue.
                     for (int w = 0; w < 6; w++)
                     {
-                        string a = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue0, currentDecimal, significantDigits);
+                        string current = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue0, currentDecimal, significantDigits);
 
                         MultiQuickData data = new MultiQuickData();
                         data.Num = (w + 1).ToString();
                         data.Voltage = "1" + decimalSeparator + "5";
-                        data.Current = a;
+                        data.Current = current;
                         quickDataItems.Add(data);
                     }
                 }
@@ -593,9 +592,9 @@ namespace BravoNia.WindowRK
                 if (quickDataItems.Count == 0)
                 {
                     LoadQuickSetData();
-                    List<TextBox> seekTextBoxs = FindVisualChild<TextBox>(MultiQuickCanvas);
-                    TextBox[] textTem1 = seekTextBoxs.Where(PropertyUtils.VoltageTextBoxWhere).ToArray();
-                    TextBox[] textTem2 = seekTextBoxs.Where(PropertyUtils.CurrentTextBoxWhere).ToArray();
+                    List<TextBox> textBoxes = FindVisualChild<TextBox>(MultiQuickCanvas);
+                    TextBox[] voltageBoxes = textBoxes.Where(PropertyUtils.VoltageTextBoxWhere).ToArray();
+                    TextBox[] currentBoxes = textBoxes.Where(PropertyUtils.CurrentTextBoxWhere).ToArray();
                     // Presets are copied to the text boxes only when exactly six entries were
                     // read. Each entry goes to the box matching its Num, so entries may appear in
                     // any order, a Num outside 1 to 6 is skipped, and a repeated Num overwrites
@@ -604,12 +603,12 @@ namespace BravoNia.WindowRK
                     {
                         for (int i = 0; i < 6; i++)
                         {
-                            int sqe = int.Parse(quickDataItems[i].Num);
-                            if (sqe >= 1 && sqe <= 6)
+                            int num = int.Parse(quickDataItems[i].Num);
+                            if (num >= 1 && num <= 6)
                             {
 
-                                textTem1[sqe - 1].Text = quickDataItems[i].Voltage;
-                                textTem2[sqe - 1].Text = quickDataItems[i].Current;
+                                voltageBoxes[num - 1].Text = quickDataItems[i].Voltage;
+                                currentBoxes[num - 1].Text = quickDataItems[i].Current;
                             }
                         }
                     }
@@ -674,16 +673,16 @@ namespace BravoNia.WindowRK
             }
 
         }
-        private bool ParseBoolText(string valu)
+        private bool ParseBoolText(string text)
         {
             bool value = true;
             // Only the exact text "False" gives false; anything else, including "false", an empty
             // value or stray spaces, gives true.
-            if (valu == "True")
+            if (text == "True")
             {
                 value = true;
             }
-            else if (valu == "False")
+            else if (text == "False")
             {
                 value = false;
             }

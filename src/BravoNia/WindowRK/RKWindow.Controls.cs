@@ -186,7 +186,7 @@ namespace BravoNia.WindowRK
         }
 
         /// <summary>
-        /// The chooser of the RD and DPS windows (ExitToCallback, ExitToAlternateCallback).
+        /// The chooser of the RD and DPS windows (SwitchToRDWindow, SwitchToDPSWindow).
         /// </summary>
         private void OnSwitchWindowClick(object sender, RoutedEventArgs e)
         {

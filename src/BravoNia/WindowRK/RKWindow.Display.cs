@@ -112,12 +112,11 @@ namespace BravoNia.WindowRK
 
                 imageProcessWindow.selectPicture += new ImageProcessWindowRK.SelectPicture(ShowSelectedImage);
 
-                startWindow.changeRDwindow += new WindowDPS.StartWindow.ChangeRDwindow(ExitToCallback);
-                startWindow.changeDPSwindow += new WindowDPS.StartWindow.ChangeDPSwindow(ExitToAlternateCallback);
+                startWindow.changeRDwindow += new WindowDPS.StartWindow.ChangeRDwindow(SwitchToRDWindow);
+                startWindow.changeDPSwindow += new WindowDPS.StartWindow.ChangeDPSwindow(SwitchToDPSWindow);
 
-                shortcutArrayWindow.sureWriteData += new ShortcutArrayWindowRK.SureWriteData(GetSsjMsabRK);
+                shortcutArrayWindow.sureWriteData += new ShortcutArrayWindowRK.SureWriteData(WritePresetWindowRK);
                 shortcutArrayWindow.getShortJudgeValue += new ShortcutArrayWindowRK.GetShortJudgeValue(DealShortJudgeValueRK);
-                shortcutArrayWindow.shortcProcessingDataValue += new ShortcutArrayWindowRK.ShortcProcessingDataValue(DealShortJudgeValueRK);
 
                 portInfoWindow.yesCloseProcess += new PortInfoWindow.YesCloseProcess(ExitSureWindowRK);
                 portInfoWindow.noCloseProcess += new PortInfoWindow.NoCloseProcess(ExitCancelWindow);
@@ -130,14 +129,14 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// 显示选择的图片
         /// </summary>
-        /// <param name="a"></param>
-        private void ShowSelectedImage(string a)
+        /// <param name="path"></param>
+        private void ShowSelectedImage(string path)
         {
             try
             {
                 // The Bitmap is read only for its pixel size, which becomes the image size at
                 // canvas position (80, 183).
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(a);  //获取图片的宽和高
+                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(path);  //获取图片的宽和高
                 logoUpgradeWindow.imageImage.SetValue(Canvas.LeftProperty, double.Parse("80"));    //设置图片位置、宽高
                 logoUpgradeWindow.imageImage.SetValue(Canvas.TopProperty, double.Parse("183"));
                 logoUpgradeWindow.imageImage.Width = Convert.ToDouble(bitmap.Width);
@@ -145,8 +144,8 @@ namespace BravoNia.WindowRK
                 bitmap.Dispose();
                 // new Uri needs an absolute path. Otherwise this throws after the size is set, and
                 // the remaining steps, including hiding the process window, are skipped.
-                logoUpgradeWindow.imageImage.Source = new BitmapImage(new Uri(a));
-                logoUpgradeWindow.SelectFileName.Text = a.ToString();
+                logoUpgradeWindow.imageImage.Source = new BitmapImage(new Uri(path));
+                logoUpgradeWindow.SelectFileName.Text = path.ToString();
                 imageProcessWindow.Hide();
             }
             catch (Exception ex)
@@ -855,8 +854,8 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// 通道切换
         /// </summary>
-        /// <param name="channlel"></param>
-        private void SelectChannel(int channlel)
+        /// <param name="channel"></param>
+        private void SelectChannel(int channel)
         {
             try
             {
@@ -878,15 +877,15 @@ namespace BravoNia.WindowRK
                         // high byte first. BitConverter gives the low byte first on little-endian
                         // machines, which is why the bytes are swapped. Channel 3 gives 0x005F, so
                         // bytes 2 and 3 become 0x00 and 0x5F.
-                        byte[] Int = System.BitConverter.GetBytes((Int16)(0x0050 + 5 * channlel));
+                        byte[] registerBytes = System.BitConverter.GetBytes((Int16)(0x0050 + 5 * channel));
                         // An Int16 always converts to two bytes, so this test always passes.
-                        if (Int.Length == 2)
+                        if (registerBytes.Length == 2)
                         {
-                            buf[2] = Int[1];
-                            buf[3] = Int[0];
+                            buf[2] = registerBytes[1];
+                            buf[3] = registerBytes[0];
                         }
                         // The chosen channel number is stored before the request goes out.
-                        sampleCount = channlel;
+                        selectedChannel = channel;
                         SendPortData(buf, false, true);
                     }
                     else
@@ -895,13 +894,13 @@ namespace BravoNia.WindowRK
                         byte[] buf = { 0x01, 0x03, 0x00, 0x00, 0x00, 0x04, 0, 0 };
                         // This is the same frame with four registers per channel and a count of
                         // four, so channel 3 starts at 0x005C.
-                        byte[] Int = System.BitConverter.GetBytes((Int16)(0x0050 + 4 * channlel));
-                        if (Int.Length == 2)
+                        byte[] registerBytes = System.BitConverter.GetBytes((Int16)(0x0050 + 4 * channel));
+                        if (registerBytes.Length == 2)
                         {
-                            buf[2] = Int[1];
-                            buf[3] = Int[0];
+                            buf[2] = registerBytes[1];
+                            buf[3] = registerBytes[0];
                         }
-                        sampleCount = channlel;
+                        selectedChannel = channel;
                         SendPortData(buf, false, true);
                     }
                     pollTimer.Start();

@@ -73,7 +73,7 @@ namespace BravoNia.WindowRK
                         shortcutArrayWindow.IsetDataTextW.Text = shortcutArrayWindow.i_setText.Text = ConversionString(data[5] << 8 | data[6], Math.Pow(10, currentDecimalGroup), currentDecimalGroup, significantDigits, 1);
                         shortcutArrayWindow.SovpDataTextW.Text = shortcutArrayWindow.s_ovpText.Text = ConversionString(data[7] << 8 | data[8], Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
                         shortcutArrayWindow.SocpDataTextW.Text = shortcutArrayWindow.s_ocpText.Text = ConversionString(data[9] << 8 | data[10], Math.Pow(10, currentDecimalGroup), currentDecimalGroup, significantDigits, 1);
-                        shortcutArrayWindow.DataNum.Content = "组号" + sampleCount.ToString();
+                        shortcutArrayWindow.DataNum.Content = "组号" + selectedChannel.ToString();
                         shortcutArrayWindow.Owner = this;
                         shortcutArrayWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
                         shortcutArrayWindow.ShowDialog();
@@ -136,7 +136,7 @@ namespace BravoNia.WindowRK
                     shortcutArrayWindow.IsetDataTextW.Text = shortcutArrayWindow.i_setText.Text = ConversionString(data[5] << 8 | data[6], Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
                     shortcutArrayWindow.SovpDataTextW.Text = shortcutArrayWindow.s_ovpText.Text = ConversionString(data[7] << 8 | data[8], Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
                     shortcutArrayWindow.SocpDataTextW.Text = shortcutArrayWindow.s_ocpText.Text = ConversionString(data[9] << 8 | data[10], Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
-                    shortcutArrayWindow.DataNum.Content = "组号" + sampleCount.ToString();
+                    shortcutArrayWindow.DataNum.Content = "组号" + selectedChannel.ToString();
                     shortcutArrayWindow.Owner = this;
                     shortcutArrayWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
                     shortcutArrayWindow.ShowDialog();

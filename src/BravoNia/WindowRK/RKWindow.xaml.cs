@@ -107,7 +107,7 @@ namespace BravoNia.WindowRK
 		private bool isCurrentSetChanged = false;
 		private bool isEditingVoltageSet = false;
 		private bool isEditingCurrentSet = false;
-		private int sampleCount = 0;
+		private int selectedChannel = 0;
 		private PointCollection leftScanPoints = new PointCollection();
 		private PointCollection rightScanPoints = new PointCollection();
 		private int currentScanStep = 1;

@@ -224,14 +224,14 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// 设置固件升级窗口按键可用状态
         /// </summary>
-        /// <param name="iseNable"></param>
-        private void SetFirmwareButtonsEnabled(bool iseNable)
+        /// <param name="isEnabled"></param>
+        private void SetFirmwareButtonsEnabled(bool isEnabled)
         {
             try
             {
-                firmwareWindow.NowButton.IsEnabled = iseNable;
-                firmwareWindow.NextButton.IsEnabled = iseNable;
-                firmwareWindow.ExitButton.IsEnabled = iseNable;
+                firmwareWindow.NowButton.IsEnabled = isEnabled;
+                firmwareWindow.NextButton.IsEnabled = isEnabled;
+                firmwareWindow.ExitButton.IsEnabled = isEnabled;
             }
             catch (Exception ex)
             {
@@ -242,16 +242,16 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// 锁定logo窗口按键
         /// </summary>
-        /// <param name="iseNable"></param>
-        private void SetLogoButtonsEnabled(bool iseNable)
+        /// <param name="isEnabled"></param>
+        private void SetLogoButtonsEnabled(bool isEnabled)
         {
             try
             {
-                logoUpgradeWindow.SelectFileButton.IsEnabled = iseNable;
-                logoUpgradeWindow.LogoImportButton.IsEnabled = iseNable;
-                logoUpgradeWindow.ImageProcessingButton.IsEnabled = iseNable;
-                logoUpgradeWindow.CancelButton.IsEnabled = iseNable;
-                logoUpgradeWindow.ExitButton.IsEnabled = iseNable;
+                logoUpgradeWindow.SelectFileButton.IsEnabled = isEnabled;
+                logoUpgradeWindow.LogoImportButton.IsEnabled = isEnabled;
+                logoUpgradeWindow.ImageProcessingButton.IsEnabled = isEnabled;
+                logoUpgradeWindow.CancelButton.IsEnabled = isEnabled;
+                logoUpgradeWindow.ExitButton.IsEnabled = isEnabled;
             }
             catch (Exception ex)
             {
@@ -261,7 +261,7 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// 设置界面升级进度条的值
         /// </summary>
-        private void UpdateUpgradeProgress(double ddd, string fufORlfuf)
+        private void UpdateUpgradeProgress(double percent, string window)
         {
             try
             {
@@ -269,20 +269,20 @@ namespace BravoNia.WindowRK
                 // nothing. Exactly 100 shows the finished text, exactly 0 clears the label, a
                 // negative value shows 0.00 % with a blank label, and anything else shows the
                 // sending text.
-                if (fufORlfuf == "fufWindow")
+                if (window == "fufWindow")
                 {
                     // The progress bar's range coercion keeps a negative value at its minimum.
-                    firmwareWindow.UpProgressBar.Value = ddd;
-                    firmwareWindow.UpFirmUpPercent.Content = ddd.ToString("0.00") + " %";
-                    if (ddd == 100)
+                    firmwareWindow.UpProgressBar.Value = percent;
+                    firmwareWindow.UpFirmUpPercent.Content = percent.ToString("0.00") + " %";
+                    if (percent == 100)
                     {
                         firmwareWindow.UpStateLable.Content = (string)FindResource("endFirmwareUpgradeID");
                     }
-                    else if (ddd == 0)
+                    else if (percent == 0)
                     {
                         firmwareWindow.UpStateLable.Content = "";
                     }
-                    else if (ddd < 0)
+                    else if (percent < 0)
                     {
                         firmwareWindow.UpFirmUpPercent.Content = 0.ToString("0.00") + " %";
                         firmwareWindow.UpStateLable.Content = "";
@@ -292,19 +292,19 @@ namespace BravoNia.WindowRK
                         firmwareWindow.UpStateLable.Content = (string)FindResource("inSendDataID");
                     }
                 }
-                else if (fufORlfuf == "lfufWindow")
+                else if (window == "lfufWindow")
                 {
-                    logoUpgradeWindow.UpProgressBar.Value = ddd;
-                    logoUpgradeWindow.UpFirmUpPercent.Content = ddd.ToString("0.00") + " %";
-                    if (ddd == 100)
+                    logoUpgradeWindow.UpProgressBar.Value = percent;
+                    logoUpgradeWindow.UpFirmUpPercent.Content = percent.ToString("0.00") + " %";
+                    if (percent == 100)
                     {
                         logoUpgradeWindow.UpStateLable.Content = (string)FindResource("endFirmwareUpgradeID");
                     }
-                    else if (ddd == 0)
+                    else if (percent == 0)
                     {
                         logoUpgradeWindow.UpStateLable.Content = "";
                     }
-                    else if (ddd < 0)
+                    else if (percent < 0)
                     {
                         logoUpgradeWindow.UpFirmUpPercent.Content = 0.ToString("0.00") + " %";
                         logoUpgradeWindow.UpStateLable.Content = "";
@@ -350,7 +350,7 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                int num = 0;
+                int labelIndex = 0;
                 // Steps of 5.4 degrees from -45 to 230 give 51 ticks, the last at 225. Because x
                 // uses minus cosine and y minus sine, the 270-degree sweep runs from lower left
                 // over the top to lower right.
@@ -375,18 +375,18 @@ namespace BravoNia.WindowRK
                         line.StrokeThickness = 1;
 
                         //添加刻度盘数值
-                        TextBlock num1 = new TextBlock();
+                        TextBlock label = new TextBlock();
                         // Each label step is a tenth of the range, so 0 to 30 gives 0, 3, 6 … 30,
                         // printed with voltageDecimal places.
-                        double ii = (maxVoltageX - minVoltageX) / 50 * 5;
-                        num1.Text = (minVoltageX + num * ii).ToString("F" + voltageDecimal.ToString());
-                        num1.FontSize = 10;
-                        num1.Foreground = ChangeSignalLamp("#DD808080");
-                        VoltmeterCanvas.Children.Add(num1);
-                        Canvas.SetLeft(num1, 40 - 90 * Math.Cos(angle * Math.PI / 180) + 66 - 3);
-                        Canvas.SetTop(num1, 40 - 90 * Math.Sin(angle * Math.PI / 180) + 50 + 5);
+                        double labelStep = (maxVoltageX - minVoltageX) / 50 * 5;
+                        label.Text = (minVoltageX + labelIndex * labelStep).ToString("F" + voltageDecimal.ToString());
+                        label.FontSize = 10;
+                        label.Foreground = ChangeSignalLamp("#DD808080");
+                        VoltmeterCanvas.Children.Add(label);
+                        Canvas.SetLeft(label, 40 - 90 * Math.Cos(angle * Math.PI / 180) + 66 - 3);
+                        Canvas.SetTop(label, 40 - 90 * Math.Sin(angle * Math.PI / 180) + 50 + 5);
 
-                        num++;
+                        labelIndex++;
                     }
                     else
                     {
@@ -411,7 +411,7 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                int num = 0;
+                int labelIndex = 0;
                 for (double angle = -45; angle <= 230; angle += 5.4)
                 {
                     Line line = new Line();
@@ -431,16 +431,16 @@ namespace BravoNia.WindowRK
                         line.StrokeThickness = 1;
 
                         //添加刻度盘数值
-                        TextBlock num1 = new TextBlock();
-                        double ii = (maxCurrentX - minCurrentX) / 50 * 5;
+                        TextBlock label = new TextBlock();
+                        double labelStep = (maxCurrentX - minCurrentX) / 50 * 5;
                         // Current labels count up from 0 in steps of a tenth of the range.
-                        num1.Text = (num * ii).ToString("F" + currentDecimal.ToString());
-                        num1.FontSize = 10;
-                        num1.Foreground = ChangeSignalLamp("#DD808080");
-                        CurrenterCanvas.Children.Add(num1);
-                        Canvas.SetLeft(num1, 40 - 90 * Math.Cos(angle * Math.PI / 180) + 67 - 3);
-                        Canvas.SetTop(num1, 40 - 90 * Math.Sin(angle * Math.PI / 180) + 50 + 5);
-                        num++;
+                        label.Text = (labelIndex * labelStep).ToString("F" + currentDecimal.ToString());
+                        label.FontSize = 10;
+                        label.Foreground = ChangeSignalLamp("#DD808080");
+                        CurrenterCanvas.Children.Add(label);
+                        Canvas.SetLeft(label, 40 - 90 * Math.Cos(angle * Math.PI / 180) + 67 - 3);
+                        Canvas.SetTop(label, 40 - 90 * Math.Sin(angle * Math.PI / 180) + 50 + 5);
+                        labelIndex++;
                     }
                     else
                     {
@@ -550,8 +550,8 @@ namespace BravoNia.WindowRK
 
                     // The pointer covers the whole range over 280 degrees, from 40 to 320. With
                     // min 0 and max 30, an angle of 180 gives 0 + 140 × 30 / 280 = 15.
-                    double vAngele = (maxVoltageValue - minVoltageValue) / 280;
-                    double voltageValue = minVoltageValue + (newAngle - 40) * vAngele;
+                    double valuePerDegree = (maxVoltageValue - minVoltageValue) / 280;
+                    double voltageValue = minVoltageValue + (newAngle - 40) * valuePerDegree;
 
                     if (voltageValue <= minVoltageValue)
                     {
@@ -576,7 +576,7 @@ namespace BravoNia.WindowRK
                     if (oldAngle - newAngle <= -140)
                     {
                         VoltageIndicator.Angle = oldAngle;
-                        voltageValue = minVoltageValue + (oldAngle - 40) * vAngele;
+                        voltageValue = minVoltageValue + (oldAngle - 40) * valuePerDegree;
                     }
                     else
                     {
@@ -630,9 +630,9 @@ namespace BravoNia.WindowRK
                         CurrentIndicator.Angle = 320;
                     }
 
-                    double vAngele = (maxCurrentValue - minCurrentValue) / 280;
+                    double valuePerDegree = (maxCurrentValue - minCurrentValue) / 280;
                     // This uses the same 280-degree mapping as the voltage dial.
-                    double currentValue = minCurrentValue + (newAngle - 40) * vAngele;
+                    double currentValue = minCurrentValue + (newAngle - 40) * valuePerDegree;
 
                     if (currentValue <= minCurrentValue)
                     {
@@ -655,7 +655,7 @@ namespace BravoNia.WindowRK
                     if (oldAngle - newAngle <= -140)
                     {
                         CurrentIndicator.Angle = oldAngle;
-                        currentValue = minCurrentValue + (oldAngle - 40) * vAngele;
+                        currentValue = minCurrentValue + (oldAngle - 40) * valuePerDegree;
                     }
                     else
                     {
@@ -702,8 +702,8 @@ namespace BravoNia.WindowRK
                     newAngle = 320;
                 }
 
-                double vAngele = (maxVoltageValue - minVoltageValue) / 280;
-                double voltageValue = minVoltageValue + (newAngle - 40) * vAngele;
+                double valuePerDegree = (maxVoltageValue - minVoltageValue) / 280;
+                double voltageValue = minVoltageValue + (newAngle - 40) * valuePerDegree;
 
                 // In this handler, the cap of 1.01 below the input applies only when the input
                 // voltage is 6 or more.
@@ -751,8 +751,8 @@ namespace BravoNia.WindowRK
                     newAngle = 320;
                 }
 
-                double vAngele = (maxCurrentValue - minCurrentValue) / 280;
-                double currentValue = minCurrentValue + (newAngle - 40) * vAngele;
+                double valuePerDegree = (maxCurrentValue - minCurrentValue) / 280;
+                double currentValue = minCurrentValue + (newAngle - 40) * valuePerDegree;
                 CurrentIndicator.Angle = newAngle;
                 CurrentSetText.Text = ChangeValue(currentValue, currentDecimal, significantDigits);
             }

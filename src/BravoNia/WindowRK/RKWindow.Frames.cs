@@ -106,13 +106,13 @@ namespace BravoNia.WindowRK
                         minCurrentValue0 = currentProduct.minCurrentValue;
                         minVoltageValue0 = currentProduct.minVoltageValue;
 
-                        SetKeyBoardRange();
+                        ApplyProductRange();
 
                         // Set just before asking for register 0x0048 and cleared by the 7-byte
                         // reply to that read. While it is true, the brightness reply is still
                         // outstanding.
                         isFirmwareChecked = true;
-                        byte[] Cbuff = new byte[] {
+                        byte[] frame = new byte[] {
                             1,
                             3,
                             0,    //寄存器地址高位
@@ -124,7 +124,7 @@ namespace BravoNia.WindowRK
                         };
                         // The reply to this one-register read of 0x0048 is the 7-byte frame
                         // handled at the top, which sets the brightness slider and starts polling.
-                        SendPortData(Cbuff, true, true);
+                        SendPortData(frame, true, true);
                     }
                 }
                 else if (data.Length == 13)
@@ -187,14 +187,14 @@ namespace BravoNia.WindowRK
                             CheckLamp.Background = ChangeSignalLamp("#FF222222");
                             CheckPasswordCanvas.Visibility = Visibility.Hidden;
                             CheckCanvas.Visibility = Visibility.Visible;
-                            ReadSensitiveWriteCurrent();
+                            ReadCalibration();
                             break;
                         // Inclusive range: the eight registers 0x37 to 0x3E.
                         case var n when 0x0037 <= n && n <= 0x003E:
                             CheckLamp.Background = ChangeSignalLamp("#FF222222");
                             pollTimer.Start();
                             isPollTimerRunning = true;
-                            ReadSensitiveWriteCurrent();//读取灵敏写电流
+                            ReadCalibration();//读取灵敏写电流
                             break;
                         case 0x0012://从机输出开/关
                             // A written value of 0 means output off. Any other value means on, and
@@ -301,15 +301,15 @@ namespace BravoNia.WindowRK
                 ExcelDataModel excelData = new ExcelDataModel();
                 // Fields are big-endian 16-bit values held in int, so they run from 0 to 65535 and
                 // are never negative.
-                int num = data[3] << 8 | data[4];
+                int tempCSign = data[3] << 8 | data[4];
                 int systemTempC = data[5] << 8 | data[6];//机器内部温度(摄氏度)
-                int numF = data[7] << 8 | data[8];
+                int tempFSign = data[7] << 8 | data[8];
                 int systemTempF = data[9] << 8 | data[10];//机器外壳温度(华氏度)
                 int voltageSetValue = data[11] << 8 | data[12];//电压设置值
                 int electricitySetValue = data[13] << 8 | data[14];//电流设置值
                 int outVoltageValue = data[15] << 8 | data[16];
-                SystemTempC.Text = ConversionString(systemTempC, 1, 0, 2, ConversionStrValue(num));
-                SystemTempF.Text = ConversionString(systemTempF, 1, 0, 3, ConversionStrValue(numF));
+                SystemTempC.Text = ConversionString(systemTempC, 1, 0, 2, TemperatureSign(tempCSign));
+                SystemTempF.Text = ConversionString(systemTempF, 1, 0, 3, TemperatureSign(tempFSign));
                 if (isEditingVoltageSet == false)
                 {
                     if (isVoltageSetChanged == true)
@@ -616,7 +616,7 @@ namespace BravoNia.WindowRK
                     minCurrentValue = currentProduct.minCurrentValue;
                     minVoltageValue = currentProduct.minVoltageValue;
 
-                    SetKeyBoardRange();
+                    ApplyProductRange();
 
                     // On a match the main canvas is enabled while the basic, output and senior
                     // areas stay disabled.

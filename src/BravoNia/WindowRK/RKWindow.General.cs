@@ -313,11 +313,11 @@ namespace BravoNia.WindowRK
                         //显示当前固件版本号以及获取最高版本号
                         firmwareWindow.versionData.Text = "";
                         firmwareWindow.CurrentFirmwareVersionText.Text = currentFirmwareVersion;
-                        string register = GetLatestFirmInfo(url);
+                        string reply = GetLatestFirmInfo(url);
                         JavaScriptSerializer serialize = new JavaScriptSerializer();
                         // Unlike CheckFirmwareUpdate, the reply is parsed without a length check.
                         // Any failure leaves the fields cleared or partly filled.
-                        latestFirmwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(register);
+                        latestFirmwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(reply);
                         firmwareWindow.LatestFirmwareVersionText.Text = "" + latestFirmwareInfo.Version.ToString();
                         firmwareWindow.versionData.AppendText(latestFirmwareInfo.UpdateContent.ToString() + "\r\n");
                     }
@@ -343,13 +343,13 @@ namespace BravoNia.WindowRK
                     {
                         //显示当前固件版本号以及获取最高版本号
                         firmwareWindow.versionData.Text = "";
-                        string register = GetLatestFirmInfo(url);
+                        string reply = GetLatestFirmInfo(url);
                         // An empty reply skips parsing and leaves the version fields as they were,
                         // apart from the cleared notes.
-                        if (register.Length > 0)
+                        if (reply.Length > 0)
                         {
                             JavaScriptSerializer serialize = new JavaScriptSerializer();
-                            latestFirmwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(register);
+                            latestFirmwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(reply);
                             firmwareWindow.CurrentFirmwareVersionText.Text = currentFirmwareVersion;
                             firmwareWindow.LatestFirmwareVersionText.Text = "" + latestFirmwareInfo.Version.ToString();
                             firmwareWindow.versionData.AppendText(latestFirmwareInfo.UpdateContent.ToString() + "\r\n");
@@ -392,11 +392,11 @@ namespace BravoNia.WindowRK
                 // "无" is written before the fetch, so a failed or empty reply leaves the
                 // placeholder in place and the dialog stays closed.
                 softwareWindow.LatestSoftVersionText.Text = "无";
-                string register = GetLatestFirmInfo(url);
-                if (register.Length > 0)
+                string reply = GetLatestFirmInfo(url);
+                if (reply.Length > 0)
                 {
                     JavaScriptSerializer serialize = new JavaScriptSerializer();
-                    latestSoftwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(register);
+                    latestSoftwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(reply);
                     softwareWindow.LatestSoftVersionText.Text = "" + latestSoftwareInfo.Version.ToString();
                     softwareWindow.DownloadAddressText.Text = "" + latestSoftwareInfo.DownloadUri.ToString();
                     softwareWindow.versionData.Text = latestSoftwareInfo.UpdateContent.ToString() + "\r\n";
@@ -700,11 +700,11 @@ namespace BravoNia.WindowRK
                 softwareWindow.DownloadAddressText.Text = "";
                 string url = "https://updates.example/softwareset/RKCSoftware/win10/rkc.json";
                 softwareWindow.LatestSoftVersionText.Text = "无";
-                string register = GetLatestFirmInfo(url);
+                string reply = GetLatestFirmInfo(url);
                 JavaScriptSerializer serialize = new JavaScriptSerializer();
                 // Unlike CheckSoftwareUpdate, there is no length check here. An empty or malformed
                 // reply ends in the catch.
-                latestSoftwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(register);
+                latestSoftwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(reply);
                 softwareWindow.LatestSoftVersionText.Text = "" + latestSoftwareInfo.Version.ToString();
                 softwareWindow.DownloadAddressText.Text = "" + latestSoftwareInfo.DownloadUri.ToString();
                 softwareWindow.versionData.Text = latestSoftwareInfo.UpdateContent.ToString() + "\r\n";

@@ -57,7 +57,7 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// A temperature sign register: 0 means positive, anything else negative.
         /// </summary>
-        private int ConversionStrValue(int signWord)
+        private int TemperatureSign(int signWord)
         {
             return signWord == 0 ? 1 : -1;
         }

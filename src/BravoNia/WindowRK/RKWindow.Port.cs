@@ -287,7 +287,7 @@ namespace BravoNia.WindowRK
         /// Reads the ten calibration registers from 0x0037; the 25-byte reply fills the
         /// calibration boxes (ParseDeviceFrame).
         /// </summary>
-        private void ReadSensitiveWriteCurrent()
+        private void ReadCalibration()
         {
             pollTimer.Stop();
             isPollTimerRunning = false;
@@ -306,7 +306,7 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// After the product limits are known: scales, boxes and the device information.
         /// </summary>
-        private void SetKeyBoardRange()
+        private void ApplyProductRange()
         {
             ResetDisplayValues();
             UpdateFirmwareInfoView(currentFirmwareVersion);

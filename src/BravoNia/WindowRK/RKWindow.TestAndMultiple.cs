@@ -26,9 +26,9 @@ namespace BravoNia.WindowRK
                 TestDataGrid.Items.Refresh();
                 if (serial.IsOpen)
                 {
-                    foreach (TestDataModel ss in testDataItems)
+                    foreach (TestDataModel item in testDataItems)
                     {
-                        ss.State = "";
+                        item.State = "";
                     }
                     TestDataGrid.Items.Refresh();
 
@@ -98,8 +98,8 @@ namespace BravoNia.WindowRK
                 TestDataGrid.SelectedIndex = currentStep - 1;
                 NowStepsText.Text = GetJudgeValue(currentStep + "", 200, 0, 0, 3);
                 TestDataGrid.ScrollIntoView(testDataItems[currentStep - 1]);
-                byte[] am = BuildSetpointFrame(testDataItems[currentStep - 1].Voltage, testDataItems[currentStep - 1].Current);
-                SendPortData(am, false, true);
+                byte[] setpointFrame = BuildSetpointFrame(testDataItems[currentStep - 1].Voltage, testDataItems[currentStep - 1].Current);
+                SendPortData(setpointFrame, false, true);
                 pollTimer.Start();
                 isPollTimerRunning = true;
             }
@@ -207,8 +207,8 @@ namespace BravoNia.WindowRK
                 TestDataGrid.SelectedIndex = currentStep - 1;
                 NowStepsText.Text = GetJudgeValue(currentStep + "", 200, 0, 0, 3);
                 TestDataGrid.ScrollIntoView(testDataItems[currentStep - 1]);
-                byte[] am = BuildSetpointFrame(testDataItems[currentStep - 1].Voltage, testDataItems[currentStep - 1].Current);
-                SendPortData(am, false, true);
+                byte[] setpointFrame = BuildSetpointFrame(testDataItems[currentStep - 1].Voltage, testDataItems[currentStep - 1].Current);
+                SendPortData(setpointFrame, false, true);
                 pollTimer.Start();
                 isPollTimerRunning = true;
             }
@@ -234,9 +234,9 @@ namespace BravoNia.WindowRK
             // Marks start through end inclusive in 1-based step terms; start 2 and end 4 mark
             // indices 1, 2 and 3. start must be at least 1 and end no more than
             // testDataItems.Count.
-            for (int ss = start - 1; ss < end; ss++)
+            for (int i = start - 1; i < end; i++)
             {
-                testDataItems[ss].State = this.FindResource("RcStr4Untesttext1127").ToString();
+                testDataItems[i].State = this.FindResource("RcStr4Untesttext1127").ToString();
             }
             TestDataGrid.Items.Refresh();
         }
@@ -246,10 +246,10 @@ namespace BravoNia.WindowRK
             {
                 // Always writes the same file, so each export replaces the previous one.
                 string path = dataDirectory + "/测试";
-                string ss = dataDirectory + "/测试/自动测试数据.xml";
-                if (System.IO.File.Exists(ss))
+                string filePath = dataDirectory + "/测试/自动测试数据.xml";
+                if (System.IO.File.Exists(filePath))
                 {
-                    System.IO.File.Delete(ss);
+                    System.IO.File.Delete(filePath);
                 }
                 if (!Directory.Exists(path))
                 {
@@ -258,10 +258,10 @@ namespace BravoNia.WindowRK
 
                 // Deleting the old file and recreating it empty means the writer opened in append
                 // mode below still produces a file holding only this serialization.
-                File.Create(ss).Close();
+                File.Create(filePath).Close();
 
                 XmlSerializer xs = new XmlSerializer(typeof(List<TestDataModel>));
-                StreamWriter sw = new StreamWriter(ss, true);
+                StreamWriter sw = new StreamWriter(filePath, true);
                 xs.Serialize(sw, testDataItems);
                 sw.Close();
                 ShowMessage("RcStr4title", "RcStr4saveSuccess1127");
@@ -560,11 +560,11 @@ namespace BravoNia.WindowRK
                 {
                     XElement xele = XElement.Load(path);
 
-                    var ss = from kk in xele.Elements("quickSetData")
-                             select kk;
+                    var items = from kk in xele.Elements("quickSetData")
+                                select kk;
                     // A missing num, voltage or current element throws on .Value; entries read
                     // before it stay in the list and the rest are skipped.
-                    foreach (var ds in ss)
+                    foreach (var ds in items)
                     {
                         MultiQuickData data = new MultiQuickData();
                         data.Num = ds.Element("num").Value;
@@ -628,9 +628,9 @@ namespace BravoNia.WindowRK
                                 MultScrollViewer.ScrollToVerticalOffset(0d);
                             }
                             XElement xele = XElement.Load(dataDirectory + "MultiProDataController.xml");
-                            var ss = from kk in xele.Elements("dataGridData")
-                                     select kk;
-                            foreach (var ds in ss)
+                            var items = from kk in xele.Elements("dataGridData")
+                                        select kk;
+                            foreach (var ds in items)
                             {
                                 Model.MultiplePortModel mt = new Model.MultiplePortModel();
                                 // Grid numbers are 1-based and padded to three digits;

@@ -242,7 +242,7 @@ namespace BravoNia.WindowRK
 			}
 		}
 
-        private void SaveWindowState(object sender, EventArgs e)
+        private void OnWindowContentRendered(object sender, EventArgs e)
 		{
 			try
 			{

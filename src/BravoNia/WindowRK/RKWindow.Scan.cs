@@ -27,7 +27,7 @@ namespace BravoNia.WindowRK
             {
                 // The length is read before the rewrite so the caret can be corrected if
                 // FormatNumber adds or drops a character.
-                var num = VScanOutCurrentText.Text.Length;
+                var length = VScanOutCurrentText.Text.Length;
                 var selectionStart = VScanOutCurrentText.SelectionStart;
                 // The caret position is passed in, so the result depends on where the caret sits.
                 // The last argument is the direction, +1 here.
@@ -35,7 +35,7 @@ namespace BravoNia.WindowRK
                 VScanOutCurrentText.Text = text;
                 // A carry can lengthen the text, for example 9.99 becoming 10.00. Moving the caret
                 // one place right keeps the same distance from the end of the text.
-                if (num != VScanOutCurrentText.Text.Length)
+                if (length != VScanOutCurrentText.Text.Length)
                 {
                     VScanOutCurrentText.SelectionStart = selectionStart + 1;
                 }
@@ -57,13 +57,13 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                var num = VScanOutCurrentText.Text.Length;
+                var length = VScanOutCurrentText.Text.Length;
                 var selectionStart = VScanOutCurrentText.SelectionStart;
                 var text = FormatNumber(VScanOutCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, significantDigits);
                 VScanOutCurrentText.Text = text;
                 // A borrow can shorten the text, for example 10.00 becoming 9.99, so the caret
                 // moves one place left to keep its distance from the end.
-                if (num != VScanOutCurrentText.Text.Length)
+                if (length != VScanOutCurrentText.Text.Length)
                 {
                     VScanOutCurrentText.SelectionStart = selectionStart - 1;
                 }
@@ -87,25 +87,25 @@ namespace BravoNia.WindowRK
             {
                 // This starts from the fixed ceiling and lowers it only when the input voltage
                 // calls for it.
-                double num = maxVoltageValue0;
+                double maxVoltage = maxVoltageValue0;
                 // When the input voltage reads above 6.0, the ceiling drops to 1.01 below it. An
                 // input of 24.0 caps the setpoint at 22.99 unless maxVoltageValue0 is already
                 // lower. At 6.0 or below, maxVoltageValue0 applies unchanged. If inVoltage is
                 // empty or not a number, the parse throws into the empty catch and the box keeps
                 // its old text.
-                if (double.Parse(inVoltage.Text) > 6.0 && num > double.Parse(inVoltage.Text) - 1.01)
+                if (double.Parse(inVoltage.Text) > 6.0 && maxVoltage > double.Parse(inVoltage.Text) - 1.01)
                 {
-                    num = double.Parse(inVoltage.Text) - 1.01;
-                    if (num > maxVoltageValue0)
+                    maxVoltage = double.Parse(inVoltage.Text) - 1.01;
+                    if (maxVoltage > maxVoltageValue0)
                     {
-                        num = maxVoltageValue0;
+                        maxVoltage = maxVoltageValue0;
                     }
                 }
-                var num2 = VScanStartVoltageText.Text.Length;
+                var length = VScanStartVoltageText.Text.Length;
                 var selectionStart = VScanStartVoltageText.SelectionStart;
-                var text = FormatNumber(VScanStartVoltageText.Text.ToString(), selectionStart, voltageDecimal, num, minVoltageValue0, 1, significantDigits);
+                var text = FormatNumber(VScanStartVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltage, minVoltageValue0, 1, significantDigits);
                 VScanStartVoltageText.Text = text;
-                if (num2 != VScanStartVoltageText.Text.Length)
+                if (length != VScanStartVoltageText.Text.Length)
                 {
                     VScanStartVoltageText.SelectionStart = selectionStart + 1;
                 }
@@ -127,12 +127,12 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                var num = VScanStartVoltageText.Text.Length;
+                var length = VScanStartVoltageText.Text.Length;
                 var selectionStart = VScanStartVoltageText.SelectionStart;
                 // Stepping down uses maxVoltageValue0 as the ceiling, not the input-dependent one.
                 var text = FormatNumber(VScanStartVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, significantDigits);
                 VScanStartVoltageText.Text = text;
-                if (num != VScanStartVoltageText.Text.Length)
+                if (length != VScanStartVoltageText.Text.Length)
                 {
                     VScanStartVoltageText.SelectionStart = selectionStart - 1;
                 }
@@ -154,22 +154,22 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                double num = maxVoltageValue0;
+                double maxVoltage = maxVoltageValue0;
                 // Same ceiling as the start voltage: 1.01 below an input above 6.0, and never
                 // above maxVoltageValue0.
-                if (double.Parse(inVoltage.Text) > 6.0 && num > double.Parse(inVoltage.Text) - 1.01)
+                if (double.Parse(inVoltage.Text) > 6.0 && maxVoltage > double.Parse(inVoltage.Text) - 1.01)
                 {
-                    num = double.Parse(inVoltage.Text) - 1.01;
-                    if (num > maxVoltageValue0)
+                    maxVoltage = double.Parse(inVoltage.Text) - 1.01;
+                    if (maxVoltage > maxVoltageValue0)
                     {
-                        num = maxVoltageValue0;
+                        maxVoltage = maxVoltageValue0;
                     }
                 }
-                var num2 = VScanStopVoltageText.Text.Length;
+                var length = VScanStopVoltageText.Text.Length;
                 var selectionStart = VScanStopVoltageText.SelectionStart;
-                var text = FormatNumber(VScanStopVoltageText.Text.ToString(), selectionStart, voltageDecimal, num, minVoltageValue0, 1, significantDigits);
+                var text = FormatNumber(VScanStopVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltage, minVoltageValue0, 1, significantDigits);
                 VScanStopVoltageText.Text = text;
-                if (num2 != VScanStopVoltageText.Text.Length)
+                if (length != VScanStopVoltageText.Text.Length)
                 {
                     VScanStopVoltageText.SelectionStart = selectionStart + 1;
                 }
@@ -191,11 +191,11 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                var num = VScanStopVoltageText.Text.Length;
+                var length = VScanStopVoltageText.Text.Length;
                 var selectionStart = VScanStopVoltageText.SelectionStart;
                 var text = FormatNumber(VScanStopVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, significantDigits);
                 VScanStopVoltageText.Text = text;
-                if (num != VScanStopVoltageText.Text.Length)
+                if (length != VScanStopVoltageText.Text.Length)
                 {
                     VScanStopVoltageText.SelectionStart = selectionStart - 1;
                 }
@@ -217,22 +217,22 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                double num = maxVoltageValue0;
+                double maxVoltage = maxVoltageValue0;
                 // The step voltage shares the same input-dependent ceiling as the start and stop
                 // voltages.
-                if (double.Parse(inVoltage.Text) > 6.0 && num > double.Parse(inVoltage.Text) - 1.01)
+                if (double.Parse(inVoltage.Text) > 6.0 && maxVoltage > double.Parse(inVoltage.Text) - 1.01)
                 {
-                    num = double.Parse(inVoltage.Text) - 1.01;
-                    if (num > maxVoltageValue0)
+                    maxVoltage = double.Parse(inVoltage.Text) - 1.01;
+                    if (maxVoltage > maxVoltageValue0)
                     {
-                        num = maxVoltageValue0;
+                        maxVoltage = maxVoltageValue0;
                     }
                 }
-                var num2 = VScanProgressVoltageText.Text.Length;
+                var length = VScanProgressVoltageText.Text.Length;
                 var selectionStart = VScanProgressVoltageText.SelectionStart;
-                var text = FormatNumber(VScanProgressVoltageText.Text.ToString(), selectionStart, voltageDecimal, num, minVoltageValue0, 1, significantDigits);
+                var text = FormatNumber(VScanProgressVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltage, minVoltageValue0, 1, significantDigits);
                 VScanProgressVoltageText.Text = text;
-                if (num2 != VScanProgressVoltageText.Text.Length)
+                if (length != VScanProgressVoltageText.Text.Length)
                 {
                     VScanProgressVoltageText.SelectionStart = selectionStart + 1;
                 }
@@ -254,11 +254,11 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                var num = VScanProgressVoltageText.Text.Length;
+                var length = VScanProgressVoltageText.Text.Length;
                 var selectionStart = VScanProgressVoltageText.SelectionStart;
                 var text = FormatNumber(VScanProgressVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, significantDigits);
                 VScanProgressVoltageText.Text = text;
-                if (num != VScanProgressVoltageText.Text.Length)
+                if (length != VScanProgressVoltageText.Text.Length)
                 {
                     VScanProgressVoltageText.SelectionStart = selectionStart - 1;
                 }
@@ -280,13 +280,13 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                var num = VScanDelayText.Text.Length;
+                var length = VScanDelayText.Text.Length;
                 var selectionStart = VScanDelayText.SelectionStart;
                 // The delay is a whole number from 1 to 9999 with no decimals. StartVoltageScan
                 // reads it with int.Parse, which throws on a decimal point.
                 var text = FormatNumber(VScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, 1, significantDigits);
                 VScanDelayText.Text = text;
-                if (num != VScanDelayText.Text.Length)
+                if (length != VScanDelayText.Text.Length)
                 {
                     VScanDelayText.SelectionStart = selectionStart + 1;
                 }
@@ -308,12 +308,12 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                var num = VScanDelayText.Text.Length;
+                var length = VScanDelayText.Text.Length;
                 var selectionStart = VScanDelayText.SelectionStart;
                 // Same 1 to 9999 whole-number range as stepping up.
                 var text = FormatNumber(VScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, -1, significantDigits);
                 VScanDelayText.Text = text;
-                if (num != VScanDelayText.Text.Length)
+                if (length != VScanDelayText.Text.Length)
                 {
                     VScanDelayText.SelectionStart = selectionStart - 1;
                 }
@@ -335,22 +335,22 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                double num = maxVoltageValue0;
+                double maxVoltage = maxVoltageValue0;
                 // The fixed output voltage of the current scan is held under the same
                 // input-dependent ceiling as the voltage scan setpoints.
-                if (double.Parse(inVoltage.Text) > 6.0 && num > double.Parse(inVoltage.Text) - 1.01)
+                if (double.Parse(inVoltage.Text) > 6.0 && maxVoltage > double.Parse(inVoltage.Text) - 1.01)
                 {
-                    num = double.Parse(inVoltage.Text) - 1.01;
-                    if (num > maxVoltageValue0)
+                    maxVoltage = double.Parse(inVoltage.Text) - 1.01;
+                    if (maxVoltage > maxVoltageValue0)
                     {
-                        num = maxVoltageValue0;
+                        maxVoltage = maxVoltageValue0;
                     }
                 }
-                var num2 = CScanOutVoltageText.Text.Length;
+                var length = CScanOutVoltageText.Text.Length;
                 var selectionStart = CScanOutVoltageText.SelectionStart;
-                var text = FormatNumber(CScanOutVoltageText.Text.ToString(), selectionStart, voltageDecimal, num, minVoltageValue0, 1, significantDigits);
+                var text = FormatNumber(CScanOutVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltage, minVoltageValue0, 1, significantDigits);
                 CScanOutVoltageText.Text = text;
-                if (num2 != CScanOutVoltageText.Text.Length)
+                if (length != CScanOutVoltageText.Text.Length)
                 {
                     CScanOutVoltageText.SelectionStart = selectionStart + 1;
                 }
@@ -372,11 +372,11 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                var num = CScanOutVoltageText.Text.Length;
+                var length = CScanOutVoltageText.Text.Length;
                 var selectionStart = CScanOutVoltageText.SelectionStart;
                 var text = FormatNumber(CScanOutVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, significantDigits);
                 CScanOutVoltageText.Text = text;
-                if (num != CScanOutVoltageText.Text.Length)
+                if (length != CScanOutVoltageText.Text.Length)
                 {
                     CScanOutVoltageText.SelectionStart = selectionStart - 1;
                 }
@@ -398,13 +398,13 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                var num = CScanStartCurrentText.Text.Length;
+                var length = CScanStartCurrentText.Text.Length;
                 var selectionStart = CScanStartCurrentText.SelectionStart;
                 // Current boxes use maxCurrentValue0 and minCurrentValue0 with currentDecimal
                 // places; no input-voltage limit applies to them.
                 var text = FormatNumber(CScanStartCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, significantDigits);
                 CScanStartCurrentText.Text = text;
-                if (num != CScanStartCurrentText.Text.Length)
+                if (length != CScanStartCurrentText.Text.Length)
                 {
                     CScanStartCurrentText.SelectionStart = selectionStart + 1;
                 }
@@ -426,11 +426,11 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                var num = CScanStartCurrentText.Text.Length;
+                var length = CScanStartCurrentText.Text.Length;
                 var selectionStart = CScanStartCurrentText.SelectionStart;
                 var text = FormatNumber(CScanStartCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, significantDigits);
                 CScanStartCurrentText.Text = text;
-                if (num != CScanStartCurrentText.Text.Length)
+                if (length != CScanStartCurrentText.Text.Length)
                 {
                     CScanStartCurrentText.SelectionStart = selectionStart - 1;
                 }
@@ -452,11 +452,11 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                var num = CScanStopCurrentText.Text.Length;
+                var length = CScanStopCurrentText.Text.Length;
                 var selectionStart = CScanStopCurrentText.SelectionStart;
                 var text = FormatNumber(CScanStopCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, significantDigits);
                 CScanStopCurrentText.Text = text;
-                if (num != CScanStopCurrentText.Text.Length)
+                if (length != CScanStopCurrentText.Text.Length)
                 {
                     CScanStopCurrentText.SelectionStart = selectionStart + 1;
                 }
@@ -478,11 +478,11 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                var num = CScanStopCurrentText.Text.Length;
+                var length = CScanStopCurrentText.Text.Length;
                 var selectionStart = CScanStopCurrentText.SelectionStart;
                 var text = FormatNumber(CScanStopCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, significantDigits);
                 CScanStopCurrentText.Text = text;
-                if (num != CScanStopCurrentText.Text.Length)
+                if (length != CScanStopCurrentText.Text.Length)
                 {
                     CScanStopCurrentText.SelectionStart = selectionStart - 1;
                 }
@@ -504,11 +504,11 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                var num = CScanProgressCurrentText.Text.Length;
+                var length = CScanProgressCurrentText.Text.Length;
                 var selectionStart = CScanProgressCurrentText.SelectionStart;
                 var text = FormatNumber(CScanProgressCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, significantDigits);
                 CScanProgressCurrentText.Text = text;
-                if (num != CScanProgressCurrentText.Text.Length)
+                if (length != CScanProgressCurrentText.Text.Length)
                 {
                     CScanProgressCurrentText.SelectionStart = selectionStart + 1;
                 }
@@ -530,11 +530,11 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                var num = CScanProgressCurrentText.Text.Length;
+                var length = CScanProgressCurrentText.Text.Length;
                 var selectionStart = CScanProgressCurrentText.SelectionStart;
                 var text = FormatNumber(CScanProgressCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, significantDigits);
                 CScanProgressCurrentText.Text = text;
-                if (num != CScanProgressCurrentText.Text.Length)
+                if (length != CScanProgressCurrentText.Text.Length)
                 {
                     CScanProgressCurrentText.SelectionStart = selectionStart - 1;
                 }
@@ -556,13 +556,13 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                var num = CScanDelayText.Text.Length;
+                var length = CScanDelayText.Text.Length;
                 var selectionStart = CScanDelayText.SelectionStart;
                 // The current scan delay has the same whole-number 1 to 9999 range, because
                 // StartCurrentScan also reads it with int.Parse.
                 var text = FormatNumber(CScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, 1, significantDigits);
                 CScanDelayText.Text = text;
-                if (num != CScanDelayText.Text.Length)
+                if (length != CScanDelayText.Text.Length)
                 {
                     CScanDelayText.SelectionStart = selectionStart + 1;
                 }
@@ -584,11 +584,11 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                var num = CScanDelayText.Text.Length;
+                var length = CScanDelayText.Text.Length;
                 var selectionStart = CScanDelayText.SelectionStart;
                 var text = FormatNumber(CScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, -1, significantDigits);
                 CScanDelayText.Text = text;
-                if (num != CScanDelayText.Text.Length)
+                if (length != CScanDelayText.Text.Length)
                 {
                     CScanDelayText.SelectionStart = selectionStart - 1;
                 }
@@ -630,18 +630,18 @@ namespace BravoNia.WindowRK
             {
                 // A non-numeric input voltage also lands in the catch, so the invalid-number
                 // prompt can appear even when this box holds a valid number.
-                double num = maxVoltageValue0;
+                double maxVoltage = maxVoltageValue0;
                 // The ceiling here must match the one used by the step-up handler, or typing and
                 // stepping would accept different maxima.
-                if (double.Parse(inVoltage.Text) > 6.0 && num > double.Parse(inVoltage.Text) - 1.01)
+                if (double.Parse(inVoltage.Text) > 6.0 && maxVoltage > double.Parse(inVoltage.Text) - 1.01)
                 {
-                    num = double.Parse(inVoltage.Text) - 1.01;
-                    if (num > maxVoltageValue0)
+                    maxVoltage = double.Parse(inVoltage.Text) - 1.01;
+                    if (maxVoltage > maxVoltageValue0)
                     {
-                        num = maxVoltageValue0;
+                        maxVoltage = maxVoltageValue0;
                     }
                 }
-                VScanStartVoltageText.Text = GetJudgeValue(VScanStartVoltageText.Text, num, minVoltageValue0, voltageDecimal, significantDigits);
+                VScanStartVoltageText.Text = GetJudgeValue(VScanStartVoltageText.Text, maxVoltage, minVoltageValue0, voltageDecimal, significantDigits);
             }
             catch
             {
@@ -657,17 +657,17 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                double num = maxVoltageValue0;
+                double maxVoltage = maxVoltageValue0;
                 // Same input-dependent ceiling as the stop voltage step-up handler.
-                if (double.Parse(inVoltage.Text) > 6.0 && num > double.Parse(inVoltage.Text) - 1.01)
+                if (double.Parse(inVoltage.Text) > 6.0 && maxVoltage > double.Parse(inVoltage.Text) - 1.01)
                 {
-                    num = double.Parse(inVoltage.Text) - 1.01;
-                    if (num > maxVoltageValue0)
+                    maxVoltage = double.Parse(inVoltage.Text) - 1.01;
+                    if (maxVoltage > maxVoltageValue0)
                     {
-                        num = maxVoltageValue0;
+                        maxVoltage = maxVoltageValue0;
                     }
                 }
-                VScanStopVoltageText.Text = GetJudgeValue(VScanStopVoltageText.Text, num, minVoltageValue0, voltageDecimal, significantDigits);
+                VScanStopVoltageText.Text = GetJudgeValue(VScanStopVoltageText.Text, maxVoltage, minVoltageValue0, voltageDecimal, significantDigits);
             }
             catch
             {
@@ -683,17 +683,17 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                double num = maxVoltageValue0;
+                double maxVoltage = maxVoltageValue0;
                 // Same input-dependent ceiling as the step voltage step-up handler.
-                if (double.Parse(inVoltage.Text) > 6.0 && num > double.Parse(inVoltage.Text) - 1.01)
+                if (double.Parse(inVoltage.Text) > 6.0 && maxVoltage > double.Parse(inVoltage.Text) - 1.01)
                 {
-                    num = double.Parse(inVoltage.Text) - 1.01;
-                    if (num > maxVoltageValue0)
+                    maxVoltage = double.Parse(inVoltage.Text) - 1.01;
+                    if (maxVoltage > maxVoltageValue0)
                     {
-                        num = maxVoltageValue0;
+                        maxVoltage = maxVoltageValue0;
                     }
                 }
-                VScanProgressVoltageText.Text = GetJudgeValue(VScanProgressVoltageText.Text, num, minVoltageValue0, voltageDecimal, significantDigits);
+                VScanProgressVoltageText.Text = GetJudgeValue(VScanProgressVoltageText.Text, maxVoltage, minVoltageValue0, voltageDecimal, significantDigits);
             }
             catch
             {
@@ -726,17 +726,17 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                double num = maxVoltageValue0;
+                double maxVoltage = maxVoltageValue0;
                 // Same input-dependent ceiling as the output voltage step-up handler.
-                if (double.Parse(inVoltage.Text) > 6.0 && num > double.Parse(inVoltage.Text) - 1.01)
+                if (double.Parse(inVoltage.Text) > 6.0 && maxVoltage > double.Parse(inVoltage.Text) - 1.01)
                 {
-                    num = double.Parse(inVoltage.Text) - 1.01;
-                    if (num > maxVoltageValue0)
+                    maxVoltage = double.Parse(inVoltage.Text) - 1.01;
+                    if (maxVoltage > maxVoltageValue0)
                     {
-                        num = maxVoltageValue0;
+                        maxVoltage = maxVoltageValue0;
                     }
                 }
-                CScanOutVoltageText.Text = GetJudgeValue(CScanOutVoltageText.Text, num, minVoltageValue0, voltageDecimal, significantDigits);
+                CScanOutVoltageText.Text = GetJudgeValue(CScanOutVoltageText.Text, maxVoltage, minVoltageValue0, voltageDecimal, significantDigits);
             }
             catch
             {

@@ -50,9 +50,7 @@ namespace BravoNia.WindowRK
                         
                         if (portIndex == -1)
                         {
-                            Style style1 = new Style();
-
-                            style1 = (Style)FindResource("NormalButton");
+                            Style style1 = (Style)FindResource("NormalButton");
 
                             FirmUpgradeButton.Style = style1;
                             LogoUpgradeButton.Style = style1;
@@ -63,9 +61,7 @@ namespace BravoNia.WindowRK
                     }
                     else
                     {
-                        Style style = new Style();
-
-                        style = (Style)FindResource("NormalButton");
+                        Style style = (Style)FindResource("NormalButton");
 
                         FirmUpgradeButton.Style = style;
                         LogoUpgradeButton.Style = style;
@@ -139,13 +135,13 @@ namespace BravoNia.WindowRK
                 System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(path);  //获取图片的宽和高
                 logoUpgradeWindow.imageImage.SetValue(Canvas.LeftProperty, double.Parse("80"));    //设置图片位置、宽高
                 logoUpgradeWindow.imageImage.SetValue(Canvas.TopProperty, double.Parse("183"));
-                logoUpgradeWindow.imageImage.Width = Convert.ToDouble(bitmap.Width);
-                logoUpgradeWindow.imageImage.Height = Convert.ToDouble(bitmap.Height);
+                logoUpgradeWindow.imageImage.Width = bitmap.Width;
+                logoUpgradeWindow.imageImage.Height = bitmap.Height;
                 bitmap.Dispose();
                 // new Uri needs an absolute path. Otherwise this throws after the size is set, and
                 // the remaining steps, including hiding the process window, are skipped.
                 logoUpgradeWindow.imageImage.Source = new BitmapImage(new Uri(path));
-                logoUpgradeWindow.SelectFileName.Text = path.ToString();
+                logoUpgradeWindow.SelectFileName.Text = path;
                 imageProcessWindow.Hide();
             }
             catch (Exception ex)

@@ -374,7 +374,7 @@ namespace BravoNia.WindowRK
                 }
                 outVoltage.Text = ConversionString(outVoltageValue, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
                 //曲线图代码
-                System.Windows.Point point1 = new System.Windows.Point(currentScanStep, double.Parse(outVoltage.Text.ToString()));
+                System.Windows.Point point1 = new System.Windows.Point(currentScanStep, double.Parse(outVoltage.Text));
                 leftScanPoints.Add(point1);
                 // Both voltage lines share one point list, so each point added shows on both
                 // charts. The list grows by one point per frame.
@@ -383,7 +383,7 @@ namespace BravoNia.WindowRK
                 //____________________________
                 //用于实时表格保存的数据
                 excelData.ReadNum = currentScanStep;
-                excelData.OutVoltage = outVoltage.Text.ToString();
+                excelData.OutVoltage = outVoltage.Text;
                 int electricity = data[17] << 8 | data[18];
                 // Power is a 32-bit value from bytes 19 to 22, passed to CombineBytes in frame
                 // order. HandleModelFrame passes its bytes in reverse.
@@ -408,27 +408,25 @@ namespace BravoNia.WindowRK
                 if (softProtectState == 0)
                 {
                     isOutputEnabled = false;
-                    Style style = new Style();
-                    style = (Style)this.FindResource("OpenButton");
+                    Style style = (Style)this.FindResource("OpenButton");
                     OpenButton.Style = style;
                     OpenBorder.Background = ChangeSignalLamp("#FF666666");
                 }
                 else
                 {
                     isOutputEnabled = true;
-                    Style style = new Style();
-                    style = (Style)this.FindResource("LockOpenButton");
+                    Style style = (Style)this.FindResource("LockOpenButton");
                     OpenButton.Style = style;
                     OpenBorder.Background = ChangeSignalLamp("#FFE12121");
                 }
                 outCurrent.Text = ConversionString(electricity, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
                 //曲线图代码
-                System.Windows.Point point2 = new System.Windows.Point(currentScanStep, double.Parse(outCurrent.Text.ToString()));
+                System.Windows.Point point2 = new System.Windows.Point(currentScanStep, double.Parse(outCurrent.Text));
                 rightScanPoints.Add(point2);
                 chartALine.Points = rightScanPoints;
                 chartALine1.Points = rightScanPoints;
                 //____________________________
-                excelData.OutCurrent = outCurrent.Text.ToString();
+                excelData.OutCurrent = outCurrent.Text;
                 outPower.Text = ConversionString(outPowerUnit, Math.Pow(10, powerDecimal), powerDecimal, significantDigits, 1);
                 // Input voltage always uses two decimals and four significant digits, whatever the
                 // product: raw 2400 reads 24.00.
@@ -538,7 +536,7 @@ namespace BravoNia.WindowRK
                 if (runState == 1 || runState == 3)
                 {
                     cycleStepIndex++;
-                    int forgTime = MarkSelectedStep();
+                    MarkSelectedStep();
                     // Step length is counted in monitor frames, not seconds, so a step lasts
                     // Delayed poll replies. currentStep is 1-based here. int.Parse throws on a
                     // non-integer Delayed text, the catch swallows it, and the step is not
@@ -573,11 +571,11 @@ namespace BravoNia.WindowRK
                 {
                     // This frame is little-endian: the id's high byte is data[8] and its low byte
                     // is data[7], the reverse of the other frames.
-                    uint iHi = (uint)(data[8]);
+                    uint iHi = data[8];
                     iHi <<= 8;
                     if (data.Length == 13)
                     {
-                        uint pHi = (uint)(data[12]);
+                        uint pHi = data[12];
                         pHi <<= 8;
                         double pOut = (pHi | data[11]) / 100.0;
                         // Firmware at or above 99.00, or a 10-byte frame with no firmware field,

@@ -98,16 +98,14 @@ namespace BravoNia.WindowRK
                     // block early. With 6400 bytes that happens once the offset reaches 6336.
                     if (firmwareOffset >= firmwareLength - 64)
                     {
-                        double progressValue = 100d;
-                        UpdateUpgradeProgress(progressValue, "fufWindow");
+                        UpdateUpgradeProgress(100d, "fufWindow");
                     }
 
                 }
                 else if (firmwareOffset >= firmwareLength)
                 {
                     isFirmwareTransferring = false;
-                    double progressValue = 100d;
-                    UpdateUpgradeProgress(progressValue, "fufWindow");
+                    UpdateUpgradeProgress(100d, "fufWindow");
                     ShowLog(this.FindResource("endFirmwareUpgradeID").ToString());
                     Thread.Sleep(3000);
                     OnlineCloseConfig();
@@ -159,16 +157,14 @@ namespace BravoNia.WindowRK
                     // logoLength 6400, 100% is shown while sending the block at offset 6336.
                     if (logoOffset >= logoLength - 64)
                     {
-                        double progressValue = 100d;
-                        UpdateUpgradeProgress(progressValue, "lfufWindow");
+                        UpdateUpgradeProgress(100d, "lfufWindow");
                     }
                     logoOffset += 64;
                 }
                 else if (logoOffset >= logoLength)
                 {
                     isLogoTransferring = false;
-                    double progressValue = 100d;
-                    UpdateUpgradeProgress(progressValue, "lfufWindow");
+                    UpdateUpgradeProgress(100d, "lfufWindow");
                     ShowLog(this.FindResource("endFirmwareUpgradeID").ToString());
                     Thread.Sleep(3000);
                     OnlineCloseConfig();
@@ -425,8 +421,7 @@ namespace BravoNia.WindowRK
             // BasicCanvas is visible.
             if (!isBasicMode)
             {
-                System.Windows.Style style = new System.Windows.Style();
-                style = (System.Windows.Style)this.FindResource("patternButtonStyle");
+                System.Windows.Style style = (System.Windows.Style)this.FindResource("patternButtonStyle");
                 BasicButton.Style = style;
                 style = (System.Windows.Style)this.FindResource("titleButtonStyle");
                 SeniorButton.Style = style;
@@ -458,8 +453,7 @@ namespace BravoNia.WindowRK
         {
             if (!isSeniorMode)
             {
-                System.Windows.Style style = new System.Windows.Style();
-                style = (System.Windows.Style)this.FindResource("titleButtonStyle");
+                System.Windows.Style style = (System.Windows.Style)this.FindResource("titleButtonStyle");
                 BasicButton.Style = style;
                 style = (System.Windows.Style)this.FindResource("patternButtonStyle");
                 SeniorButton.Style = style;
@@ -626,8 +620,7 @@ namespace BravoNia.WindowRK
                     }
 
                 }
-                System.Windows.Style style = new System.Windows.Style();
-                style = (System.Windows.Style)this.FindResource("titleButtonStyle");
+                System.Windows.Style style = (System.Windows.Style)this.FindResource("titleButtonStyle");
                 FirmUpgradeButton.Style = style;
                 isFirmwareWindowShown = false;
             }
@@ -678,8 +671,7 @@ namespace BravoNia.WindowRK
                     isPollTimerRunning = true;
                 }
 
-                System.Windows.Style style = new System.Windows.Style();
-                style = (System.Windows.Style)this.FindResource("titleButtonStyle");
+                System.Windows.Style style = (System.Windows.Style)this.FindResource("titleButtonStyle");
                 LogoUpgradeButton.Style = style;
                 isLogoWindowShown = false;
             }

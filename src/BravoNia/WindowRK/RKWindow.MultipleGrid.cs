@@ -187,7 +187,7 @@ namespace BravoNia.WindowRK
                 if (multiple != null)
                 {
                     multiple.SlaveAddress = paddedSlave;
-                    multiple.SerialNumber = serialNumber.ToString().PadLeft(8, '0');
+                    multiple.SerialNumber = serialNumber.PadLeft(8, '0');
                     // Raw counts are passed with a divisor of 10^decimals. For example, raw 1234
                     // with voltageDecimal 2 uses divisor 100, giving 12.34.
                     multiple.Vset = ConversionString(realVOutSetSender, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);

@@ -31,7 +31,7 @@ namespace BravoNia.WindowRK
                 var selectionStart = VScanOutCurrentText.SelectionStart;
                 // The caret position is passed in, so the result depends on where the caret sits.
                 // The last argument is the direction, +1 here.
-                var text = FormatNumber(VScanOutCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, significantDigits);
+                var text = FormatNumber(VScanOutCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, significantDigits);
                 VScanOutCurrentText.Text = text;
                 // A carry can lengthen the text, for example 9.99 becoming 10.00. Moving the caret
                 // one place right keeps the same distance from the end of the text.
@@ -59,7 +59,7 @@ namespace BravoNia.WindowRK
             {
                 var length = VScanOutCurrentText.Text.Length;
                 var selectionStart = VScanOutCurrentText.SelectionStart;
-                var text = FormatNumber(VScanOutCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, significantDigits);
+                var text = FormatNumber(VScanOutCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, significantDigits);
                 VScanOutCurrentText.Text = text;
                 // A borrow can shorten the text, for example 10.00 becoming 9.99, so the caret
                 // moves one place left to keep its distance from the end.
@@ -103,7 +103,7 @@ namespace BravoNia.WindowRK
                 }
                 var length = VScanStartVoltageText.Text.Length;
                 var selectionStart = VScanStartVoltageText.SelectionStart;
-                var text = FormatNumber(VScanStartVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltage, minVoltageValue0, 1, significantDigits);
+                var text = FormatNumber(VScanStartVoltageText.Text, selectionStart, voltageDecimal, maxVoltage, minVoltageValue0, 1, significantDigits);
                 VScanStartVoltageText.Text = text;
                 if (length != VScanStartVoltageText.Text.Length)
                 {
@@ -130,7 +130,7 @@ namespace BravoNia.WindowRK
                 var length = VScanStartVoltageText.Text.Length;
                 var selectionStart = VScanStartVoltageText.SelectionStart;
                 // Stepping down uses maxVoltageValue0 as the ceiling, not the input-dependent one.
-                var text = FormatNumber(VScanStartVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, significantDigits);
+                var text = FormatNumber(VScanStartVoltageText.Text, selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, significantDigits);
                 VScanStartVoltageText.Text = text;
                 if (length != VScanStartVoltageText.Text.Length)
                 {
@@ -167,7 +167,7 @@ namespace BravoNia.WindowRK
                 }
                 var length = VScanStopVoltageText.Text.Length;
                 var selectionStart = VScanStopVoltageText.SelectionStart;
-                var text = FormatNumber(VScanStopVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltage, minVoltageValue0, 1, significantDigits);
+                var text = FormatNumber(VScanStopVoltageText.Text, selectionStart, voltageDecimal, maxVoltage, minVoltageValue0, 1, significantDigits);
                 VScanStopVoltageText.Text = text;
                 if (length != VScanStopVoltageText.Text.Length)
                 {
@@ -193,7 +193,7 @@ namespace BravoNia.WindowRK
             {
                 var length = VScanStopVoltageText.Text.Length;
                 var selectionStart = VScanStopVoltageText.SelectionStart;
-                var text = FormatNumber(VScanStopVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, significantDigits);
+                var text = FormatNumber(VScanStopVoltageText.Text, selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, significantDigits);
                 VScanStopVoltageText.Text = text;
                 if (length != VScanStopVoltageText.Text.Length)
                 {
@@ -230,7 +230,7 @@ namespace BravoNia.WindowRK
                 }
                 var length = VScanProgressVoltageText.Text.Length;
                 var selectionStart = VScanProgressVoltageText.SelectionStart;
-                var text = FormatNumber(VScanProgressVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltage, minVoltageValue0, 1, significantDigits);
+                var text = FormatNumber(VScanProgressVoltageText.Text, selectionStart, voltageDecimal, maxVoltage, minVoltageValue0, 1, significantDigits);
                 VScanProgressVoltageText.Text = text;
                 if (length != VScanProgressVoltageText.Text.Length)
                 {
@@ -256,7 +256,7 @@ namespace BravoNia.WindowRK
             {
                 var length = VScanProgressVoltageText.Text.Length;
                 var selectionStart = VScanProgressVoltageText.SelectionStart;
-                var text = FormatNumber(VScanProgressVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, significantDigits);
+                var text = FormatNumber(VScanProgressVoltageText.Text, selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, significantDigits);
                 VScanProgressVoltageText.Text = text;
                 if (length != VScanProgressVoltageText.Text.Length)
                 {
@@ -284,7 +284,7 @@ namespace BravoNia.WindowRK
                 var selectionStart = VScanDelayText.SelectionStart;
                 // The delay is a whole number from 1 to 9999 with no decimals. StartVoltageScan
                 // reads it with int.Parse, which throws on a decimal point.
-                var text = FormatNumber(VScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, 1, significantDigits);
+                var text = FormatNumber(VScanDelayText.Text, selectionStart, 0, 9999.0, 1.0, 1, significantDigits);
                 VScanDelayText.Text = text;
                 if (length != VScanDelayText.Text.Length)
                 {
@@ -311,7 +311,7 @@ namespace BravoNia.WindowRK
                 var length = VScanDelayText.Text.Length;
                 var selectionStart = VScanDelayText.SelectionStart;
                 // Same 1 to 9999 whole-number range as stepping up.
-                var text = FormatNumber(VScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, -1, significantDigits);
+                var text = FormatNumber(VScanDelayText.Text, selectionStart, 0, 9999.0, 1.0, -1, significantDigits);
                 VScanDelayText.Text = text;
                 if (length != VScanDelayText.Text.Length)
                 {
@@ -348,7 +348,7 @@ namespace BravoNia.WindowRK
                 }
                 var length = CScanOutVoltageText.Text.Length;
                 var selectionStart = CScanOutVoltageText.SelectionStart;
-                var text = FormatNumber(CScanOutVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltage, minVoltageValue0, 1, significantDigits);
+                var text = FormatNumber(CScanOutVoltageText.Text, selectionStart, voltageDecimal, maxVoltage, minVoltageValue0, 1, significantDigits);
                 CScanOutVoltageText.Text = text;
                 if (length != CScanOutVoltageText.Text.Length)
                 {
@@ -374,7 +374,7 @@ namespace BravoNia.WindowRK
             {
                 var length = CScanOutVoltageText.Text.Length;
                 var selectionStart = CScanOutVoltageText.SelectionStart;
-                var text = FormatNumber(CScanOutVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, significantDigits);
+                var text = FormatNumber(CScanOutVoltageText.Text, selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, significantDigits);
                 CScanOutVoltageText.Text = text;
                 if (length != CScanOutVoltageText.Text.Length)
                 {
@@ -402,7 +402,7 @@ namespace BravoNia.WindowRK
                 var selectionStart = CScanStartCurrentText.SelectionStart;
                 // Current boxes use maxCurrentValue0 and minCurrentValue0 with currentDecimal
                 // places; no input-voltage limit applies to them.
-                var text = FormatNumber(CScanStartCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, significantDigits);
+                var text = FormatNumber(CScanStartCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, significantDigits);
                 CScanStartCurrentText.Text = text;
                 if (length != CScanStartCurrentText.Text.Length)
                 {
@@ -428,7 +428,7 @@ namespace BravoNia.WindowRK
             {
                 var length = CScanStartCurrentText.Text.Length;
                 var selectionStart = CScanStartCurrentText.SelectionStart;
-                var text = FormatNumber(CScanStartCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, significantDigits);
+                var text = FormatNumber(CScanStartCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, significantDigits);
                 CScanStartCurrentText.Text = text;
                 if (length != CScanStartCurrentText.Text.Length)
                 {
@@ -454,7 +454,7 @@ namespace BravoNia.WindowRK
             {
                 var length = CScanStopCurrentText.Text.Length;
                 var selectionStart = CScanStopCurrentText.SelectionStart;
-                var text = FormatNumber(CScanStopCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, significantDigits);
+                var text = FormatNumber(CScanStopCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, significantDigits);
                 CScanStopCurrentText.Text = text;
                 if (length != CScanStopCurrentText.Text.Length)
                 {
@@ -480,7 +480,7 @@ namespace BravoNia.WindowRK
             {
                 var length = CScanStopCurrentText.Text.Length;
                 var selectionStart = CScanStopCurrentText.SelectionStart;
-                var text = FormatNumber(CScanStopCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, significantDigits);
+                var text = FormatNumber(CScanStopCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, significantDigits);
                 CScanStopCurrentText.Text = text;
                 if (length != CScanStopCurrentText.Text.Length)
                 {
@@ -506,7 +506,7 @@ namespace BravoNia.WindowRK
             {
                 var length = CScanProgressCurrentText.Text.Length;
                 var selectionStart = CScanProgressCurrentText.SelectionStart;
-                var text = FormatNumber(CScanProgressCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, significantDigits);
+                var text = FormatNumber(CScanProgressCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, significantDigits);
                 CScanProgressCurrentText.Text = text;
                 if (length != CScanProgressCurrentText.Text.Length)
                 {
@@ -532,7 +532,7 @@ namespace BravoNia.WindowRK
             {
                 var length = CScanProgressCurrentText.Text.Length;
                 var selectionStart = CScanProgressCurrentText.SelectionStart;
-                var text = FormatNumber(CScanProgressCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, significantDigits);
+                var text = FormatNumber(CScanProgressCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, significantDigits);
                 CScanProgressCurrentText.Text = text;
                 if (length != CScanProgressCurrentText.Text.Length)
                 {
@@ -560,7 +560,7 @@ namespace BravoNia.WindowRK
                 var selectionStart = CScanDelayText.SelectionStart;
                 // The current scan delay has the same whole-number 1 to 9999 range, because
                 // StartCurrentScan also reads it with int.Parse.
-                var text = FormatNumber(CScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, 1, significantDigits);
+                var text = FormatNumber(CScanDelayText.Text, selectionStart, 0, 9999.0, 1.0, 1, significantDigits);
                 CScanDelayText.Text = text;
                 if (length != CScanDelayText.Text.Length)
                 {
@@ -586,7 +586,7 @@ namespace BravoNia.WindowRK
             {
                 var length = CScanDelayText.Text.Length;
                 var selectionStart = CScanDelayText.SelectionStart;
-                var text = FormatNumber(CScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, -1, significantDigits);
+                var text = FormatNumber(CScanDelayText.Text, selectionStart, 0, 9999.0, 1.0, -1, significantDigits);
                 CScanDelayText.Text = text;
                 if (length != CScanDelayText.Text.Length)
                 {

@@ -363,8 +363,7 @@ namespace BravoNia.WindowRK
                             ClearPortGrid();
                             multiCategories.Clear();
                             SearchBorder.Background = ChangeSignalLamp("#FFFF8C00");
-                            byte[] ss = new byte[] { 0x00, 0x03, 0X00, 0x00, 0x00, 0x01, 0x00, 0x00 };
-                            scanFrame = ss;
+                            scanFrame = new byte[] { 0x00, 0x03, 0X00, 0x00, 0x00, 0x01, 0x00, 0x00 };
                             scanAddresses = new List<int>();
                             // Fills the list with the values 1 to 32 before scanTimer starts.
                             for (int i = 1; i <= 32; i++)
@@ -422,7 +421,6 @@ namespace BravoNia.WindowRK
             }
             catch (Exception ex)
             {
-                string ss = ex.Message;
             }
         }
         /// <summary>
@@ -462,7 +460,6 @@ namespace BravoNia.WindowRK
                             // GetReadSlaveAddresses.
                             readIndex = 0;
                             isReadRoundRunning = true;
-                            readAddresses = new List<int>();
                             readAddresses = GetReadSlaveAddresses();
                             readRoundTimer.Start();
                         }

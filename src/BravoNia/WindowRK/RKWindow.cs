@@ -78,7 +78,7 @@ namespace BravoNia.WindowRK
                 // right by one. Any exception is swallowed and the field keeps its text.
                 int length = CycleTimesText.Text.Length;
                 int selectionStart = CycleTimesText.SelectionStart;
-                string text = FormatNumber(CycleTimesText.Text.ToString(), selectionStart, 0, 999, 1, 1, 3);
+                string text = FormatNumber(CycleTimesText.Text, selectionStart, 0, 999, 1, 1, 3);
                 CycleTimesText.Text = text;
                 if (length != CycleTimesText.Text.Length)
                 {
@@ -107,7 +107,7 @@ namespace BravoNia.WindowRK
                 int length = CycleTimesText.Text.Length;
                 int selectionStart = CycleTimesText.SelectionStart;
 
-                string text = FormatNumber(CycleTimesText.Text.ToString(), selectionStart, 0, 999, 1, -1, 3);
+                string text = FormatNumber(CycleTimesText.Text, selectionStart, 0, 999, 1, -1, 3);
                 CycleTimesText.Text = text;
                 if (length != CycleTimesText.Text.Length)
                 {
@@ -134,7 +134,7 @@ namespace BravoNia.WindowRK
                 int length = TestStartText.Text.Length;
                 int selectionStart = TestStartText.SelectionStart;
 
-                string text = FormatNumber(TestStartText.Text.ToString(), selectionStart, 0, 200, 1, 1, 3);
+                string text = FormatNumber(TestStartText.Text, selectionStart, 0, 200, 1, 1, 3);
                 TestStartText.Text = text;
                 if (length != TestStartText.Text.Length)
                 {
@@ -161,7 +161,7 @@ namespace BravoNia.WindowRK
                 int length = TestStartText.Text.Length;
                 int selectionStart = TestStartText.SelectionStart;
 
-                string text = FormatNumber(TestStartText.Text.ToString(), selectionStart, 0, 200, 1, -1, 3);
+                string text = FormatNumber(TestStartText.Text, selectionStart, 0, 200, 1, -1, 3);
                 TestStartText.Text = text;
                 if (length != TestStartText.Text.Length)
                 {
@@ -189,7 +189,7 @@ namespace BravoNia.WindowRK
                 int length = TestStopText.Text.Length;
                 int selectionStart = TestStopText.SelectionStart;
 
-                string text = FormatNumber(TestStopText.Text.ToString(), selectionStart, 0, 200, 1, 1, 3);
+                string text = FormatNumber(TestStopText.Text, selectionStart, 0, 200, 1, 1, 3);
                 TestStopText.Text = text;
                 if (length != TestStopText.Text.Length)
                 {
@@ -216,7 +216,7 @@ namespace BravoNia.WindowRK
                 int length = TestStopText.Text.Length;
                 int selectionStart = TestStopText.SelectionStart;
 
-                string text = FormatNumber(TestStopText.Text.ToString(), selectionStart, 0, 200, 1, -1, 3);
+                string text = FormatNumber(TestStopText.Text, selectionStart, 0, 200, 1, -1, 3);
                 TestStopText.Text = text;
                 if (length != TestStopText.Text.Length)
                 {

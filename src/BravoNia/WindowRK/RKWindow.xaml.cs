@@ -409,7 +409,7 @@ namespace BravoNia.WindowRK
 					skipStatusUpdate = false;
 					// int.Parse throws on non-numeric text, and the catch tells the user. In that
 					// case no frame is sent and the window stays offline.
-					slaveAddress = int.Parse(SlaveAddress.Text.ToString());
+					slaveAddress = int.Parse(SlaveAddress.Text);
 					// portName must be set before any port is opened, because OpenSerialPort reads
 					// it from this field rather than from the combobox.
 					portName = portNamesCombobox.Text;
@@ -563,14 +563,12 @@ namespace BravoNia.WindowRK
 
 				excelDataItems = new List<ExcelDataModel>();
 
-				Style firmSilder = new Style();
-				firmSilder = (Style)FindResource("Slider3");
-				FirmUpgradeButton.Style = firmSilder;
-				LogoUpgradeButton.Style = firmSilder;
+				Style firmwareStyle = (Style)FindResource("Slider3");
+				FirmUpgradeButton.Style = firmwareStyle;
+				LogoUpgradeButton.Style = firmwareStyle;
 
-				Style logoSilder = new Style();
-				logoSilder = (Style)FindResource("Slider4");
-				LogoUpgradeButton.Style = logoSilder;
+				Style logoStyle = (Style)FindResource("Slider4");
+				LogoUpgradeButton.Style = logoStyle;
 				UpdateUpgradeProgress(0.00, "fufWindow");
 				UpdateUpgradeProgress(0.00, "lfufWindow");
 				SetLogoButtonsEnabled(true);

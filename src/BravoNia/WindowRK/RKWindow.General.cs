@@ -301,7 +301,7 @@ namespace BravoNia.WindowRK
             {
                 // Without a connected device nothing is fetched, and the version fields keep their
                 // previous values.
-                if (connectedDeviceId != "" && connectedDeviceId != null)
+                if (connectedDeviceId != NoDeviceId && connectedDeviceId != null)
                 {
                     string url = "https://updates.example/rkc/en/vertion/rkc.json";
                     try
@@ -332,7 +332,7 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                if (connectedDeviceId != "" && connectedDeviceId != null)
+                if (connectedDeviceId != NoDeviceId && connectedDeviceId != null)
                 {
                     string url = "https://updates.example/rkc/en/vertion/rkc.json";
                     try
@@ -579,7 +579,7 @@ namespace BravoNia.WindowRK
             {
                 // Only "" is rejected here, so null passes. ShowLatestFirmwareVersion repeats the
                 // test including null and then just skips the fetch; the dialog still opens.
-                if (connectedDeviceId != "")
+                if (connectedDeviceId != NoDeviceId)
                 {
                     firmwareWindow.Owner = this;
                     firmwareWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;

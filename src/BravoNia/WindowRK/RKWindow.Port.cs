@@ -170,7 +170,7 @@ namespace BravoNia.WindowRK
                 SetFirmwareButtonsEnabled(true);
                 SetLogoButtonsEnabled(true);
             }
-            if (isOnline && (connectedDeviceId == "" || isFirmwareChecked))
+            if (isOnline && (connectedDeviceId == NoDeviceId || isFirmwareChecked))
             {
                 OnlineCloseConfig();
                 ShowMessage("RcStr4title", "RcStr4readDeviceErrorMsg1127");
@@ -300,7 +300,7 @@ namespace BravoNia.WindowRK
         /// </summary>
         private bool MatchProductSpecific(BravoNia.Model.ProductModel product)
         {
-            return product.name != null && connectedDeviceId != "" && product.name.EndsWith(connectedDeviceId);
+            return product.name != null && connectedDeviceId != NoDeviceId && product.name.EndsWith(connectedDeviceId);
         }
 
         /// <summary>

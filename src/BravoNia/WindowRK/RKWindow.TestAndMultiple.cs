@@ -81,11 +81,11 @@ namespace BravoNia.WindowRK
                 ShowLog(this.FindResource("RcStr4testIng1127").ToString());
                 SetFunctionControlsEnabled(false);
                 AutomaticStartBorder.IsEnabled = false;
-                AutomaticStartBorder.Background = ChangeSignalLamp("#FF185292");
+                AutomaticStartBorder.Background = ChangeSignalLamp(DisabledColor);
                 TestEndBorder1.IsEnabled = true;
-                TestEndBorder1.Background = ChangeSignalLamp("#FF32b3de");
+                TestEndBorder1.Background = ChangeSignalLamp(EnabledColor);
                 TestStartPauseBorder.IsEnabled = true;
-                TestStartPauseBorder.Background = ChangeSignalLamp("#FF32b3de");
+                TestStartPauseBorder.Background = ChangeSignalLamp(EnabledColor);
                 // The poll timer is stopped while the first step's setpoint frame is built and
                 // sent, and started again afterwards; isPollTimerRunning follows each change.
                 pollTimer.Stop();
@@ -128,9 +128,9 @@ namespace BravoNia.WindowRK
                     {
                         AutomaticStartBorder.IsEnabled = false;
                         TestStartPauseBorder.IsEnabled = false;
-                        TestStartPauseBorder.Background = ChangeSignalLamp("#FF185292");
+                        TestStartPauseBorder.Background = ChangeSignalLamp(DisabledColor);
                         CarryOnBorder.IsEnabled = true;
-                        CarryOnBorder.Background = ChangeSignalLamp("#FF32b3de");
+                        CarryOnBorder.Background = ChangeSignalLamp(EnabledColor);
                         if (!skipStatusUpdate)
                         {
                             ShowLog(this.FindResource("RcStr4safeTipBtnCurcuitTestStr1205").ToString());
@@ -197,9 +197,9 @@ namespace BravoNia.WindowRK
             {
                 TestDataGrid.Items.Refresh();
                 TestStartPauseBorder.IsEnabled = true;
-                TestStartPauseBorder.Background = ChangeSignalLamp("#FF32b3de");
+                TestStartPauseBorder.Background = ChangeSignalLamp(EnabledColor);
                 CarryOnBorder.IsEnabled = false;
-                CarryOnBorder.Background = ChangeSignalLamp("#FF185292");//续行
+                CarryOnBorder.Background = ChangeSignalLamp(DisabledColor);//续行
                 ShowLog(this.FindResource("RcStr4testIngSetControlValueMsg1201").ToString());
                 pollTimer.Stop();
                 isPollTimerRunning = false;
@@ -362,7 +362,7 @@ namespace BravoNia.WindowRK
                             multiPorts.Clear();
                             ClearPortGrid();
                             multiCategories.Clear();
-                            SearchBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                            SearchBorder.Background = ChangeSignalLamp(ScanningColor);
                             scanFrame = new byte[] { 0x00, 0x03, 0X00, 0x00, 0x00, 0x01, 0x00, 0x00 };
                             scanAddresses = new List<int>();
                             // Fills the list with the values 1 to 32 before scanTimer starts.
@@ -379,7 +379,7 @@ namespace BravoNia.WindowRK
                             if (OpenSerialPort(baudRateCombobox.Text))
                             {
                                 MultipleOnlineBorder.IsEnabled = false;
-                                MultipleOnlineBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                                MultipleOnlineBorder.Background = ChangeSignalLamp(ScanningColor);
                                 MultipleOnlineButton.Content = this.FindResource("RcStr4SearchingHexin1201").ToString();
                                 // This path is reached only while isMultiSearching is true, so
                                 // HandleMultiState takes its reading-round branch.
@@ -396,24 +396,24 @@ namespace BravoNia.WindowRK
                             break;
                         }
                     case 2:
-                        MultipleOpenBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                        MultipleOpenBorder.Background = ChangeSignalLamp(ScanningColor);
                         scanTimer.Start();
                         break;
 
                     case 3:
-                        MultipleSetVoltageBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                        MultipleSetVoltageBorder.Background = ChangeSignalLamp(ScanningColor);
                         scanTimer.Start();
                         break;
 
                     case 4:
-                        MultipleSetCurrentBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                        MultipleSetCurrentBorder.Background = ChangeSignalLamp(ScanningColor);
                         scanTimer.Start();
                         break;
                     case 5://实时刷新
                         scanTimer.Start();
                         break;
                     case 6:
-                        MultipleCloseBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                        MultipleCloseBorder.Background = ChangeSignalLamp(ScanningColor);
                         scanTimer.Start();
                         break;
 
@@ -497,12 +497,12 @@ namespace BravoNia.WindowRK
                     multiCategories.Clear();
                 }
                 MultipleOnlineBorder.IsEnabled = true;
-                MultipleOnlineBorder.Background = ChangeSignalLamp("#FF32b3de");
+                MultipleOnlineBorder.Background = ChangeSignalLamp(EnabledColor);
                 MultipleOnlineButton.Content = this.FindResource("RcStr4searchDevice1127").ToString();//查找设备
                 MultipleOpenBorder.IsEnabled = true;
-                MultipleOpenBorder.Background = ChangeSignalLamp("#FF32b3de");
+                MultipleOpenBorder.Background = ChangeSignalLamp(EnabledColor);
                 MultipleCloseBorder.IsEnabled = true;
-                MultipleCloseBorder.Background = ChangeSignalLamp("#FF32b3de");
+                MultipleCloseBorder.Background = ChangeSignalLamp(EnabledColor);
                 MultipleBaudRateComBox.IsEnabled = true;
                 MultiplePortComBox.IsEnabled = true;
                 QuickSetCanvas.IsEnabled = true;
@@ -520,7 +520,7 @@ namespace BravoNia.WindowRK
                 multiPortIds = new List<int>();
                 MultipleLoading.Visibility = Visibility.Hidden;
                 SearchBorder.IsEnabled = true;
-                SearchBorder.Background = ChangeSignalLamp("#FF32b3de");
+                SearchBorder.Background = ChangeSignalLamp(EnabledColor);
             }
             catch (Exception ex)
             {

@@ -532,7 +532,7 @@ namespace BravoNia.WindowRK
 				isFirmwareChecked = false;
 				portName = "";
 				slaveAddress = int.Parse("1");
-				connectedDeviceId = "";
+				connectedDeviceId = NoDeviceId;
 				productCode = "---";
 				currentFirmwareVersion = "---";
 				isEditingVoltageSet = isEditingCurrentSet = false;

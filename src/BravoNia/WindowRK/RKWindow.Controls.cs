@@ -134,12 +134,12 @@ namespace BravoNia.WindowRK
 
         private void OnVoltageChartClick(object sender, MouseButtonEventArgs e)
         {
-            LinesPopup.IsOpen = true;
+            VoltageChartPopup.IsOpen = true;
         }
 
         private void OnCurrentChartClick(object sender, MouseButtonEventArgs e)
         {
-            LinesPopup1.IsOpen = true;
+            CurrentChartPopup.IsOpen = true;
         }
 
         /// <summary>

@@ -199,17 +199,17 @@ namespace BravoNia.WindowRK
                 Point pentPoint = new Point(0,0);
                 // Every call appends another origin point, and both chart lines of each pair share
                 // one collection.
-                leftScanPoints.Add(pentPoint);
+                voltagePoints.Add(pentPoint);
 
-                chartVLine.Points = leftScanPoints;
-                chartVLine1.Points = leftScanPoints;
+                chartVLine.Points = voltagePoints;
+                chartVLine1.Points = voltagePoints;
 
                 //绘制界面弧形初始化
                 Point pentPoint2 = new Point(0, 0);
-                rightScanPoints.Add(pentPoint2);
+                currentPoints.Add(pentPoint2);
 
-                chartALine.Points = rightScanPoints;
-                chartALine1.Points = rightScanPoints;
+                chartALine.Points = currentPoints;
+                chartALine1.Points = currentPoints;
 
             }
             catch (Exception ex)

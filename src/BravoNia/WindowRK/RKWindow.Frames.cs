@@ -295,7 +295,7 @@ namespace BravoNia.WindowRK
         {
             // No length check is made. Fields reach byte 32, and byte 36 for device "304", so a
             // shorter frame throws inside the try and the rest of it is dropped. Displays already
-            // written keep their new values, but no log row is added and currentScanStep does not advance.
+            // written keep their new values, but no log row is added and readoutNumber does not advance.
             try
             {
                 ExcelDataModel excelData = new ExcelDataModel();
@@ -374,15 +374,15 @@ namespace BravoNia.WindowRK
                 }
                 outVoltage.Text = ConversionString(outVoltageValue, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
                 //曲线图代码
-                System.Windows.Point point1 = new System.Windows.Point(currentScanStep, double.Parse(outVoltage.Text));
-                leftScanPoints.Add(point1);
+                System.Windows.Point point1 = new System.Windows.Point(readoutNumber, double.Parse(outVoltage.Text));
+                voltagePoints.Add(point1);
                 // Both voltage lines share one point list, so each point added shows on both
                 // charts. The list grows by one point per frame.
-                chartVLine.Points = leftScanPoints;
-                chartVLine1.Points = leftScanPoints;
+                chartVLine.Points = voltagePoints;
+                chartVLine1.Points = voltagePoints;
                 //____________________________
                 //用于实时表格保存的数据
-                excelData.ReadNum = currentScanStep;
+                excelData.ReadNum = readoutNumber;
                 excelData.OutVoltage = outVoltage.Text;
                 int electricity = data[17] << 8 | data[18];
                 // Power is a 32-bit value from bytes 19 to 22, passed to CombineBytes in frame
@@ -421,10 +421,10 @@ namespace BravoNia.WindowRK
                 }
                 outCurrent.Text = ConversionString(electricity, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
                 //曲线图代码
-                System.Windows.Point point2 = new System.Windows.Point(currentScanStep, double.Parse(outCurrent.Text));
-                rightScanPoints.Add(point2);
-                chartALine.Points = rightScanPoints;
-                chartALine1.Points = rightScanPoints;
+                System.Windows.Point point2 = new System.Windows.Point(readoutNumber, double.Parse(outCurrent.Text));
+                currentPoints.Add(point2);
+                chartALine.Points = currentPoints;
+                chartALine1.Points = currentPoints;
                 //____________________________
                 excelData.OutCurrent = outCurrent.Text;
                 outPower.Text = ConversionString(outPowerUnit, Math.Pow(10, powerDecimal), powerDecimal, significantDigits, 1);
@@ -530,7 +530,7 @@ namespace BravoNia.WindowRK
                 excelDataItems.Add(excelData);
                 // Incremented after both chart points and the log row have used it, so chart x and
                 // ReadNum match for each frame.
-                currentScanStep++;
+                readoutNumber++;
                 // Only runState 1 and 3 count frames toward the step delay. Scans count separately
                 // until scanReadingCount reaches scanReadingsPerStep.
                 if (runState == 1 || runState == 3)

@@ -147,7 +147,7 @@ namespace BravoNia.WindowRK
                 {
                     scanTimer.Stop();
                     scanAddressIndex = 0;
-                    HandleMultiState(multiSearchMode != 0 && isMultiSearching ? 1 : 0);
+                    HandleMultiState(multiSearchMode != 0 && isMultiOnline ? 1 : 0);
                 }
             }
             catch (Exception)
@@ -202,7 +202,7 @@ namespace BravoNia.WindowRK
                 }
                 multiPortIds = new List<int>();
                 readIndex = 0;
-                if (isMultiSearching)
+                if (isMultiOnline)
                 {
                     readRoundTimer.Start();
                 }
@@ -337,7 +337,7 @@ namespace BravoNia.WindowRK
         /// </summary>
         private void OnMultipleSearchClick(object sender, RoutedEventArgs e)
         {
-            if (isMultiSearching)
+            if (isMultiOnline)
             {
                 ShowMessage("Tips", "请先关闭串口连接");
                 return;
@@ -360,7 +360,7 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                if (!isMultiSearching)
+                if (!isMultiOnline)
                 {
                     portName = MultiplePortComBox.Text;
                     List<MultiplePortModel> readPorts = multiPorts.Where(t => t.isRead).ToList();
@@ -379,13 +379,13 @@ namespace BravoNia.WindowRK
                     else
                     {
                         LoadProductSettings(readPorts[0].ProductModelName);
-                        isMultiSearching = true;
+                        isMultiOnline = true;
                         SetMultiMode(1);
                     }
                 }
                 else
                 {
-                    isMultiSearching = false;
+                    isMultiOnline = false;
                     HandleMultiState(1);
                 }
             }
@@ -399,7 +399,7 @@ namespace BravoNia.WindowRK
         /// </summary>
         private void SendToSetPorts(byte[] frame, int mode)
         {
-            if (!serial.IsOpen || !isMultiSearching)
+            if (!serial.IsOpen || !isMultiOnline)
             {
                 ShowMessage("Tips", "请先打开串口连接并开启数据显示");
                 return;

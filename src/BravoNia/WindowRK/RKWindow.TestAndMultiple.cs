@@ -341,9 +341,9 @@ namespace BravoNia.WindowRK
                     MultScrollViewer.ScrollToVerticalOffset(0d);
                 }
                 // The mode: 0 starts a full rescan, 1 starts the reading round only
-                // while a search is active, and 2 to 6 light their own button and start scanTimer.
+                // while online reading is on, and 2 to 6 light their own button and start scanTimer.
                 // The controls disabled above are re-enabled by ResetSearchUi, or by
-                // HandleMultiState(1) once a search is active.
+                // HandleMultiState(1) while online reading is on.
                 switch (mode)
                 {
                     case 0:
@@ -374,14 +374,14 @@ namespace BravoNia.WindowRK
                         }
                         break;
                     case 1:
-                        if (isMultiSearching)
+                        if (isMultiOnline)
                         {
                             if (OpenSerialPort(baudRateCombobox.Text))
                             {
                                 MultipleOnlineBorder.IsEnabled = false;
                                 MultipleOnlineBorder.Background = ChangeSignalLamp(ScanningColor);
                                 MultipleOnlineButton.Content = this.FindResource("RcStr4SearchingHexin1201").ToString();
-                                // This path is reached only while isMultiSearching is true, so
+                                // This path is reached only while isMultiOnline is true, so
                                 // HandleMultiState takes its reading-round branch.
                                 HandleMultiState(1);
                                 break;
@@ -434,10 +434,10 @@ namespace BravoNia.WindowRK
                 switch (state)
                 {
                     case 1:
-                        // Without an active search, every known unit is marked offline and the
+                        // With online reading off, every known unit is marked offline and the
                         // search controls are reset. The unit list itself is kept, because
                         // ResetSearchUiAsync is passed false.
-                        if (!isMultiSearching)
+                        if (!isMultiOnline)
                         {
                             ResetSearchUiAsync(false);
                             foreach (Model.MultiplePortModel childMt in multiPorts)
@@ -508,7 +508,7 @@ namespace BravoNia.WindowRK
                 QuickSetCanvas.IsEnabled = true;
                 CustomSetCanvas.IsEnabled = true;
                 FeaturesCanvas.IsEnabled = true;
-                isMultiSearching = false;
+                isMultiOnline = false;
                 isMultiIdle = true;
                 isReadRoundRunning = false;
                 multiSearchMode = -1;

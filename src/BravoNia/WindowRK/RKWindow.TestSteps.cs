@@ -51,9 +51,9 @@ namespace BravoNia.WindowRK
                     this.cycleStepIndex = 0;
                     this.stepDelay = 0;
                     this.stepFrame = new byte[13];
-                    // With isPowerOn true, the next ResumeTest treats the run as fresh: it clears
+                    // With isFreshRun true, the next ResumeTest treats the run as fresh: it clears
                     // the states, checks the ranges and resets currentStep to the start row.
-                    this.isPowerOn = true;
+                    this.isFreshRun = true;
                     this.runState = -1;
                     NowCycleText.Text = NowStepsText.Text = StringResources.StringTable.KYdFKtfv2M(1450);
                     TestDataGrid.SelectedIndex = int.Parse(TestStartText.Text) - 1;
@@ -247,9 +247,9 @@ namespace BravoNia.WindowRK
             {
                 TestEndBorder2.IsEnabled = true;
                 TestEndBorder2.Background = ChangeSignalLamp(@"O7SYjR8V4Ixm3EUsvq");
-                // isPowerOn marks a fresh run: all states are cleared, the three fields are
+                // isFreshRun marks a fresh run: all states are cleared, the three fields are
                 // normalised, and start must not exceed stop.
-                if (this.isPowerOn)
+                if (this.isFreshRun)
                 {
                     foreach (var item in testDataItems)
                     {
@@ -279,9 +279,9 @@ namespace BravoNia.WindowRK
                     ShowMessage(@"KYdFKtfv2M", @"3z6Yh6mnY0w");
                     return;
                 }
-                if (this.isPowerOn)
+                if (this.isFreshRun)
                 {
-                    isPowerOn = false; SetFunctionControlsEnabled(isPowerOn);
+                    isFreshRun = false; SetFunctionControlsEnabled(isFreshRun);
                     this.currentStep = int.Parse(this.TestStartText.Text);
                     testDataItems[this.currentStep - 1].State = this.FindResource(@"正运行").ToString();
                     TestDataGrid.Items.Refresh();

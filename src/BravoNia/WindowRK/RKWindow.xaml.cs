@@ -108,13 +108,13 @@ namespace BravoNia.WindowRK
 		private bool isEditingVoltageSet = false;
 		private bool isEditingCurrentSet = false;
 		private int selectedChannel = 0;
-		private PointCollection leftScanPoints = new PointCollection();
-		private PointCollection rightScanPoints = new PointCollection();
-		private int currentScanStep = 1;
+		private PointCollection voltagePoints = new PointCollection();
+		private PointCollection currentPoints = new PointCollection();
+		private int readoutNumber = 1;
 		public string currentLang = "Chinese";
 		private string cultureName = "";
 		private string decimalSeparator = "";
-		private bool isPowerOn = true;
+		private bool isFreshRun = true;
 		private int cycleCount = 1;
 		private int cycleStepIndex = 0;
 		private int runState = -1;
@@ -153,7 +153,7 @@ namespace BravoNia.WindowRK
 		private int timeoutSeconds = 60;
 		private int automaticSelectCount = 0;
 
-		private bool isMultiSearching = false;
+		private bool isMultiOnline = false;
 		private bool isMultiIdle = true;
 		private bool isReadRoundRunning = false;
 		byte[] rxBuffer = new byte[1];
@@ -554,12 +554,12 @@ namespace BravoNia.WindowRK
 				CheckCanvas.Visibility = Visibility.Hidden;
 				PasswordText.Text = "";
 
-				LinesPopup.IsOpen = false;
-				LinesPopup1.IsOpen = false;
+				VoltageChartPopup.IsOpen = false;
+				CurrentChartPopup.IsOpen = false;
 
-				currentScanStep = 1;
-				rightScanPoints.Clear();
-				leftScanPoints.Clear();
+				readoutNumber = 1;
+				currentPoints.Clear();
+				voltagePoints.Clear();
 
 				excelDataItems = new List<ExcelDataModel>();
 
@@ -587,7 +587,7 @@ namespace BravoNia.WindowRK
 				currentStep = 0;
 
 				//初始化从机和主机应答判断为接收
-				isPowerOn = true;
+				isFreshRun = true;
 				cycleCount = 1;
 				cycleStepIndex = 0;
 

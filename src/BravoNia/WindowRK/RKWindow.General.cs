@@ -542,7 +542,7 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                string tempLanguage = mainWindow.currentLang;
+                string tempLanguage = dpsWindow.currentLang;
                 // Matching uses Contains, so any language string holding the tag counts. Anything
                 // unmatched falls back to English. A null currentLang throws and the catch leaves
                 // every item unchanged.

@@ -36,7 +36,7 @@ namespace BravoNia.WindowRK
 		SoftWindow softwareWindow = new SoftWindow();
 		ShortcutArrayWindowRK shortcutArrayWindow = new ShortcutArrayWindowRK();
 		ImageProcessWindowRK imageProcessWindow = new ImageProcessWindowRK();
-		MainWindowDPS mainWindow = new MainWindowDPS();
+		MainWindowDPS dpsWindow = new MainWindowDPS();
 		BravoNia.WindowDPS.StartWindow startWindow = new BravoNia.WindowDPS.StartWindow();
 		PortInfoWindow portInfoWindow = new PortInfoWindow();
 		WifiNetWorkWindow wifiNetWorkWindow = new WifiNetWorkWindow();

@@ -50,10 +50,10 @@ namespace BravoNia.WindowRK
                         
                         if (portIndex == -1)
                         {
-                            Style style1 = (Style)FindResource("NormalButton");
+                            Style style = (Style)FindResource("NormalButton");
 
-                            FirmUpgradeButton.Style = style1;
-                            LogoUpgradeButton.Style = style1;
+                            FirmUpgradeButton.Style = style;
+                            LogoUpgradeButton.Style = style;
 
                             FirmUpgradeButton.IsEnabled = true;
                             LogoUpgradeButton.IsEnabled = true;
@@ -196,17 +196,17 @@ namespace BravoNia.WindowRK
                 TestDataGrid.SelectedIndex = 0;
 
                 //绘制界面弧形初始化
-                Point pentPoint = new Point(0,0);
+                Point voltageOrigin = new Point(0,0);
                 // Every call appends another origin point, and both chart lines of each pair share
                 // one collection.
-                voltagePoints.Add(pentPoint);
+                voltagePoints.Add(voltageOrigin);
 
                 chartVLine.Points = voltagePoints;
                 chartVLine1.Points = voltagePoints;
 
                 //绘制界面弧形初始化
-                Point pentPoint2 = new Point(0, 0);
-                currentPoints.Add(pentPoint2);
+                Point currentOrigin = new Point(0, 0);
+                currentPoints.Add(currentOrigin);
 
                 chartALine.Points = currentPoints;
                 chartALine1.Points = currentPoints;

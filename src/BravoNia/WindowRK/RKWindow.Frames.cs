@@ -374,8 +374,8 @@ namespace BravoNia.WindowRK
                 }
                 outVoltage.Text = ConversionString(outVoltageValue, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
                 //曲线图代码
-                System.Windows.Point point1 = new System.Windows.Point(readoutNumber, double.Parse(outVoltage.Text));
-                voltagePoints.Add(point1);
+                System.Windows.Point voltageReading = new System.Windows.Point(readoutNumber, double.Parse(outVoltage.Text));
+                voltagePoints.Add(voltageReading);
                 // Both voltage lines share one point list, so each point added shows on both
                 // charts. The list grows by one point per frame.
                 chartVLine.Points = voltagePoints;
@@ -421,8 +421,8 @@ namespace BravoNia.WindowRK
                 }
                 outCurrent.Text = ConversionString(electricity, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
                 //曲线图代码
-                System.Windows.Point point2 = new System.Windows.Point(readoutNumber, double.Parse(outCurrent.Text));
-                currentPoints.Add(point2);
+                System.Windows.Point currentReading = new System.Windows.Point(readoutNumber, double.Parse(outCurrent.Text));
+                currentPoints.Add(currentReading);
                 chartALine.Points = currentPoints;
                 chartALine1.Points = currentPoints;
                 //____________________________

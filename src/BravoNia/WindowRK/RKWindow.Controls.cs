@@ -19,7 +19,7 @@ namespace BravoNia.WindowRK
         {
             if (serial.IsOpen)
             {
-                LoadTestingMultiControlUICtrol(!isAutomatic);
+                SwitchOutput(!isOutputEnabled);
             }
             else
             {
@@ -52,8 +52,8 @@ namespace BravoNia.WindowRK
         /// </summary>
         private void OnSetTextGotFocus(object sender, RoutedEventArgs e)
         {
-            isPanelLocked = sender == VoltageSetText;
-            isLocked = sender == CurrentSetText;
+            isEditingVoltageSet = sender == VoltageSetText;
+            isEditingCurrentSet = sender == CurrentSetText;
         }
 
         private void OnSlaveAddressAddClick(object sender, RoutedEventArgs e)
@@ -79,11 +79,11 @@ namespace BravoNia.WindowRK
         }
 
         /// <summary>
-        /// Ends the running list test (StartTest resets it and switches the output off).
+        /// Ends the running list test (StopTest resets it and switches the output off).
         /// </summary>
         private void OnStopTestClick(object sender, RoutedEventArgs e)
         {
-            StartTest();
+            StopTest();
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// Attached to the button release: the grid scrolls to the unit being read again.
         /// </summary>
-        private void OnSliderMouseDown(object sender, MouseButtonEventArgs e)
+        private void OnSliderMouseUp(object sender, MouseButtonEventArgs e)
         {
             try
             {
@@ -119,7 +119,7 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// Attached to the button press: the grid stays where the user scrolls it.
         /// </summary>
-        private void OnSliderMouseUp(object sender, MouseButtonEventArgs e)
+        private void OnSliderMouseDown(object sender, MouseButtonEventArgs e)
         {
             try
             {
@@ -134,12 +134,12 @@ namespace BravoNia.WindowRK
 
         private void OnVoltageChartClick(object sender, MouseButtonEventArgs e)
         {
-            LinesPopup.IsOpen = true;
+            VoltageChartPopup.IsOpen = true;
         }
 
         private void OnCurrentChartClick(object sender, MouseButtonEventArgs e)
         {
-            LinesPopup1.IsOpen = true;
+            CurrentChartPopup.IsOpen = true;
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace BravoNia.WindowRK
         }
 
         /// <summary>
-        /// The chooser of the RD and DPS windows (ExitToCallback, ExitToAlternateCallback).
+        /// The chooser of the RD and DPS windows (SwitchToRDWindow, SwitchToDPSWindow).
         /// </summary>
         private void OnSwitchWindowClick(object sender, RoutedEventArgs e)
         {
@@ -247,7 +247,7 @@ namespace BravoNia.WindowRK
                 MultiplePortCanvas.Visibility = Visibility.Visible;
                 isBasicMode = false;
                 isSeniorMode = false;
-                isModeSwitchPending = true;
+                isMultiPortView = true;
                 LoadMultiPortData();
             }
             catch (Exception)
@@ -258,11 +258,11 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// Puts the scan controls back after a scan and forgets the scan.
         /// </summary>
-        private void ResetRunState()
+        private void ResetScanState()
         {
-            lastSelectedIndex = -1;
-            sequenceNumber = 0;
-            pendingCommand = 0;
+            activeScan = -1;
+            scanReadingCount = 0;
+            scanReadingsPerStep = 0;
             VoltageScanningLamp.Background = ChangeSignalLamp(DisabledColor);
             CurrentScanningLamp.Background = ChangeSignalLamp(DisabledColor);
             VoltageScanBorder.BorderBrush = ChangeSignalLamp(EnabledColor);
@@ -285,7 +285,7 @@ namespace BravoNia.WindowRK
         /// </summary>
         private void ResetOutputState()
         {
-            isAutomatic = false;
+            isOutputEnabled = false;
             OpenButton.Style = (Style)this.FindResource("OpenButton");
             OpenBorder.Background = ChangeSignalLamp("#FF666666");
         }
@@ -293,39 +293,39 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// Ends a scan: the output goes off and the scan controls come back.
         /// </summary>
-        private void StopPortData()
+        private void StopScan()
         {
-            ResetRunState();
-            LoadTestingMultiControlUICtrol(false);
+            ResetScanState();
+            SwitchOutput(false);
         }
 
         /// <summary>
-        /// Next scan step, after pendingCommand readouts at the current one. savedHeight holds
-        /// the value sent last and savedWidth the step; past the stop value the scan ends.
+        /// Next scan step, after scanReadingsPerStep readouts at the current one. scanValue holds
+        /// the value sent last and scanStep the step; past the stop value the scan ends.
         /// </summary>
-        private void ClickDownStepCall()
+        private void NextScanStep()
         {
             try
             {
-                sequenceNumber = 0;
-                savedHeight = Math.Round(savedHeight + savedWidth, lastSelectedIndex == 1 ? voltageDecimal : currentDecimal);
-                if (lastSelectedIndex == 1)
+                scanReadingCount = 0;
+                scanValue = Math.Round(scanValue + scanStep, activeScan == 1 ? voltageDecimal : currentDecimal);
+                if (activeScan == 1)
                 {
-                    if (savedHeight > double.Parse(VScanStopVoltageText.Text))
+                    if (scanValue > double.Parse(VScanStopVoltageText.Text))
                     {
-                        StopPortData();
+                        StopScan();
                         return;
                     }
-                    SendPortData(BuildSetpointFrame(ChangeValue(savedHeight, voltageDecimal, significantDigits), VScanOutCurrentText.Text), false, true);
+                    SendPortData(BuildSetpointFrame(ChangeValue(scanValue, voltageDecimal, significantDigits), VScanOutCurrentText.Text), false, true);
                 }
-                else if (lastSelectedIndex == 2)
+                else if (activeScan == 2)
                 {
-                    if (savedHeight > double.Parse(CScanStopCurrentText.Text))
+                    if (scanValue > double.Parse(CScanStopCurrentText.Text))
                     {
-                        StopPortData();
+                        StopScan();
                         return;
                     }
-                    SendPortData(BuildSetpointFrame(CScanOutVoltageText.Text, ChangeValue(savedHeight, currentDecimal, significantDigits)), false, true);
+                    SendPortData(BuildSetpointFrame(CScanOutVoltageText.Text, ChangeValue(scanValue, currentDecimal, significantDigits)), false, true);
                 }
             }
             catch (Exception)

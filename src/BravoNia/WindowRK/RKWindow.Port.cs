@@ -84,7 +84,7 @@ namespace BravoNia.WindowRK
             transferTimer.Stop();
             sampleTimer.Stop();
             timeoutTimer.Stop();
-            EquipMultiControlAreaRetrievalResourceMemberInit();
+            ClosePort();
             GoOffline();
         }
 
@@ -170,7 +170,7 @@ namespace BravoNia.WindowRK
                 SetFirmwareButtonsEnabled(true);
                 SetLogoButtonsEnabled(true);
             }
-            if (isOnline && (connectedDeviceId == "" || isFirmwareChecked))
+            if (isOnline && (connectedDeviceId == NoDeviceId || isFirmwareChecked))
             {
                 OnlineCloseConfig();
                 ShowMessage("RcStr4title", "RcStr4readDeviceErrorMsg1127");
@@ -217,7 +217,7 @@ namespace BravoNia.WindowRK
         }
 
         /// <summary>
-        /// Step clock of the run started by OnStartTestClicked (runState 2): counts the seconds
+        /// Step clock of the run started by OnManualStartTestClick (runState 2): counts the seconds
         /// of the current row and sends the next row once its delay is over.
         /// </summary>
         private void OnSampleTimerTick(object sender, EventArgs e)
@@ -235,7 +235,7 @@ namespace BravoNia.WindowRK
                     cycleStepIndex = 0;
                     if (cycleCount == 0 && currentStep == int.Parse(TestStartText.Text))
                     {
-                        StartTest();
+                        StopTest();
                     }
                     else
                     {
@@ -252,7 +252,7 @@ namespace BravoNia.WindowRK
         /// Switches the output on or off (register 0x0012). The echo goes to HandleCommandFrame,
         /// which carries on a pending run or scan.
         /// </summary>
-        private void LoadTestingMultiControlUICtrol(bool on)
+        private void SwitchOutput(bool on)
         {
             SendRegister(0x0012, on ? 1 : 0);
         }
@@ -287,7 +287,7 @@ namespace BravoNia.WindowRK
         /// Reads the ten calibration registers from 0x0037; the 25-byte reply fills the
         /// calibration boxes (ParseDeviceFrame).
         /// </summary>
-        private void ReadSensitiveWriteCurrent()
+        private void ReadCalibration()
         {
             pollTimer.Stop();
             isPollTimerRunning = false;
@@ -300,13 +300,13 @@ namespace BravoNia.WindowRK
         /// </summary>
         private bool MatchProductSpecific(BravoNia.Model.ProductModel product)
         {
-            return product.name != null && connectedDeviceId != "" && product.name.EndsWith(connectedDeviceId);
+            return product.name != null && connectedDeviceId != NoDeviceId && product.name.EndsWith(connectedDeviceId);
         }
 
         /// <summary>
         /// After the product limits are known: scales, boxes and the device information.
         /// </summary>
-        private void SetKeyBoardRange()
+        private void ApplyProductRange()
         {
             ResetDisplayValues();
             UpdateFirmwareInfoView(currentFirmwareVersion);

@@ -78,7 +78,7 @@ namespace BravoNia.WindowRK
                 // right by one. Any exception is swallowed and the field keeps its text.
                 int length = CycleTimesText.Text.Length;
                 int selectionStart = CycleTimesText.SelectionStart;
-                string text = FormatNumber(CycleTimesText.Text.ToString(), selectionStart, 0, 999, 1, 1, 3);
+                string text = FormatNumber(CycleTimesText.Text, selectionStart, 0, 999, 1, 1, 3);
                 CycleTimesText.Text = text;
                 if (length != CycleTimesText.Text.Length)
                 {
@@ -107,7 +107,7 @@ namespace BravoNia.WindowRK
                 int length = CycleTimesText.Text.Length;
                 int selectionStart = CycleTimesText.SelectionStart;
 
-                string text = FormatNumber(CycleTimesText.Text.ToString(), selectionStart, 0, 999, 1, -1, 3);
+                string text = FormatNumber(CycleTimesText.Text, selectionStart, 0, 999, 1, -1, 3);
                 CycleTimesText.Text = text;
                 if (length != CycleTimesText.Text.Length)
                 {
@@ -134,7 +134,7 @@ namespace BravoNia.WindowRK
                 int length = TestStartText.Text.Length;
                 int selectionStart = TestStartText.SelectionStart;
 
-                string text = FormatNumber(TestStartText.Text.ToString(), selectionStart, 0, 200, 1, 1, 3);
+                string text = FormatNumber(TestStartText.Text, selectionStart, 0, 200, 1, 1, 3);
                 TestStartText.Text = text;
                 if (length != TestStartText.Text.Length)
                 {
@@ -161,7 +161,7 @@ namespace BravoNia.WindowRK
                 int length = TestStartText.Text.Length;
                 int selectionStart = TestStartText.SelectionStart;
 
-                string text = FormatNumber(TestStartText.Text.ToString(), selectionStart, 0, 200, 1, -1, 3);
+                string text = FormatNumber(TestStartText.Text, selectionStart, 0, 200, 1, -1, 3);
                 TestStartText.Text = text;
                 if (length != TestStartText.Text.Length)
                 {
@@ -189,7 +189,7 @@ namespace BravoNia.WindowRK
                 int length = TestStopText.Text.Length;
                 int selectionStart = TestStopText.SelectionStart;
 
-                string text = FormatNumber(TestStopText.Text.ToString(), selectionStart, 0, 200, 1, 1, 3);
+                string text = FormatNumber(TestStopText.Text, selectionStart, 0, 200, 1, 1, 3);
                 TestStopText.Text = text;
                 if (length != TestStopText.Text.Length)
                 {
@@ -216,7 +216,7 @@ namespace BravoNia.WindowRK
                 int length = TestStopText.Text.Length;
                 int selectionStart = TestStopText.SelectionStart;
 
-                string text = FormatNumber(TestStopText.Text.ToString(), selectionStart, 0, 200, 1, -1, 3);
+                string text = FormatNumber(TestStopText.Text, selectionStart, 0, 200, 1, -1, 3);
                 TestStopText.Text = text;
                 if (length != TestStopText.Text.Length)
                 {
@@ -236,23 +236,6 @@ namespace BravoNia.WindowRK
         private void OnReturnKeyFocusInVoltage(object sender, System.Windows.Input.KeyEventArgs e)
         {
             // Only Return is handled; it moves focus to inVoltage, so the edited box loses focus.
-            // The three handlers are identical.
-            if (e.Key == System.Windows.Input.Key.Return)
-            {
-                try { inVoltage.Focus(); }
-                catch { }
-            }
-        }
-        private void OnReturnKeyFocusInVoltage2(object sender, System.Windows.Input.KeyEventArgs e)
-        {
-            if (e.Key == System.Windows.Input.Key.Return)
-            {
-                try { inVoltage.Focus(); }
-                catch { }
-            }
-        }
-        private void OnReturnKeyFocusInVoltage3(object sender, System.Windows.Input.KeyEventArgs e)
-        {
             if (e.Key == System.Windows.Input.Key.Return)
             {
                 try { inVoltage.Focus(); }
@@ -323,9 +306,9 @@ namespace BravoNia.WindowRK
                 // The needle uses the dial's full scale and the normalised text, so it must follow
                 // the assignment above.
                 VoltageIndicator.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
-                // isDirty and isPanelLocked are cleared only after the send, so an exception
+                // isVoltageSetChanged and isEditingVoltageSet are cleared only after the send, so an exception
                 // above leaves them set.
-                SendVoltageSetpoint(); isDirty = false; isPanelLocked = false;
+                SendVoltageSetpoint(); isVoltageSetChanged = false; isEditingVoltageSet = false;
             }
             catch
             { ShowMessage(@"B9oKBurfQ7", @"O7SYjR8V4Ixm3EUsvq"); }
@@ -394,7 +377,7 @@ namespace BravoNia.WindowRK
                 // after a successful send.
                 CurrentSetText.Text = GetJudgeValue(CurrentSetText.Text, maxCurrentValue, minCurrentValue, currentDecimal, this.significantDigits);
                 CurrentIndicator.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
-                SendCurrentSetpoint(); isLocked = false;
+                SendCurrentSetpoint(); isEditingCurrentSet = false;
                 this.pollTimer.Start(); this.isPollTimerRunning = true;
 
             }
@@ -440,7 +423,7 @@ namespace BravoNia.WindowRK
             {
                 // DisplayIndex picks the rule in ValidateCellEdit, so reordering columns changes
                 // which limit a cell gets.
-                selectedPortIndex = TestDataGrid.CurrentColumn.DisplayIndex;
+                editColumnIndex = TestDataGrid.CurrentColumn.DisplayIndex;
             }
             catch (Exception)
             {
@@ -469,7 +452,7 @@ namespace BravoNia.WindowRK
                 // A non-TextBox editor gives null here; the exception is swallowed and the cell
                 // keeps what was typed.
                 string inputStr = ((e.EditingElement as System.Windows.Controls.TextBox).Text);
-                switch (selectedPortIndex)
+                switch (editColumnIndex)
                 {
                     case 0:
                         inputStr = GetJudgeValue(inputStr, maxVInput, minVoltageValue0, this.voltageDecimal, this.significantDigits);

@@ -36,20 +36,20 @@ namespace BravoNia.WindowRK
 		SoftWindow softwareWindow = new SoftWindow();
 		ShortcutArrayWindowRK shortcutArrayWindow = new ShortcutArrayWindowRK();
 		ImageProcessWindowRK imageProcessWindow = new ImageProcessWindowRK();
-		MainWindowDPS mainWindow = new MainWindowDPS();
+		MainWindowDPS dpsWindow = new MainWindowDPS();
 		BravoNia.WindowDPS.StartWindow startWindow = new BravoNia.WindowDPS.StartWindow();
 		PortInfoWindow portInfoWindow = new PortInfoWindow();
 		WifiNetWorkWindow wifiNetWorkWindow = new WifiNetWorkWindow();
 		private bool isBasicMode = true;
 		private bool isSeniorMode = false;
-		private bool isModeSwitchPending = false;
+		private bool isMultiPortView = false;
 		private bool isPollingPaused = false;
 		private string productNameKey = "";
 		private bool isFirmwareWindowShown = false;
 		private bool isLogoWindowShown = false;
 		private bool isTestDataReady = false;
 		private bool isFirmwareChecked = false;
-		private int selectedPortIndex = -1;
+		private int editColumnIndex = -1;
 
 		// 多路异常恢复
 		private bool isDeviceLocked = false;
@@ -103,24 +103,24 @@ namespace BravoNia.WindowRK
 		//设置面板
 
 		int significantDigits = 4;
-		private bool isDirty = false;
-		private bool isScanning = false;
-		private bool isPanelLocked = false;
-		private bool isLocked = false;
-		private int sampleCount = 0;
-		private PointCollection leftScanPoints = new PointCollection();
-		private PointCollection rightScanPoints = new PointCollection();
-		private int currentScanStep = 1;
+		private bool isVoltageSetChanged = false;
+		private bool isCurrentSetChanged = false;
+		private bool isEditingVoltageSet = false;
+		private bool isEditingCurrentSet = false;
+		private int selectedChannel = 0;
+		private PointCollection voltagePoints = new PointCollection();
+		private PointCollection currentPoints = new PointCollection();
+		private int readoutNumber = 1;
 		public string currentLang = "Chinese";
 		private string cultureName = "";
 		private string decimalSeparator = "";
-		private bool isPowerOn = true;
+		private bool isFreshRun = true;
 		private int cycleCount = 1;
 		private int cycleStepIndex = 0;
 		private int runState = -1;
 		private bool skipStatusUpdate = false;
 		public bool isOnline = false;
-		private bool isAutomatic = false;
+		private bool isOutputEnabled = false;
 		public SerialPort serial = new SerialPort();
 		private string portName = "";
 		/// <summary>
@@ -130,18 +130,18 @@ namespace BravoNia.WindowRK
 		private List<ProductModel> products = new List<ProductModel>();
 		private ProductModel currentProduct = new ProductModel();
 		private bool isVerbose = false;
-		private byte[] statusBuffer = new byte[13];
-		private int errorCode = 0;
+		private byte[] stepFrame = new byte[13];
+		private int stepDelay = 0;
 		private int currentStep = 0;
 		private bool isPollTimerRunning = true;
 		private bool isSaving = false;
 		private double windowTop = 0;
 		private double windowLeft = 0;
-		private double savedWidth = 0;
-		private double savedHeight = 0;
-		private int lastSelectedIndex = -1;
-		private int sequenceNumber = 0;
-		private int pendingCommand = 0;
+		private double scanStep = 0;
+		private double scanValue = 0;
+		private int activeScan = -1;
+		private int scanReadingCount = 0;
+		private int scanReadingsPerStep = 0;
 		DispatcherTimer connectTimer = new DispatcherTimer();
 		DispatcherTimer transferTimer = new DispatcherTimer();
 		DispatcherTimer pollTimer = new DispatcherTimer();
@@ -151,36 +151,36 @@ namespace BravoNia.WindowRK
 
 		/*60秒倒计时*/
 		private int timeoutSeconds = 60;
-		private int retryIndex = 0;
+		private int automaticSelectCount = 0;
 
-		private bool isMultiSearching = false;
+		private bool isMultiOnline = false;
 		private bool isMultiIdle = true;
-		private bool isQuickRunning = false;
+		private bool isReadRoundRunning = false;
 		byte[] rxBuffer = new byte[1];
 		public int multiPortIndex = 0;
 		byte[] txBuffer = new byte[1];
 		public int txIndex = 0;
 		private int multiSearchMode = -1;
 
-		List<int> indexList = new List<int>();
+		List<int> scanAddresses = new List<int>();
 		Border borderError = new Border();
 
-		public byte[] data = new byte[64];
-		int quickIndex = 0;
+		public byte[] scanFrame = new byte[64];
+		int readIndex = 0;
 		private string lastResponse = "";
 		private byte[] queryFrame = new byte[] { 0, 3, 0, 1, 0, 18, 0, 0 };
-		private List<int> quickAddresses = new List<int>();
-		private int portIndex2 = 0;
+		private List<int> readAddresses = new List<int>();
+		private int scanAddressIndex = 0;
 		private bool isChannelEnabled = true;
 		private bool isMultiMode = true;
 		private List<MultiplePortModel> multiPorts = new List<MultiplePortModel>();
 		private List<int> multiPortIds = new List<int>();
 		private List<MultiProductCategory> multiCategories = new List<MultiProductCategory>();
 		private List<MultiQuickData> quickDataItems = new List<MultiQuickData>();
-		DispatcherTimer quickSetTimer = new DispatcherTimer();
+		DispatcherTimer readRoundTimer = new DispatcherTimer();
 		DispatcherTimer scanTimer = new DispatcherTimer();
 		DispatcherTimer portStatusTimer = new DispatcherTimer();
-		DispatcherTimer searchRetryTimer = new DispatcherTimer();
+		DispatcherTimer searchEndTimer = new DispatcherTimer();
 		private List<Label> dataLabels = new List<Label>();
 		private List<Label> lampLabels = new List<Label>();
 		private List<CheckBox> checkBoxes = new List<CheckBox>();
@@ -196,7 +196,7 @@ namespace BravoNia.WindowRK
 
         /// <summary>
         /// Only sets intervals and subscribes handlers; no timer is started here. Calling it twice
-        /// would subscribe every Tick handler a second time. Scan and quick-set tick every 300 ms,
+        /// would subscribe every Tick handler a second time. Scan and read-round timers tick every 300 ms,
         /// timeout every 3 s, the rest every 1 s.
         /// </summary>
         private void InitTimers(object sender, RoutedEventArgs e)
@@ -218,22 +218,22 @@ namespace BravoNia.WindowRK
 				scanTimer.Interval = new TimeSpan(0, 0, 0, 0, 300);
 				scanTimer.Tick += new EventHandler(OnScanTimerTick);
 
-				quickSetTimer.Interval = new TimeSpan(0, 0, 0, 0, 300);
-				quickSetTimer.Tick += new EventHandler(OnQuickSetTimerTick);
+				readRoundTimer.Interval = new TimeSpan(0, 0, 0, 0, 300);
+				readRoundTimer.Tick += new EventHandler(OnReadRoundTimerTick);
 
 				portStatusTimer.Interval = new TimeSpan(0, 0, 0, 1);
 				portStatusTimer.Tick += new EventHandler(OnPortStatusTimerTick);
 
-				searchRetryTimer.Interval = new TimeSpan(0, 0, 0, 1);
-				searchRetryTimer.Tick += new EventHandler(OnSearchRetryTimerTick);
+				searchEndTimer.Interval = new TimeSpan(0, 0, 0, 1);
+				searchEndTimer.Tick += new EventHandler(OnSearchEndTimerTick);
 
 				// Passing true for handledEventsToo lets these handlers run even after the slider
 				// has already marked the mouse button event as handled.
 				BrightSlider.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(BrightSlider_Change), true);
-				HorizontalSlider.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(OnSliderMouseDown), true);
-				HorizontalSlider.AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnSliderMouseUp), true);
-				VerticalSlider.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(OnSliderMouseDown), true);
-				VerticalSlider.AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnSliderMouseUp), true);
+				HorizontalSlider.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(OnSliderMouseUp), true);
+				HorizontalSlider.AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnSliderMouseDown), true);
+				VerticalSlider.AddHandler(MouseLeftButtonUpEvent, new MouseButtonEventHandler(OnSliderMouseUp), true);
+				VerticalSlider.AddHandler(MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnSliderMouseDown), true);
 
 			}
 			catch (Exception ex)
@@ -242,7 +242,7 @@ namespace BravoNia.WindowRK
 			}
 		}
 
-        private void SaveWindowState(object sender, EventArgs e)
+        private void OnWindowContentRendered(object sender, EventArgs e)
 		{
 			try
 			{
@@ -262,7 +262,7 @@ namespace BravoNia.WindowRK
 					return;
 				}
 
-				LoadTestData2();
+				InitTestGrid();
 			}
 			catch (Exception ex)
 			{
@@ -270,7 +270,7 @@ namespace BravoNia.WindowRK
 		}
 
         /*				 测试组初始化（用于按键区测试）        */
-        private void LoadTestData2()
+        private void InitTestGrid()
 		{
 			products = CreateProductModels();
 			testDataItems = LoadTestData();
@@ -286,7 +286,7 @@ namespace BravoNia.WindowRK
         //									全匹配模式对应（区分中英文）				//
         private void DetectCulture()
 		{
-			// Culture detection runs only while isTestDataReady is false. LoadTestData2 clears the
+			// Culture detection runs only while isTestDataReady is false. InitTestGrid clears the
 			// flag after loading, so a later pass detects the culture again.
 			if (!isTestDataReady)
 			{
@@ -409,7 +409,7 @@ namespace BravoNia.WindowRK
 					skipStatusUpdate = false;
 					// int.Parse throws on non-numeric text, and the catch tells the user. In that
 					// case no frame is sent and the window stays offline.
-					slaveAddress = int.Parse(SlaveAddress.Text.ToString());
+					slaveAddress = int.Parse(SlaveAddress.Text);
 					// portName must be set before any port is opened, because OpenSerialPort reads
 					// it from this field rather than from the combobox.
 					portName = portNamesCombobox.Text;
@@ -506,7 +506,7 @@ namespace BravoNia.WindowRK
 				// isVerbose is true only across the resets and dial angles below. An exception
 				// before it is cleared again leaves it true, because the catch does nothing.
 				isVerbose = true;
-				ResetRunState();
+				ResetScanState();
 				ResetOutputState();
 				isFirmwareWindowShown = false;
 				isLogoWindowShown = false;
@@ -532,10 +532,10 @@ namespace BravoNia.WindowRK
 				isFirmwareChecked = false;
 				portName = "";
 				slaveAddress = int.Parse("1");
-				connectedDeviceId = "";
+				connectedDeviceId = NoDeviceId;
 				productCode = "---";
 				currentFirmwareVersion = "---";
-				isPanelLocked = isLocked = false;
+				isEditingVoltageSet = isEditingCurrentSet = false;
 				isPollingPaused = false;
 				productNameKey = "";
 
@@ -554,23 +554,21 @@ namespace BravoNia.WindowRK
 				CheckCanvas.Visibility = Visibility.Hidden;
 				PasswordText.Text = "";
 
-				LinesPopup.IsOpen = false;
-				LinesPopup1.IsOpen = false;
+				VoltageChartPopup.IsOpen = false;
+				CurrentChartPopup.IsOpen = false;
 
-				currentScanStep = 1;
-				rightScanPoints.Clear();
-				leftScanPoints.Clear();
+				readoutNumber = 1;
+				currentPoints.Clear();
+				voltagePoints.Clear();
 
 				excelDataItems = new List<ExcelDataModel>();
 
-				Style firmSilder = new Style();
-				firmSilder = (Style)FindResource("Slider3");
-				FirmUpgradeButton.Style = firmSilder;
-				LogoUpgradeButton.Style = firmSilder;
+				Style firmwareStyle = (Style)FindResource("Slider3");
+				FirmUpgradeButton.Style = firmwareStyle;
+				LogoUpgradeButton.Style = firmwareStyle;
 
-				Style logoSilder = new Style();
-				logoSilder = (Style)FindResource("Slider4");
-				LogoUpgradeButton.Style = logoSilder;
+				Style logoStyle = (Style)FindResource("Slider4");
+				LogoUpgradeButton.Style = logoStyle;
 				UpdateUpgradeProgress(0.00, "fufWindow");
 				UpdateUpgradeProgress(0.00, "lfufWindow");
 				SetLogoButtonsEnabled(true);
@@ -584,12 +582,12 @@ namespace BravoNia.WindowRK
 
 				NowCycleText.Text = NowStepsText.Text = "--";
 				// Reallocated at the same 13-byte size as the field initializer.
-				statusBuffer = new byte[13];
-				errorCode = 0;
+				stepFrame = new byte[13];
+				stepDelay = 0;
 				currentStep = 0;
 
 				//初始化从机和主机应答判断为接收
-				isPowerOn = true;
+				isFreshRun = true;
 				cycleCount = 1;
 				cycleStepIndex = 0;
 
@@ -656,13 +654,13 @@ namespace BravoNia.WindowRK
 				serial.Encoding = Encoding.Default;
 
 				/*使用事件触发的方式来接收数据 */
-				if (!isModeSwitchPending)
+				if (!isMultiPortView)
 				{
 					serial.DataReceived += new SerialDataReceivedEventHandler(OnSerialDataReceived);
 				}
 				else
 				{
-					serial.DataReceived += new SerialDataReceivedEventHandler(OnLegacySerialDataReceived);
+					serial.DataReceived += new SerialDataReceivedEventHandler(OnMultiSerialDataReceived);
 				}
 				serial.Open();
 				// Discarding right after Open drops any bytes the driver buffered before this
@@ -674,9 +672,9 @@ namespace BravoNia.WindowRK
 			}
 			catch (Exception ex)
 			{
-				// A failed open while a mode switch is pending resets the search UI instead of
+				// A failed open in the multi-port view resets the search UI instead of
 				// running the normal offline teardown.
-				if (!isModeSwitchPending)
+				if (!isMultiPortView)
 				{
 					OnlineCloseConfig();
 				}

@@ -73,7 +73,7 @@ namespace BravoNia.WindowRK
                         shortcutArrayWindow.IsetDataTextW.Text = shortcutArrayWindow.i_setText.Text = ConversionString(data[5] << 8 | data[6], Math.Pow(10, currentDecimalGroup), currentDecimalGroup, significantDigits, 1);
                         shortcutArrayWindow.SovpDataTextW.Text = shortcutArrayWindow.s_ovpText.Text = ConversionString(data[7] << 8 | data[8], Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
                         shortcutArrayWindow.SocpDataTextW.Text = shortcutArrayWindow.s_ocpText.Text = ConversionString(data[9] << 8 | data[10], Math.Pow(10, currentDecimalGroup), currentDecimalGroup, significantDigits, 1);
-                        shortcutArrayWindow.DataNum.Content = "组号" + sampleCount.ToString();
+                        shortcutArrayWindow.DataNum.Content = "组号" + selectedChannel.ToString();
                         shortcutArrayWindow.Owner = this;
                         shortcutArrayWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
                         shortcutArrayWindow.ShowDialog();
@@ -106,13 +106,13 @@ namespace BravoNia.WindowRK
                         minCurrentValue0 = currentProduct.minCurrentValue;
                         minVoltageValue0 = currentProduct.minVoltageValue;
 
-                        SetKeyBoardRange();
+                        ApplyProductRange();
 
                         // Set just before asking for register 0x0048 and cleared by the 7-byte
                         // reply to that read. While it is true, the brightness reply is still
                         // outstanding.
                         isFirmwareChecked = true;
-                        byte[] Cbuff = new byte[] {
+                        byte[] frame = new byte[] {
                             1,
                             3,
                             0,    //寄存器地址高位
@@ -124,7 +124,7 @@ namespace BravoNia.WindowRK
                         };
                         // The reply to this one-register read of 0x0048 is the 7-byte frame
                         // handled at the top, which sets the brightness slider and starts polling.
-                        SendPortData(Cbuff, true, true);
+                        SendPortData(frame, true, true);
                     }
                 }
                 else if (data.Length == 13)
@@ -136,7 +136,7 @@ namespace BravoNia.WindowRK
                     shortcutArrayWindow.IsetDataTextW.Text = shortcutArrayWindow.i_setText.Text = ConversionString(data[5] << 8 | data[6], Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
                     shortcutArrayWindow.SovpDataTextW.Text = shortcutArrayWindow.s_ovpText.Text = ConversionString(data[7] << 8 | data[8], Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
                     shortcutArrayWindow.SocpDataTextW.Text = shortcutArrayWindow.s_ocpText.Text = ConversionString(data[9] << 8 | data[10], Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
-                    shortcutArrayWindow.DataNum.Content = "组号" + sampleCount.ToString();
+                    shortcutArrayWindow.DataNum.Content = "组号" + selectedChannel.ToString();
                     shortcutArrayWindow.Owner = this;
                     shortcutArrayWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
                     shortcutArrayWindow.ShowDialog();
@@ -187,40 +187,40 @@ namespace BravoNia.WindowRK
                             CheckLamp.Background = ChangeSignalLamp("#FF222222");
                             CheckPasswordCanvas.Visibility = Visibility.Hidden;
                             CheckCanvas.Visibility = Visibility.Visible;
-                            ReadSensitiveWriteCurrent();
+                            ReadCalibration();
                             break;
                         // Inclusive range: the eight registers 0x37 to 0x3E.
                         case var n when 0x0037 <= n && n <= 0x003E:
                             CheckLamp.Background = ChangeSignalLamp("#FF222222");
                             pollTimer.Start();
                             isPollTimerRunning = true;
-                            ReadSensitiveWriteCurrent();//读取灵敏写电流
+                            ReadCalibration();//读取灵敏写电流
                             break;
                         case 0x0012://从机输出开/关
                             // A written value of 0 means output off. Any other value means on, and
                             // only then is an automated run moved on.
                             if ((data[4] << 8 | data[5]) == 0x0000)
                             {
-                                isAutomatic = false;
+                                isOutputEnabled = false;
                                 OpenBorder.Background = ChangeSignalLamp("#FF666666");
                                 style = (Style)this.FindResource("OpenButton");
                                 OpenButton.Style = style;
                             }
                             else
                             {
-                                isAutomatic = true;
+                                isOutputEnabled = true;
                                 OpenBorder.Background = ChangeSignalLamp("#FFE12121");
                                 style = (Style)this.FindResource("LockOpenButton");
                                 OpenButton.Style = style;
 
-                                // Order matters: a scan selected in lastSelectedIndex wins over
+                                // Order matters: a scan selected in activeScan wins over
                                 // the step test state in runState.
-                                if (lastSelectedIndex == 1)
+                                if (activeScan == 1)
                                 {
                                     StartVoltageScan();
 
                                 }
-                                else if (lastSelectedIndex == 2)
+                                else if (activeScan == 2)
                                 {
                                     StartCurrentScan();
                                 }
@@ -235,7 +235,7 @@ namespace BravoNia.WindowRK
                                 }
                                 else if (runState == 3)
                                 {
-                                    ResumeTest2();
+                                    ResumePausedStep();
                                 }
                             }
                             break;
@@ -295,24 +295,24 @@ namespace BravoNia.WindowRK
         {
             // No length check is made. Fields reach byte 32, and byte 36 for device "304", so a
             // shorter frame throws inside the try and the rest of it is dropped. Displays already
-            // written keep their new values, but no log row is added and currentScanStep does not advance.
+            // written keep their new values, but no log row is added and readoutNumber does not advance.
             try
             {
                 ExcelDataModel excelData = new ExcelDataModel();
                 // Fields are big-endian 16-bit values held in int, so they run from 0 to 65535 and
                 // are never negative.
-                int num = data[3] << 8 | data[4];
+                int tempCSign = data[3] << 8 | data[4];
                 int systemTempC = data[5] << 8 | data[6];//机器内部温度(摄氏度)
-                int numF = data[7] << 8 | data[8];
+                int tempFSign = data[7] << 8 | data[8];
                 int systemTempF = data[9] << 8 | data[10];//机器外壳温度(华氏度)
                 int voltageSetValue = data[11] << 8 | data[12];//电压设置值
                 int electricitySetValue = data[13] << 8 | data[14];//电流设置值
                 int outVoltageValue = data[15] << 8 | data[16];
-                SystemTempC.Text = ConversionString(systemTempC, 1, 0, 2, ConversionStrValue(num));
-                SystemTempF.Text = ConversionString(systemTempF, 1, 0, 3, ConversionStrValue(numF));
-                if (isPanelLocked == false)
+                SystemTempC.Text = ConversionString(systemTempC, 1, 0, 2, TemperatureSign(tempCSign));
+                SystemTempF.Text = ConversionString(systemTempF, 1, 0, 3, TemperatureSign(tempFSign));
+                if (isEditingVoltageSet == false)
                 {
-                    if (isDirty == true)
+                    if (isVoltageSetChanged == true)
                     {
                         // The difference is signed, so only a screen value above the device
                         // set-point by more than half the span counts as rejected. With a 0 to 61
@@ -333,23 +333,23 @@ namespace BravoNia.WindowRK
                         else
                         {
                             SendVoltageSetpoint();
-                            isDirty = false;
+                            isVoltageSetChanged = false;
                         }
                     }
                     else
                     {
-                        if (isDirty == false)
+                        if (isVoltageSetChanged == false)
                         {
                             VoltageSetText.Text = ConversionString(voltageSetValue, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
                             VoltageIndicator.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
                         }
                     }
                 }
-                // Current follows the same rule as voltage, but is gated by isLocked and uses
-                // isScanning as its pending-edit flag.
-                if (isLocked == false)
+                // Current follows the same rule as voltage, but is gated by isEditingCurrentSet and uses
+                // isCurrentSetChanged as its pending-edit flag.
+                if (isEditingCurrentSet == false)
                 {
-                    if (isScanning == true)
+                    if (isCurrentSetChanged == true)
                     {
                         if ((double.Parse(CurrentSetText.Text) - double.Parse(ConversionString(electricitySetValue, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1))) > (maxCurrentValue - minCurrentValue) * 0.5)
                         {
@@ -360,12 +360,12 @@ namespace BravoNia.WindowRK
                         else
                         {
                             SendCurrentSetpoint();
-                            isScanning = false;
+                            isCurrentSetChanged = false;
                         }
                     }
                     else
                     {
-                        if (isScanning == false)
+                        if (isCurrentSetChanged == false)
                         {
                             CurrentSetText.Text = ConversionString(electricitySetValue, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
                             CurrentIndicator.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
@@ -374,16 +374,16 @@ namespace BravoNia.WindowRK
                 }
                 outVoltage.Text = ConversionString(outVoltageValue, Math.Pow(10, voltageDecimal), voltageDecimal, significantDigits, 1);
                 //曲线图代码
-                System.Windows.Point point1 = new System.Windows.Point(currentScanStep, double.Parse(outVoltage.Text.ToString()));
-                leftScanPoints.Add(point1);
+                System.Windows.Point voltageReading = new System.Windows.Point(readoutNumber, double.Parse(outVoltage.Text));
+                voltagePoints.Add(voltageReading);
                 // Both voltage lines share one point list, so each point added shows on both
                 // charts. The list grows by one point per frame.
-                chartVLine.Points = leftScanPoints;
-                chartVLine1.Points = leftScanPoints;
+                chartVLine.Points = voltagePoints;
+                chartVLine1.Points = voltagePoints;
                 //____________________________
                 //用于实时表格保存的数据
-                excelData.ReadNum = currentScanStep;
-                excelData.OutVoltage = outVoltage.Text.ToString();
+                excelData.ReadNum = readoutNumber;
+                excelData.OutVoltage = outVoltage.Text;
                 int electricity = data[17] << 8 | data[18];
                 // Power is a 32-bit value from bytes 19 to 22, passed to CombineBytes in frame
                 // order. HandleModelFrame passes its bytes in reverse.
@@ -407,28 +407,26 @@ namespace BravoNia.WindowRK
                 // value on, whatever the last write echo set.
                 if (softProtectState == 0)
                 {
-                    isAutomatic = false;
-                    Style style = new Style();
-                    style = (Style)this.FindResource("OpenButton");
+                    isOutputEnabled = false;
+                    Style style = (Style)this.FindResource("OpenButton");
                     OpenButton.Style = style;
                     OpenBorder.Background = ChangeSignalLamp("#FF666666");
                 }
                 else
                 {
-                    isAutomatic = true;
-                    Style style = new Style();
-                    style = (Style)this.FindResource("LockOpenButton");
+                    isOutputEnabled = true;
+                    Style style = (Style)this.FindResource("LockOpenButton");
                     OpenButton.Style = style;
                     OpenBorder.Background = ChangeSignalLamp("#FFE12121");
                 }
                 outCurrent.Text = ConversionString(electricity, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
                 //曲线图代码
-                System.Windows.Point point2 = new System.Windows.Point(currentScanStep, double.Parse(outCurrent.Text.ToString()));
-                rightScanPoints.Add(point2);
-                chartALine.Points = rightScanPoints;
-                chartALine1.Points = rightScanPoints;
+                System.Windows.Point currentReading = new System.Windows.Point(readoutNumber, double.Parse(outCurrent.Text));
+                currentPoints.Add(currentReading);
+                chartALine.Points = currentPoints;
+                chartALine1.Points = currentPoints;
                 //____________________________
-                excelData.OutCurrent = outCurrent.Text.ToString();
+                excelData.OutCurrent = outCurrent.Text;
                 outPower.Text = ConversionString(outPowerUnit, Math.Pow(10, powerDecimal), powerDecimal, significantDigits, 1);
                 // Input voltage always uses two decimals and four significant digits, whatever the
                 // product: raw 2400 reads 24.00.
@@ -532,13 +530,13 @@ namespace BravoNia.WindowRK
                 excelDataItems.Add(excelData);
                 // Incremented after both chart points and the log row have used it, so chart x and
                 // ReadNum match for each frame.
-                currentScanStep++;
+                readoutNumber++;
                 // Only runState 1 and 3 count frames toward the step delay. Scans count separately
-                // until sequenceNumber reaches pendingCommand.
+                // until scanReadingCount reaches scanReadingsPerStep.
                 if (runState == 1 || runState == 3)
                 {
                     cycleStepIndex++;
-                    int forgTime = MarkSelectedStep();
+                    MarkSelectedStep();
                     // Step length is counted in monitor frames, not seconds, so a step lasts
                     // Delayed poll replies. currentStep is 1-based here. int.Parse throws on a
                     // non-integer Delayed text, the catch swallows it, and the step is not
@@ -548,12 +546,12 @@ namespace BravoNia.WindowRK
                         AdvanceTestStep();
                     }
                 }
-                else if (lastSelectedIndex == 1 || lastSelectedIndex == 2)
+                else if (activeScan == 1 || activeScan == 2)
                 {
-                    sequenceNumber++;
-                    if (sequenceNumber >= pendingCommand)
+                    scanReadingCount++;
+                    if (scanReadingCount >= scanReadingsPerStep)
                     {
-                        ClickDownStepCall();
+                        NextScanStep();
                     }
                 }
             }
@@ -573,11 +571,11 @@ namespace BravoNia.WindowRK
                 {
                     // This frame is little-endian: the id's high byte is data[8] and its low byte
                     // is data[7], the reverse of the other frames.
-                    uint iHi = (uint)(data[8]);
+                    uint iHi = data[8];
                     iHi <<= 8;
                     if (data.Length == 13)
                     {
-                        uint pHi = (uint)(data[12]);
+                        uint pHi = data[12];
                         pHi <<= 8;
                         double pOut = (pHi | data[11]) / 100.0;
                         // Firmware at or above 99.00, or a 10-byte frame with no firmware field,
@@ -616,7 +614,7 @@ namespace BravoNia.WindowRK
                     minCurrentValue = currentProduct.minCurrentValue;
                     minVoltageValue = currentProduct.minVoltageValue;
 
-                    SetKeyBoardRange();
+                    ApplyProductRange();
 
                     // On a match the main canvas is enabled while the basic, output and senior
                     // areas stay disabled.

@@ -50,12 +50,10 @@ namespace BravoNia.WindowRK
                         
                         if (portIndex == -1)
                         {
-                            Style style1 = new Style();
+                            Style style = (Style)FindResource("NormalButton");
 
-                            style1 = (Style)FindResource("NormalButton");
-
-                            FirmUpgradeButton.Style = style1;
-                            LogoUpgradeButton.Style = style1;
+                            FirmUpgradeButton.Style = style;
+                            LogoUpgradeButton.Style = style;
 
                             FirmUpgradeButton.IsEnabled = true;
                             LogoUpgradeButton.IsEnabled = true;
@@ -63,9 +61,7 @@ namespace BravoNia.WindowRK
                     }
                     else
                     {
-                        Style style = new Style();
-
-                        style = (Style)FindResource("NormalButton");
+                        Style style = (Style)FindResource("NormalButton");
 
                         FirmUpgradeButton.Style = style;
                         LogoUpgradeButton.Style = style;
@@ -112,12 +108,11 @@ namespace BravoNia.WindowRK
 
                 imageProcessWindow.selectPicture += new ImageProcessWindowRK.SelectPicture(ShowSelectedImage);
 
-                startWindow.changeRDwindow += new WindowDPS.StartWindow.ChangeRDwindow(ExitToCallback);
-                startWindow.changeDPSwindow += new WindowDPS.StartWindow.ChangeDPSwindow(ExitToAlternateCallback);
+                startWindow.changeRDwindow += new WindowDPS.StartWindow.ChangeRDwindow(SwitchToRDWindow);
+                startWindow.changeDPSwindow += new WindowDPS.StartWindow.ChangeDPSwindow(SwitchToDPSWindow);
 
-                shortcutArrayWindow.sureWriteData += new ShortcutArrayWindowRK.SureWriteData(GetSsjMsabRK);
+                shortcutArrayWindow.sureWriteData += new ShortcutArrayWindowRK.SureWriteData(WritePresetWindowRK);
                 shortcutArrayWindow.getShortJudgeValue += new ShortcutArrayWindowRK.GetShortJudgeValue(DealShortJudgeValueRK);
-                shortcutArrayWindow.shortcProcessingDataValue += new ShortcutArrayWindowRK.ShortcProcessingDataValue(DealShortJudgeValueRK);
 
                 portInfoWindow.yesCloseProcess += new PortInfoWindow.YesCloseProcess(ExitSureWindowRK);
                 portInfoWindow.noCloseProcess += new PortInfoWindow.NoCloseProcess(ExitCancelWindow);
@@ -130,23 +125,23 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// 显示选择的图片
         /// </summary>
-        /// <param name="a"></param>
-        private void ShowSelectedImage(string a)
+        /// <param name="path"></param>
+        private void ShowSelectedImage(string path)
         {
             try
             {
                 // The Bitmap is read only for its pixel size, which becomes the image size at
                 // canvas position (80, 183).
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(a);  //获取图片的宽和高
+                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(path);  //获取图片的宽和高
                 logoUpgradeWindow.imageImage.SetValue(Canvas.LeftProperty, double.Parse("80"));    //设置图片位置、宽高
                 logoUpgradeWindow.imageImage.SetValue(Canvas.TopProperty, double.Parse("183"));
-                logoUpgradeWindow.imageImage.Width = Convert.ToDouble(bitmap.Width);
-                logoUpgradeWindow.imageImage.Height = Convert.ToDouble(bitmap.Height);
+                logoUpgradeWindow.imageImage.Width = bitmap.Width;
+                logoUpgradeWindow.imageImage.Height = bitmap.Height;
                 bitmap.Dispose();
                 // new Uri needs an absolute path. Otherwise this throws after the size is set, and
                 // the remaining steps, including hiding the process window, are skipped.
-                logoUpgradeWindow.imageImage.Source = new BitmapImage(new Uri(a));
-                logoUpgradeWindow.SelectFileName.Text = a.ToString();
+                logoUpgradeWindow.imageImage.Source = new BitmapImage(new Uri(path));
+                logoUpgradeWindow.SelectFileName.Text = path;
                 imageProcessWindow.Hide();
             }
             catch (Exception ex)
@@ -201,20 +196,20 @@ namespace BravoNia.WindowRK
                 TestDataGrid.SelectedIndex = 0;
 
                 //绘制界面弧形初始化
-                Point pentPoint = new Point(0,0);
+                Point voltageOrigin = new Point(0,0);
                 // Every call appends another origin point, and both chart lines of each pair share
                 // one collection.
-                leftScanPoints.Add(pentPoint);
+                voltagePoints.Add(voltageOrigin);
 
-                chartVLine.Points = leftScanPoints;
-                chartVLine1.Points = leftScanPoints;
+                chartVLine.Points = voltagePoints;
+                chartVLine1.Points = voltagePoints;
 
                 //绘制界面弧形初始化
-                Point pentPoint2 = new Point(0, 0);
-                rightScanPoints.Add(pentPoint2);
+                Point currentOrigin = new Point(0, 0);
+                currentPoints.Add(currentOrigin);
 
-                chartALine.Points = rightScanPoints;
-                chartALine1.Points = rightScanPoints;
+                chartALine.Points = currentPoints;
+                chartALine1.Points = currentPoints;
 
             }
             catch (Exception ex)
@@ -225,14 +220,14 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// 设置固件升级窗口按键可用状态
         /// </summary>
-        /// <param name="iseNable"></param>
-        private void SetFirmwareButtonsEnabled(bool iseNable)
+        /// <param name="isEnabled"></param>
+        private void SetFirmwareButtonsEnabled(bool isEnabled)
         {
             try
             {
-                firmwareWindow.NowButton.IsEnabled = iseNable;
-                firmwareWindow.NextButton.IsEnabled = iseNable;
-                firmwareWindow.ExitButton.IsEnabled = iseNable;
+                firmwareWindow.NowButton.IsEnabled = isEnabled;
+                firmwareWindow.NextButton.IsEnabled = isEnabled;
+                firmwareWindow.ExitButton.IsEnabled = isEnabled;
             }
             catch (Exception ex)
             {
@@ -243,16 +238,16 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// 锁定logo窗口按键
         /// </summary>
-        /// <param name="iseNable"></param>
-        private void SetLogoButtonsEnabled(bool iseNable)
+        /// <param name="isEnabled"></param>
+        private void SetLogoButtonsEnabled(bool isEnabled)
         {
             try
             {
-                logoUpgradeWindow.SelectFileButton.IsEnabled = iseNable;
-                logoUpgradeWindow.LogoImportButton.IsEnabled = iseNable;
-                logoUpgradeWindow.ImageProcessingButton.IsEnabled = iseNable;
-                logoUpgradeWindow.CancelButton.IsEnabled = iseNable;
-                logoUpgradeWindow.ExitButton.IsEnabled = iseNable;
+                logoUpgradeWindow.SelectFileButton.IsEnabled = isEnabled;
+                logoUpgradeWindow.LogoImportButton.IsEnabled = isEnabled;
+                logoUpgradeWindow.ImageProcessingButton.IsEnabled = isEnabled;
+                logoUpgradeWindow.CancelButton.IsEnabled = isEnabled;
+                logoUpgradeWindow.ExitButton.IsEnabled = isEnabled;
             }
             catch (Exception ex)
             {
@@ -262,7 +257,7 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// 设置界面升级进度条的值
         /// </summary>
-        private void UpdateUpgradeProgress(double ddd, string fufORlfuf)
+        private void UpdateUpgradeProgress(double percent, string window)
         {
             try
             {
@@ -270,20 +265,20 @@ namespace BravoNia.WindowRK
                 // nothing. Exactly 100 shows the finished text, exactly 0 clears the label, a
                 // negative value shows 0.00 % with a blank label, and anything else shows the
                 // sending text.
-                if (fufORlfuf == "fufWindow")
+                if (window == "fufWindow")
                 {
                     // The progress bar's range coercion keeps a negative value at its minimum.
-                    firmwareWindow.UpProgressBar.Value = ddd;
-                    firmwareWindow.UpFirmUpPercent.Content = ddd.ToString("0.00") + " %";
-                    if (ddd == 100)
+                    firmwareWindow.UpProgressBar.Value = percent;
+                    firmwareWindow.UpFirmUpPercent.Content = percent.ToString("0.00") + " %";
+                    if (percent == 100)
                     {
                         firmwareWindow.UpStateLable.Content = (string)FindResource("endFirmwareUpgradeID");
                     }
-                    else if (ddd == 0)
+                    else if (percent == 0)
                     {
                         firmwareWindow.UpStateLable.Content = "";
                     }
-                    else if (ddd < 0)
+                    else if (percent < 0)
                     {
                         firmwareWindow.UpFirmUpPercent.Content = 0.ToString("0.00") + " %";
                         firmwareWindow.UpStateLable.Content = "";
@@ -293,19 +288,19 @@ namespace BravoNia.WindowRK
                         firmwareWindow.UpStateLable.Content = (string)FindResource("inSendDataID");
                     }
                 }
-                else if (fufORlfuf == "lfufWindow")
+                else if (window == "lfufWindow")
                 {
-                    logoUpgradeWindow.UpProgressBar.Value = ddd;
-                    logoUpgradeWindow.UpFirmUpPercent.Content = ddd.ToString("0.00") + " %";
-                    if (ddd == 100)
+                    logoUpgradeWindow.UpProgressBar.Value = percent;
+                    logoUpgradeWindow.UpFirmUpPercent.Content = percent.ToString("0.00") + " %";
+                    if (percent == 100)
                     {
                         logoUpgradeWindow.UpStateLable.Content = (string)FindResource("endFirmwareUpgradeID");
                     }
-                    else if (ddd == 0)
+                    else if (percent == 0)
                     {
                         logoUpgradeWindow.UpStateLable.Content = "";
                     }
-                    else if (ddd < 0)
+                    else if (percent < 0)
                     {
                         logoUpgradeWindow.UpFirmUpPercent.Content = 0.ToString("0.00") + " %";
                         logoUpgradeWindow.UpStateLable.Content = "";
@@ -351,7 +346,7 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                int num = 0;
+                int labelIndex = 0;
                 // Steps of 5.4 degrees from -45 to 230 give 51 ticks, the last at 225. Because x
                 // uses minus cosine and y minus sine, the 270-degree sweep runs from lower left
                 // over the top to lower right.
@@ -376,18 +371,18 @@ namespace BravoNia.WindowRK
                         line.StrokeThickness = 1;
 
                         //添加刻度盘数值
-                        TextBlock num1 = new TextBlock();
+                        TextBlock label = new TextBlock();
                         // Each label step is a tenth of the range, so 0 to 30 gives 0, 3, 6 … 30,
                         // printed with voltageDecimal places.
-                        double ii = (maxVoltageX - minVoltageX) / 50 * 5;
-                        num1.Text = (minVoltageX + num * ii).ToString("F" + voltageDecimal.ToString());
-                        num1.FontSize = 10;
-                        num1.Foreground = ChangeSignalLamp("#DD808080");
-                        VoltmeterCanvas.Children.Add(num1);
-                        Canvas.SetLeft(num1, 40 - 90 * Math.Cos(angle * Math.PI / 180) + 66 - 3);
-                        Canvas.SetTop(num1, 40 - 90 * Math.Sin(angle * Math.PI / 180) + 50 + 5);
+                        double labelStep = (maxVoltageX - minVoltageX) / 50 * 5;
+                        label.Text = (minVoltageX + labelIndex * labelStep).ToString("F" + voltageDecimal.ToString());
+                        label.FontSize = 10;
+                        label.Foreground = ChangeSignalLamp("#DD808080");
+                        VoltmeterCanvas.Children.Add(label);
+                        Canvas.SetLeft(label, 40 - 90 * Math.Cos(angle * Math.PI / 180) + 66 - 3);
+                        Canvas.SetTop(label, 40 - 90 * Math.Sin(angle * Math.PI / 180) + 50 + 5);
 
-                        num++;
+                        labelIndex++;
                     }
                     else
                     {
@@ -412,7 +407,7 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                int num = 0;
+                int labelIndex = 0;
                 for (double angle = -45; angle <= 230; angle += 5.4)
                 {
                     Line line = new Line();
@@ -432,16 +427,16 @@ namespace BravoNia.WindowRK
                         line.StrokeThickness = 1;
 
                         //添加刻度盘数值
-                        TextBlock num1 = new TextBlock();
-                        double ii = (maxCurrentX - minCurrentX) / 50 * 5;
+                        TextBlock label = new TextBlock();
+                        double labelStep = (maxCurrentX - minCurrentX) / 50 * 5;
                         // Current labels count up from 0 in steps of a tenth of the range.
-                        num1.Text = (num * ii).ToString("F" + currentDecimal.ToString());
-                        num1.FontSize = 10;
-                        num1.Foreground = ChangeSignalLamp("#DD808080");
-                        CurrenterCanvas.Children.Add(num1);
-                        Canvas.SetLeft(num1, 40 - 90 * Math.Cos(angle * Math.PI / 180) + 67 - 3);
-                        Canvas.SetTop(num1, 40 - 90 * Math.Sin(angle * Math.PI / 180) + 50 + 5);
-                        num++;
+                        label.Text = (labelIndex * labelStep).ToString("F" + currentDecimal.ToString());
+                        label.FontSize = 10;
+                        label.Foreground = ChangeSignalLamp("#DD808080");
+                        CurrenterCanvas.Children.Add(label);
+                        Canvas.SetLeft(label, 40 - 90 * Math.Cos(angle * Math.PI / 180) + 67 - 3);
+                        Canvas.SetTop(label, 40 - 90 * Math.Sin(angle * Math.PI / 180) + 50 + 5);
+                        labelIndex++;
                     }
                     else
                     {
@@ -502,7 +497,7 @@ namespace BravoNia.WindowRK
             {
                 if (e.LeftButton == MouseButtonState.Pressed)
                 {
-                    isDirty = true;
+                    isVoltageSetChanged = true;
 
                     //获取最大电压减去当前输入电压-1
                     double maxVoltageX = maxVoltageValue;
@@ -551,8 +546,8 @@ namespace BravoNia.WindowRK
 
                     // The pointer covers the whole range over 280 degrees, from 40 to 320. With
                     // min 0 and max 30, an angle of 180 gives 0 + 140 × 30 / 280 = 15.
-                    double vAngele = (maxVoltageValue - minVoltageValue) / 280;
-                    double voltageValue = minVoltageValue + (newAngle - 40) * vAngele;
+                    double valuePerDegree = (maxVoltageValue - minVoltageValue) / 280;
+                    double voltageValue = minVoltageValue + (newAngle - 40) * valuePerDegree;
 
                     if (voltageValue <= minVoltageValue)
                     {
@@ -577,7 +572,7 @@ namespace BravoNia.WindowRK
                     if (oldAngle - newAngle <= -140)
                     {
                         VoltageIndicator.Angle = oldAngle;
-                        voltageValue = minVoltageValue + (oldAngle - 40) * vAngele;
+                        voltageValue = minVoltageValue + (oldAngle - 40) * valuePerDegree;
                     }
                     else
                     {
@@ -603,7 +598,7 @@ namespace BravoNia.WindowRK
             {
                 if (e.LeftButton == MouseButtonState.Pressed)
                 {
-                    isScanning = true;
+                    isCurrentSetChanged = true;
                     //鼠标现在位置
                     var currentPoint = Mouse.GetPosition(CurrenterCanvas);
                     //指针中心坐标
@@ -631,9 +626,9 @@ namespace BravoNia.WindowRK
                         CurrentIndicator.Angle = 320;
                     }
 
-                    double vAngele = (maxCurrentValue - minCurrentValue) / 280;
+                    double valuePerDegree = (maxCurrentValue - minCurrentValue) / 280;
                     // This uses the same 280-degree mapping as the voltage dial.
-                    double currentValue = minCurrentValue + (newAngle - 40) * vAngele;
+                    double currentValue = minCurrentValue + (newAngle - 40) * valuePerDegree;
 
                     if (currentValue <= minCurrentValue)
                     {
@@ -656,7 +651,7 @@ namespace BravoNia.WindowRK
                     if (oldAngle - newAngle <= -140)
                     {
                         CurrentIndicator.Angle = oldAngle;
-                        currentValue = minCurrentValue + (oldAngle - 40) * vAngele;
+                        currentValue = minCurrentValue + (oldAngle - 40) * valuePerDegree;
                     }
                     else
                     {
@@ -688,7 +683,7 @@ namespace BravoNia.WindowRK
                 {
                     maxVoltageValue = Convert.ToDouble(VoltageMaxText.Text);
                 }
-                isDirty = true;
+                isVoltageSetChanged = true;
 
                 double oldAngle = VoltageIndicator.Angle;
                 // A wheel notch of 120 turns the pointer 120 / 42.8571 ≈ 2.8 degrees, one
@@ -703,8 +698,8 @@ namespace BravoNia.WindowRK
                     newAngle = 320;
                 }
 
-                double vAngele = (maxVoltageValue - minVoltageValue) / 280;
-                double voltageValue = minVoltageValue + (newAngle - 40) * vAngele;
+                double valuePerDegree = (maxVoltageValue - minVoltageValue) / 280;
+                double voltageValue = minVoltageValue + (newAngle - 40) * valuePerDegree;
 
                 // In this handler, the cap of 1.01 below the input applies only when the input
                 // voltage is 6 or more.
@@ -733,7 +728,7 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                isScanning = true;
+                isCurrentSetChanged = true;
 
                 double oldAngle = CurrentIndicator.Angle;
                 double newAngle = CurrentIndicator.Angle + e.Delta / 42.8571;
@@ -752,52 +747,13 @@ namespace BravoNia.WindowRK
                     newAngle = 320;
                 }
 
-                double vAngele = (maxCurrentValue - minCurrentValue) / 280;
-                double currentValue = minCurrentValue + (newAngle - 40) * vAngele;
+                double valuePerDegree = (maxCurrentValue - minCurrentValue) / 280;
+                double currentValue = minCurrentValue + (newAngle - 40) * valuePerDegree;
                 CurrentIndicator.Angle = newAngle;
                 CurrentSetText.Text = ChangeValue(currentValue, currentDecimal, significantDigits);
             }
             catch (Exception ex)
             {
-            }
-        }
-
-        /// <summary>
-        /// 回车后焦点转到输入电压
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        private void FocusVoltageInputOnEnter(object sender, KeyEventArgs e)
-        {
-            // Only Return moves focus, and other keys are left alone.
-            if (e.Key == Key.Return)
-            {
-                try
-                {
-                    inVoltage.Focus();
-                }
-                catch
-                {
-                }
-            }
-        }
-
-        /// <summary>
-        /// 回车后焦点转到输入电压
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        private void FocusVoltageInputOnEnterAlt(object sender, KeyEventArgs e)
-        {
-            if (e.Key == Key.Return)
-            {
-                try
-                {
-                    inVoltage.Focus();  
-                }
-                catch
-                {
-                }
             }
         }
 
@@ -894,8 +850,8 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// 通道切换
         /// </summary>
-        /// <param name="channlel"></param>
-        private void SelectChannel(int channlel)
+        /// <param name="channel"></param>
+        private void SelectChannel(int channel)
         {
             try
             {
@@ -917,15 +873,15 @@ namespace BravoNia.WindowRK
                         // high byte first. BitConverter gives the low byte first on little-endian
                         // machines, which is why the bytes are swapped. Channel 3 gives 0x005F, so
                         // bytes 2 and 3 become 0x00 and 0x5F.
-                        byte[] Int = System.BitConverter.GetBytes((Int16)(0x0050 + 5 * channlel));
+                        byte[] registerBytes = System.BitConverter.GetBytes((Int16)(0x0050 + 5 * channel));
                         // An Int16 always converts to two bytes, so this test always passes.
-                        if (Int.Length == 2)
+                        if (registerBytes.Length == 2)
                         {
-                            buf[2] = Int[1];
-                            buf[3] = Int[0];
+                            buf[2] = registerBytes[1];
+                            buf[3] = registerBytes[0];
                         }
                         // The chosen channel number is stored before the request goes out.
-                        sampleCount = channlel;
+                        selectedChannel = channel;
                         SendPortData(buf, false, true);
                     }
                     else
@@ -934,13 +890,13 @@ namespace BravoNia.WindowRK
                         byte[] buf = { 0x01, 0x03, 0x00, 0x00, 0x00, 0x04, 0, 0 };
                         // This is the same frame with four registers per channel and a count of
                         // four, so channel 3 starts at 0x005C.
-                        byte[] Int = System.BitConverter.GetBytes((Int16)(0x0050 + 4 * channlel));
-                        if (Int.Length == 2)
+                        byte[] registerBytes = System.BitConverter.GetBytes((Int16)(0x0050 + 4 * channel));
+                        if (registerBytes.Length == 2)
                         {
-                            buf[2] = Int[1];
-                            buf[3] = Int[0];
+                            buf[2] = registerBytes[1];
+                            buf[3] = registerBytes[0];
                         }
-                        sampleCount = channlel;
+                        selectedChannel = channel;
                         SendPortData(buf, false, true);
                     }
                     pollTimer.Start();

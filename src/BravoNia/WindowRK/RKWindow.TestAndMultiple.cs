@@ -26,9 +26,9 @@ namespace BravoNia.WindowRK
                 TestDataGrid.Items.Refresh();
                 if (serial.IsOpen)
                 {
-                    foreach (TestDataModel ss in testDataItems)
+                    foreach (TestDataModel item in testDataItems)
                     {
-                        ss.State = "";
+                        item.State = "";
                     }
                     TestDataGrid.Items.Refresh();
 
@@ -43,9 +43,9 @@ namespace BravoNia.WindowRK
                         return;
                     }
                     runState = 1;
-                    if (!isAutomatic)
+                    if (!isOutputEnabled)
                     {
-                        LoadTestingMultiControlUICtrol(true);
+                        SwitchOutput(true);
                     }
                     else
                     {
@@ -81,11 +81,11 @@ namespace BravoNia.WindowRK
                 ShowLog(this.FindResource("RcStr4testIng1127").ToString());
                 SetFunctionControlsEnabled(false);
                 AutomaticStartBorder.IsEnabled = false;
-                AutomaticStartBorder.Background = ChangeSignalLamp("#FF185292");
+                AutomaticStartBorder.Background = ChangeSignalLamp(DisabledColor);
                 TestEndBorder1.IsEnabled = true;
-                TestEndBorder1.Background = ChangeSignalLamp("#FF32b3de");
+                TestEndBorder1.Background = ChangeSignalLamp(EnabledColor);
                 TestStartPauseBorder.IsEnabled = true;
-                TestStartPauseBorder.Background = ChangeSignalLamp("#FF32b3de");
+                TestStartPauseBorder.Background = ChangeSignalLamp(EnabledColor);
                 // The poll timer is stopped while the first step's setpoint frame is built and
                 // sent, and started again afterwards; isPollTimerRunning follows each change.
                 pollTimer.Stop();
@@ -98,8 +98,8 @@ namespace BravoNia.WindowRK
                 TestDataGrid.SelectedIndex = currentStep - 1;
                 NowStepsText.Text = GetJudgeValue(currentStep + "", 200, 0, 0, 3);
                 TestDataGrid.ScrollIntoView(testDataItems[currentStep - 1]);
-                byte[] am = BuildSetpointFrame(testDataItems[currentStep - 1].Voltage, testDataItems[currentStep - 1].Current);
-                SendPortData(am, false, true);
+                byte[] setpointFrame = BuildSetpointFrame(testDataItems[currentStep - 1].Voltage, testDataItems[currentStep - 1].Current);
+                SendPortData(setpointFrame, false, true);
                 pollTimer.Start();
                 isPollTimerRunning = true;
             }
@@ -128,16 +128,16 @@ namespace BravoNia.WindowRK
                     {
                         AutomaticStartBorder.IsEnabled = false;
                         TestStartPauseBorder.IsEnabled = false;
-                        TestStartPauseBorder.Background = ChangeSignalLamp("#FF185292");
+                        TestStartPauseBorder.Background = ChangeSignalLamp(DisabledColor);
                         CarryOnBorder.IsEnabled = true;
-                        CarryOnBorder.Background = ChangeSignalLamp("#FF32b3de");
+                        CarryOnBorder.Background = ChangeSignalLamp(EnabledColor);
                         if (!skipStatusUpdate)
                         {
                             ShowLog(this.FindResource("RcStr4safeTipBtnCurcuitTestStr1205").ToString());
                         }
-                        if (isAutomatic == true)
+                        if (isOutputEnabled == true)
                         {
-                            LoadTestingMultiControlUICtrol(false);
+                            SwitchOutput(false);
                         }
                         // The poll timer keeps running while paused.
                         pollTimer.Start();
@@ -166,13 +166,13 @@ namespace BravoNia.WindowRK
                     runState = 3;
                     if (serial.IsOpen)
                     {
-                        if (!isAutomatic)
+                        if (!isOutputEnabled)
                         {
-                            LoadTestingMultiControlUICtrol(true);
+                            SwitchOutput(true);
                         }
                         else
                         {
-                            ResumeTest2();
+                            ResumePausedStep();
                         }
                     }
                     else
@@ -191,15 +191,15 @@ namespace BravoNia.WindowRK
         /// Resends the setpoint of the current step without touching the cycle counter or the step
         /// states, so the run continues from the step it was paused on.
         /// </summary>
-        private void ResumeTest2()
+        private void ResumePausedStep()
         {
             try
             {
                 TestDataGrid.Items.Refresh();
                 TestStartPauseBorder.IsEnabled = true;
-                TestStartPauseBorder.Background = ChangeSignalLamp("#FF32b3de");
+                TestStartPauseBorder.Background = ChangeSignalLamp(EnabledColor);
                 CarryOnBorder.IsEnabled = false;
-                CarryOnBorder.Background = ChangeSignalLamp("#FF185292");//续行
+                CarryOnBorder.Background = ChangeSignalLamp(DisabledColor);//续行
                 ShowLog(this.FindResource("RcStr4testIngSetControlValueMsg1201").ToString());
                 pollTimer.Stop();
                 isPollTimerRunning = false;
@@ -207,8 +207,8 @@ namespace BravoNia.WindowRK
                 TestDataGrid.SelectedIndex = currentStep - 1;
                 NowStepsText.Text = GetJudgeValue(currentStep + "", 200, 0, 0, 3);
                 TestDataGrid.ScrollIntoView(testDataItems[currentStep - 1]);
-                byte[] am = BuildSetpointFrame(testDataItems[currentStep - 1].Voltage, testDataItems[currentStep - 1].Current);
-                SendPortData(am, false, true);
+                byte[] setpointFrame = BuildSetpointFrame(testDataItems[currentStep - 1].Voltage, testDataItems[currentStep - 1].Current);
+                SendPortData(setpointFrame, false, true);
                 pollTimer.Start();
                 isPollTimerRunning = true;
             }
@@ -234,9 +234,9 @@ namespace BravoNia.WindowRK
             // Marks start through end inclusive in 1-based step terms; start 2 and end 4 mark
             // indices 1, 2 and 3. start must be at least 1 and end no more than
             // testDataItems.Count.
-            for (int ss = start - 1; ss < end; ss++)
+            for (int i = start - 1; i < end; i++)
             {
-                testDataItems[ss].State = this.FindResource("RcStr4Untesttext1127").ToString();
+                testDataItems[i].State = this.FindResource("RcStr4Untesttext1127").ToString();
             }
             TestDataGrid.Items.Refresh();
         }
@@ -246,10 +246,10 @@ namespace BravoNia.WindowRK
             {
                 // Always writes the same file, so each export replaces the previous one.
                 string path = dataDirectory + "/测试";
-                string ss = dataDirectory + "/测试/自动测试数据.xml";
-                if (System.IO.File.Exists(ss))
+                string filePath = dataDirectory + "/测试/自动测试数据.xml";
+                if (System.IO.File.Exists(filePath))
                 {
-                    System.IO.File.Delete(ss);
+                    System.IO.File.Delete(filePath);
                 }
                 if (!Directory.Exists(path))
                 {
@@ -258,10 +258,10 @@ namespace BravoNia.WindowRK
 
                 // Deleting the old file and recreating it empty means the writer opened in append
                 // mode below still produces a file holding only this serialization.
-                File.Create(ss).Close();
+                File.Create(filePath).Close();
 
                 XmlSerializer xs = new XmlSerializer(typeof(List<TestDataModel>));
-                StreamWriter sw = new StreamWriter(ss, true);
+                StreamWriter sw = new StreamWriter(filePath, true);
                 xs.Serialize(sw, testDataItems);
                 sw.Close();
                 ShowMessage("RcStr4title", "RcStr4saveSuccess1127");
@@ -275,55 +275,55 @@ namespace BravoNia.WindowRK
             }
         }
         #region 界面刷新
-        private void SetPortLabelColor(int multi, string color = "#FF1BA1E2")
+        private void SetPortLabelColor(int row, string color = "#FF1BA1E2")
         {
             // Dispatcher.Invoke runs the delegate on the UI thread at Send priority and blocks the
             // caller until it has finished, so these wrappers can be called from any thread.
-            this.Dispatcher.Invoke(DispatcherPriority.Send, new PortLabelUpdater(UpdateRowHighlight), multi, new object[] { color });
+            this.Dispatcher.Invoke(DispatcherPriority.Send, new PortLabelUpdater(UpdateRowHighlight), row, new object[] { color });
         }
 
         /// <summary>
         /// 更新多网格产品列表的控件信息
         /// </summary>
-        /// <param name="pro"></param>
+        /// <param name="model"></param>
         /// <param name="color"></param>
-        private void UpdatePortModelAsync(Model.MultiplePortModel pro, string color = "#FF1BA1E2")
+        private void UpdatePortModelAsync(Model.MultiplePortModel model, string color = "#FF1BA1E2")
         {
-            this.Dispatcher.Invoke(DispatcherPriority.Send, new PortModelUpdater(RefreshPortValues), pro, new object[] { color });
+            this.Dispatcher.Invoke(DispatcherPriority.Send, new PortModelUpdater(RefreshPortValues), model, new object[] { color });
         }
         /// <summary>
         /// 多网格控制界面按钮状态以及相关属性的设置
         /// </summary>
-        /// <param name="multi"></param>
-        /// <param name="type"></param>
-        /// <param name="contentColor"></param>
-        /// <param name="color"></param>
-        /// <param name="scanEquipAddress"></param>
-        private void SetLabelStatusAsync(int multi, string type, Brush contentColor, string color = "#FF1BA1E2", bool scanEquipAddress = false)
+        /// <param name="row"></param>
+        /// <param name="text"></param>
+        /// <param name="textColor"></param>
+        /// <param name="rowColor"></param>
+        /// <param name="recolorRow"></param>
+        private void SetLabelStatusAsync(int row, string text, Brush textColor, string rowColor = "#FF1BA1E2", bool recolorRow = false)
         {
-            this.Dispatcher.Invoke(DispatcherPriority.Send, new GridRowUpdater(SetLabelStatus), multi, new object[] { type, contentColor, color, scanEquipAddress });
+            this.Dispatcher.Invoke(DispatcherPriority.Send, new GridRowUpdater(SetLabelStatus), row, new object[] { text, textColor, rowColor, recolorRow });
         }
         /// <summary>
         /// 按钮状态切换刷新的公共方法
         /// </summary>
-        /// <param name="boolean"></param>
-        private void ResetSearchUiAsync(bool boolean = false)
+        /// <param name="clear"></param>
+        private void ResetSearchUiAsync(bool clear = false)
         {
-            this.Dispatcher.Invoke(DispatcherPriority.Send, new SearchResetHandler(ResetSearchUi), boolean);
+            this.Dispatcher.Invoke(DispatcherPriority.Send, new SearchResetHandler(ResetSearchUi), clear);
         }
         #endregion
         #region 多网格 专属
         /// <summary>
         /// 多网格控制界面点击按钮使能状态
         /// </summary>
-        /// <param name="multi"></param>
-        private void SetMultiMode(int multi)
+        /// <param name="mode"></param>
+        private void SetMultiMode(int mode)
         {
             try
             {
-                multiSearchMode = multi;
+                multiSearchMode = mode;
                 isMultiMode = true;
-                isQuickRunning = false;
+                isReadRoundRunning = false;
                 QuickSetCanvas.IsEnabled = false;
                 CustomSetCanvas.IsEnabled = false;
                 FeaturesCanvas.IsEnabled = false;
@@ -333,18 +333,18 @@ namespace BravoNia.WindowRK
                 MultipleOnlineBorder.IsEnabled = false;
                 MultipleOpenBorder.IsEnabled = false;
                 MultipleCloseBorder.IsEnabled = false;
-                quickSetTimer.Stop();
+                readRoundTimer.Stop();
                 portStatusTimer.Stop();
                 // Scrolling back to the top happens only when scrollResetEnabled is set.
                 if (scrollResetEnabled)
                 {
                     MultScrollViewer.ScrollToVerticalOffset(0d);
                 }
-                // multi selects the mode: 0 starts a full rescan, 1 starts quick setting only
-                // while a search is active, and 2 to 6 light their own button and start scanTimer.
+                // The mode: 0 starts a full rescan, 1 starts the reading round only
+                // while online reading is on, and 2 to 6 light their own button and start scanTimer.
                 // The controls disabled above are re-enabled by ResetSearchUi, or by
-                // HandleMultiState(1) once a search is active.
-                switch (multi)
+                // HandleMultiState(1) while online reading is on.
+                switch (mode)
                 {
                     case 0:
                         if (OpenSerialPort(baudRateCombobox.Text))
@@ -362,28 +362,27 @@ namespace BravoNia.WindowRK
                             multiPorts.Clear();
                             ClearPortGrid();
                             multiCategories.Clear();
-                            SearchBorder.Background = ChangeSignalLamp("#FFFF8C00");
-                            byte[] ss = new byte[] { 0x00, 0x03, 0X00, 0x00, 0x00, 0x01, 0x00, 0x00 };
-                            data = ss;
-                            indexList = new List<int>();
+                            SearchBorder.Background = ChangeSignalLamp(ScanningColor);
+                            scanFrame = new byte[] { 0x00, 0x03, 0X00, 0x00, 0x00, 0x01, 0x00, 0x00 };
+                            scanAddresses = new List<int>();
                             // Fills the list with the values 1 to 32 before scanTimer starts.
                             for (int i = 1; i <= 32; i++)
                             {
-                                indexList.Add(i);
+                                scanAddresses.Add(i);
                             }
                             scanTimer.Start();
                         }
                         break;
                     case 1:
-                        if (isMultiSearching)
+                        if (isMultiOnline)
                         {
                             if (OpenSerialPort(baudRateCombobox.Text))
                             {
                                 MultipleOnlineBorder.IsEnabled = false;
-                                MultipleOnlineBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                                MultipleOnlineBorder.Background = ChangeSignalLamp(ScanningColor);
                                 MultipleOnlineButton.Content = this.FindResource("RcStr4SearchingHexin1201").ToString();
-                                // This path is reached only while isMultiSearching is true, so
-                                // HandleMultiState takes its quick-set branch.
+                                // This path is reached only while isMultiOnline is true, so
+                                // HandleMultiState takes its reading-round branch.
                                 HandleMultiState(1);
                                 break;
                             }
@@ -397,24 +396,24 @@ namespace BravoNia.WindowRK
                             break;
                         }
                     case 2:
-                        MultipleOpenBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                        MultipleOpenBorder.Background = ChangeSignalLamp(ScanningColor);
                         scanTimer.Start();
                         break;
 
                     case 3:
-                        MultipleSetVoltageBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                        MultipleSetVoltageBorder.Background = ChangeSignalLamp(ScanningColor);
                         scanTimer.Start();
                         break;
 
                     case 4:
-                        MultipleSetCurrentBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                        MultipleSetCurrentBorder.Background = ChangeSignalLamp(ScanningColor);
                         scanTimer.Start();
                         break;
                     case 5://实时刷新
                         scanTimer.Start();
                         break;
                     case 6:
-                        MultipleCloseBorder.Background = ChangeSignalLamp("#FFFF8C00");
+                        MultipleCloseBorder.Background = ChangeSignalLamp(ScanningColor);
                         scanTimer.Start();
                         break;
 
@@ -422,25 +421,23 @@ namespace BravoNia.WindowRK
             }
             catch (Exception ex)
             {
-                string ss = ex.Message;
             }
         }
         /// <summary>
         /// 串口 设备在线 状态处理
         /// </summary>
-        /// <param name="Threadid"></param>
-        private void HandleMultiState(int Threadid)
+        /// <param name="state"></param>
+        private void HandleMultiState(int state)
         {
             try
             {
-                int switchID = Threadid;
-                switch (switchID)
+                switch (state)
                 {
                     case 1:
-                        // Without an active search, every known unit is marked offline and the
+                        // With online reading off, every known unit is marked offline and the
                         // search controls are reset. The unit list itself is kept, because
                         // ResetSearchUiAsync is passed false.
-                        if (!isMultiSearching)
+                        if (!isMultiOnline)
                         {
                             ResetSearchUiAsync(false);
                             foreach (Model.MultiplePortModel childMt in multiPorts)
@@ -459,18 +456,17 @@ namespace BravoNia.WindowRK
                             MultipleOpenBorder.IsEnabled = true;
                             MultipleCloseBorder.IsEnabled = true;
                             MultipleOnlineBorder.IsEnabled = true;
-                            // Quick setting restarts from the first address returned by
+                            // The reading round restarts from the first address returned by
                             // GetReadSlaveAddresses.
-                            quickIndex = 0;
-                            isQuickRunning = true;
-                            quickAddresses = new List<int>();
-                            quickAddresses = GetReadSlaveAddresses();
-                            quickSetTimer.Start();
+                            readIndex = 0;
+                            isReadRoundRunning = true;
+                            readAddresses = GetReadSlaveAddresses();
+                            readRoundTimer.Start();
                         }
                         break;
                     default:
-                        // Any id other than 1 only starts the retry timer.
-                        searchRetryTimer.Start();
+                        // Any id other than 1 only starts the search end timer.
+                        searchEndTimer.Start();
                         break;
                 }
             }
@@ -489,11 +485,11 @@ namespace BravoNia.WindowRK
                 // All four timers are stopped before their lists and indices are cleared. The unit
                 // list and grid are cleared only when clear is true. multiSearchMode -1 marks that
                 // no mode is active.
-                EquipMultiControlAreaRetrievalResourceMemberInit();
-                quickSetTimer.Stop();
+                ClosePort();
+                readRoundTimer.Stop();
                 scanTimer.Stop();
                 portStatusTimer.Stop();
-                searchRetryTimer.Stop();
+                searchEndTimer.Stop();
                 if (clear)
                 {
                     multiPorts.Clear();
@@ -501,30 +497,30 @@ namespace BravoNia.WindowRK
                     multiCategories.Clear();
                 }
                 MultipleOnlineBorder.IsEnabled = true;
-                MultipleOnlineBorder.Background = ChangeSignalLamp("#FF32b3de");
+                MultipleOnlineBorder.Background = ChangeSignalLamp(EnabledColor);
                 MultipleOnlineButton.Content = this.FindResource("RcStr4searchDevice1127").ToString();//查找设备
                 MultipleOpenBorder.IsEnabled = true;
-                MultipleOpenBorder.Background = ChangeSignalLamp("#FF32b3de");
+                MultipleOpenBorder.Background = ChangeSignalLamp(EnabledColor);
                 MultipleCloseBorder.IsEnabled = true;
-                MultipleCloseBorder.Background = ChangeSignalLamp("#FF32b3de");
+                MultipleCloseBorder.Background = ChangeSignalLamp(EnabledColor);
                 MultipleBaudRateComBox.IsEnabled = true;
                 MultiplePortComBox.IsEnabled = true;
                 QuickSetCanvas.IsEnabled = true;
                 CustomSetCanvas.IsEnabled = true;
                 FeaturesCanvas.IsEnabled = true;
-                isMultiSearching = false;
+                isMultiOnline = false;
                 isMultiIdle = true;
-                isQuickRunning = false;
+                isReadRoundRunning = false;
                 multiSearchMode = -1;
-                indexList = new List<int>();
-                data = new byte[64];
-                quickIndex = 0;
-                quickAddresses = new List<int>();
-                portIndex2 = 0;
+                scanAddresses = new List<int>();
+                scanFrame = new byte[64];
+                readIndex = 0;
+                readAddresses = new List<int>();
+                scanAddressIndex = 0;
                 multiPortIds = new List<int>();
                 MultipleLoading.Visibility = Visibility.Hidden;
                 SearchBorder.IsEnabled = true;
-                SearchBorder.Background = ChangeSignalLamp("#FF32b3de");
+                SearchBorder.Background = ChangeSignalLamp(EnabledColor);
             }
             catch (Exception ex)
             {
@@ -548,12 +544,12 @@ namespace BravoNia.WindowRK
                     // maximum current passed through GetJudgeValue.
                     for (int w = 0; w < 6; w++)
                     {
-                        string a = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue0, currentDecimal, significantDigits);
+                        string current = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue0, currentDecimal, significantDigits);
 
                         MultiQuickData data = new MultiQuickData();
                         data.Num = (w + 1).ToString();
                         data.Voltage = "1" + decimalSeparator + "5";
-                        data.Current = a;
+                        data.Current = current;
                         quickDataItems.Add(data);
                     }
                 }
@@ -561,11 +557,11 @@ namespace BravoNia.WindowRK
                 {
                     XElement xele = XElement.Load(path);
 
-                    var ss = from kk in xele.Elements("quickSetData")
-                             select kk;
+                    var items = from kk in xele.Elements("quickSetData")
+                                select kk;
                     // A missing num, voltage or current element throws on .Value; entries read
                     // before it stay in the list and the rest are skipped.
-                    foreach (var ds in ss)
+                    foreach (var ds in items)
                     {
                         MultiQuickData data = new MultiQuickData();
                         data.Num = ds.Element("num").Value;
@@ -593,9 +589,9 @@ namespace BravoNia.WindowRK
                 if (quickDataItems.Count == 0)
                 {
                     LoadQuickSetData();
-                    List<TextBox> seekTextBoxs = FindVisualChild<TextBox>(MultiQuickCanvas);
-                    TextBox[] textTem1 = seekTextBoxs.Where(PropertyUtils.VoltageTextBoxWhere).ToArray();
-                    TextBox[] textTem2 = seekTextBoxs.Where(PropertyUtils.CurrentTextBoxWhere).ToArray();
+                    List<TextBox> textBoxes = FindVisualChild<TextBox>(MultiQuickCanvas);
+                    TextBox[] voltageBoxes = textBoxes.Where(PropertyUtils.VoltageTextBoxWhere).ToArray();
+                    TextBox[] currentBoxes = textBoxes.Where(PropertyUtils.CurrentTextBoxWhere).ToArray();
                     // Presets are copied to the text boxes only when exactly six entries were
                     // read. Each entry goes to the box matching its Num, so entries may appear in
                     // any order, a Num outside 1 to 6 is skipped, and a repeated Num overwrites
@@ -604,12 +600,12 @@ namespace BravoNia.WindowRK
                     {
                         for (int i = 0; i < 6; i++)
                         {
-                            int sqe = int.Parse(quickDataItems[i].Num);
-                            if (sqe >= 1 && sqe <= 6)
+                            int num = int.Parse(quickDataItems[i].Num);
+                            if (num >= 1 && num <= 6)
                             {
 
-                                textTem1[sqe - 1].Text = quickDataItems[i].Voltage;
-                                textTem2[sqe - 1].Text = quickDataItems[i].Current;
+                                voltageBoxes[num - 1].Text = quickDataItems[i].Voltage;
+                                currentBoxes[num - 1].Text = quickDataItems[i].Current;
                             }
                         }
                     }
@@ -629,9 +625,9 @@ namespace BravoNia.WindowRK
                                 MultScrollViewer.ScrollToVerticalOffset(0d);
                             }
                             XElement xele = XElement.Load(dataDirectory + "MultiProDataController.xml");
-                            var ss = from kk in xele.Elements("dataGridData")
-                                     select kk;
-                            foreach (var ds in ss)
+                            var items = from kk in xele.Elements("dataGridData")
+                                        select kk;
+                            foreach (var ds in items)
                             {
                                 Model.MultiplePortModel mt = new Model.MultiplePortModel();
                                 // Grid numbers are 1-based and padded to three digits;
@@ -674,16 +670,16 @@ namespace BravoNia.WindowRK
             }
 
         }
-        private bool ParseBoolText(string valu)
+        private bool ParseBoolText(string text)
         {
             bool value = true;
             // Only the exact text "False" gives false; anything else, including "false", an empty
             // value or stray spaces, gives true.
-            if (valu == "True")
+            if (text == "True")
             {
                 value = true;
             }
-            else if (valu == "False")
+            else if (text == "False")
             {
                 value = false;
             }

@@ -98,16 +98,14 @@ namespace BravoNia.WindowRK
                     // block early. With 6400 bytes that happens once the offset reaches 6336.
                     if (firmwareOffset >= firmwareLength - 64)
                     {
-                        double progressValue = 100d;
-                        UpdateUpgradeProgress(progressValue, "fufWindow");
+                        UpdateUpgradeProgress(100d, "fufWindow");
                     }
 
                 }
                 else if (firmwareOffset >= firmwareLength)
                 {
                     isFirmwareTransferring = false;
-                    double progressValue = 100d;
-                    UpdateUpgradeProgress(progressValue, "fufWindow");
+                    UpdateUpgradeProgress(100d, "fufWindow");
                     ShowLog(this.FindResource("endFirmwareUpgradeID").ToString());
                     Thread.Sleep(3000);
                     OnlineCloseConfig();
@@ -159,16 +157,14 @@ namespace BravoNia.WindowRK
                     // logoLength 6400, 100% is shown while sending the block at offset 6336.
                     if (logoOffset >= logoLength - 64)
                     {
-                        double progressValue = 100d;
-                        UpdateUpgradeProgress(progressValue, "lfufWindow");
+                        UpdateUpgradeProgress(100d, "lfufWindow");
                     }
                     logoOffset += 64;
                 }
                 else if (logoOffset >= logoLength)
                 {
                     isLogoTransferring = false;
-                    double progressValue = 100d;
-                    UpdateUpgradeProgress(progressValue, "lfufWindow");
+                    UpdateUpgradeProgress(100d, "lfufWindow");
                     ShowLog(this.FindResource("endFirmwareUpgradeID").ToString());
                     Thread.Sleep(3000);
                     OnlineCloseConfig();
@@ -305,7 +301,7 @@ namespace BravoNia.WindowRK
             {
                 // Without a connected device nothing is fetched, and the version fields keep their
                 // previous values.
-                if (connectedDeviceId != "" && connectedDeviceId != null)
+                if (connectedDeviceId != NoDeviceId && connectedDeviceId != null)
                 {
                     string url = "https://updates.example/rkc/en/vertion/rkc.json";
                     try
@@ -313,11 +309,11 @@ namespace BravoNia.WindowRK
                         //显示当前固件版本号以及获取最高版本号
                         firmwareWindow.versionData.Text = "";
                         firmwareWindow.CurrentFirmwareVersionText.Text = currentFirmwareVersion;
-                        string register = GetLatestFirmInfo(url);
+                        string reply = GetLatestFirmInfo(url);
                         JavaScriptSerializer serialize = new JavaScriptSerializer();
                         // Unlike CheckFirmwareUpdate, the reply is parsed without a length check.
                         // Any failure leaves the fields cleared or partly filled.
-                        latestFirmwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(register);
+                        latestFirmwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(reply);
                         firmwareWindow.LatestFirmwareVersionText.Text = "" + latestFirmwareInfo.Version.ToString();
                         firmwareWindow.versionData.AppendText(latestFirmwareInfo.UpdateContent.ToString() + "\r\n");
                     }
@@ -336,20 +332,20 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                if (connectedDeviceId != "" && connectedDeviceId != null)
+                if (connectedDeviceId != NoDeviceId && connectedDeviceId != null)
                 {
                     string url = "https://updates.example/rkc/en/vertion/rkc.json";
                     try
                     {
                         //显示当前固件版本号以及获取最高版本号
                         firmwareWindow.versionData.Text = "";
-                        string register = GetLatestFirmInfo(url);
+                        string reply = GetLatestFirmInfo(url);
                         // An empty reply skips parsing and leaves the version fields as they were,
                         // apart from the cleared notes.
-                        if (register.Length > 0)
+                        if (reply.Length > 0)
                         {
                             JavaScriptSerializer serialize = new JavaScriptSerializer();
-                            latestFirmwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(register);
+                            latestFirmwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(reply);
                             firmwareWindow.CurrentFirmwareVersionText.Text = currentFirmwareVersion;
                             firmwareWindow.LatestFirmwareVersionText.Text = "" + latestFirmwareInfo.Version.ToString();
                             firmwareWindow.versionData.AppendText(latestFirmwareInfo.UpdateContent.ToString() + "\r\n");
@@ -392,11 +388,11 @@ namespace BravoNia.WindowRK
                 // "无" is written before the fetch, so a failed or empty reply leaves the
                 // placeholder in place and the dialog stays closed.
                 softwareWindow.LatestSoftVersionText.Text = "无";
-                string register = GetLatestFirmInfo(url);
-                if (register.Length > 0)
+                string reply = GetLatestFirmInfo(url);
+                if (reply.Length > 0)
                 {
                     JavaScriptSerializer serialize = new JavaScriptSerializer();
-                    latestSoftwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(register);
+                    latestSoftwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(reply);
                     softwareWindow.LatestSoftVersionText.Text = "" + latestSoftwareInfo.Version.ToString();
                     softwareWindow.DownloadAddressText.Text = "" + latestSoftwareInfo.DownloadUri.ToString();
                     softwareWindow.versionData.Text = latestSoftwareInfo.UpdateContent.ToString() + "\r\n";
@@ -425,14 +421,13 @@ namespace BravoNia.WindowRK
             // BasicCanvas is visible.
             if (!isBasicMode)
             {
-                System.Windows.Style style = new System.Windows.Style();
-                style = (System.Windows.Style)this.FindResource("patternButtonStyle");
+                System.Windows.Style style = (System.Windows.Style)this.FindResource("patternButtonStyle");
                 BasicButton.Style = style;
                 style = (System.Windows.Style)this.FindResource("titleButtonStyle");
                 SeniorButton.Style = style;
 
                 // Leaving the multi-port view stops its bus work and frees the port; the rows stay.
-                if (isModeSwitchPending)
+                if (isMultiPortView)
                 {
                     ResetSearchUi(false);
                 }
@@ -443,8 +438,8 @@ namespace BravoNia.WindowRK
 
                 isSeniorMode = false;
                 isBasicMode = true;
-                // Switching in either direction clears any pending mode switch.
-                isModeSwitchPending = false;
+                // Switching in either direction leaves the multi-port view.
+                isMultiPortView = false;
             }
         }
 
@@ -458,14 +453,13 @@ namespace BravoNia.WindowRK
         {
             if (!isSeniorMode)
             {
-                System.Windows.Style style = new System.Windows.Style();
-                style = (System.Windows.Style)this.FindResource("titleButtonStyle");
+                System.Windows.Style style = (System.Windows.Style)this.FindResource("titleButtonStyle");
                 BasicButton.Style = style;
                 style = (System.Windows.Style)this.FindResource("patternButtonStyle");
                 SeniorButton.Style = style;
 
                 // Leaving the multi-port view stops its bus work and frees the port; the rows stay.
-                if (isModeSwitchPending)
+                if (isMultiPortView)
                 {
                     ResetSearchUi(false);
                 }
@@ -475,7 +469,7 @@ namespace BravoNia.WindowRK
                 BasicCanvas.Visibility = Visibility.Hidden;
                 isSeniorMode = true;
                 isBasicMode = false;
-                isModeSwitchPending = false;
+                isMultiPortView = false;
             }
         }
 
@@ -548,7 +542,7 @@ namespace BravoNia.WindowRK
         {
             try
             {
-                string tempLanguage = mainWindow.currentLang;
+                string tempLanguage = dpsWindow.currentLang;
                 // Matching uses Contains, so any language string holding the tag counts. Anything
                 // unmatched falls back to English. A null currentLang throws and the catch leaves
                 // every item unchanged.
@@ -585,7 +579,7 @@ namespace BravoNia.WindowRK
             {
                 // Only "" is rejected here, so null passes. ShowLatestFirmwareVersion repeats the
                 // test including null and then just skips the fetch; the dialog still opens.
-                if (connectedDeviceId != "")
+                if (connectedDeviceId != NoDeviceId)
                 {
                     firmwareWindow.Owner = this;
                     firmwareWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -626,8 +620,7 @@ namespace BravoNia.WindowRK
                     }
 
                 }
-                System.Windows.Style style = new System.Windows.Style();
-                style = (System.Windows.Style)this.FindResource("titleButtonStyle");
+                System.Windows.Style style = (System.Windows.Style)this.FindResource("titleButtonStyle");
                 FirmUpgradeButton.Style = style;
                 isFirmwareWindowShown = false;
             }
@@ -678,8 +671,7 @@ namespace BravoNia.WindowRK
                     isPollTimerRunning = true;
                 }
 
-                System.Windows.Style style = new System.Windows.Style();
-                style = (System.Windows.Style)this.FindResource("titleButtonStyle");
+                System.Windows.Style style = (System.Windows.Style)this.FindResource("titleButtonStyle");
                 LogoUpgradeButton.Style = style;
                 isLogoWindowShown = false;
             }
@@ -700,11 +692,11 @@ namespace BravoNia.WindowRK
                 softwareWindow.DownloadAddressText.Text = "";
                 string url = "https://updates.example/softwareset/RKCSoftware/win10/rkc.json";
                 softwareWindow.LatestSoftVersionText.Text = "无";
-                string register = GetLatestFirmInfo(url);
+                string reply = GetLatestFirmInfo(url);
                 JavaScriptSerializer serialize = new JavaScriptSerializer();
                 // Unlike CheckSoftwareUpdate, there is no length check here. An empty or malformed
                 // reply ends in the catch.
-                latestSoftwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(register);
+                latestSoftwareInfo = serialize.Deserialize<BravoNia.Model.LatestFirmVersionModel>(reply);
                 softwareWindow.LatestSoftVersionText.Text = "" + latestSoftwareInfo.Version.ToString();
                 softwareWindow.DownloadAddressText.Text = "" + latestSoftwareInfo.DownloadUri.ToString();
                 softwareWindow.versionData.Text = latestSoftwareInfo.UpdateContent.ToString() + "\r\n";

@@ -69,7 +69,7 @@ namespace BravoNia.WindowDPS
             readTimerRunning = false;
             readTimer.Stop();
             Thread.Sleep(300);
-            byte[] p1;
+            byte[] command;
             try
             {
                 scanDelaySeconds = int.Parse(CScanDelayText.Text);
@@ -78,7 +78,7 @@ namespace BravoNia.WindowDPS
                 // voltage scan.
                 scanCurrentVoltage = double.Parse(CScanStartCurrentText.Text);
                 scanVoltageStep = double.Parse(CScanProgressCurrentText.Text);
-                p1 = BuildOutputCommand(CScanOutVoltageText.Text, CScanStartCurrentText.Text);
+                command = BuildOutputCommand(CScanOutVoltageText.Text, CScanStartCurrentText.Text);
             }
             catch (Exception)
             {
@@ -94,7 +94,7 @@ namespace BravoNia.WindowDPS
             ElectricCurrentStopBorder.IsEnabled = true;
             VoltageScanStopBorder.Background = ChangeSignalLamp("DarkGray");
             VoltageScanCanvas.IsEnabled = false;
-            SendPortData(p1, false);
+            SendPortData(command, false);
             readTimer.Start();
             readTimerRunning = true;
         }

@@ -25,7 +25,7 @@ namespace BravoNia.WindowDPS
         /// <summary>
         /// 重置单步测试
         /// </summary>
-        private void OnTestStartClicked(object Thu, RoutedEventArgs e)
+        private void OnTestStartClicked(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -97,9 +97,9 @@ namespace BravoNia.WindowDPS
                 {
                     TestEndBorder2.IsEnabled = true;
                     TestEndBorder2.Background = ChangeSignalLamp("Transparent");
-                    foreach (var item1 in testDataList)
+                    foreach (var item in testDataList)
                     {
-                        item1.State = "";
+                        item.State = "";
                     }
                     TestDataGrid.Items.Refresh();
                     CycleTimesText.Text = GetJudgeValue(CycleTimesText.Text, 999, 1, 0, 3);
@@ -167,8 +167,8 @@ namespace BravoNia.WindowDPS
                 TestDataGrid.SelectedIndex = currentStep - 1;
                 NowStepsText.Text = GetJudgeValue(currentStep.ToString(), 200, 0, 0, 3);
                 TestDataGrid.ScrollIntoView(testDataList[currentStep - 1]);
-                var p1 = BuildOutputCommand(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
-                SendPortData(p1, false);
+                var command = BuildOutputCommand(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
+                SendPortData(command, false);
                 readTimer.Start();
                 readTimerRunning = true;
                 // After the send, currentStep already points at the next step to run. Going past
@@ -204,7 +204,7 @@ namespace BravoNia.WindowDPS
         /// <summary>
         /// 连续测试按钮
         /// </summary>
-        private void OnAutomaticStartClicked(object Thu, RoutedEventArgs e)
+        private void OnAutomaticStartClicked(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -218,9 +218,9 @@ namespace BravoNia.WindowDPS
                 TestDataGrid.Items.Refresh();
                 if (serial.IsOpen)
                 {
-                    foreach (var item1 in testDataList)
+                    foreach (var item in testDataList)
                     {
-                        item1.State = "";
+                        item.State = "";
                     }
                     TestDataGrid.Items.Refresh();
                     CycleTimesText.Text = GetJudgeValue(CycleTimesText.Text, 999, 1, 0, 3);
@@ -248,9 +248,9 @@ namespace BravoNia.WindowDPS
                     ShowMessage("PromptBox", "MaindpsSerialPortClosed");
                 }
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                if (e1.ToString().Contains("HandleProcessCorruptedStateExceptionsAttribute"))
+                if (ex.ToString().Contains("HandleProcessCorruptedStateExceptionsAttribute"))
                 {
                     ShowMessage("PromptBox", "MainWindow29");
                     return;
@@ -292,8 +292,8 @@ namespace BravoNia.WindowDPS
                 TestDataGrid.ScrollIntoView(testDataList[currentStep - 1]);
                 testDataList[currentStep - 1].State = int.Parse(testDataList[currentStep - 1].Delayed).ToString() + this.FindResource("MainWindow8").ToString();
                 TestDataGrid.Items.Refresh();
-                var p1 = BuildOutputCommand(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
-                SendPortData(p1, false);
+                var command = BuildOutputCommand(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
+                SendPortData(command, false);
                 readTimer.Start();
                 readTimerRunning = true;
             }
@@ -310,7 +310,7 @@ namespace BravoNia.WindowDPS
         /// <summary>
         /// 暂停测试
         /// </summary>
-        private void OnPauseClicked(object Thu, RoutedEventArgs e)
+        private void OnPauseClicked(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -348,7 +348,7 @@ namespace BravoNia.WindowDPS
         /// <summary>
         /// 继续测试
         /// </summary>
-        private void OnCarryOnClicked(object Thu, RoutedEventArgs e)
+        private void OnCarryOnClicked(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -400,15 +400,15 @@ namespace BravoNia.WindowDPS
                 TestDataGrid.SelectedIndex = currentStep - 1;
                 NowStepsText.Text = GetJudgeValue(currentStep.ToString(), 200, 0, 0, 3);
                 TestDataGrid.ScrollIntoView(testDataList[currentStep - 1]);
-                var p1 = BuildOutputCommand(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
-                SendPortData(p1, false);
+                var command = BuildOutputCommand(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
+                SendPortData(command, false);
                 readTimer.Start();
                 readTimerRunning = true;
             }
             catch (Exception) { }
         }
 
-        private void OnTestStopClicked(object Thu, RoutedEventArgs e)
+        private void OnTestStopClicked(object sender, RoutedEventArgs e)
         {
             StopTest();
         }
@@ -481,15 +481,15 @@ namespace BravoNia.WindowDPS
         /// </summary>
         private void UpdateDelayedState()
         {
-            int x = 0;
+            int selectedIndex = 0;
             try
             {
-                x = TestDataGrid.SelectedIndex;
+                selectedIndex = TestDataGrid.SelectedIndex;
                 // Shows the remaining seconds for the row selected in the grid, which the test
                 // keeps at currentStep - 1. A Delayed of 10 with 3 seconds elapsed shows 7 and the
                 // "MainWindow8" text. With no selection the index is -1 and the catch skips the
                 // update.
-                testDataList[x].State = (int.Parse(testDataList[x].Delayed) - stepElapsedSeconds).ToString() + this.FindResource("MainWindow8").ToString();
+                testDataList[selectedIndex].State = (int.Parse(testDataList[selectedIndex].Delayed) - stepElapsedSeconds).ToString() + this.FindResource("MainWindow8").ToString();
                 TestDataGrid.Items.Refresh();
             }
             catch (Exception)
@@ -549,8 +549,8 @@ namespace BravoNia.WindowDPS
                     // stepDelaySeconds takes the new row's delay before that row's command is
                     // sent.
                     stepDelaySeconds = int.Parse(testDataList[currentStep - 1].Delayed);
-                    var p1 = BuildOutputCommand(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
-                    SendPortData(p1, false);
+                    var command = BuildOutputCommand(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
+                    SendPortData(command, false);
                     readTimer.Start();
                     readTimerRunning = true;
                 }
@@ -566,13 +566,13 @@ namespace BravoNia.WindowDPS
         /// <summary>
         /// 颜色初始化
         /// </summary>
-        /// <param name="a">列表index</param>
-        /// <param name="b">列表index</param>
-        private void MarkRangePending(int a, int b)
+        /// <param name="startRow">列表index</param>
+        /// <param name="stopRow">列表index</param>
+        private void MarkRangePending(int startRow, int stopRow)
         {
-            // a and b are 1-based and inclusive, so a=3 and b=5 mark indices 2, 3 and 4. b must
-            // not exceed the row count.
-            for (int i = a - 1; i < b; i++)
+            // startRow and stopRow are 1-based and inclusive, so 3 and 5 mark indices 2, 3 and 4.
+            // stopRow must not exceed the row count.
+            for (int i = startRow - 1; i < stopRow; i++)
             {
                 testDataList[i].State = this.FindResource("MainWindowTVolitSettedS").ToString();
             }
@@ -582,19 +582,19 @@ namespace BravoNia.WindowDPS
         /// <summary>
         /// 参数另存为
         /// </summary>
-        private void OnSaveDataClicked(object Thu, RoutedEventArgs e)
+        private void OnSaveDataClicked(object sender, RoutedEventArgs e)
         {
             try
             {
-                string wjj = dataFolder + @"\";
+                string folder = dataFolder + @"\";
                 string path = dataFolder + @"\Maindpsfile.xml";
                 if (File.Exists(path))
                 {
                     File.Delete(path);
                 }
-                if (!Directory.Exists(wjj))
+                if (!Directory.Exists(folder))
                 {
-                    Directory.CreateDirectory(wjj);
+                    Directory.CreateDirectory(folder);
                 }
                 // The file is recreated empty before writing, so opening the writer in append mode
                 // still yields only this serialization and not one added to old content.
@@ -619,7 +619,7 @@ namespace BravoNia.WindowDPS
         /// <summary>
         /// 开始电压扫描
         /// </summary>
-        private void OnVoltageScanStartClicked(object Thu, RoutedEventArgs e)
+        private void OnVoltageScanStartClicked(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -661,7 +661,7 @@ namespace BravoNia.WindowDPS
             readTimerRunning = false;
             readTimer.Stop();
             Thread.Sleep(300);
-            byte[] p1;
+            byte[] command;
             try
             {
                 scanDelaySeconds = int.Parse(VScanDelayText.Text);
@@ -670,7 +670,7 @@ namespace BravoNia.WindowDPS
                 // The first command sets the start voltage with the scan's output current.
                 scanCurrentVoltage = double.Parse(VScanStartVoltageText.Text);
                 scanVoltageStep = double.Parse(VScanProgressVoltageText.Text);
-                p1 = BuildOutputCommand(VScanStartVoltageText.Text, VScanOutCurrentText.Text);
+                command = BuildOutputCommand(VScanStartVoltageText.Text, VScanOutCurrentText.Text);
             }
             catch (Exception)
             {
@@ -689,7 +689,7 @@ namespace BravoNia.WindowDPS
             ElectricCurrentRunBorder.Background = ChangeSignalLamp("DarkGray");
             ElectricCurrentStopBorder.Background = ChangeSignalLamp("DarkGray");
             CurrentScanCanvas.IsEnabled = false;
-            SendPortData(p1, false);
+            SendPortData(command, false);
             readTimer.Start();
             readTimerRunning = true;
         }
@@ -697,7 +697,7 @@ namespace BravoNia.WindowDPS
         /// <summary>
         /// 停止电压扫描
         /// </summary>
-        private void OnVoltageScanStopClicked(object Thu, RoutedEventArgs e)
+        private void OnVoltageScanStopClicked(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -718,7 +718,7 @@ namespace BravoNia.WindowDPS
         /// <summary>
         /// 开始电流扫描
         /// </summary>
-        private void OnCurrentScanStartClicked(object Thu, RoutedEventArgs e)
+        private void OnCurrentScanStartClicked(object sender, RoutedEventArgs e)
         {
             try
             {

@@ -60,17 +60,17 @@ namespace BravoNia.WindowDPS
         private void DrawScale(double minVoltage, double maxVoltage, double minCurrent, double maxCurrent)
         {
             VoltmeterCanvas.Children.Clear();
-            DownloadVoltageMap(minVoltage, maxVoltage);
+            DrawVoltmeterScale(minVoltage, maxVoltage);
             CurrenterCanvas.Children.Clear();
-            DownloadCurrentMap(minCurrent, maxCurrent);
+            DrawCurrentScale(minCurrent, maxCurrent);
         }
 
-        private void DownloadVoltageMap(double min, double max)
+        private void DrawVoltmeterScale(double min, double max)
         {
             DrawDial(VoltmeterCanvas, min, max, voltageDecimal);
         }
 
-        private void DownloadCurrentMap(double min, double max)
+        private void DrawCurrentScale(double min, double max)
         {
             DrawDial(CurrenterCanvas, min, max, currentDecimal);
         }

@@ -13,7 +13,7 @@ namespace BravoNia.WindowDPS
     public partial class MainWindowDPS : System.Windows.Window
     {
         #region 按钮事件
-        private void SlaveAddress_TextChanged(object sender, RoutedEventArgs e)
+        private void SlaveAddress_LostFocus(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -75,7 +75,7 @@ namespace BravoNia.WindowDPS
                 // maxVoltageValue changes, so the scale and the needle use the new top.
                 VoltageMaxText.Text = GetJudgeValue(VoltageMaxText.Text, maxVoltageValue0, minVoltageValue, voltageDecimal, 4);
                 VoltmeterCanvas.Children.Clear();
-                DownloadVoltageMap(minVoltageValue, double.Parse(VoltageMaxText.Text));
+                DrawVoltmeterScale(minVoltageValue, double.Parse(VoltageMaxText.Text));
                 maxVoltageValue = (double.Parse(VoltageMaxText.Text));
 
                 voltagePointerRotate.Angle = GetPointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
@@ -131,7 +131,7 @@ namespace BravoNia.WindowDPS
                 }
 
                 CurrenterCanvas.Children.Clear();
-                DownloadCurrentMap(minCurrentValue, double.Parse(CurrentMaxText.Text));
+                DrawCurrentScale(minCurrentValue, double.Parse(CurrentMaxText.Text));
                 maxCurrentValue = (double.Parse(CurrentMaxText.Text));
                 currentPointerRotate.Angle = GetPointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
             }
@@ -145,7 +145,7 @@ namespace BravoNia.WindowDPS
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void VScanOutCurrentText_TextChanged(object sender, RoutedEventArgs e)
+        private void VScanOutCurrentText_LostFocus(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -161,7 +161,7 @@ namespace BravoNia.WindowDPS
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void VScanStartVoltageText_TextChanged(object sender, RoutedEventArgs e)
+        private void VScanStartVoltageText_LostFocus(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -192,7 +192,7 @@ namespace BravoNia.WindowDPS
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void VScanStopVoltageText_TextChanged(object sender, RoutedEventArgs e)
+        private void VScanStopVoltageText_LostFocus(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -220,7 +220,7 @@ namespace BravoNia.WindowDPS
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void VScanProgressVoltageText_TextChanged(object sender, RoutedEventArgs e)
+        private void VScanProgressVoltageText_LostFocus(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -250,7 +250,7 @@ namespace BravoNia.WindowDPS
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void VScanDelayText_TextChanged(object sender, RoutedEventArgs e)
+        private void VScanDelayText_LostFocus(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -268,7 +268,7 @@ namespace BravoNia.WindowDPS
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void CScanOutVoltageText_TextChanged(object sender, RoutedEventArgs e)
+        private void CScanOutVoltageText_LostFocus(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -296,7 +296,7 @@ namespace BravoNia.WindowDPS
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void CScanStartCurrentText_TextChanged(object sender, RoutedEventArgs e)
+        private void CScanStartCurrentText_LostFocus(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -312,7 +312,7 @@ namespace BravoNia.WindowDPS
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void CScanStopCurrentText_TextChanged(object sender, RoutedEventArgs e)
+        private void CScanStopCurrentText_LostFocus(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -328,7 +328,7 @@ namespace BravoNia.WindowDPS
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void CScanProgressCurrentText_TextChanged(object sender, RoutedEventArgs e)
+        private void CScanProgressCurrentText_LostFocus(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -344,7 +344,7 @@ namespace BravoNia.WindowDPS
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void CScanDelayText_TextChanged(object sender, RoutedEventArgs e)
+        private void CScanDelayText_LostFocus(object sender, RoutedEventArgs e)
         {
             try
             {

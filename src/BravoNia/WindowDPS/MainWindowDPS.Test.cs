@@ -23,7 +23,7 @@ namespace BravoNia.WindowDPS
                     }
                     else
                     {
-                        OnTestTimerTick();
+                        ExecuteTestStep();
                     }
                 }
                 else
@@ -45,7 +45,7 @@ namespace BravoNia.WindowDPS
         }
 
         // false locks the manual, test and scan-start controls while a scan runs; true frees them.
-        private void ResetScanControls(bool enabled)
+        private void SetControlsEnabled(bool enabled)
         {
             VoltageSetText.IsEnabled = enabled;
             CurrentSetText.IsEnabled = enabled;
@@ -88,7 +88,7 @@ namespace BravoNia.WindowDPS
                 return;
             }
             CurrentScanningLamp.Background = ChangeSignalLamp("Red");
-            ResetScanControls(false);
+            SetControlsEnabled(false);
             CurrentScanBorder.BorderBrush = ChangeSignalLamp("Red");
             ElectricCurrentStopBorder.Background = ChangeSignalLamp("Transparent");
             ElectricCurrentStopBorder.IsEnabled = true;

@@ -25,7 +25,7 @@ namespace BravoNia.WindowDPS
         /// <summary>
         /// 重置单步测试
         /// </summary>
-        private void OnTestStartClicked(object sender, RoutedEventArgs e)
+        private void OnTestResetClicked(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -87,7 +87,7 @@ namespace BravoNia.WindowDPS
         /// <summary>
         /// 单步测试
         /// </summary>
-        private void OnTestTimerTick()
+        private void ExecuteTestStep()
         {
             try
             {
@@ -359,8 +359,8 @@ namespace BravoNia.WindowDPS
                     testState = 3;
                     if (serial.IsOpen)
                     {
-                        // When the output is off, this only switches it on and PauseTest is not
-                        // called here. PauseTest sends the current step's voltage and current
+                        // When the output is off, this only switches it on and ResumeTest is not
+                        // called here. ResumeTest sends the current step's voltage and current
                         // again.
                         if (!outputEnabled)
                         {
@@ -368,7 +368,7 @@ namespace BravoNia.WindowDPS
                         }
                         else
                         {
-                            PauseTest();
+                            ResumeTest();
                         }
                     }
                     else
@@ -383,7 +383,7 @@ namespace BravoNia.WindowDPS
         /// <summary>
         /// 继续测试正式进行中
         /// </summary>
-        private void PauseTest()
+        private void ResumeTest()
         {
             try
             {
@@ -680,7 +680,7 @@ namespace BravoNia.WindowDPS
                 return;
             }
             VoltageScanningLamp.Background = ChangeSignalLamp("Red");
-            ResetScanControls(false);
+            SetControlsEnabled(false);
             VoltageScanBorder.BorderBrush = ChangeSignalLamp("Red");
             VoltageScanRunBorder.Background = ChangeSignalLamp("DarkGray");
             VoltageScanRunBorder.IsEnabled = false;

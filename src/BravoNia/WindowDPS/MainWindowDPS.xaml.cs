@@ -52,7 +52,7 @@ namespace BravoNia.WindowDPS
                     minCurrentValue0 = currentProductModel.minCurrentValue;
                     minVoltageValue0 = currentProductModel.minVoltageValue;
                     // Must run after the decimals and limits above are taken from the model.
-                    ResetOfflineDisplay();
+                    ResetOnlineDisplay();
 
                     // Bytes 5–6 carry the brightness. Bytes 3–4 carry the output state, 1 on and 0
                     // off; any other value leaves outputEnabled and the button as they were.
@@ -106,7 +106,7 @@ namespace BravoNia.WindowDPS
         }
 
         // 运行读取数据初始化的方法。
-        private void ResetOfflineDisplay()
+        private void ResetOnlineDisplay()
         {
             try
             {
@@ -206,7 +206,7 @@ namespace BravoNia.WindowDPS
                     else if (register == 73)
                     {
                         //电压扫描停止。
-                        ResetScanControls(true);
+                        SetControlsEnabled(true);
                         VoltageScanningLamp.Background = ChangeSignalLamp("#853B11");
                         VoltageScanStopBorder.IsEnabled = false;
                         VoltageScanStopBorder.Background = ChangeSignalLamp("");
@@ -218,7 +218,7 @@ namespace BravoNia.WindowDPS
                     else if (register == 79)
                     {
                         //电流扫描停止。
-                        ResetScanControls(true);
+                        SetControlsEnabled(true);
                         CurrentScanningLamp.Background = ChangeSignalLamp("#853B11");
                         ElectricCurrentStopBorder.IsEnabled = false;
                         ElectricCurrentStopBorder.Background = ChangeSignalLamp("");
@@ -260,11 +260,11 @@ namespace BravoNia.WindowDPS
                             }
                             else if (testState == 2)
                             {
-                                OnTestTimerTick();
+                                ExecuteTestStep();
                             }
                             else if (testState == 3)
                             {
-                                PauseTest();
+                                ResumeTest();
                             }
                         }
                     }

@@ -14,7 +14,7 @@ namespace BravoNia.WindowDPS
         // Port and link.
         internal SerialPort serial = new SerialPort();
         internal bool isOnline = false;
-        private bool isOpenStatus = false;
+        private bool isWaitingIdentificationReply = false;
         private bool isWaitingLockReply = false;
         private List<byte> receiveBuffer = new List<byte>();
         private DispatcherTimer readTimer = new DispatcherTimer();
@@ -78,7 +78,7 @@ namespace BravoNia.WindowDPS
         private int scanMode = -1;
         private int scanDelaySeconds = 0;
         private int scanElapsedSeconds = 0;
-        private double scanCurrentVoltage = 0;
-        private double scanVoltageStep = 0;
+        private double scanPoint = 0;
+        private double scanStep = 0;
     }
 }

@@ -76,8 +76,8 @@ namespace BravoNia.WindowDPS
                 scanElapsedSeconds = 0;
                 // The current scan keeps its present point and step in the same fields as the
                 // voltage scan.
-                scanCurrentVoltage = double.Parse(CScanStartCurrentText.Text);
-                scanVoltageStep = double.Parse(CScanProgressCurrentText.Text);
+                scanPoint = double.Parse(CScanStartCurrentText.Text);
+                scanStep = double.Parse(CScanProgressCurrentText.Text);
                 command = BuildOutputCommand(CScanOutVoltageText.Text, CScanStartCurrentText.Text);
             }
             catch (Exception)
@@ -107,25 +107,25 @@ namespace BravoNia.WindowDPS
             try
             {
                 scanElapsedSeconds = 0;
-                scanCurrentVoltage = Math.Round(scanCurrentVoltage + scanVoltageStep, scanMode == 1 ? voltageDecimal : currentDecimal);
+                scanPoint = Math.Round(scanPoint + scanStep, scanMode == 1 ? voltageDecimal : currentDecimal);
                 if (scanMode == 1)
                 {
-                    if (scanCurrentVoltage > double.Parse(VScanStopVoltageText.Text))
+                    if (scanPoint > double.Parse(VScanStopVoltageText.Text))
                     {
                         StopVoltageScan();
                     }
                     else
                     {
-                        SendPortData(BuildOutputCommand(scanCurrentVoltage.ToString(), VScanOutCurrentText.Text), false);
+                        SendPortData(BuildOutputCommand(scanPoint.ToString(), VScanOutCurrentText.Text), false);
                     }
                 }
-                else if (scanCurrentVoltage > double.Parse(CScanStopCurrentText.Text))
+                else if (scanPoint > double.Parse(CScanStopCurrentText.Text))
                 {
                     StopCurrentScan();
                 }
                 else
                 {
-                    SendPortData(BuildOutputCommand(CScanOutVoltageText.Text, scanCurrentVoltage.ToString()), false);
+                    SendPortData(BuildOutputCommand(CScanOutVoltageText.Text, scanPoint.ToString()), false);
                 }
             }
             catch (Exception)

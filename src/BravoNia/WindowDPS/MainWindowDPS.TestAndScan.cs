@@ -668,8 +668,8 @@ namespace BravoNia.WindowDPS
                 scanElapsedSeconds = 0;
                 // The scan starts at the start voltage with the given step and zero elapsed seconds.
                 // The first command sets the start voltage with the scan's output current.
-                scanCurrentVoltage = double.Parse(VScanStartVoltageText.Text);
-                scanVoltageStep = double.Parse(VScanProgressVoltageText.Text);
+                scanPoint = double.Parse(VScanStartVoltageText.Text);
+                scanStep = double.Parse(VScanProgressVoltageText.Text);
                 command = BuildOutputCommand(VScanStartVoltageText.Text, VScanOutCurrentText.Text);
             }
             catch (Exception)

@@ -16,14 +16,14 @@ namespace BravoNia.WindowDPS
         {
             try
             {
-                // The 13-byte reply counts as the identification frame only while isOpenStatus is
-                // set. A later 13-byte frame matches none of the branches and is dropped, since
-                // the others need 25 or 21 bytes.
-                if (bReceMsg.Length == 13 && isOpenStatus)
+                // The 13-byte reply counts as the identification frame only while
+                // isWaitingIdentificationReply is set. A later 13-byte frame matches none of the
+                // branches and is dropped, since the others need 25 or 21 bytes.
+                if (bReceMsg.Length == 13 && isWaitingIdentificationReply)
                 {
                     isOnline = true;
                     //缓存自启读取命令帧，不重发。
-                    isOpenStatus = false;
+                    isWaitingIdentificationReply = false;
                     // Stopped before the model lookup, so the unknown-model path below also ends
                     // with the timer stopped.
                     timeOut.Stop();

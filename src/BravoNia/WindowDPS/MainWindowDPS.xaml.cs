@@ -56,18 +56,18 @@ namespace BravoNia.WindowDPS
 
                     // Bytes 5–6 carry the brightness. Bytes 3–4 carry the output state, 1 on and 0
                     // off; any other value leaves outputEnabled and the button as they were.
-                    int val1 = (bReceMsg[5] << 8 | bReceMsg[6]);
-                    BrightSlider.Value = val1;
-                    int val2 = (bReceMsg[3] << 8 | bReceMsg[4]);
+                    int brightness = (bReceMsg[5] << 8 | bReceMsg[6]);
+                    BrightSlider.Value = brightness;
+                    int outputState = (bReceMsg[3] << 8 | bReceMsg[4]);
                     Style myStyle = new Style();
-                    if (val2 == 1)
+                    if (outputState == 1)
                     {
                         outputEnabled = true;
                         OpenBorder.Background = ChangeSignalLamp("#216d39");
                         myStyle = (Style)FindResource("LineButton");
                         OpenButton.Style = myStyle;
                     }
-                    else if (val2 == 0)
+                    else if (outputState == 0)
                     {
                         myStyle = (Style)FindResource("LineButton1");
                         OpenButton.Style = myStyle;
@@ -114,18 +114,18 @@ namespace BravoNia.WindowDPS
                 NotOnlineLamp.Background = ChangeSignalLamp("#216D39");
                 // "9999" is a four-digit placeholder. The point goes in 4 minus the decimals from
                 // the left, so 2 decimals give "99.99" and 3 give "9.999".
-                string judgeStrSet = "9999";
+                string placeholder = "9999";
                 // Expects currentProductModel to be set before this is called.
                 ProductNameText.Text = currentProductModel.name;
                 FirmVersionNumberText.Text = firmwareVersion;
-                VoltageSetText.Text = judgeStrSet.Insert(4 - voltageDecimal, decimalPoint);
-                CurrentSetText.Text = judgeStrSet.Insert(4 - currentDecimal, decimalPoint);
+                VoltageSetText.Text = placeholder.Insert(4 - voltageDecimal, decimalPoint);
+                CurrentSetText.Text = placeholder.Insert(4 - currentDecimal, decimalPoint);
                 //设置默认角度，用于修正指针刻度偏差。
                 voltagePointerRotate.Angle = 40;
                 currentPointerRotate.Angle = 40;
                 BrightSlider.Value = 0;
-                inVoltage.Text = outVoltage.Text = judgeStrSet.Insert(4 - voltageDecimal, decimalPoint);
-                outCurrent.Text = judgeStrSet.Insert(4 - currentDecimal, decimalPoint);
+                inVoltage.Text = outVoltage.Text = placeholder.Insert(4 - voltageDecimal, decimalPoint);
+                outCurrent.Text = placeholder.Insert(4 - currentDecimal, decimalPoint);
                 outPower.Text = powerPlaceholder + decimalPoint + powerPlaceholder;
                 
                 DrawScale(0, maxVoltageValue0, 0, maxCurrentValue0);
@@ -133,15 +133,15 @@ namespace BravoNia.WindowDPS
                 CurrentMaxText.Text = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue, currentDecimal, 4);
                 VoltageMaxText.Text = GetJudgeValue(maxVoltageValue0.ToString(), maxVoltageValue0, minVoltageValue, voltageDecimal, 4);
 
-                VScanStartVoltageText.Text = judgeStrSet.Insert(4 - voltageDecimal, decimalPoint);
-                VScanStopVoltageText.Text = judgeStrSet.Insert(4 - voltageDecimal, decimalPoint);
-                VScanProgressVoltageText.Text = judgeStrSet.Insert(4 - voltageDecimal, decimalPoint);
-                VScanOutCurrentText.Text = judgeStrSet.Insert(4 - currentDecimal, decimalPoint);
+                VScanStartVoltageText.Text = placeholder.Insert(4 - voltageDecimal, decimalPoint);
+                VScanStopVoltageText.Text = placeholder.Insert(4 - voltageDecimal, decimalPoint);
+                VScanProgressVoltageText.Text = placeholder.Insert(4 - voltageDecimal, decimalPoint);
+                VScanOutCurrentText.Text = placeholder.Insert(4 - currentDecimal, decimalPoint);
 
-                CScanOutVoltageText.Text = judgeStrSet.Insert(4 - voltageDecimal, decimalPoint);
-                CScanStartCurrentText.Text = judgeStrSet.Insert(4 - currentDecimal, decimalPoint);
-                CScanStopCurrentText.Text = judgeStrSet.Insert(4 - currentDecimal, decimalPoint);
-                CScanProgressCurrentText.Text = judgeStrSet.Insert(4 - currentDecimal, decimalPoint);
+                CScanOutVoltageText.Text = placeholder.Insert(4 - voltageDecimal, decimalPoint);
+                CScanStartCurrentText.Text = placeholder.Insert(4 - currentDecimal, decimalPoint);
+                CScanStopCurrentText.Text = placeholder.Insert(4 - currentDecimal, decimalPoint);
+                CScanProgressCurrentText.Text = placeholder.Insert(4 - currentDecimal, decimalPoint);
 
                 // Rescales every stored test step to the current model's limits and decimals, so
                 // steps kept from another model stay in range.
@@ -344,8 +344,8 @@ namespace BravoNia.WindowDPS
                 int inVoltageNum = (bReceMsg[13] << 8 | bReceMsg[14]);
                 int modeNum = (bReceMsg[19] << 8 | bReceMsg[20]);
                 int protectedNum = (bReceMsg[17] << 8 | bReceMsg[18]);
-                int isChangeNum = (bReceMsg[21] << 8 | bReceMsg[22]);
-                int isOpenNum = (bReceMsg[15] << 8 | bReceMsg[16]);
+                int outputNum = (bReceMsg[21] << 8 | bReceMsg[22]);
+                int lockNum = (bReceMsg[15] << 8 | bReceMsg[16]);
 
                 // While the user is editing the set value, the device value does not overwrite the
                 // text.
@@ -359,8 +359,8 @@ namespace BravoNia.WindowDPS
                     // 3.00 is restored.
                     if (isVoltageSetPending)
                     {
-                        double diffValue1 = double.Parse(VoltageSetText.Text) - double.Parse(FormatRegisterValue(setVoltageNum, Math.Pow(10, voltageDecimal), voltageDecimal, 4, 1));
-                        if (diffValue1 > (maxVoltageValue - minVoltageValue) * 0.5)
+                        double diffValue = double.Parse(VoltageSetText.Text) - double.Parse(FormatRegisterValue(setVoltageNum, Math.Pow(10, voltageDecimal), voltageDecimal, 4, 1));
+                        if (diffValue > (maxVoltageValue - minVoltageValue) * 0.5)
                         {
                             VoltageSetText.Text = FormatRegisterValue(setVoltageNum, Math.Pow(10, voltageDecimal), voltageDecimal, 4, 1);
                             // The gauge maximum is never above the displayed maximum, so the
@@ -417,13 +417,13 @@ namespace BravoNia.WindowDPS
                 outVoltage.Text = FormatRegisterValue(outVoltageNum, Math.Pow(10, voltageDecimal), voltageDecimal, 4, 1);
                 // The X value is readCount, raised once per frame below, so each point's X is its
                 // frame number. The same count is stored as ReadNum in the export row.
-                Point VPoint1 = new Point((double)readCount, double.Parse(outVoltage.Text.ToString()));
-                voltagePoints.Add(VPoint1);
+                Point VPoint = new Point((double)readCount, double.Parse(outVoltage.Text.ToString()));
+                voltagePoints.Add(VPoint);
                 chartVLine.Points = voltagePoints;
                 chartVLine1.Points = voltagePoints;
                 excelData.ReadNum = readCount;
                 excelData.OutVoltage = outVoltage.Text.ToString();
-                if (isOpenNum == 1)
+                if (lockNum == 1)
                 {
                     lockText.Content = FindResource("Lock").ToString();
                     ButtonLamp.Background = ChangeSignalLamp("#216D39");
@@ -434,8 +434,8 @@ namespace BravoNia.WindowDPS
                     ButtonLamp.Background = ChangeSignalLamp("#853B11");
                 }
                 outCurrent.Text = FormatRegisterValue(outCurrentNum, Math.Pow(10, currentDecimal), currentDecimal, 4, 1);
-                Point APoint1 = new Point((double)readCount, double.Parse(outCurrent.Text.ToString()));
-                currentPoints.Add(APoint1);
+                Point APoint = new Point((double)readCount, double.Parse(outCurrent.Text.ToString()));
+                currentPoints.Add(APoint);
                 chartALine.Points = currentPoints;
                 chartALine1.Points = currentPoints;
                 excelData.OutCurrent = outCurrent.Text.ToString();
@@ -511,14 +511,14 @@ namespace BravoNia.WindowDPS
                     OverTempLamp.Background = ChangeSignalLamp("#B52426");
                 }
                 Style myStyle = new Style();
-                if (isChangeNum == 1)
+                if (outputNum == 1)
                 {
                     outputEnabled = true;
                     OpenBorder.Background = ChangeSignalLamp("#216D39");
                     myStyle = (Style)FindResource("LineButton");
                     OpenButton.Style = myStyle;
                 }
-                else if (isChangeNum == 0)
+                else if (outputNum == 0)
                 {
                     myStyle = (Style)FindResource("LineButton1");
                     OpenButton.Style = myStyle;

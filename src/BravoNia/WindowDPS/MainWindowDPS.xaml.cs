@@ -59,18 +59,15 @@ namespace BravoNia.WindowDPS
                     int brightness = (bReceMsg[5] << 8 | bReceMsg[6]);
                     BrightSlider.Value = brightness;
                     int outputState = (bReceMsg[3] << 8 | bReceMsg[4]);
-                    Style myStyle = new Style();
                     if (outputState == 1)
                     {
                         outputEnabled = true;
                         OpenBorder.Background = ChangeSignalLamp("#216d39");
-                        myStyle = (Style)FindResource("LineButton");
-                        OpenButton.Style = myStyle;
+                        OpenButton.Style = (Style)FindResource("LineButton");
                     }
                     else if (outputState == 0)
                     {
-                        myStyle = (Style)FindResource("LineButton1");
-                        OpenButton.Style = myStyle;
+                        OpenButton.Style = (Style)FindResource("LineButton1");
                         OpenBorder.Background = ChangeSignalLamp("#2b3238");
                         outputEnabled = false;
                     }
@@ -178,7 +175,6 @@ namespace BravoNia.WindowDPS
                 // bytes 4–5 its value.
                 if (bReceMsg.Length == 8)
                 {
-                    Style myStyle = new Style();
                     int register = (bReceMsg[2] << 8 | bReceMsg[3]);
                     int registerValue = (bReceMsg[4] << 8 | bReceMsg[5]);
                     if (register == 6)
@@ -234,15 +230,13 @@ namespace BravoNia.WindowDPS
                         {
                             outputEnabled = false;
                             OpenBorder.Background = ChangeSignalLamp("#2b3238");
-                            myStyle = (Style)FindResource("LineButton1");
-                            OpenButton.Style = myStyle;
+                            OpenButton.Style = (Style)FindResource("LineButton1");
                         }
                         else
                         {
                             outputEnabled = true;
                             OpenBorder.Background = ChangeSignalLamp("#216d39");
-                            myStyle = (Style)FindResource("LineButton");
-                            OpenButton.Style = myStyle;
+                            OpenButton.Style = (Style)FindResource("LineButton");
                             // Once output is confirmed on, the pending scan or test is started.
                             // scanMode is checked before testState, so a pending scan wins if
                             // both are set.
@@ -417,12 +411,12 @@ namespace BravoNia.WindowDPS
                 outVoltage.Text = FormatRegisterValue(outVoltageNum, Math.Pow(10, voltageDecimal), voltageDecimal, 4, 1);
                 // The X value is readCount, raised once per frame below, so each point's X is its
                 // frame number. The same count is stored as ReadNum in the export row.
-                Point VPoint = new Point((double)readCount, double.Parse(outVoltage.Text.ToString()));
+                Point VPoint = new Point(readCount, double.Parse(outVoltage.Text));
                 voltagePoints.Add(VPoint);
                 chartVLine.Points = voltagePoints;
                 chartVLine1.Points = voltagePoints;
                 excelData.ReadNum = readCount;
-                excelData.OutVoltage = outVoltage.Text.ToString();
+                excelData.OutVoltage = outVoltage.Text;
                 if (lockNum == 1)
                 {
                     lockText.Content = FindResource("Lock").ToString();
@@ -434,15 +428,14 @@ namespace BravoNia.WindowDPS
                     ButtonLamp.Background = ChangeSignalLamp("#853B11");
                 }
                 outCurrent.Text = FormatRegisterValue(outCurrentNum, Math.Pow(10, currentDecimal), currentDecimal, 4, 1);
-                Point APoint = new Point((double)readCount, double.Parse(outCurrent.Text.ToString()));
+                Point APoint = new Point(readCount, double.Parse(outCurrent.Text));
                 currentPoints.Add(APoint);
                 chartALine.Points = currentPoints;
                 chartALine1.Points = currentPoints;
-                excelData.OutCurrent = outCurrent.Text.ToString();
+                excelData.OutCurrent = outCurrent.Text;
                 // Power is computed from the displayed texts, so it carries their rounding: 12.00
                 // V × 1.500 A gives 18 before FormatPower.
-                string outPowerStr = FormatPower((double.Parse(outCurrent.Text) * double.Parse(outVoltage.Text)).ToString());
-                outPower.Text = outPowerStr;
+                outPower.Text = FormatPower((double.Parse(outCurrent.Text) * double.Parse(outVoltage.Text)).ToString());
                 inVoltage.Text = FormatRegisterValue(inVoltageNum, Math.Pow(10, voltageDecimal), voltageDecimal, 4, 1);
                 //判断程控电源的电压是否大于输入的电压值，防止造成损坏。
                 maxTextVoltageValue = maxVoltageValue0;
@@ -510,18 +503,15 @@ namespace BravoNia.WindowDPS
                     OverCurrentLamp.Background = ChangeSignalLamp("#2B3238");
                     OverTempLamp.Background = ChangeSignalLamp("#B52426");
                 }
-                Style myStyle = new Style();
                 if (outputNum == 1)
                 {
                     outputEnabled = true;
                     OpenBorder.Background = ChangeSignalLamp("#216D39");
-                    myStyle = (Style)FindResource("LineButton");
-                    OpenButton.Style = myStyle;
+                    OpenButton.Style = (Style)FindResource("LineButton");
                 }
                 else if (outputNum == 0)
                 {
-                    myStyle = (Style)FindResource("LineButton1");
-                    OpenButton.Style = myStyle;
+                    OpenButton.Style = (Style)FindResource("LineButton1");
                     OpenBorder.Background = ChangeSignalLamp("#2B3238");
                     outputEnabled = false;
                 }

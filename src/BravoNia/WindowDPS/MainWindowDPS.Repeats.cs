@@ -11,11 +11,11 @@ namespace BravoNia.WindowDPS
     // HandleSettingsAck and ShowSettingsFrame (MainWindowDPS.xaml.cs) under other names.
     public partial class MainWindowDPS
     {
-        private void DispatchPacketUpdate(byte[] a)
+        private void DispatchPacketUpdate(byte[] bReceMsg)
         {
             PacketUpdate update = new PacketUpdate();
             update.Owner = this;
-            update.Data = a;
+            update.Data = bReceMsg;
             try
             {
                 // The packet is handled on the UI thread with normal priority, after any queued
@@ -30,40 +30,40 @@ namespace BravoNia.WindowDPS
         /// <summary>
         /// 控制器数据读取操作
         /// </summary>
-        /// <param name="a"></param>
-        private void ControllerRead(byte[] a)
+        /// <param name="bReceMsg"></param>
+        private void ControllerRead(byte[] bReceMsg)
         {
             // Send is the highest dispatcher priority, so read packets are handled before normal
             // UI work that is already queued.
-            this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new Action<byte[]>(ControllerReadProcess), a);
+            this.Dispatcher.BeginInvoke(DispatcherPriority.Send, new Action<byte[]>(ControllerReadProcess), bReceMsg);
         }
 
-        private void ControllerReadProcess(byte[] a)
+        private void ControllerReadProcess(byte[] bReceMsg)
         {
             try
             {
-                ExcelDataModelDPS modelTemp = new ExcelDataModelDPS();
-                // Every reading is two bytes, high byte first, so a[3]=0x01 and a[4]=0xF4 give
-                // 500. The packet must reach index 22, and a shorter one throws into the empty
-                // catch, so the reading is dropped.
-                int vSetInt = (a[3] << 8 | a[4]);
-                int iSetInt = (a[5] << 8 | a[6]);
-                int vOutInt = (a[7] << 8 | a[8]);
-                int iOutInt = (a[9] << 8 | a[10]);
-                int pOutInt = (a[11] << 8 | a[12]);
-                int vInInt = (a[13] << 8 | a[14]);
-                int lockInt = (a[15] << 8 | a[16]);
-                int preInt = (a[17] << 8 | a[18]);
-                int cvccInt = (a[19] << 8 | a[20]);
-                int onOffInt = (a[21] << 8 | a[22]);
+                ExcelDataModelDPS excelData = new ExcelDataModelDPS();
+                // Every reading is two bytes, high byte first, so bReceMsg[3]=0x01 and
+                // bReceMsg[4]=0xF4 give 500. The packet must reach index 22, and a shorter one
+                // throws into the empty catch, so the reading is dropped.
+                int vSetInt = (bReceMsg[3] << 8 | bReceMsg[4]);
+                int iSetInt = (bReceMsg[5] << 8 | bReceMsg[6]);
+                int vOutInt = (bReceMsg[7] << 8 | bReceMsg[8]);
+                int iOutInt = (bReceMsg[9] << 8 | bReceMsg[10]);
+                int pOutInt = (bReceMsg[11] << 8 | bReceMsg[12]);
+                int vInInt = (bReceMsg[13] << 8 | bReceMsg[14]);
+                int lockInt = (bReceMsg[15] << 8 | bReceMsg[16]);
+                int preInt = (bReceMsg[17] << 8 | bReceMsg[18]);
+                int cvccInt = (bReceMsg[19] << 8 | bReceMsg[20]);
+                int onOffInt = (bReceMsg[21] << 8 | bReceMsg[22]);
                 // Once a set value is confirmed, its flag is false and the device's set value is
                 // copied back into the text box and dial on every read.
-                if (!OMXiyCsc5l)
+                if (!isVoltageEditing)
                 {
                     // While this flag is set, the typed value is compared with the device's value.
                     // A gap above half the dial span undoes the edit and shows a prompt. Otherwise
                     // the edit is sent and the flag clears.
-                    if (uqnibxHthi)
+                    if (isVoltageSetPending)
                     {
                         // The raw value becomes decimal text before the subtraction. With
                         // voltageDecimal 2, a raw 1234 reads as 12.34, and typing 30 on a 0 to 40
@@ -91,10 +91,10 @@ namespace BravoNia.WindowDPS
                         else
                         {
                             TextboxChangeV();
-                            uqnibxHthi = false;
+                            isVoltageSetPending = false;
                         }
                     }
-                    else if (!uqnibxHthi) //非初次调节
+                    else if (!isVoltageSetPending) //非初次调节
                     {
                         VoltageSetText.Text = GetDecimalString(vSetInt, (Math.Pow(10.0, voltageDecimal)),
                             voltageDecimal, 4, 1);
@@ -105,9 +105,9 @@ namespace BravoNia.WindowDPS
 
                 // The current handling below mirrors the voltage block above, with the current
                 // fields, flags and dial.
-                if (!jrNioYwdOn)
+                if (!isCurrentEditing)
                 {
-                    if (zkciO0cSGu)
+                    if (isCurrentSetPending)
                     {
                         double reducedI = double.Parse(CurrentSetText.Text) -
                                           double.Parse(GetDecimalString(iSetInt, (Math.Pow(10.0, currentDecimal)),
@@ -123,10 +123,10 @@ namespace BravoNia.WindowDPS
                         else
                         {
                             TextboxChangeI();
-                            zkciO0cSGu = false;
+                            isCurrentSetPending = false;
                         }
                     }
-                    else if (!zkciO0cSGu) //非初次调节
+                    else if (!isCurrentSetPending) //非初次调节
                     {
                         CurrentSetText.Text = GetDecimalString(iSetInt, (Math.Pow(10.0, currentDecimal)),
                             currentDecimal, 4, 1);
@@ -137,18 +137,18 @@ namespace BravoNia.WindowDPS
 
                 outVoltage.Text = GetDecimalString(vOutInt, (Math.Pow(10.0, voltageDecimal)),
                     voltageDecimal, 4, 1);
-                // Fb1GKALfRu is the x value shared by both charts and the record row. It goes up
+                // readCount is the x value shared by both charts and the record row. It goes up
                 // by one only after a full read, so a read that fails partway leaves the index
                 // unchanged.
-                Point testPointV = new Point(Fb1GKALfRu, double.Parse(outVoltage.Text.ToString()));
-                HPvGCTg577.Add(testPointV);
+                Point testPointV = new Point(readCount, double.Parse(outVoltage.Text.ToString()));
+                voltagePoints.Add(testPointV);
                 // Both chart lines get the same point collection, so each new point shows in both
                 // charts.
-                chartVLine.Points = HPvGCTg577;
-                chartVLine1.Points = HPvGCTg577;
+                chartVLine.Points = voltagePoints;
+                chartVLine1.Points = voltagePoints;
 
-                modelTemp.ReadNum = Fb1GKALfRu;
-                modelTemp.OutVoltage = outVoltage.Text.ToString();
+                excelData.ReadNum = readCount;
+                excelData.OutVoltage = outVoltage.Text.ToString();
                 if (lockInt == 1)
                 {
                     lockText.Content = FindResource("LockText1").ToString();
@@ -162,11 +162,11 @@ namespace BravoNia.WindowDPS
 
                 outCurrent.Text = GetDecimalString(iOutInt, (Math.Pow(10.0, currentDecimal)),
                     currentDecimal, 4, 1);
-                Point testPointA = new Point(Fb1GKALfRu, double.Parse(outCurrent.Text.ToString()));
-                wK6G4XRVjQ.Add(testPointA);
-                chartALine.Points = wK6G4XRVjQ;
-                chartALine1.Points = wK6G4XRVjQ;
-                modelTemp.OutCurrent = outCurrent.Text.ToString();
+                Point testPointA = new Point(readCount, double.Parse(outCurrent.Text.ToString()));
+                currentPoints.Add(testPointA);
+                chartALine.Points = currentPoints;
+                chartALine1.Points = currentPoints;
+                excelData.OutCurrent = outCurrent.Text.ToString();
                 // Power is worked out here from the shown output voltage and current, not read
                 // from the packet, so pOutInt is never shown.
                 string strtemp = GetCalculations((double.Parse(outCurrent.Text) * double.Parse(outVoltage.Text)).ToString());
@@ -234,11 +234,11 @@ namespace BravoNia.WindowDPS
                 }
 
                 var styleTemp = new Style();
-                // HnJi9SN01w follows the output state only for 0 or 1. Any other value leaves the
+                // outputEnabled follows the output state only for 0 or 1. Any other value leaves the
                 // flag, button and border unchanged.
                 if (onOffInt == 0x01)
                 {
-                    HnJi9SN01w = true;
+                    outputEnabled = true;
                     OpenBorder.Background = ChangeSignalLamp("#5c6f5c");
                     styleTemp = (Style)this.FindResource("GreenButton");
                     OpenButton.Style = styleTemp;
@@ -248,33 +248,33 @@ namespace BravoNia.WindowDPS
                     styleTemp = (Style)this.FindResource("RedButton");
                     OpenButton.Style = styleTemp;
                     OpenBorder.Background = ChangeSignalLamp("#666666");
-                    HnJi9SN01w = false;
+                    outputEnabled = false;
                 }
 
                 // The record time has no year, so rows from different years sort and compare only
                 // by month and time.
-                modelTemp.ReadTime = DateTime.Now.ToString("MM-dd HH:mm:ss");
-                Ef3GZZHevF.Add(modelTemp);
-                Fb1GKALfRu++;
-                // List mode counts reads against the Delayed field of the current step. MMKGICTJFL
+                excelData.ReadTime = DateTime.Now.ToString("MM-dd HH:mm:ss");
+                excelDataList.Add(excelData);
+                readCount++;
+                // List mode counts reads against the Delayed field of the current step. currentStep
                 // is 1-based here, so it must be at least 1 while list mode runs. A Delayed value
                 // that is not a number throws, and the step never moves on. List mode is checked
                 // first, so a scan does not move on while list mode 1 or 3 is active.
-                if (aXMGcGJG2I == 1 || aXMGcGJG2I == 3)
+                if (testState == 1 || testState == 3)
                 {
-                    BqfGwDyajc++;
+                    stepElapsedSeconds++;
                     UpdateListProgress();
-                    if (BqfGwDyajc >= int.Parse(uUcGU0M5y9[MMKGICTJFL - 1].Delayed))
+                    if (stepElapsedSeconds >= int.Parse(testDataList[currentStep - 1].Delayed))
                     {
                         NextListStep();
                     }
                 }
-                else if (kY4GSSZNi7 == 1 || kY4GSSZNi7 == 2)
+                else if (scanMode == 1 || scanMode == 2)
                 {
-                    // Scan mode also counts reads and moves to the next step after s2qGn6P9CS
+                    // Scan mode also counts reads and moves to the next step after scanDelaySeconds
                     // reads.
-                    FVXG2Bmoxi++;
-                    if (FVXG2Bmoxi >= s2qGn6P9CS)
+                    scanElapsedSeconds++;
+                    if (scanElapsedSeconds >= scanDelaySeconds)
                     {
                         NextScanStep();
                     }
@@ -290,30 +290,30 @@ namespace BravoNia.WindowDPS
         /// <summary>
         /// 异常控制器设置
         /// </summary>
-        /// <param name="a"></param>
-        private void ControllerSetting(byte[] a)
+        /// <param name="bReceMsg"></param>
+        private void ControllerSetting(byte[] bReceMsg)
         {
             try
             {
                 // Only 8-byte replies count. Bytes 2 and 3 form a big-endian code, and only codes
                 // from 0x50 to 0xE0 copy the written values into the shown fields and turn the
                 // write buttons back on.
-                if (a.Length == 8)
+                if (bReceMsg.Length == 8)
                 {
-                    int setV = a[2] << 8 | a[3];
-                    if ((setV >= 0x50 && setV <= 0xE0))
+                    int register = bReceMsg[2] << 8 | bReceMsg[3];
+                    if ((register >= 0x50 && register <= 0xE0))
                     {
-                        qSYiMl6PZ3.VSETDataText.Text = qSYiMl6PZ3.VSETDataTextW.Text;
-                        qSYiMl6PZ3.ISETDataText.Text = qSYiMl6PZ3.ISETDataTextW.Text;
-                        qSYiMl6PZ3.SOVPDataText.Text = qSYiMl6PZ3.SOVPDataTextW.Text;
-                        qSYiMl6PZ3.SOCPDataText.Text = qSYiMl6PZ3.SOCPDataTextW.Text;
-                        qSYiMl6PZ3.SOPPDataText.Text = qSYiMl6PZ3.SOPPDataTextW.Text;
-                        qSYiMl6PZ3.BLEDDataText.Text = qSYiMl6PZ3.BLEDDataTextW.Text;
-                        qSYiMl6PZ3.MPREDataText.Text = qSYiMl6PZ3.MPREDataTextW.Text;
-                        qSYiMl6PZ3.SINTDataText.Text = qSYiMl6PZ3.SINTDataTextW.Text;
-                        qSYiMl6PZ3.SureButton.IsEnabled = true;
-                        qSYiMl6PZ3.WriteButtonBorder.IsEnabled = true;
-                        qSYiMl6PZ3.WriteButtonBorder.Background = ChangeSignalLamp("#2979ff");
+                        settingsWindow.VSETDataText.Text = settingsWindow.VSETDataTextW.Text;
+                        settingsWindow.ISETDataText.Text = settingsWindow.ISETDataTextW.Text;
+                        settingsWindow.SOVPDataText.Text = settingsWindow.SOVPDataTextW.Text;
+                        settingsWindow.SOCPDataText.Text = settingsWindow.SOCPDataTextW.Text;
+                        settingsWindow.SOPPDataText.Text = settingsWindow.SOPPDataTextW.Text;
+                        settingsWindow.BLEDDataText.Text = settingsWindow.BLEDDataTextW.Text;
+                        settingsWindow.MPREDataText.Text = settingsWindow.MPREDataTextW.Text;
+                        settingsWindow.SINTDataText.Text = settingsWindow.SINTDataTextW.Text;
+                        settingsWindow.SureButton.IsEnabled = true;
+                        settingsWindow.WriteButtonBorder.IsEnabled = true;
+                        settingsWindow.WriteButtonBorder.Background = ChangeSignalLamp("#2979ff");
                     }
                 }
             }
@@ -326,71 +326,71 @@ namespace BravoNia.WindowDPS
         /// <summary>
         /// 数据读取方法操作
         /// </summary>
-        /// <param name="a"></param>
-        private void ControllerDataRead(byte[] a)
+        /// <param name="bReceMsg"></param>
+        private void ControllerDataRead(byte[] bReceMsg)
         {
             // Raw values are divided by 10 to the power of the decimal count. For example, 1234
             // with 2 decimals becomes "12.34". This needs at least 19 bytes, and a shorter packet
             // throws to the caller.
-            string voltageSettingTemp = ((a[3] << 8 | a[4])
+            string voltageSetValue = ((bReceMsg[3] << 8 | bReceMsg[4])
                 / Math.Pow(10.0, voltageDecimal)).ToString($"f{voltageDecimal}");
 
-            string currentSettingTemp = ((a[5] << 8 | a[6])
+            string currentSetValue = ((bReceMsg[5] << 8 | bReceMsg[6])
                 / Math.Pow(10.0, currentDecimal)).ToString($"f{currentDecimal}");
 
-            string voltageOutTemp = ((a[7] << 8 | a[8])
+            string soVPSetValue = ((bReceMsg[7] << 8 | bReceMsg[8])
                 / Math.Pow(10.0, voltageDecimal)).ToString($"f{voltageDecimal}");
 
-            string currentOutTemp = ((a[9] << 8 | a[10])
+            string soCPSetValue = ((bReceMsg[9] << 8 | bReceMsg[10])
                 / Math.Pow(10.0, currentDecimal)).ToString($"f{currentDecimal}");
 
             // Bytes 11 and 12 hold tenths. For example, 1234 becomes 123.4, clamped to 0..999.9
             // and then cut to 5 characters.
-            string temperatureManagementTemp = GetJudgeValue((((a[11] << 8) | a[12]) / 10.0).ToString(), 999.9, 0, 1, 4);
+            string SOPPSetValue = GetJudgeValue((((bReceMsg[11] << 8) | bReceMsg[12]) / 10.0).ToString(), 999.9, 0, 1, 4);
 
-            if (temperatureManagementTemp.Length > 5)
+            if (SOPPSetValue.Length > 5)
             {
-                temperatureManagementTemp = temperatureManagementTemp.Substring(0, 5);
+                SOPPSetValue = SOPPSetValue.Substring(0, 5);
             }
-            string brightnessAdjustmentTemp = (a[13] << 8 | a[14]).ToString();
-            string infoPromptSoundTemp = (a[15] << 8 | a[16]).ToString();
-            string effectConductorTemp = (a[17] << 8 | a[18]).ToString();
+            string BLEDSetValue = (bReceMsg[13] << 8 | bReceMsg[14]).ToString();
+            string MPRESetValue = (bReceMsg[15] << 8 | bReceMsg[16]).ToString();
+            string sINTSetValue = (bReceMsg[17] << 8 | bReceMsg[18]).ToString();
 
 
             // Each field and its W copy get the same clamped value, so ControllerSetting can later
             // restore the shown fields from the W copies.
-            qSYiMl6PZ3.VSETDataText.Text = qSYiMl6PZ3.VSETDataTextW.Text =
-                GetJudgeValue(voltageSettingTemp, maxVoltageValue0, minVoltageValue0, voltageDecimal, 4);
+            settingsWindow.VSETDataText.Text = settingsWindow.VSETDataTextW.Text =
+                GetJudgeValue(voltageSetValue, maxVoltageValue0, minVoltageValue0, voltageDecimal, 4);
 
-            qSYiMl6PZ3.ISETDataText.Text = qSYiMl6PZ3.ISETDataTextW.Text =
-                GetJudgeValue(currentSettingTemp, maxCurrentValue0, minCurrentValue0, currentDecimal, 4);
+            settingsWindow.ISETDataText.Text = settingsWindow.ISETDataTextW.Text =
+                GetJudgeValue(currentSetValue, maxCurrentValue0, minCurrentValue0, currentDecimal, 4);
 
             // The protection limits may go one voltage unit and 0.1 current unit above the set
             // range, with 0 as the lower bound.
-            qSYiMl6PZ3.SOVPDataText.Text = qSYiMl6PZ3.SOVPDataTextW.Text =
-                GetJudgeValue(voltageOutTemp, maxVoltageValue0 + 1, 0, voltageDecimal, 4);
+            settingsWindow.SOVPDataText.Text = settingsWindow.SOVPDataTextW.Text =
+                GetJudgeValue(soVPSetValue, maxVoltageValue0 + 1, 0, voltageDecimal, 4);
 
-            qSYiMl6PZ3.SOCPDataText.Text = qSYiMl6PZ3.SOCPDataTextW.Text =
-                GetJudgeValue(currentOutTemp, maxCurrentValue0 + 0.1, 0, currentDecimal, 4);
+            settingsWindow.SOCPDataText.Text = settingsWindow.SOCPDataTextW.Text =
+                GetJudgeValue(soCPSetValue, maxCurrentValue0 + 0.1, 0, currentDecimal, 4);
 
-            qSYiMl6PZ3.SOPPDataText.Text = qSYiMl6PZ3.SOPPDataTextW.Text =
-                temperatureManagementTemp;
+            settingsWindow.SOPPDataText.Text = settingsWindow.SOPPDataTextW.Text =
+                SOPPSetValue;
 
-            qSYiMl6PZ3.BLEDDataText.Text = qSYiMl6PZ3.BLEDDataTextW.Text =
-                GetJudgeValue(brightnessAdjustmentTemp, 5, 0, 0, 1);
+            settingsWindow.BLEDDataText.Text = settingsWindow.BLEDDataTextW.Text =
+                GetJudgeValue(BLEDSetValue, 5, 0, 0, 1);
 
-            qSYiMl6PZ3.MPREDataText.Text = qSYiMl6PZ3.MPREDataTextW.Text =
-                GetJudgeValue(infoPromptSoundTemp, 1, 0, 0, 1);
+            settingsWindow.MPREDataText.Text = settingsWindow.MPREDataTextW.Text =
+                GetJudgeValue(MPRESetValue, 1, 0, 0, 1);
 
-            qSYiMl6PZ3.SINTDataText.Text = qSYiMl6PZ3.SINTDataTextW.Text =
-                GetJudgeValue(effectConductorTemp, 1, 0, 0, 1);
+            settingsWindow.SINTDataText.Text = settingsWindow.SINTDataTextW.Text =
+                GetJudgeValue(sINTSetValue, 1, 0, 0, 1);
 
-            qSYiMl6PZ3.DataNum.Content = "No." + gXZizgcLh6;
-            qSYiMl6PZ3.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            qSYiMl6PZ3.Owner = this;
+            settingsWindow.DataNum.Content = "No." + dataNumber;
+            settingsWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            settingsWindow.Owner = this;
             // This blocks until the dialog closes. No further packets are handled in this method
             // until then.
-            qSYiMl6PZ3.ShowDialog();
+            settingsWindow.ShowDialog();
         }
 
 

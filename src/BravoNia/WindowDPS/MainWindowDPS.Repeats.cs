@@ -69,13 +69,13 @@ namespace BravoNia.WindowDPS
                         // voltageDecimal 2, a raw 1234 reads as 12.34, and typing 30 on a 0 to 40
                         // dial gives 17.66, which is below 20, so the edit is sent.
                         double reducedV = double.Parse(VoltageSetText.Text) -
-                                          double.Parse(GetDecimalString(vSetInt, (Math.Pow(10.0, voltageDecimal)),
+                                          double.Parse(FormatRegisterValue(vSetInt, (Math.Pow(10.0, voltageDecimal)),
                                               voltageDecimal, 4, 1));
                         // Only an entry above the device value can trip this check. An entry far
-                        // below it always goes to TextboxChangeV.
+                        // below it always goes to ResendVoltageSetting.
                         if (reducedV > (maxVoltageValue - minVoltageValue) * 0.5)
                         {
-                            VoltageSetText.Text = GetDecimalString(vSetInt, (Math.Pow(10.0, voltageDecimal)),
+                            VoltageSetText.Text = FormatRegisterValue(vSetInt, (Math.Pow(10.0, voltageDecimal)),
                                 voltageDecimal, 4, 1);
                             // This keeps the dial maximum from going above the VMAX box, so the
                             // needle angle uses the smaller range.
@@ -84,21 +84,21 @@ namespace BravoNia.WindowDPS
                                 maxVoltageValue = double.Parse(VoltageMaxText.Text);
                             }
 
-                            voltageNeedle.Angle = GetJudgeAngle(maxVoltageValue, minVoltageValue,
+                            voltagePointerRotate.Angle = GetPointerAngle(maxVoltageValue, minVoltageValue,
                                 double.Parse(VoltageSetText.Text));
-                            ShowMessageBox("SetDIY", "SetDIY");
+                            ShowMessage("SetDIY", "SetDIY");
                         }
                         else
                         {
-                            TextboxChangeV();
+                            ResendVoltageSetting();
                             isVoltageSetPending = false;
                         }
                     }
                     else if (!isVoltageSetPending) //非初次调节
                     {
-                        VoltageSetText.Text = GetDecimalString(vSetInt, (Math.Pow(10.0, voltageDecimal)),
+                        VoltageSetText.Text = FormatRegisterValue(vSetInt, (Math.Pow(10.0, voltageDecimal)),
                             voltageDecimal, 4, 1);
-                        voltageNeedle.Angle = GetJudgeAngle(maxVoltageValue, minVoltageValue,
+                        voltagePointerRotate.Angle = GetPointerAngle(maxVoltageValue, minVoltageValue,
                             double.Parse(VoltageSetText.Text));
                     }
                 }
@@ -110,32 +110,32 @@ namespace BravoNia.WindowDPS
                     if (isCurrentSetPending)
                     {
                         double reducedI = double.Parse(CurrentSetText.Text) -
-                                          double.Parse(GetDecimalString(iSetInt, (Math.Pow(10.0, currentDecimal)),
+                                          double.Parse(FormatRegisterValue(iSetInt, (Math.Pow(10.0, currentDecimal)),
                                               currentDecimal, 4, 1));
                         if (reducedI > (maxCurrentValue - minCurrentValue) * 0.5)
                         {
-                            CurrentSetText.Text = GetDecimalString(iSetInt, (Math.Pow(10.0, currentDecimal)),
+                            CurrentSetText.Text = FormatRegisterValue(iSetInt, (Math.Pow(10.0, currentDecimal)),
                                 currentDecimal, 4, 1);
-                            currentNeedle.Angle = GetJudgeAngle(maxCurrentValue, minCurrentValue,
+                            currentPointerRotate.Angle = GetPointerAngle(maxCurrentValue, minCurrentValue,
                                 double.Parse(CurrentSetText.Text));
-                            ShowMessageBox("SetDIY", "SetDIY");
+                            ShowMessage("SetDIY", "SetDIY");
                         }
                         else
                         {
-                            TextboxChangeI();
+                            ResendCurrentSetting();
                             isCurrentSetPending = false;
                         }
                     }
                     else if (!isCurrentSetPending) //非初次调节
                     {
-                        CurrentSetText.Text = GetDecimalString(iSetInt, (Math.Pow(10.0, currentDecimal)),
+                        CurrentSetText.Text = FormatRegisterValue(iSetInt, (Math.Pow(10.0, currentDecimal)),
                             currentDecimal, 4, 1);
-                        currentNeedle.Angle = GetJudgeAngle(maxCurrentValue, minCurrentValue,
+                        currentPointerRotate.Angle = GetPointerAngle(maxCurrentValue, minCurrentValue,
                             double.Parse(CurrentSetText.Text));
                     }
                 }
 
-                outVoltage.Text = GetDecimalString(vOutInt, (Math.Pow(10.0, voltageDecimal)),
+                outVoltage.Text = FormatRegisterValue(vOutInt, (Math.Pow(10.0, voltageDecimal)),
                     voltageDecimal, 4, 1);
                 // readCount is the x value shared by both charts and the record row. It goes up
                 // by one only after a full read, so a read that fails partway leaves the index
@@ -160,7 +160,7 @@ namespace BravoNia.WindowDPS
                     ButtonLamp.Background = ChangeSignalLamp("#666666");
                 }
 
-                outCurrent.Text = GetDecimalString(iOutInt, (Math.Pow(10.0, currentDecimal)),
+                outCurrent.Text = FormatRegisterValue(iOutInt, (Math.Pow(10.0, currentDecimal)),
                     currentDecimal, 4, 1);
                 Point testPointA = new Point(readCount, double.Parse(outCurrent.Text.ToString()));
                 currentPoints.Add(testPointA);
@@ -169,9 +169,9 @@ namespace BravoNia.WindowDPS
                 excelData.OutCurrent = outCurrent.Text.ToString();
                 // Power is worked out here from the shown output voltage and current, not read
                 // from the packet, so pOutInt is never shown.
-                string strtemp = GetCalculations((double.Parse(outCurrent.Text) * double.Parse(outVoltage.Text)).ToString());
+                string strtemp = FormatPower((double.Parse(outCurrent.Text) * double.Parse(outVoltage.Text)).ToString());
                 outPower.Text = strtemp;
-                inVoltage.Text = GetDecimalString(vInInt, (Math.Pow(10.0, voltageDecimal)),
+                inVoltage.Text = FormatRegisterValue(vInInt, (Math.Pow(10.0, voltageDecimal)),
                      voltageDecimal, 4, 1);
                 // The voltage limit starts again from maxVoltageValue0 on every read and is
                 // lowered to the input voltage minus 1.01. For example, 24.00 V in gives a limit
@@ -263,10 +263,10 @@ namespace BravoNia.WindowDPS
                 if (testState == 1 || testState == 3)
                 {
                     stepElapsedSeconds++;
-                    UpdateListProgress();
+                    UpdateDelayedState();
                     if (stepElapsedSeconds >= int.Parse(testDataList[currentStep - 1].Delayed))
                     {
-                        NextListStep();
+                        AdvanceTestStep();
                     }
                 }
                 else if (scanMode == 1 || scanMode == 2)
@@ -276,7 +276,7 @@ namespace BravoNia.WindowDPS
                     scanElapsedSeconds++;
                     if (scanElapsedSeconds >= scanDelaySeconds)
                     {
-                        NextScanStep();
+                        AdvanceScanStep();
                     }
                 }
             }

@@ -140,7 +140,7 @@ namespace BravoNia.WindowDPS
                 // readCount is the x value shared by both charts and the record row. It goes up
                 // by one only after a full read, so a read that fails partway leaves the index
                 // unchanged.
-                Point testPointV = new Point(readCount, double.Parse(outVoltage.Text.ToString()));
+                Point testPointV = new Point(readCount, double.Parse(outVoltage.Text));
                 voltagePoints.Add(testPointV);
                 // Both chart lines get the same point collection, so each new point shows in both
                 // charts.
@@ -148,7 +148,7 @@ namespace BravoNia.WindowDPS
                 chartVLine1.Points = voltagePoints;
 
                 excelData.ReadNum = readCount;
-                excelData.OutVoltage = outVoltage.Text.ToString();
+                excelData.OutVoltage = outVoltage.Text;
                 if (lockInt == 1)
                 {
                     lockText.Content = FindResource("LockText1").ToString();
@@ -162,15 +162,14 @@ namespace BravoNia.WindowDPS
 
                 outCurrent.Text = FormatRegisterValue(iOutInt, (Math.Pow(10.0, currentDecimal)),
                     currentDecimal, 4, 1);
-                Point testPointA = new Point(readCount, double.Parse(outCurrent.Text.ToString()));
+                Point testPointA = new Point(readCount, double.Parse(outCurrent.Text));
                 currentPoints.Add(testPointA);
                 chartALine.Points = currentPoints;
                 chartALine1.Points = currentPoints;
-                excelData.OutCurrent = outCurrent.Text.ToString();
+                excelData.OutCurrent = outCurrent.Text;
                 // Power is worked out here from the shown output voltage and current, not read
                 // from the packet, so pOutInt is never shown.
-                string strtemp = FormatPower((double.Parse(outCurrent.Text) * double.Parse(outVoltage.Text)).ToString());
-                outPower.Text = strtemp;
+                outPower.Text = FormatPower((double.Parse(outCurrent.Text) * double.Parse(outVoltage.Text)).ToString());
                 inVoltage.Text = FormatRegisterValue(vInInt, (Math.Pow(10.0, voltageDecimal)),
                      voltageDecimal, 4, 1);
                 // The voltage limit starts again from maxVoltageValue0 on every read and is
@@ -233,20 +232,17 @@ namespace BravoNia.WindowDPS
                     OverTempLamp.Background = ChangeSignalLamp("#f0132c");
                 }
 
-                var styleTemp = new Style();
                 // outputEnabled follows the output state only for 0 or 1. Any other value leaves the
                 // flag, button and border unchanged.
                 if (onOffInt == 0x01)
                 {
                     outputEnabled = true;
                     OpenBorder.Background = ChangeSignalLamp("#5c6f5c");
-                    styleTemp = (Style)this.FindResource("GreenButton");
-                    OpenButton.Style = styleTemp;
+                    OpenButton.Style = (Style)this.FindResource("GreenButton");
                 }
                 else if (onOffInt == 0x00)
                 {
-                    styleTemp = (Style)this.FindResource("RedButton");
-                    OpenButton.Style = styleTemp;
+                    OpenButton.Style = (Style)this.FindResource("RedButton");
                     OpenBorder.Background = ChangeSignalLamp("#666666");
                     outputEnabled = false;
                 }

@@ -23,7 +23,7 @@ namespace BravoNia.WindowDPS
                     }
                     else
                     {
-                        OnTestTimerTick();
+                        ExecuteTestStep();
                     }
                 }
                 else
@@ -45,7 +45,7 @@ namespace BravoNia.WindowDPS
         }
 
         // false locks the manual, test and scan-start controls while a scan runs; true frees them.
-        private void ResetScanControls(bool enabled)
+        private void SetControlsEnabled(bool enabled)
         {
             VoltageSetText.IsEnabled = enabled;
             CurrentSetText.IsEnabled = enabled;
@@ -69,16 +69,16 @@ namespace BravoNia.WindowDPS
             readTimerRunning = false;
             readTimer.Stop();
             Thread.Sleep(300);
-            byte[] p1;
+            byte[] command;
             try
             {
                 scanDelaySeconds = int.Parse(CScanDelayText.Text);
                 scanElapsedSeconds = 0;
                 // The current scan keeps its present point and step in the same fields as the
                 // voltage scan.
-                scanCurrentVoltage = double.Parse(CScanStartCurrentText.Text);
-                scanVoltageStep = double.Parse(CScanProgressCurrentText.Text);
-                p1 = BuildOutputCommand(CScanOutVoltageText.Text, CScanStartCurrentText.Text);
+                scanPoint = double.Parse(CScanStartCurrentText.Text);
+                scanStep = double.Parse(CScanProgressCurrentText.Text);
+                command = BuildOutputCommand(CScanOutVoltageText.Text, CScanStartCurrentText.Text);
             }
             catch (Exception)
             {
@@ -88,13 +88,13 @@ namespace BravoNia.WindowDPS
                 return;
             }
             CurrentScanningLamp.Background = ChangeSignalLamp("Red");
-            ResetScanControls(false);
+            SetControlsEnabled(false);
             CurrentScanBorder.BorderBrush = ChangeSignalLamp("Red");
             ElectricCurrentStopBorder.Background = ChangeSignalLamp("Transparent");
             ElectricCurrentStopBorder.IsEnabled = true;
             VoltageScanStopBorder.Background = ChangeSignalLamp("DarkGray");
             VoltageScanCanvas.IsEnabled = false;
-            SendPortData(p1, false);
+            SendPortData(command, false);
             readTimer.Start();
             readTimerRunning = true;
         }
@@ -107,25 +107,25 @@ namespace BravoNia.WindowDPS
             try
             {
                 scanElapsedSeconds = 0;
-                scanCurrentVoltage = Math.Round(scanCurrentVoltage + scanVoltageStep, scanMode == 1 ? voltageDecimal : currentDecimal);
+                scanPoint = Math.Round(scanPoint + scanStep, scanMode == 1 ? voltageDecimal : currentDecimal);
                 if (scanMode == 1)
                 {
-                    if (scanCurrentVoltage > double.Parse(VScanStopVoltageText.Text))
+                    if (scanPoint > double.Parse(VScanStopVoltageText.Text))
                     {
                         StopVoltageScan();
                     }
                     else
                     {
-                        SendPortData(BuildOutputCommand(scanCurrentVoltage.ToString(), VScanOutCurrentText.Text), false);
+                        SendPortData(BuildOutputCommand(scanPoint.ToString(), VScanOutCurrentText.Text), false);
                     }
                 }
-                else if (scanCurrentVoltage > double.Parse(CScanStopCurrentText.Text))
+                else if (scanPoint > double.Parse(CScanStopCurrentText.Text))
                 {
                     StopCurrentScan();
                 }
                 else
                 {
-                    SendPortData(BuildOutputCommand(CScanOutVoltageText.Text, scanCurrentVoltage.ToString()), false);
+                    SendPortData(BuildOutputCommand(CScanOutVoltageText.Text, scanPoint.ToString()), false);
                 }
             }
             catch (Exception)

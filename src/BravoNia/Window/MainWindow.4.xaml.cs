@@ -217,7 +217,7 @@ namespace BravoNia.Window
 
                 shortcutArrayWindow.getShortJudgeValue += new ShortcutArrayWindow.GetShortJudgeValue(OnGetShortJudgeValue);
 
-                shortcutArrayWindow.shortcProcessingDataValue += new ShortcutArrayWindow.ShortcProcessingDataValue(OnGetShortJudgeValue);
+                shortcutArrayWindow.dataValueEntered += new ShortcutArrayWindow.DataValueEntered(OnGetShortJudgeValue);
                 portInfoWindow.yesCloseProcess += new PortInfoWindow.YesCloseProcess(OnYesCloseProcess);
                 portInfoWindow.noCloseProcess += new PortInfoWindow.NoCloseProcess(ResetProcessCheckFlag);
 

@@ -20,7 +20,7 @@ namespace BravoNia.Window
 
         public delegate void GetShortJudgeValue();
 
-        public delegate void ShortcProcessingDataValue();
+        public delegate void DataValueEntered();
 
         public event SetGroupIoutRange setGroupIoutRange;
 
@@ -32,7 +32,7 @@ namespace BravoNia.Window
 
         public event GetShortJudgeValue getShortJudgeValue;
 
-        public event ShortcProcessingDataValue shortcProcessingDataValue;
+        public event DataValueEntered dataValueEntered;
 
         public ShortcutArrayWindow()
         {
@@ -67,7 +67,7 @@ namespace BravoNia.Window
         {
             if (e.Key == Key.Return)
             {
-                shortcProcessingDataValue?.Invoke();
+                dataValueEntered?.Invoke();
             }
         }
 

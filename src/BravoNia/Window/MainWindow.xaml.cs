@@ -429,7 +429,7 @@ namespace BravoNia.Window
                 {
                     wifiNetworkWindow.LoadCanvas.Visibility = Visibility.Hidden;
                     this.wifiNetworkWindow.CountText.Content = "Start Scanning...";
-                    this.wifiNetworkWindow.SencondMsgText.Text = this.FindResource("FiveSecondClose").ToString();
+                    this.wifiNetworkWindow.SecondMsgText.Text = this.FindResource("FiveSecondClose").ToString();
                     showSecondMessage = false;
                     messageTimer.Stop();
                 }

@@ -4,9 +4,9 @@ namespace BravoNia
     // version texts, message texts, and the product names and code.
     public static class STRING_VALUES
     {
-        public const int _64 = 64;
+        public const int UPGRADE_BLOCK_SIZE = 64;
 
-        public const int _3000 = 3000;
+        public const int RESTART_DELAY_MS = 3000;
 
         // Resource keys.
         public const string UNLOCKED = "LockSwitchOn";
@@ -21,13 +21,13 @@ namespace BravoNia
 
         public const string DISCHARGING = "BatteryCharging";
 
-        public const string NOW_TIME_NULL = "TheFirmwareIsBeingUpgraded";
+        public const string FIRMWARE_UPGRADING = "TheFirmwareIsBeingUpgraded";
 
         public const string FIRMWARE_UP_DATA_RECOVER = "RestartTheDevice";
 
         public const string UPDATA_USERMCU = "SystemUpdate";
 
-        public const string LINUX_PLS_TIP = "WaitingForResponse";
+        public const string WAITING_FOR_RESPONSE = "WaitingForResponse";
 
         // Lamp colours.
         public const string COLOR_BLACK = "Black";
@@ -72,13 +72,13 @@ namespace BravoNia
 
         public const string notSupportVersion = "超过范围";
 
-        public const string UPDATA_VERSION_LAST_NUM_REPLACE = "0.00";
+        public const string VERSION_FORMAT = "0.00";
 
-        public const string RED_DOT = ".";
+        public const string DOT = ".";
 
         public const string COMMA = ",";
 
-        public const string SINGLE_SLASH = "...";
+        public const string ELLIPSIS = "...";
 
         public const string TIME_FORMAT = "mm:ss.f";
 
@@ -88,7 +88,7 @@ namespace BravoNia
         // (RD6012P, the list's model whose limits, 12.1 A and 61 V, are the high range's; the code is the name's digits).
         public const string productModel_TEN = "RD3006P";
 
-        public const string _BATTERY = "6012";
+        public const string DUAL_RANGE_PRODUCT_CODE = "6012";
 
         public const string MIDDLE_RANGE = "6A";
 

@@ -253,7 +253,7 @@ namespace BravoNia.Window
                     this.OverTempLamp.Background = ChangeSignalLamp(STRING_VALUES.COLOR_RED);
                 }
 
-                if (productCode == STRING_VALUES._BATTERY)
+                if (productCode == STRING_VALUES.DUAL_RANGE_PRODUCT_CODE)
                 {
                     int currentRange = a[35] << 8 | a[36];
                     // Scaling is rebuilt only when the reported range changes, so meters are not
@@ -421,7 +421,7 @@ namespace BravoNia.Window
                         }
                         else
                         {
-                            currentFirmwareVersion = STRING_VALUES.curSupportVersion + ints.ToString(STRING_VALUES.UPDATA_VERSION_LAST_NUM_REPLACE).Replace(STRING_VALUES.RED_DOT, STRING_VALUES.COMMA);
+                            currentFirmwareVersion = STRING_VALUES.curSupportVersion + ints.ToString(STRING_VALUES.VERSION_FORMAT).Replace(STRING_VALUES.DOT, STRING_VALUES.COMMA);
                         }
                     }
                     else
@@ -520,15 +520,15 @@ namespace BravoNia.Window
                 if (nowRec == STRING_VALUES.DATA_WRITE_START && upgradeOffset == 0)
                 {
                     responseTimer.Interval = TimeSpan.FromSeconds(5);
-                    AppendPatternText(this.FindResource(STRING_VALUES.NOW_TIME_NULL).ToString() + this.FindResource(STRING_VALUES.FIRMWARE_UP_DATA_RECOVER).ToString() + STRING_VALUES.RED_DOT + this.FindResource(STRING_VALUES.LINUX_PLS_TIP).ToString() + STRING_VALUES.SINGLE_SLASH);
+                    AppendPatternText(this.FindResource(STRING_VALUES.FIRMWARE_UPGRADING).ToString() + this.FindResource(STRING_VALUES.FIRMWARE_UP_DATA_RECOVER).ToString() + STRING_VALUES.DOT + this.FindResource(STRING_VALUES.WAITING_FOR_RESPONSE).ToString() + STRING_VALUES.ELLIPSIS);
 
-                    byte[] buffer = new byte[STRING_VALUES._64];
-                    System.Buffer.BlockCopy(upgradeBytes, upgradeOffset, buffer, 0, STRING_VALUES._64);
-                    upgradeOffset += STRING_VALUES._64;
+                    byte[] buffer = new byte[STRING_VALUES.UPGRADE_BLOCK_SIZE];
+                    System.Buffer.BlockCopy(upgradeBytes, upgradeOffset, buffer, 0, STRING_VALUES.UPGRADE_BLOCK_SIZE);
+                    upgradeOffset += STRING_VALUES.UPGRADE_BLOCK_SIZE;
 
                     // The first block's progress is one block's share. For a 1024-byte file it is
                     // 64 / 1024 * 100 = 6.25 %.
-                    double proVal = (Double)STRING_VALUES._64 / upgradeLength * 100;
+                    double proVal = (Double)STRING_VALUES.UPGRADE_BLOCK_SIZE / upgradeLength * 100;
                     UpdateUpgradeProgress(proVal, STRING_VALUES.USB_UPDATA_FILE);
 
                     SendPortData(buffer, true, false);
@@ -538,8 +538,8 @@ namespace BravoNia.Window
                     responseTimer.Interval = TimeSpan.FromSeconds(5);
                     Thread.Sleep(1);
 
-                    byte[] buffer = new byte[STRING_VALUES._64];
-                    System.Buffer.BlockCopy(upgradeBytes, upgradeOffset, buffer, 0, STRING_VALUES._64);
+                    byte[] buffer = new byte[STRING_VALUES.UPGRADE_BLOCK_SIZE];
+                    System.Buffer.BlockCopy(upgradeBytes, upgradeOffset, buffer, 0, STRING_VALUES.UPGRADE_BLOCK_SIZE);
 
                     // Progress uses the offset before this block is counted. At offset 512 of 1024
                     // it shows 50 % while bytes 512 to 575 are sent.
@@ -549,7 +549,7 @@ namespace BravoNia.Window
 
                     SendPortData(buffer, true, false);
 
-                    upgradeOffset += STRING_VALUES._64;
+                    upgradeOffset += STRING_VALUES.UPGRADE_BLOCK_SIZE;
 
                     // Checked after advancing, so 100 % is shown once the offset is within one
                     // block of the end. With 1024 bytes this happens after the block at offset
@@ -567,7 +567,7 @@ namespace BravoNia.Window
 
                     sendUpDateEndCommand(true);
 
-                    System.Threading.Thread.Sleep(STRING_VALUES._3000);
+                    System.Threading.Thread.Sleep(STRING_VALUES.RESTART_DELAY_MS);
 
                     initCurPort();
                 }
@@ -605,13 +605,13 @@ namespace BravoNia.Window
                 if (nowRec == STRING_VALUES.USERMCU_UPDATE_START && parameterFileOffset == 0)
                 {
                     responseTimer.Interval = TimeSpan.FromSeconds(5);
-                    AppendPatternText(this.FindResource(STRING_VALUES.NOW_TIME_NULL).ToString() + this.FindResource(STRING_VALUES.UPDATA_USERMCU).ToString() + STRING_VALUES.RED_DOT + this.FindResource(STRING_VALUES.LINUX_PLS_TIP).ToString() + STRING_VALUES.SINGLE_SLASH);
+                    AppendPatternText(this.FindResource(STRING_VALUES.FIRMWARE_UPGRADING).ToString() + this.FindResource(STRING_VALUES.UPDATA_USERMCU).ToString() + STRING_VALUES.DOT + this.FindResource(STRING_VALUES.WAITING_FOR_RESPONSE).ToString() + STRING_VALUES.ELLIPSIS);
 
-                    byte[] buffer = new byte[STRING_VALUES._64];
-                    System.Buffer.BlockCopy(parameterFileBytes, parameterFileOffset, buffer, 0, STRING_VALUES._64);
-                    parameterFileOffset += STRING_VALUES._64;
+                    byte[] buffer = new byte[STRING_VALUES.UPGRADE_BLOCK_SIZE];
+                    System.Buffer.BlockCopy(parameterFileBytes, parameterFileOffset, buffer, 0, STRING_VALUES.UPGRADE_BLOCK_SIZE);
+                    parameterFileOffset += STRING_VALUES.UPGRADE_BLOCK_SIZE;
 
-                    double proVal = (Double)STRING_VALUES._64 / parameterFileLength * 100;
+                    double proVal = (Double)STRING_VALUES.UPGRADE_BLOCK_SIZE / parameterFileLength * 100;
                     UpdateUpgradeProgress(proVal, STRING_VALUES.WIFI_UPDATA_FILE);
 
                     SendPortData(buffer, true, false);
@@ -621,8 +621,8 @@ namespace BravoNia.Window
                     responseTimer.Interval = TimeSpan.FromSeconds(5);
                     Thread.Sleep(1);
 
-                    byte[] buffer = new byte[STRING_VALUES._64];
-                    System.Buffer.BlockCopy(parameterFileBytes, parameterFileOffset, buffer, 0, STRING_VALUES._64);
+                    byte[] buffer = new byte[STRING_VALUES.UPGRADE_BLOCK_SIZE];
+                    System.Buffer.BlockCopy(parameterFileBytes, parameterFileOffset, buffer, 0, STRING_VALUES.UPGRADE_BLOCK_SIZE);
 
                     double percentage = (Double)parameterFileOffset / (Double)parameterFileLength * 100;
                     UpdateUpgradeProgress(percentage, STRING_VALUES.WIFI_UPDATA_FILE);
@@ -635,7 +635,7 @@ namespace BravoNia.Window
                         UpdateUpgradeProgress(100, STRING_VALUES.WIFI_UPDATA_FILE);
                     }
 
-                    parameterFileOffset += STRING_VALUES._64;
+                    parameterFileOffset += STRING_VALUES.UPGRADE_BLOCK_SIZE;
                 }
                 else if (parameterFileOffset >= parameterFileLength)
                 {
@@ -645,7 +645,7 @@ namespace BravoNia.Window
 
                     sendUpDateEndCommand(true);
 
-                    System.Threading.Thread.Sleep(STRING_VALUES._3000);
+                    System.Threading.Thread.Sleep(STRING_VALUES.RESTART_DELAY_MS);
                     //再次发送查询编号指令
                     initCurPort();
                 }

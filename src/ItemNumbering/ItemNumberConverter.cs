@@ -11,12 +11,12 @@ namespace ItemNumbering
     {
         public object Convert(object[] values, Type targetType,object parameter,System.Globalization.CultureInfo culture)
         {
-            var i = values[0];
+            var item = values[0];
             //used to  convert the value of the cells to the index of the row
-            var it = values[1] as System.Windows.Controls.ItemCollection;
+            var items = values[1] as System.Windows.Controls.ItemCollection;
             // IndexOf returns -1 when the item is absent, and so does a collection not yet bound,
             // giving 0, which the clamp raises to 1.
-            int index = it?.IndexOf(i) ?? -1;
+            int index = items?.IndexOf(item) ?? -1;
             return FormatItemNumber((index+1).ToString());
         }
 
@@ -31,9 +31,9 @@ namespace ItemNumbering
                 
                 // Clamps to 1..200, so 250 shows as "200" and 0 as "001".
                 if (index > maxIndex)
-                { index = 200; }
+                { index = maxIndex; }
                 if (index < minIndex)
-                { index = 1; }
+                { index = minIndex; }
             }
             catch (Exception)
             {

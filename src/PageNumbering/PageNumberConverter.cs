@@ -12,13 +12,13 @@ ItemCollection items = values[1] as ItemCollection;
 // An item not in the list, or no list bound yet, gives -1, which becomes 0 and is clamped to
 // page 001.
 int index = items?.IndexOf(item) ?? -1;
-return FormatPageNumber(((index + 1)).ToString());
+return FormatPageNumber((index + 1).ToString());
 }
 
 public string FormatPageNumber(string text)
 {
 // If parsing fails, number stays 0 and the result is "000".
-double number = (0);
+double number = 0;
 int max = 200;
 int min = 1;
 string result;
@@ -27,11 +27,11 @@ try
 number = System.Double.Parse(text);
 if(number>max)
 {
-number = 200;
+number = max;
 }
 if(number<min)
 {
-number = 1;
+number = min;
 }
 }
 catch(System.Exception)

@@ -31,11 +31,11 @@ namespace App.ItemNumbering
                 number = double.Parse(text);
                 if (number >maximum)
                 {
-                    number = 200;
+                    number = maximum;
                 }
                 if(number < minimum)
                 {
-                    number = 1;
+                    number = minimum;
                 }
             }
             catch(Exception )

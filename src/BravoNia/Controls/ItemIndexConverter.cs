@@ -13,11 +13,11 @@ namespace BravoNia.Controls
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            object UsersItem = values[0];
-            System.Windows.Controls.ItemCollection CollectionItem = values[1] as System.Windows.Controls.ItemCollection;
+            object item = values[0];
+            System.Windows.Controls.ItemCollection items = values[1] as System.Windows.Controls.ItemCollection;
             // IndexOf returns -1 for an item not in the collection, and so does a collection not
             // yet bound, so the number becomes 0 and is then raised to 1, giving "001".
-            int ItemIndex = CollectionItem?.IndexOf(UsersItem) ?? -1;
+            int ItemIndex = items?.IndexOf(item) ?? -1;
             string indexStr = (ItemIndex + 1).ToString();
             return TransFormToStr(indexStr);
         }
@@ -29,22 +29,22 @@ namespace BravoNia.Controls
         /// <returns></returns>
         public string TransFormToStr(string indexStr)
         {
-            double indexInt = 0;
+            double number = 0;
             int maxnum = 200;
             int minnum = 1;
             try
             {
-                indexInt = Double.Parse(indexStr);
+                number = Double.Parse(indexStr);
                 // A 250th item shows as "200", so rows past 200 share one label.
-                if (indexInt > maxnum)
-                    indexInt = 200;
-                if (indexInt < minnum)
-                    indexInt = 1;
+                if (number > maxnum)
+                    number = maxnum;
+                if (number < minnum)
+                    number = minnum;
             }
             catch (Exception)
             {
             }
-            string str = indexInt.ToString();
+            string str = number.ToString();
             // The 12th item gives "12", then "012"; 200 stays "200".
             str = str.PadLeft(3, '0');
             return str;

@@ -24,12 +24,12 @@ namespace BravoNia.Window
         {
             try
             {
-                // The scan timer is restarted only if it was stopped and readErrCount is not -1.
-                // The logo counterpart below does not check readErrCount.
-                if (isScanActive == false && readErrCount != -1)
+                // The poll timer is restarted only if it was stopped and timerStatus is not -1.
+                // The logo counterpart below does not check timerStatus.
+                if (isPollRunning == false && timerStatus != -1)
                 {
-                    scanTimer.Start();
-                    isScanActive = true;
+                    pollTimer.Start();
+                    isPollRunning = true;
                 }
                 Style buttonStyle = new Style();
                 buttonStyle = (Style)this.FindResource("ButtonStyle");
@@ -73,10 +73,10 @@ namespace BravoNia.Window
         {
             try
             {
-                if (isScanActive == false)
+                if (isPollRunning == false)
                 {
-                    scanTimer.Start();
-                    isScanActive = true;
+                    pollTimer.Start();
+                    isPollRunning = true;
                 }
                 Style buttonStyle = new Style();
                 buttonStyle = (Style)this.FindResource("ButtonStyle");
@@ -152,11 +152,11 @@ namespace BravoNia.Window
                     CheckFirmwareUpdate();
                     // The Modbus branch returns early. The current-range controls keep their
                     // earlier visibility, and the upgrade buttons are enabled only when
-                    // readErrCount is -1.
+                    // timerStatus is -1.
                     if (firmwareProtocol == "Modbus")
                     {
                         DebugInfo(this.FindResource("Modbus").ToString() + "\r" + this.FindResource("FirmWare").ToString() + "\r");
-                        if (readErrCount == -1)
+                        if (timerStatus == -1)
                         {
                             Style buttonStyle1 = new Style();
                             buttonStyle1 = (Style)this.FindResource("ButtonStyle");
@@ -282,7 +282,7 @@ namespace BravoNia.Window
                 // Zero is padded to SignificantDigits and the decimal separator is inserted later.
                 // For example, 4 digits with 2 decimals turns "0000" into "00.00".
                 string zeroText = 0.ToString().PadLeft(SignificantDigits, '0');
-                ReDarwDivisionCanvas(0, maxVoltageValue0, 0, maxCurrentValue0);
+                RedrawMeters(0, maxVoltageValue0, 0, maxCurrentValue0);
                 CurrentMaxText.Text = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue, currentDecimal, SignificantDigits);
                 VoltageMaxText.Text = GetJudgeValue(maxVoltageValue0.ToString(), maxVoltageValue0, minVoltageValue, voltageDecimal, SignificantDigits);
                 string zeroVoltage = zeroText.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
@@ -564,7 +564,7 @@ namespace BravoNia.Window
         /// <summary>
         /// 绘制圆表盘
         /// </summary>
-        private void ReDarwDivisionCanvas(double minVoltageValue_cur, double maxVoltageValue_cur, double minCurrentValue_cur, double maxCurrentValue_cur)
+        private void RedrawMeters(double minVoltageValue_cur, double maxVoltageValue_cur, double minCurrentValue_cur, double maxCurrentValue_cur)
         {
             try
             {

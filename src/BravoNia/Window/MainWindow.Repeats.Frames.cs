@@ -27,9 +27,9 @@ namespace BravoNia.Window
                     else if ((UInt16)((buff[2] << 8) + buff[3]) == 0x36) //切换
                     {
                         // A switch reply and a delay reply, registers 0x37 to 0x3E, both restart
-                        // the scan timer and mark the scan as active.
-                        scanTimer.Start();
-                        isScanActive = true;
+                        // the poll timer and mark polling as running.
+                        pollTimer.Start();
+                        isPollRunning = true;
 
                         //u更新LED最新状态
                         CheckLamp.Background = ChangeSignalLamp(LorneroStringLibrary.statuOff);
@@ -39,8 +39,8 @@ namespace BravoNia.Window
                         //u更新LED最新状态
                         CheckLamp.Background = ChangeSignalLamp(LorneroStringLibrary.statuOff);
 
-                        scanTimer.Start();
-                        isScanActive = true;
+                        pollTimer.Start();
+                        isPollRunning = true;
 
                         timerCheck();
 
@@ -53,7 +53,7 @@ namespace BravoNia.Window
                         // states 1, 2 and 3.
                         if ((UInt16)((buff[4] << 8) + buff[5]) == 0)
                         {
-                            isScanRunning = false;
+                            isAutoMode = false;
 
                             OpenBorder.Background = ChangeSignalLamp(LorneroStringLibrary.statuCtrlOff);
                             //u设置指令按键样式为绿色
@@ -62,7 +62,7 @@ namespace BravoNia.Window
                         }
                         else
                         {
-                            isScanRunning = true;
+                            isAutoMode = true;
 
                             OpenBorder.Background = ChangeSignalLamp(LorneroStringLibrary.statuDigit);
                             //u设置指令按键样式为红色
@@ -270,7 +270,7 @@ namespace BravoNia.Window
 
                 if (ratio == 0)
                 {
-                    isScanRunning = false;
+                    isAutoMode = false;
 
                     Style basicStyle = new Style();
                     basicStyle = (Style)this.FindResource("GreenButton");
@@ -279,7 +279,7 @@ namespace BravoNia.Window
                 }
                 else
                 {
-                    isScanRunning = true;
+                    isAutoMode = true;
 
                     Style basicStyle = new Style();
                     //u设置指令按键样式为红色

@@ -110,12 +110,12 @@ namespace BravoNia.Window
         {
             try
             {
-                if (IsSliderDragging)
+                if (AutoScrollEnabled)
                 {
                     // Each row is 30 units tall, so rows past the fifth scroll the view so the
                     // highlighted row sits five rows below the top. For example, id 12 gives an
                     // offset of (12 − 5) × 30 = 210. Ids below 5 go back to the top. This only
-                    // happens while IsSliderDragging is true.
+                    // happens while AutoScrollEnabled is true.
                     if (id >= 5 && MultScrollViewer.VerticalOffset != (id - 5) * 30)
                     {
                         MultScrollViewer.ScrollToVerticalOffset((id - 5) * 30);
@@ -1013,7 +1013,7 @@ namespace BravoNia.Window
                 Slider slider = sender as Slider;
                 // Dragging is flagged while the mouse is down, so HighlightRow follows the active
                 // row with the scroll view during a drag.
-                IsSliderDragging = false;
+                AutoScrollEnabled = false;
                 slider.Background = ChangeSignalLamp("#24D93A");
             }
             catch (Exception ex)
@@ -1026,7 +1026,7 @@ namespace BravoNia.Window
         {
             try
             {
-                IsSliderDragging = true;
+                AutoScrollEnabled = true;
                 Slider slider = sender as Slider;
                 slider.Background = ChangeSignalLamp("#294E83");
             }

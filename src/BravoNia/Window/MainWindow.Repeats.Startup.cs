@@ -21,52 +21,52 @@ namespace BravoNia.Window
         /// </summary>
         public MainWindow()
         {
-            OnlineIconModel = new AboutWindow();
-            HoldOutputPopup = new CheckWindow();
-            GetFirmWarePopup = new FirmWareWindow();
-            ViewPopup = new InformationWindow();
+            aboutWindow = new AboutWindow();
+            checkWindow = new CheckWindow();
+            firmWareWindow = new FirmWareWindow();
+            informationWindow = new InformationWindow();
             LanguagePopup = new LanguageWindow();
             LogoPopup = new LogoUpgradeWindow();
-            MemoryPopup = new SoftWindow();
-            SPopup = new ShortcutArrayWindow();
-            VoltagePopup = new ImageProcessWindow();
+            softWindow = new SoftWindow();
+            shortcutArrayWindow = new ShortcutArrayWindow();
+            imageProcessWindow = new ImageProcessWindow();
             DpsWindow = new WindowDPS.MainWindowDPS();
             StartupWindow = new WindowDPS.StartWindow();
             infoPopup = new PortInfoWindow();
-            GetCommPortPopup = new WifiNetWorkWindow();
+            wifiNetworkWindow = new WifiNetWorkWindow();
             OnlineButtonIsChecked = true;
-            timeSeriesDataIsChecked = false;
-            IsChecked = false;
-            sliderIsChecked = false;
-            maxBacklight = "100";
-            holdOutputIsChecked = false;
-            regualtorOutputIsChecked = false;
+            isSeniorMode = false;
+            isMoreMode = false;
+            isProcessCheckPending = false;
+            processIdText = "100";
+            isFirmDialogShown = false;
+            isLogoDialogShown = false;
             IsShowingDps = false;
-            allQuickStoreIsChecked = false;
-            SetProtectTypeText = -1;
+            isAwaitingReply = false;
+            lastSelectedIndex = -1;
             QuickStoreValue = new List<string>();
             maxMinuteTextLength = 0;
-            IsProductPopup = false;
+            isMaximized = false;
             IsAddressVerify = true;
             RecoveryMemoryIsChecked = false;
-            ErrorPopup = 0;
-            true_string_b_flag = false;
-            testComBox = new List<TestDataModel>();
+            timerStatus = 0;
+            useCommaSeparator = false;
+            testData = new List<TestDataModel>();
             excelDataModels = new List<ExcelDataModel>();
-            BrowserProcess = new System.Diagnostics.Process();
+            targetProcess = new System.Diagnostics.Process();
             DataDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            latestOfleftFirmVersion = new LatestFirmVersionModel();
-            latestOfRightFirmVersion = new LatestFirmVersionModel();
+            latestFirmVersion = new LatestFirmVersionModel();
+            latestSoftVersion = new LatestFirmVersionModel();
             // Both upgrade buffers are fixed at 262144 bytes (256 KiB). Upgrade data longer than
             // that does not fit.
-            upgrageBuffer = new byte[262144];
-            logoNum = 0;
-            logoIndex = 0;
-            IsRecLogoData = false;
-            IsHadSended = false;
-            upgradeFailureNum = 0;
-            readRightData = new byte[262144];
-            logoFailureNums = 0;
+            parameterFileBytes = new byte[262144];
+            parameterFileLength = 0;
+            parameterFileOffset = 0;
+            parameterTransferActive = false;
+            isFirmwareDownloaded = false;
+            upgradeOffset = 0;
+            upgradeBytes = new byte[262144];
+            upgradeLength = 0;
             CommandState = 0;
             currentDecimal = 3;
             voltageDecimal = 2;
@@ -84,95 +84,95 @@ namespace BravoNia.Window
             IOUT_Range_Group = 1;
             currentDecimalGroup = 3;
             SignificantDigits = 4;
-            groupIsChecked = false;
-            PSOutputIsChecked = false;
-            TestIsChecked = false;
-            GroupBuzzer = false;
+            voltageSetPending = false;
+            currentSetPending = false;
+            voltageInputLocked = false;
+            currentInputLocked = false;
             voltageCompensation = 0;
             VoltagePointCollection = new PointCollection();
             CurrentPointCollection = new PointCollection();
-            VoltageSenseValue = 1;
-            judgingLanguages = "zh-CN.xaml";
-            INILanguage = "";
+            sampleIndex = 1;
+            languageCode = "zh-CN.xaml";
+            cultureName = "";
             DecimalSeparator = "1000000";
-            IsExportData = true;
-            PointCount = 1;
-            PointOffset = 0;
-            TotalCount = -1;
+            isNewRun = true;
+            remainingCycles = 1;
+            primaryStepCount = 0;
+            primaryTestMode = -1;
             hostName = System.Net.Dns.GetHostName();
             IsWifiOver = false;
             isDemoMode = false;
-            CommSend = new System.Threading.Thread(SendIpUdpData);
+            udpSendThread = new System.Threading.Thread(SendIpUdpData);
             socketList = new List<System.Net.Sockets.Socket>();
-            IsUpgrade = false;
-            IsSearchComPort = false;
-            isScanRunning = false;
+            isWifiLocked = false;
+            isSerialConnected = false;
+            isAutoMode = false;
             ComPort = new SerialPort();
             SelectedPortName = "";
             // The slave address defaults to 1 until a connection reads it from the address field.
             DeviceAddress = int.Parse("1");
             productModels = new List<ProductModel>();
-            batteryProduct = new ProductModel();
+            selectedProduct = new ProductModel();
             IsDeviceOpened = false;
             headArray = new byte[13];
-            Now = 0;
-            FrameOne = 0;
-            isScanActive = true;
+            frameLength = 0;
+            currentStep = 0;
+            isPollRunning = true;
             IsDpsOpened = false;
-            extendedTop = 0;
-            extendedLeft = 0;
+            savedTop = 0;
+            savedLeft = 0;
             scanTargetValue = 0;
             scanStartValue = 0;
             activeScanKind = -1;
             scanStepIndex = 0;
             scanDelaySeconds = 0;
-            centerDataTimer = new DispatcherTimer();
-            fiveMinutesTimer = new DispatcherTimer();
-            scanTimer = new DispatcherTimer();
-            upgradeTimer = new DispatcherTimer();
-            upgradeResultTimer = new DispatcherTimer();
-            logoTimer = new DispatcherTimer();
-            upTimerCount = 60;
-            comPortIndex = 0;
+            refreshTimer = new DispatcherTimer();
+            responseTimer = new DispatcherTimer();
+            pollTimer = new DispatcherTimer();
+            messageTimer = new DispatcherTimer();
+            countdownTimer = new DispatcherTimer();
+            reconnectTimer = new DispatcherTimer();
+            countdownSeconds = 60;
+            modeSwitchCount = 0;
             IsMultiPortRunning = false;
             IsConnected = true;
-            IsCheck = false;
-            voltageBuffer = new byte[1];
-            batteryTimerCount = 0;
-            currentBuffer = new byte[1];
-            commPortIndex = 0;
+            isPollingActive = false;
+            altReceiveBuffer = new byte[1];
+            multiplePortCount = 0;
+            receiveBuffer = new byte[1];
+            receivedLength = 0;
             addressIndex = -1;
             SetAddressList = new List<int>();
-            grid2 = new System.Windows.Controls.Border();
+            highlightBorder = new System.Windows.Controls.Border();
             PendingCommand = new byte[64];
-            comPortChooseNum = 0;
+            pollIndex = 0;
             ModelConfig = "";
             // A fixed 8-byte Modbus-style request template. The trailing two zero bytes are a
             // placeholder left for a checksum.
-            mobdataArray = new byte[] { 0x00, 0x03, 0x00, 0x01, 0x00, 0x12, 0x00, 0x00 };
-            MultipleOutput = new List<int>();
-            mutipleChennal = 0;
+            readRequestTemplate = new byte[] { 0x00, 0x03, 0x00, 0x01, 0x00, 0x12, 0x00, 0x00 };
+            onlinePorts = new List<int>();
+            foundCount = 0;
             IsPollingEnabled = true;
-            mutipleIsChecked_change = true;
+            isMultiBusy = true;
             PortModels = new List<MultiplePortModel>();
             SlaveAddresses = new List<int>();
-            serialPortName = new List<MultiProductCategory>();
+            productCategories = new List<MultiProductCategory>();
             QuickDataItems = new List<MultiQuickData>();
-            groupGaleTimer = new DispatcherTimer();
-            groupAddTimer = new DispatcherTimer();
+            onlineTimer = new DispatcherTimer();
+            commandTimer = new DispatcherTimer();
             PollTimer = new DispatcherTimer();
-            pollingOctopusTimer = new DispatcherTimer();
+            retryTimer = new DispatcherTimer();
             IndicatorLabels = new List<Label>();
             LampLabels = new List<Label>();
             CheckBoxes = new List<CheckBox>();
             RemarkBoxes = new List<System.Windows.Controls.TextBox>();
             PreviousRow = -1;
-            IsSliderDragging = true;
-            _byte = new byte[11];
-            ep = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 18266);
+            AutoScrollEnabled = true;
+            udpBuffer = new byte[11];
+            localEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 18266);
             // The socket is only created here. It is bound when the window finishes loading, not
             // in the constructor.
-            skt = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork,
+            udpSocket = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork,
                 System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
             // InitializeComponent runs last, after the popups and state exist, so any handlers
             // that XAML raises during load can already use them.
@@ -194,33 +194,33 @@ namespace BravoNia.Window
                 TestSerialPortName();
                 // Every timer here runs on the UI dispatcher, so its Tick handler can touch
                 // controls directly. The timers are configured here but not started.
-                fiveMinutesTimer.Interval = TimeSpan.FromSeconds(1);
+                responseTimer.Interval = TimeSpan.FromSeconds(1);
 
-                fiveMinutesTimer.Tick += FiveMinutesTimerEvent;
-                scanTimer.Interval = new TimeSpan(0, 0, 0, 1);
-                scanTimer.Tick += OneSecTimerEvent;
-                upgradeTimer.Interval = new TimeSpan(0, 0, 0, 1);
-                upgradeTimer.Tick += UpGradeTimerEvent;
-                upgradeResultTimer.Interval = new TimeSpan(0, 0, 0, 1);
-                upgradeResultTimer.Tick += UpGradeResultTimerEvent;
+                responseTimer.Tick += OnResponseTick;
+                pollTimer.Interval = new TimeSpan(0, 0, 0, 1);
+                pollTimer.Tick += OnPollTick;
+                messageTimer.Interval = new TimeSpan(0, 0, 0, 1);
+                messageTimer.Tick += OnMessageTick;
+                countdownTimer.Interval = new TimeSpan(0, 0, 0, 1);
+                countdownTimer.Tick += OnCountdownTick;
                 // The logo timer ticks every 3 seconds. The group add and group timers tick every
                 // 300 ms. The rest tick every second.
-                logoTimer.Interval = new TimeSpan(0, 0, 0, 3);
-                logoTimer.Tick += LogoTimerEvent;
-                groupAddTimer.Interval = new TimeSpan(0, 0, 0, 0, 300);
-                groupAddTimer.Tick += GroupAddTimerEvent;
-                groupGaleTimer.Interval = new TimeSpan(0, 0, 0, 0, 300);
-                groupGaleTimer.Tick += GroupGaleTimerEvent;
+                reconnectTimer.Interval = new TimeSpan(0, 0, 0, 3);
+                reconnectTimer.Tick += OnReconnectTick;
+                commandTimer.Interval = new TimeSpan(0, 0, 0, 0, 300);
+                commandTimer.Tick += OnCommandTick;
+                onlineTimer.Interval = new TimeSpan(0, 0, 0, 0, 300);
+                onlineTimer.Tick += OnOnlineTick;
                 PollTimer.Interval = new TimeSpan(0, 0, 0, 1);
-                PollTimer.Tick += GroupReadTimerEvent;
-                pollingOctopusTimer.Interval = new TimeSpan(0, 0, 0, 1);
-                pollingOctopusTimer.Tick += PollingOctopusTimerEvent;
+                PollTimer.Tick += OnMultiPollTick;
+                retryTimer.Interval = new TimeSpan(0, 0, 0, 1);
+                retryTimer.Tick += OnRetryTick;
                 // Binds the UDP socket to every local interface on port 18266. If another process
                 // holds the port, Bind throws; the user is told, and the address lookup and slider
                 // handlers below still run.
                 try
                 {
-                    skt.Bind(ep);
+                    udpSocket.Bind(localEndPoint);
                 }
                 catch (System.Net.Sockets.SocketException ex)
                 {
@@ -231,8 +231,8 @@ namespace BravoNia.Window
                 // Takes the last address the host name resolves to as the local IP shown in the
                 // Wi-Fi popup. The list order decides which adapter appears. An empty list throws
                 // here.
-                description = ipAddress[ipAddress.Length - 1].ToString();
-                GetCommPortPopup.LocalIpText.Text = description;
+                localIp = ipAddress[ipAddress.Length - 1].ToString();
+                wifiNetworkWindow.LocalIpText.Text = localIp;
                 // Passing true for handledEventsToo makes these handlers fire even when the slider
                 // has already marked the mouse event handled.
                 BrightSlider.AddHandler(MouseLeftButtonUpEvent,
@@ -261,8 +261,8 @@ namespace BravoNia.Window
                 // The window position is recorded on every location change. The setup calls below
                 // also run again on each move, so event subscription and language detection repeat
                 // every time.
-                extendedTop = Top;
-                extendedLeft = Left;
+                savedTop = Top;
+                savedLeft = Left;
                 SubscribeWindowEvents();
                 DetectCultureAndLanguage();
                 // When the startup window is shown, the product and test tables are not refreshed
@@ -284,12 +284,12 @@ namespace BravoNia.Window
         /// </summary>
         private void RefreshProductTables()
         {
-            WriteEventExtended("");
-            WriteEventExtended(this.FindResource("C_Header_Language").ToString());
+            ShowMessage("");
+            ShowMessage(this.FindResource("C_Header_Language").ToString());
 
             productModels = BuildProductModels();
-            testComBox = LoadTestData();
-            TestDataGrid.ItemsSource = testComBox;
+            testData = LoadTestData();
+            TestDataGrid.ItemsSource = testData;
             TestDataGrid.Items.Refresh();
              // Setting the selected index to 0 assumes LoadTestData returned at least one row.
              // With an empty list, WPF leaves the selection at -1.
@@ -316,47 +316,47 @@ namespace BravoNia.Window
             {
                 #region 获得选择的语言并保存到文件中
 
-                INILanguage = System.Threading.Thread.CurrentThread.CurrentCulture.Name;
-                if (INILanguage == "zh-CN")
+                cultureName = System.Threading.Thread.CurrentThread.CurrentCulture.Name;
+                if (cultureName == "zh-CN")
                 {
                     // "中文（中国）"
-                    true_string_b_flag = false;
-                    judgingLanguages = "zh-CN.xaml";
+                    useCommaSeparator = false;
+                    languageCode = "zh-CN.xaml";
                     //修改语言界面的复选框的状态
                     LanguagePopup.Chinese.IsChecked = true;
                 }
-                else if (INILanguage == "en-US" || INILanguage.Contains("zh"))
+                else if (cultureName == "en-US" || cultureName.Contains("zh"))
                 {
-                    true_string_b_flag = true;
-                    judgingLanguages = "en.xaml";
+                    useCommaSeparator = true;
+                    languageCode = "en.xaml";
                     LanguagePopup.English.IsChecked = true;
                 }
-                else if (INILanguage == "fr-FR" || INILanguage.Contains("fr"))
+                else if (cultureName == "fr-FR" || cultureName.Contains("fr"))
                 {
-                    true_string_b_flag = false;
-                    judgingLanguages = "fr.xaml";
+                    useCommaSeparator = false;
+                    languageCode = "fr.xaml";
                     LanguagePopup.French.IsChecked = true;
                 }
-                else if (INILanguage == "de-DE" || INILanguage.Contains("de"))
+                else if (cultureName == "de-DE" || cultureName.Contains("de"))
                 {
-                    true_string_b_flag = false;
-                    judgingLanguages = "de.xaml";
+                    useCommaSeparator = false;
+                    languageCode = "de.xaml";
                     LanguagePopup.German.IsChecked = true;
                 }
                 else
                 {
-                    true_string_b_flag = false;
-                    judgingLanguages = "en.xaml";
+                    useCommaSeparator = false;
+                    languageCode = "en.xaml";
                     LanguagePopup.English.IsChecked = true;
                 }
 
 
                 // The Chinese package is treated as the one already loaded, so only other packages
                 // trigger a switch.
-                if (judgingLanguages != null && judgingLanguages != "zh-CN.xaml")
+                if (languageCode != null && languageCode != "zh-CN.xaml")
                 {
                     #region 设置语言类型
-                    ChangeLanguage(judgingLanguages);
+                    ChangeLanguage(languageCode);
                     #endregion
                 }
 
@@ -373,14 +373,14 @@ namespace BravoNia.Window
             {
                 // This overwrites the flag set by the language branch above. Only the culture's
                 // number format decides the separator path below, not the chosen language.
-                true_string_b_flag = true;
+                useCommaSeparator = true;
             }
             else
             {
-                true_string_b_flag = false;
+                useCommaSeparator = false;
             }
 
-            if (true_string_b_flag == true)
+            if (useCommaSeparator == true)
             {
                 // DecimalSeparator starts as "1000000" from the constructor. It only becomes ","
                 // on this branch, so on the other branch it keeps its constructor value unless the
@@ -390,7 +390,7 @@ namespace BravoNia.Window
             }
             else
             {
-                setLimitVoltageCurrent(0, 10, 0, 5);
+                RedrawMeters(0, 10, 0, 5);
             }
 
             #endregion
@@ -405,40 +405,40 @@ namespace BravoNia.Window
             {
                 // The limits are reset before the range texts are built, so the texts use the
                 // refreshed values.
-                setLimitVoltageCurrent(0, 10, 0, 5);
+                RedrawMeters(0, 10, 0, 5);
                 // This is a zero string padded to SignificantDigits characters. With 4 digits it
                 // is "0000". Each field below inserts the separator at SignificantDigits minus
                 // that quantity's decimals.
-                string outvoltage = 0.ToString().PadLeft(SignificantDigits, '0');
+                string zeroText = 0.ToString().PadLeft(SignificantDigits, '0');
                 CurrentMaxText.Text = GetJudgeValue("Size64电流：0-", maxCurrentValue0, minCurrentValue, currentDecimal, SignificantDigits);
                 VoltageMaxText.Text = GetJudgeValue("电压：0-", maxVoltageValue0, minVoltageValue, voltageDecimal, SignificantDigits);
                 // With SignificantDigits 4 and voltageDecimal 2, the separator goes at index 2,
                 // giving "00.00". Current with 3 decimals gives "0.000". Insert throws if the
                 // decimals exceed SignificantDigits, and the catch below then silently stops the
                 // remaining fields from updating.
-                VoltageSetText.Text = outvoltage.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
-                CurrentSetText.Text = outvoltage.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
+                VoltageSetText.Text = zeroText.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
+                CurrentSetText.Text = zeroText.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
                 BatteryVoltageText.Text = "0" + DecimalSeparator + "0";
                 BatteryWhText.Text = BatteryAhText.Text = "0" + DecimalSeparator + "0";
-                inVoltage.Text = outVoltage.Text = outvoltage.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
-                outCurrent.Text = outvoltage.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
-                outPower.Text = outvoltage.Insert(SignificantDigits - powerDecimal, DecimalSeparator);
+                inVoltage.Text = outVoltage.Text = zeroText.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
+                outCurrent.Text = zeroText.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
+                outPower.Text = zeroText.Insert(SignificantDigits - powerDecimal, DecimalSeparator);
                 VScanStartVoltageText.Text = VScanStopVoltageText.Text =
-                    outvoltage.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
+                    zeroText.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
                 VScanProgressVoltageText.Text = CScanOutVoltageText.Text =
-                    outvoltage.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
+                    zeroText.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
                 VScanOutCurrentText.Text = CScanStartCurrentText.Text =
-                    outvoltage.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
+                    zeroText.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
                 CScanStopCurrentText.Text = CScanProgressCurrentText.Text =
-                    outvoltage.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
-                SPopup.u_setText.Text = SPopup.s_ovpText.Text =
-                    outvoltage.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
-                SPopup.i_setText.Text = SPopup.s_ocpText.Text =
-                    outvoltage.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
-                SPopup.UsetDataTextW.Text = SPopup.SovpDataTextW.Text = outvoltage.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
-                SPopup.IsetDataTextW.Text = SPopup.SocpDataTextW.Text = outvoltage.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
-                MultipleSetVoltageText.Text = outvoltage.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
-                MultipleSetCurrentText.Text = outvoltage.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
+                    zeroText.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
+                shortcutArrayWindow.u_setText.Text = shortcutArrayWindow.s_ovpText.Text =
+                    zeroText.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
+                shortcutArrayWindow.i_setText.Text = shortcutArrayWindow.s_ocpText.Text =
+                    zeroText.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
+                shortcutArrayWindow.UsetDataTextW.Text = shortcutArrayWindow.SovpDataTextW.Text = zeroText.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
+                shortcutArrayWindow.IsetDataTextW.Text = shortcutArrayWindow.SocpDataTextW.Text = zeroText.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
+                MultipleSetVoltageText.Text = zeroText.Insert(SignificantDigits - voltageDecimal, DecimalSeparator);
+                MultipleSetCurrentText.Text = zeroText.Insert(SignificantDigits - currentDecimal, DecimalSeparator);
 
             }
             catch (Exception)
@@ -454,8 +454,8 @@ namespace BravoNia.Window
             try
             {
                 // The same button toggles behaviour. Before a connection it starts the serial
-                // connect; once IsSearchComPort is set, it closes the loop instead.
-                if (!IsSearchComPort)
+                // connect; once isSerialConnected is set, it closes the loop instead.
+                if (!isSerialConnected)
                 {
                     USBSelect.IsEnabled = true;
                     WifiSelect.IsEnabled = false;
@@ -464,17 +464,17 @@ namespace BravoNia.Window
                     // user and leaves the port name and device state untouched; nothing is sent.
                     DeviceAddress = int.Parse(SlaveAddress.Text);
                     SelectedPortName = portNamesCombobox.Text;
-                    GetInformation();
+                    OpenSerialPort();
                     IsAddressVerify = true;
                     // This builds the first request frame with an empty payload. It is sent with
                     // the address check enabled so that the reply can confirm the slave address.
-                    byte[] newdata = SendStingSource("");
-                    fiveMinutesTimer.Interval = TimeSpan.FromSeconds(1);
+                    byte[] newdata = BuildCommand("");
+                    responseTimer.Interval = TimeSpan.FromSeconds(1);
                     SendPortData(newdata, true, false);
                 }
                 else
                 {
-                    CloseLoopStart();
+                    CloseConnection();
                 }
             }
             catch (FormatException ex)
@@ -497,7 +497,7 @@ namespace BravoNia.Window
                 // is false after a serial connect, picks the path.
                 if (!IsWifiOver)
                 {
-                    IsSearchComPort = true;
+                    isSerialConnected = true;
                     AllCanvas.IsEnabled = false;
                     portNamesCombobox.IsEnabled = false;
                     baudRateCombobox.IsEnabled = false;
@@ -509,13 +509,13 @@ namespace BravoNia.Window
                     // Clamps the entered slave address to the range 1–255 with no decimals, padded
                     // to three digits, for example "7" becomes "007".
                     SlaveAddress.Text = GetJudgeValue(SlaveAddress.Text, 255, 1, 0, 3);
-                    BaueRateCombobox(baudRateCombobox.Text);
+                    ApplyBaudRate(baudRateCombobox.Text);
                 }
                 else
                 {
                     AllCanvas.IsEnabled = false;
-                    GetCommPortPopup.WifiNameText.IsReadOnly = true;
-                    GetCommPortPopup.WifiPasswordText.IsReadOnly = true;
+                    wifiNetworkWindow.WifiNameText.IsReadOnly = true;
+                    wifiNetworkWindow.WifiPasswordText.IsReadOnly = true;
                     WifiwifiConnectButton.IsEnabled = false;
                     WifiSlaveAddress.IsEnabled = false;
                     WifiSlaveAddressAdd.IsEnabled = false;

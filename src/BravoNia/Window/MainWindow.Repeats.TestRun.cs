@@ -49,9 +49,9 @@ namespace BravoNia.Window
                     // nowStatus values used here are 1 for started, 4 for paused and 3 for
                     // resumed. Pause accepts 1 or 3, and resume accepts only 4.
                     nowStatus = 1;
-                    // When the scan is not running, starting goes through
+                    // When isAutoMode is not set, starting goes through
                     // SearchSignlePortAndChange(true) rather than calling StartTestRun directly.
-                    if (!isScanRunning)
+                    if (!isAutoMode)
                     {
                         SearchSignlePortAndChange(true);
                     }
@@ -110,8 +110,8 @@ namespace BravoNia.Window
                 TestStartPauseBorder.Background = ChangeSignalLamp("#FF1BA1E2");
                 // The timer is stopped while the set-point frame for the current step is built and
                 // sent, then started again after the send.
-                scanTimer.Stop();
-                isScanActive = false;
+                pollTimer.Stop();
+                isPollRunning = false;
                 // Delayed must parse as an integer, or the exception ends the start here, after
                 // the buttons have already been switched; the catch starts the timer again.
                 ThisTestDataModels[NowSteps - 1].State = int.Parse(ThisTestDataModels[NowSteps - 1].Delayed) + this.FindResource("TestDataState_DelayTime").ToString();
@@ -122,13 +122,13 @@ namespace BravoNia.Window
                 // The set-point frame carries the current row's voltage and current.
                 byte[] bytes = BuildSetPointFrame(ThisTestDataModels[NowSteps - 1].Voltage, ThisTestDataModels[NowSteps - 1].Current);
                 SendPortData(bytes, false, true);
-                scanTimer.Start();
-                isScanActive = true;
+                pollTimer.Start();
+                isPollRunning = true;
             }
             catch (Exception ex)
             {
-                scanTimer.Start();
-                isScanActive = true;
+                pollTimer.Start();
+                isPollRunning = true;
                 ShowMsgBox("Tips-title1", "Msg2");
             }
         }
@@ -160,15 +160,15 @@ namespace BravoNia.Window
                         {
                             RefreshSignleModelGridData(this.FindResource("TestStatus_Pausing").ToString());
                         }
-                        // Only a running scan is told to stop.
-                        if (isScanRunning)
+                        // Only with isAutoMode set is it told to stop.
+                        if (isAutoMode)
                         {
                             SearchSignlePortAndChange(false);
                         }
                         // The timer keeps running while paused, so readings continue during the
                         // pause.
-                        scanTimer.Start();
-                        isScanActive = true;
+                        pollTimer.Start();
+                        isPollRunning = true;
                     }
                     else
                     {
@@ -194,13 +194,13 @@ namespace BravoNia.Window
                     nowStatus = 3;
                     if (ComPort.IsOpen || isDemoMode)
                     {
-                        if (!isScanRunning)
+                        if (!isAutoMode)
                         {
                             SearchSignlePortAndChange(true);
                         }
                         else
                         {
-                            // Resumes with the scan already running; the current step is sent
+                            // Resumes with isAutoMode already set; the current step is sent
                             // again.
                             EnterPausedState();
                         }
@@ -235,16 +235,16 @@ namespace BravoNia.Window
                 {
                     RefreshSignleModelGridData(this.FindResource("TestStatus_Continuous").ToString());
                 }
-                scanTimer.Stop();
-                isScanActive = false;
+                pollTimer.Stop();
+                isPollRunning = false;
                 TestDataGrid.Items.Refresh();
                 TestDataGrid.SelectedIndex = NowSteps - 1;
                 NowStepsText.Text = GetJudgeValue(NowSteps.ToString(), 200, 0, 0, 3);
                 TestDataGrid.ScrollIntoView(ThisTestDataModels[NowSteps - 1]);
                 byte[] bytes = BuildSetPointFrame(ThisTestDataModels[NowSteps - 1].Voltage, ThisTestDataModels[NowSteps - 1].Current);
                 SendPortData(bytes, false, true);
-                scanTimer.Start();
-                isScanActive = true;
+                pollTimer.Start();
+                isPollRunning = true;
             }
             catch (Exception ex)
             {
@@ -377,7 +377,7 @@ namespace BravoNia.Window
                 MulMONETtingsTimer01.Stop();
                 PollTimer.Stop();
                 // The scroll position is reset before the grid is rebuilt or refreshed.
-                if (IsSliderDragging)
+                if (AutoScrollEnabled)
                 {
                     MultScrollViewer.ScrollToVerticalOffset(0);
                 }
@@ -388,7 +388,7 @@ namespace BravoNia.Window
                         // fails, the controls stay disabled.
                         if (CheckSerialPortBaundRate(baudRateCombobox.Text))
                         {
-                            if (IsSliderDragging)
+                            if (AutoScrollEnabled)
                             {
                                 MultScrollViewer.ScrollToHorizontalOffset(0);
                             }

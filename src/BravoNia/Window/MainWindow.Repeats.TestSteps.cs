@@ -72,18 +72,18 @@ namespace BravoNia.Window
 						ShowStatusMessage(this.FindResource(StringResources.StringLookup.ReturnString(6354)).ToString());
 					}
 					Style styMainText = new Style();
-					scanTimer.Stop();
-					isScanActive = false;
+					pollTimer.Stop();
+					isPollRunning = false;
 					styMainText = (Style)this.FindResource(StringResources.StringLookup.ReturnString(1628));
 					OpenButton.Style = styMainText;
 					OpenBorder.Background = ChangeSignalLamp(StringResources.StringLookup.ReturnString(600));
-					isScanRunning = false;
+					isAutoMode = false;
 					// This frame is sent on its own, without going through BuildSetPointFrame. The
-					// scan timer is stopped around the send and restarted afterwards.
+					// poll timer is stopped around the send and restarted afterwards.
 					byte[] sendData = new byte[8] { 1, 6, 0, 18, 0, 0, 0, 0 };
 					SendPortData(sendData, false, true);
-					scanTimer.Start();
-					isScanActive = true;
+					pollTimer.Start();
+					isPollRunning = true;
 				}
 				else
 				{
@@ -486,8 +486,8 @@ namespace BravoNia.Window
 				CurrentSetText.Text = GetJudgeValue(CurrentSetText.Text, maxCurrentValue, minCurrentValue, currentDecimal, SignificantDigits);
 				Ammeterzhizhen.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
 				SendCurrentSetting();
-				scanTimer.Start();
-				isScanActive = true;
+				pollTimer.Start();
+				isPollRunning = true;
 			}
 			catch (Exception)
 			{
@@ -577,8 +577,8 @@ namespace BravoNia.Window
 			{
 				// The timer is stopped while the step changes so that no tick sees a half-updated
 				// cursor. It is restarted only after the new frame has been sent.
-				scanTimer.Stop();
-				isScanActive = false;
+				pollTimer.Stop();
+				isPollRunning = false;
 				elapsedTime = 0;
 				// Going past the stop step ends one cycle and wraps the cursor to the start step.
 				// When remainingCycles reaches zero, the run stops instead of sending another
@@ -623,8 +623,8 @@ namespace BravoNia.Window
 					stepDelay = int.Parse(testDataList[currentStep - 1].Delayed);
 					stepFrame = BuildSetPointFrame(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
 					SendPortData(stepFrame, false, true);
-					scanTimer.Start();
-					isScanActive = true;
+					pollTimer.Start();
+					isPollRunning = true;
 				}
 			}
 			catch (Exception)
@@ -694,9 +694,9 @@ namespace BravoNia.Window
 				if (ComPort.IsOpen || isDemoMode)
 				{
 					runMode = 2;
-					// If scanning is not running it is started here first. The test sequence
+					// If isAutoMode is not set, it is switched on here first. The test sequence
 					// itself runs on a later click.
-					if (!isScanRunning)
+					if (!isAutoMode)
 					{
 						SetScanState(true);
 					}
@@ -756,8 +756,8 @@ namespace BravoNia.Window
 						ShowStatusMessage(this.FindResource(StringResources.StringLookup.ReturnString(6522)).ToString());
 					}
 				}
-				scanTimer.Stop();
-				isScanActive = false;
+				pollTimer.Stop();
+				isPollRunning = false;
 				if (remainingCycles != 0)
 				{
 					// This is the cycle number shown to the user. With CycleTimes 5 and 3 cycles
@@ -765,12 +765,12 @@ namespace BravoNia.Window
 					NowCycleText.Text = GetJudgeValue((int.Parse(CycleTimesText.Text) - remainingCycles + 1).ToString(), 999, 0, 0, 3);
 				}
 				// The cursor has already wrapped to the start step with no cycles left, which
-				// means the sequence is complete. The timer is restarted so scanning goes on, and
+				// means the sequence is complete. The timer is restarted so polling goes on, and
 				// no frame is sent.
 				if (remainingCycles == 0 && currentStep == int.Parse(TestStartText.Text))
 				{
-					scanTimer.Start();
-					isScanActive = true;
+					pollTimer.Start();
+					isPollRunning = true;
 					OpenADialogBox(StringResources.StringLookup.ReturnString(1136), StringResources.StringLookup.ReturnString(6542));
 					return;
 				}
@@ -807,8 +807,8 @@ namespace BravoNia.Window
 				TestDataGrid.ScrollIntoView(testDataList[currentStep - 1]);
 				senData = BuildSetPointFrame(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
 				SendPortData(senData, false, true);
-				scanTimer.Start();
-				isScanActive = true;
+				pollTimer.Start();
+				isPollRunning = true;
 				// The cursor moves one step past the step just sent, so on the next call
 				// currentStep - 2 is the step that was running before. A wrap back to the start
 				// step also uses up one cycle.

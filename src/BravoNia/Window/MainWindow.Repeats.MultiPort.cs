@@ -1006,13 +1006,13 @@ namespace BravoNia.Window
         }
 
 
-        private void OnSliderMouseUp(object sender, MouseButtonEventArgs e)
+        private void OnSliderMouseDown(object sender, MouseButtonEventArgs e)
         {
             try
             {
                 Slider slider = sender as Slider;
-                // Dragging is flagged while the mouse is down, so HighlightRow follows the active
-                // row with the scroll view during a drag.
+                // Auto-scroll is off while the mouse is down, so HighlightRow does not move the
+                // scroll view during a drag; the release turns it on again.
                 AutoScrollEnabled = false;
                 slider.Background = ChangeSignalLamp("#24D93A");
             }
@@ -1022,7 +1022,7 @@ namespace BravoNia.Window
             }
         }
 
-        private void OnSliderMouseDown(object sender, MouseButtonEventArgs e)
+        private void OnSliderMouseUp(object sender, MouseButtonEventArgs e)
         {
             try
             {

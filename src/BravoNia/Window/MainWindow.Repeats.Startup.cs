@@ -238,13 +238,13 @@ namespace BravoNia.Window
                 BrightSlider.AddHandler(MouseLeftButtonUpEvent,
                     new System.Windows.Input.MouseButtonEventHandler(BrightSlider_Change), true);
                 HorizontalSlider.AddHandler(MouseLeftButtonUpEvent,
-                    new System.Windows.Input.MouseButtonEventHandler(OnSliderMouseDown), true);
+                    new System.Windows.Input.MouseButtonEventHandler(OnSliderMouseUp), true);
                 HorizontalSlider.AddHandler(MouseLeftButtonDownEvent,
-                    new System.Windows.Input.MouseButtonEventHandler(SetSlider_PreviewMouseLeftButtonDown), true);
-                VerticalSlider.AddHandler(MouseLeftButtonUpEvent,
                     new System.Windows.Input.MouseButtonEventHandler(OnSliderMouseDown), true);
+                VerticalSlider.AddHandler(MouseLeftButtonUpEvent,
+                    new System.Windows.Input.MouseButtonEventHandler(OnSliderMouseUp), true);
                 VerticalSlider.AddHandler(MouseLeftButtonDownEvent,
-                    new System.Windows.Input.MouseButtonEventHandler(SetSlider_PreviewMouseLeftButtonDown), true);
+                    new System.Windows.Input.MouseButtonEventHandler(OnSliderMouseDown), true);
             }
             catch (Exception)
             {

@@ -77,15 +77,15 @@ namespace BravoNia.Window
                             {
                                 BeginCurrentScan();
                             }
-                            else if (testRunState == 1)
+                            else if (primaryTestMode == 1)
                             {
                                 StartTestRun();
                             }
-                            else if (testRunState == 2)
+                            else if (primaryTestMode == 2)
                             {
                                 RunTestSequence();
                             }
-                            else if (testRunState == 3)
+                            else if (primaryTestMode == 3)
                             {
                                 EnterPausedState();
                             }
@@ -124,14 +124,14 @@ namespace BravoNia.Window
                     else if ((UInt16)((buff[2] << 8) + buff[3]) >= 0x50 && (UInt16)((buff[2] << 8) + buff[3]) <= 0x78)
                     {
                         //更新监控项
-                        highVoltageConstant.u_setText.Text = highVoltageConstant.UsetDataTextW.Text;
-                        highVoltageConstant.i_setText.Text = highVoltageConstant.IsetDataTextW.Text;
-                        highVoltageConstant.s_ovpText.Text = highVoltageConstant.SovpDataTextW.Text;
-                        highVoltageConstant.s_ocpText.Text = highVoltageConstant.SocpDataTextW.Text;
+                        shortcutArrayWindow.u_setText.Text = shortcutArrayWindow.UsetDataTextW.Text;
+                        shortcutArrayWindow.i_setText.Text = shortcutArrayWindow.IsetDataTextW.Text;
+                        shortcutArrayWindow.s_ovpText.Text = shortcutArrayWindow.SovpDataTextW.Text;
+                        shortcutArrayWindow.s_ocpText.Text = shortcutArrayWindow.SocpDataTextW.Text;
 
-                        highVoltageConstant.SureButton.IsEnabled = true;
-                        highVoltageConstant.WriteButtonBorder.IsEnabled = true;
-                        highVoltageConstant.WriteButtonBorder.Background = ChangeSignalLamp(LorneroStringLibrary.statuCtrlOff);
+                        shortcutArrayWindow.SureButton.IsEnabled = true;
+                        shortcutArrayWindow.WriteButtonBorder.IsEnabled = true;
+                        shortcutArrayWindow.WriteButtonBorder.Background = ChangeSignalLamp(LorneroStringLibrary.statuCtrlOff);
                     }
                 }
             }
@@ -146,10 +146,10 @@ namespace BravoNia.Window
         /// </summary>
         private void PostFrameToUi(byte[] buff)
         {
-            MainWindow.FrameHandler dele = new MainWindow.FrameHandler(ProcessMeasurementFrame);
+            MainWindow.FrameHandler handler = new MainWindow.FrameHandler(ProcessMeasurementFrame);
             // Send priority runs the frame before other pending dispatcher work, so the readings
             // are handled in arrival order ahead of rendering.
-            this.Dispatcher.BeginInvoke((Delegate)dele, System.Windows.Threading.DispatcherPriority.Send, (object)buff);
+            this.Dispatcher.BeginInvoke((Delegate)handler, System.Windows.Threading.DispatcherPriority.Send, (object)buff);
         }
 
         /// <summary>
@@ -162,98 +162,98 @@ namespace BravoNia.Window
                 ExcelDataModel excelData = new ExcelDataModel();
 
                 //系统温度
-                UInt16 LH = (UInt16)(buff[3] << 8 | buff[4]);
-                UInt16 LD = (UInt16)(buff[5] << 8 | buff[6]);
-                UInt16 LE = (UInt16)(buff[7] << 8 | buff[8]);
-                UInt16 LT = (UInt16)(buff[9] << 8 | buff[10]);
+                UInt16 tempCSign = (UInt16)(buff[3] << 8 | buff[4]);
+                UInt16 tempC = (UInt16)(buff[5] << 8 | buff[6]);
+                UInt16 tempFSign = (UInt16)(buff[7] << 8 | buff[8]);
+                UInt16 tempF = (UInt16)(buff[9] << 8 | buff[10]);
                 //u设置电压
-                UInt16 LH1 = (UInt16)(buff[11] << 8 | buff[12]);
+                UInt16 setVoltage = (UInt16)(buff[11] << 8 | buff[12]);
                 //u设置电流
-                UInt16 LL1 = (UInt16)(buff[13] << 8 | buff[14]);
+                UInt16 setCurrent = (UInt16)(buff[13] << 8 | buff[14]);
                 //u输出电压
-                UInt16 LI1 = (UInt16)(buff[15] << 8 | buff[16]);
+                UInt16 outVoltageNum = (UInt16)(buff[15] << 8 | buff[16]);
 
-                SystemTempC.Text = GetValueByDecimal(LD, 1, 0, 2, decimalToSign(LH));
-                SystemTempF.Text = GetValueByDecimal(LT, 1, 0, 3, decimalToSign(LE));
-                if (TemporarySchemeState == false)
+                SystemTempC.Text = GetValueByDecimal(tempC, 1, 0, 2, decimalToSign(tempCSign));
+                SystemTempF.Text = GetValueByDecimal(tempF, 1, 0, 3, decimalToSign(tempFSign));
+                if (voltageInputLocked == false)
                 {
-                    if (VoltageTemporaryChange)
+                    if (voltageSetPending)
                     {
                         // A set value that differs from the device by more than half the span, for
                         // example more than 30.5 V when the span is 0 to 61 V, is overwritten from
                         // the device value and the command button turns red. Otherwise the change
                         // is confirmed and the flag is cleared.
-                        if ((double.Parse(VoltageSetText.Text) - double.Parse(GetValueByDecimal(LH1, Math.Pow(10, voltageDecimal), voltageDecimal, SignificantDigits, 1))) > (maxVoltageValue - minVoltageValue) * 0.5)
+                        if ((double.Parse(VoltageSetText.Text) - double.Parse(GetValueByDecimal(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, SignificantDigits, 1))) > (maxVoltageValue - minVoltageValue) * 0.5)
                         {
-                            VoltageSetText.Text = GetValueByDecimal(LH1, Math.Pow(10, voltageDecimal), voltageDecimal, SignificantDigits, 1);
+                            VoltageSetText.Text = GetValueByDecimal(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, SignificantDigits, 1);
                             if (maxVoltageValue > Convert.ToDouble(VoltageMaxText.Text))
                                 maxVoltageValue = Convert.ToDouble(VoltageMaxText.Text);
-                            RotatingP.Angle = rotateAngle(maxVoltageValue, minVoltageValue, Convert.ToDouble(VoltageSetText.Text));
+                            voltageNeedleRotate.Angle = rotateAngle(maxVoltageValue, minVoltageValue, Convert.ToDouble(VoltageSetText.Text));
                             //u设置指令按键样式为红色
                             upButnClickCommandSend(LorneroStringLibrary.SendINSTR_STATE_1, LorneroStringLibrary.statuRed);
                         }
                         else
                         {
-                            exceedLowerLimitVoltageVictory();
-                            VoltageTemporaryChange = false;
+                            SendVoltageSetting();
+                            voltageSetPending = false;
                         }
                     }
                     else
                     {
-                        VoltageSetText.Text = GetValueByDecimal(LH1, Math.Pow(10, voltageDecimal), voltageDecimal, SignificantDigits, 1);
-                        RotatingP.Angle = rotateAngle(maxVoltageValue, minVoltageValue, Convert.ToDouble(VoltageSetText.Text));
+                        VoltageSetText.Text = GetValueByDecimal(setVoltage, Math.Pow(10, voltageDecimal), voltageDecimal, SignificantDigits, 1);
+                        voltageNeedleRotate.Angle = rotateAngle(maxVoltageValue, minVoltageValue, Convert.ToDouble(VoltageSetText.Text));
                     }
                 }
-                if (TemporarySchemeBit == false)
+                if (currentInputLocked == false)
                 {
-                    if (CurrentTemporaryChange)
+                    if (currentSetPending)
                     {
-                        if ((double.Parse(CurrentSetText.Text) - double.Parse(GetValueByDecimal(LL1, Math.Pow(10, currentDecimal), currentDecimal, SignificantDigits, 1))) > (maxCurrentValue - minCurrentValue) * 0.5)
+                        if ((double.Parse(CurrentSetText.Text) - double.Parse(GetValueByDecimal(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, SignificantDigits, 1))) > (maxCurrentValue - minCurrentValue) * 0.5)
                         {
-                            CurrentSetText.Text = GetValueByDecimal(LL1, Math.Pow(10, currentDecimal), currentDecimal, SignificantDigits, 1);
-                            RotatingA.Angle = rotateAngle(maxCurrentValue, minCurrentValue, Convert.ToDouble(CurrentSetText.Text));
+                            CurrentSetText.Text = GetValueByDecimal(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, SignificantDigits, 1);
+                            currentNeedleRotate.Angle = rotateAngle(maxCurrentValue, minCurrentValue, Convert.ToDouble(CurrentSetText.Text));
                             //u设置指令按键样式为红色
                             upButnClickCommandSend(LorneroStringLibrary.SendINSTR_STATE_1, LorneroStringLibrary.statuRed);
                         }
                         else
                         {
-                            exceedLowerLimitCurrentVictory();
-                            CurrentTemporaryChange = false;
+                            SendCurrentSetting();
+                            currentSetPending = false;
                         }
                     }
-                    else if (!CurrentTemporaryChange)
+                    else if (!currentSetPending)
                     {
-                        this.CurrentSetText.Text = GetValueByDecimal(LL1, Math.Pow(10, currentDecimal), currentDecimal, SignificantDigits, 1);
-                        RotatingA.Angle = rotateAngle(maxCurrentValue, minCurrentValue, Convert.ToDouble(this.CurrentSetText.Text));
+                        this.CurrentSetText.Text = GetValueByDecimal(setCurrent, Math.Pow(10, currentDecimal), currentDecimal, SignificantDigits, 1);
+                        currentNeedleRotate.Angle = rotateAngle(maxCurrentValue, minCurrentValue, Convert.ToDouble(this.CurrentSetText.Text));
 
                     }
 
                 }
-                this.outVoltage.Text = GetValueByDecimal(LI1, Math.Pow(10, voltageDecimal), voltageDecimal, SignificantDigits, 1);
+                this.outVoltage.Text = GetValueByDecimal(outVoltageNum, Math.Pow(10, voltageDecimal), voltageDecimal, SignificantDigits, 1);
 
-                // The X coordinate is the frame counter mInit, and it goes up by one for every
-                // frame parsed. The voltage and current plots and the exported rows therefore
+                // The X coordinate is the frame counter sampleIndex, which goes up by one for
+                // every frame parsed. The voltage and current plots and the exported rows therefore
                 // share the same index.
-                System.Windows.Point p0 = new System.Windows.Point(mInit, Convert.ToDouble(this.outVoltage.Text.ToString()));
-                this.dataLine1.Add(p0);
-                this.chartVLine.Points = this.dataLine1;
-                this.chartVLine1.Points = this.dataLine1;
+                System.Windows.Point p0 = new System.Windows.Point(sampleIndex, Convert.ToDouble(this.outVoltage.Text.ToString()));
+                this.voltagePoints.Add(p0);
+                this.chartVLine.Points = this.voltagePoints;
+                this.chartVLine1.Points = this.voltagePoints;
 
-                excelData.ReadNum = mInit;
+                excelData.ReadNum = sampleIndex;
                 excelData.OutVoltage = outVoltage.Text.ToString();
 
-                UInt16 voltsoutMeasured = (UInt16)(buff[17] << 8 | buff[18]);
+                UInt16 outCurrentNum = (UInt16)(buff[17] << 8 | buff[18]);
 
-                double value = byteArrayTouint32_t(buff[19], buff[20], buff[21], buff[22]);
+                double outputPower = byteArrayTouint32_t(buff[19], buff[20], buff[21], buff[22]);
 
-                UInt16 currentoutMeasured = (UInt16)(buff[23] << 8 | buff[24]);
+                UInt16 inVoltageNum = (UInt16)(buff[23] << 8 | buff[24]);
 
-                UInt16 outputenable = (UInt16)(buff[25] << 8 | buff[26]);
+                UInt16 lockState = (UInt16)(buff[25] << 8 | buff[26]);
                 UInt16 faultinfo = (UInt16)(buff[27] << 8 | buff[28]);
-                UInt16 protectenablestatus = (UInt16)(buff[29] << 8 | buff[30]);
-                UInt16 ratio = (UInt16)(buff[31] << 8 | buff[32]);
+                UInt16 workMode = (UInt16)(buff[29] << 8 | buff[30]);
+                UInt16 outState = (UInt16)(buff[31] << 8 | buff[32]);
 
-                if (outputenable == 1)
+                if (lockState == 1)
                 {
                     lockText.Content = this.FindResource("LockSwitchOn").ToString();
                     ButtonLamp.Background = ChangeSignalLamp(LorneroStringLibrary.statlowCtrlOn);
@@ -268,7 +268,7 @@ namespace BravoNia.Window
                     WifiButtonLamp.Background = ChangeSignalLamp(LorneroStringLibrary.statuOff);
                 }
 
-                if (ratio == 0)
+                if (outState == 0)
                 {
                     isAutoMode = false;
 
@@ -288,19 +288,18 @@ namespace BravoNia.Window
                     OpenBorder.Background = ChangeSignalLamp(LorneroStringLibrary.statuDigit);
                 }
 
-                // The field named voltsoutMeasured, at bytes 17 and 18, is shown as output current
-                // and scaled by the current decimal places.
-                outCurrent.Text = GetValueByDecimal(voltsoutMeasured, Math.Pow(10, currentDecimal), currentDecimal, SignificantDigits, 1);
-                System.Windows.Point p1 = new System.Windows.Point(mInit, Convert.ToDouble(this.outCurrent.Text.ToString()));
-                this.dataLine2.Add(p1);
-                this.chartALine.Points = this.dataLine2;
-                this.chartALine1.Points = this.dataLine2;
+                // Bytes 17 and 18 hold the output current, scaled by the current decimal places.
+                outCurrent.Text = GetValueByDecimal(outCurrentNum, Math.Pow(10, currentDecimal), currentDecimal, SignificantDigits, 1);
+                System.Windows.Point p1 = new System.Windows.Point(sampleIndex, Convert.ToDouble(this.outCurrent.Text.ToString()));
+                this.currentPoints.Add(p1);
+                this.chartALine.Points = this.currentPoints;
+                this.chartALine1.Points = this.currentPoints;
 
                 excelData.OutCurrent = outCurrent.Text.ToString();
 
-                outPower.Text = GetValueByDecimal(value, Math.Pow(10, powerDecimal), powerDecimal, SignificantDigits, 1);
+                outPower.Text = GetValueByDecimal(outputPower, Math.Pow(10, powerDecimal), powerDecimal, SignificantDigits, 1);
                 // Input voltage is in hundredths; for example, 1234 becomes 12.34.
-                inVoltage.Text = GetValueByDecimal(currentoutMeasured, 100, 2, 4, 1);
+                inVoltage.Text = GetValueByDecimal(inVoltageNum, 100, 2, 4, 1);
 
                 maxTextVoltageValue = maxVoltageValue0;
                 // The voltage ceiling is kept 1.01 V below the input voltage whenever that is
@@ -321,13 +320,13 @@ namespace BravoNia.Window
 
 
                 // Regulation values other than 0 and 1 leave both lamps as they were.
-                if (protectenablestatus == 0)
+                if (workMode == 0)
                 {
                     //恒压
                     ConstantVoltageLamp.Background = ChangeSignalLamp(LorneroStringLibrary.statlowCtrlOn);
                     ConstantCurrentLamp.Background = ChangeSignalLamp(LorneroStringLibrary.statuOff);
                 }
-                else if (protectenablestatus == 1)
+                else if (workMode == 1)
                 {
                     //恒流
                     ConstantCurrentLamp.Background = ChangeSignalLamp(LorneroStringLibrary.statlowCtrlOn);
@@ -367,19 +366,19 @@ namespace BravoNia.Window
                     OverTempLamp.Background = ChangeSignalLamp(LorneroStringLibrary.statuYellow);
                 }
 
-                if (productModel == LorneroStringLibrary.IOUT_RangeText)
+                if (productCode == LorneroStringLibrary.IOUT_RangeText)
                 {
                     #region 输出范围
-                    int decimalT = ((buff[35] << 8) + buff[36]);
+                    int currentRange = ((buff[35] << 8) + buff[36]);
                     // Ranges and the current limit are recomputed only when the reported range
                     // changes. Code 0 selects the 6 A range with 4 current decimals, and any other
                     // code selects 12 A with 3.
-                    if (decimalT != IOUT_Range)
+                    if (currentRange != IOUT_Range)
                     {
-                        if (decimalT == 0)
+                        if (currentRange == 0)
                         {
                             //设为6A
-                            IOUT_Range = decimalT;
+                            IOUT_Range = currentRange;
                             currentDecimal = 4;
                             voltageDecimal = 3;
                             powerDecimal = 3;
@@ -391,12 +390,12 @@ namespace BravoNia.Window
 
                             //判断指令参数
                             CurrentMaxText.Text = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue, currentDecimal, SignificantDigits);
-                            judgeFunction(0, maxVoltageValue0, 0, maxCurrentValue0);
+                            RedrawMeters(0, maxVoltageValue0, 0, maxCurrentValue0);
                         }
                         else
                         {
                             //设为12A
-                            IOUT_Range = decimalT;
+                            IOUT_Range = currentRange;
                             currentDecimal = 3;
                             voltageDecimal = 3;
                             powerDecimal = 3;
@@ -408,7 +407,7 @@ namespace BravoNia.Window
 
                             //判断指令参数
                             CurrentMaxText.Text = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue, currentDecimal, SignificantDigits);
-                            judgeFunction(0, maxVoltageValue0, 0, maxCurrentValue0);
+                            RedrawMeters(0, maxVoltageValue0, 0, maxCurrentValue0);
                         }
                     }
                     #endregion
@@ -469,17 +468,17 @@ namespace BravoNia.Window
                 // The timestamp holds only minutes, seconds and tenths, so it wraps every hour.
                 excelData.ReadTime = DateTime.Now.ToString("mm:ss.f");
 
-                Thread_2Data.Add(excelData);
-                mInit += 1;
+                excelDataModels.Add(excelData);
+                sampleIndex += 1;
 
-                if (testRunState == 1 || testRunState == 3)
+                if (primaryTestMode == 1 || primaryTestMode == 3)
                 {
-                    scheduledTimeStemp += 1;
+                    primaryStepCount += 1;
 
                     // Each frame counts as one time unit toward the current step's delay. The step
                     // index is refreshed first because it is 1-based and is used as index minus 1.
                     RefreshSelectedStepIndex();
-                    if (scheduledTimeStemp >= int.Parse(formValues[selectedStepIndex - 1].Delayed))
+                    if (primaryStepCount >= int.Parse(testData[currentStep - 1].Delayed))
                     {
                         AdvanceToNextStep();
                     }
@@ -539,26 +538,26 @@ namespace BravoNia.Window
 
                     // The model ID is the decimal text of a 16-bit little-endian value in bytes 7
                     // and 8; for example, bytes 0x34 and 0x12 give 0x1234, which is "4660".
-                    productModel = (modelHigh + buff[7]).ToString();
+                    productCode = (modelHigh + buff[7]).ToString();
 
                     //u输出序列
-                    snImei = (byteArrayTouint32_t(buff[6], buff[5], buff[4], buff[3])).ToString().PadLeft(8, '0');
-                    productData = productList.Find(x => x.ModelID == productModel);
+                    firmwareDeviceSn = (byteArrayTouint32_t(buff[6], buff[5], buff[4], buff[3])).ToString().PadLeft(8, '0');
+                    selectedProduct = productList.Find(x => x.ModelID == productCode);
                     // An unknown model returns before the decimal places and limits are loaded and
                     // before the canvases are enabled, so the previous values remain in use.
-                    if (productData == null)
+                    if (selectedProduct == null)
                     {
                         deviceMatchingCalls();
                         upButnClickCommandSend(LorneroStringLibrary.SendINSTR_STATE_1, StringResources.StringLookup.GetString(3920));
                         return;
                     }
-                    currentDecimal = productData.currentDecimal;
-                    voltageDecimal = productData.voltageDecimal;
-                    powerDecimal = productData.powerDecimal;
-                    maxCurrentValue = maxCurrentValue0 = productData.maxCurrentValue;
-                    maxVoltageValue = maxVoltageValue0 = productData.maxVoltageValue;
-                    minCurrentValue = productData.minCurrentValue;
-                    minVoltageValue = productData.minVoltageValue;
+                    currentDecimal = selectedProduct.currentDecimal;
+                    voltageDecimal = selectedProduct.voltageDecimal;
+                    powerDecimal = selectedProduct.powerDecimal;
+                    maxCurrentValue = maxCurrentValue0 = selectedProduct.maxCurrentValue;
+                    maxVoltageValue = maxVoltageValue0 = selectedProduct.maxVoltageValue;
+                    minCurrentValue = selectedProduct.minCurrentValue;
+                    minVoltageValue = selectedProduct.minVoltageValue;
 
                     deviceInitIndicators();
                     this.AllCanvas.IsEnabled = true;
@@ -613,51 +612,51 @@ namespace BravoNia.Window
             {
                 // Every reply stops the watchdog timer. The branches below restart it with a
                 // 5-second interval only when another chunk goes out.
-                updateTimer.Stop();
-                string s = ByteDisplay(buff);
+                responseTimer.Stop();
+                string nowRec = ByteDisplay(buff);
                 // The first chunk is sent only on this reply and only while nothing has been sent
                 // yet. A repeated reply after the start does not restart the transfer.
-                if (s == "AA4D000100000155" && DataLengthTotal == 0)
+                if (nowRec == "AA4D000100000155" && upgradeOffset == 0)
                 {
-                    updateTimer.Interval = TimeSpan.FromSeconds(5);
+                    responseTimer.Interval = TimeSpan.FromSeconds(5);
                     notificationStatus((string)this.FindResource("Inprogress") + (string)this.FindResource("SystemUpdate") + ". " + (string)this.FindResource("SoftwareUpdatePool3") + StringResources.StringLookup.GetString(3486));
                     Byte[] data = new byte[64];
                     // Each chunk is a fixed 64 bytes copied from the current offset. BlockCopy
                     // throws if fewer than 64 bytes remain, so the image length should be a
                     // multiple of 64.
-                    System.Buffer.BlockCopy(productUpgradeData, DataLengthTotal, data, 0, 64);
-                    DataLengthTotal = DataLengthTotal + 64;
+                    System.Buffer.BlockCopy(upgradeBytes, upgradeOffset, data, 0, 64);
+                    upgradeOffset = upgradeOffset + 64;
                     // Progress is measured after the offset advances; for example, with 6400 bytes
                     // in total, the first chunk reports 64/6400*100 = 1 percent.
-                    double ss = (DataLengthTotal / (double)allDataLength) * 100;
-                    UpProgressBar(ss, LorneroStringLibrary.statuOK);
+                    double percentage = (upgradeOffset / (double)upgradeLength) * 100;
+                    UpProgressBar(percentage, LorneroStringLibrary.statuOK);
                     SendPortData(data, true, false);
                 }
-                else if (s == "AA4D0007000005A1" && DataLengthTotal < allDataLength)
+                else if (nowRec == "AA4D0007000005A1" && upgradeOffset < upgradeLength)
                 {
-                    updateTimer.Interval = TimeSpan.FromSeconds(5);
+                    responseTimer.Interval = TimeSpan.FromSeconds(5);
                     System.Threading.Thread.Sleep(1);
                     Byte[] data = new byte[64];
-                    System.Buffer.BlockCopy(productUpgradeData, DataLengthTotal, data, 0, 64);
+                    System.Buffer.BlockCopy(upgradeBytes, upgradeOffset, data, 0, 64);
                     // Here progress is measured before the offset advances, unlike the first
                     // chunk, so the reported value lags by one chunk.
-                    double ss = DataLengthTotal / (double)allDataLength * 100;
-                    UpProgressBar(ss, LorneroStringLibrary.statuOK);
+                    double percentage = upgradeOffset / (double)upgradeLength * 100;
+                    UpProgressBar(percentage, LorneroStringLibrary.statuOK);
                     SendPortData(data, true, false);
-                    DataLengthTotal = DataLengthTotal + 64;
+                    upgradeOffset = upgradeOffset + 64;
                     // The bar is shown full one chunk early; for example, with 6400 bytes it
                     // reaches 100 once 6336 bytes are sent, although one more acknowledgement is
                     // still needed.
-                    if (DataLengthTotal >= allDataLength - 64)
+                    if (upgradeOffset >= upgradeLength - 64)
                     {
                         UpProgressBar(100, LorneroStringLibrary.statuOK);
                     }
                 }
-                else if (DataLengthTotal >= allDataLength)
+                else if (upgradeOffset >= upgradeLength)
                 {
-                    idleState = false;
-                    double s1 = 100;
-                    UpProgressBar(s1, LorneroStringLibrary.statuOK);
+                    isFirmwareDownloaded = false;
+                    double percentage = 100;
+                    UpProgressBar(percentage, LorneroStringLibrary.statuOK);
                     sendSwitchCommand(true);
                     // Blocks the calling thread for 3 seconds after the switch command, before the
                     // device is identified again.
@@ -668,7 +667,7 @@ namespace BravoNia.Window
             catch (Exception)
             {
                 // The watchdog is started again, so its timeout still ends the upgrade.
-                updateTimer.Start();
+                responseTimer.Start();
             }
         }
     }

@@ -150,7 +150,7 @@ namespace BravoNia.Window
             {
 				// The upgrade buttons are enabled only on a live port and for a model other than
 				// the one in the lookup table. Disabling the panel always turns them off.
-				if (ComPort.IsOpen && productModel != StringResources.StringLookup.ReturnString(4430))
+				if (ComPort.IsOpen && productCode != StringResources.StringLookup.ReturnString(4430))
 				{
 					FirmUpgradeButton.IsEnabled = openPanel;
 					LogoUpgradeButton.IsEnabled = openPanel;

@@ -87,7 +87,7 @@ namespace BravoNia.Window
                             }
                             else if (primaryTestMode == 3)
                             {
-                                EnterPausedState();
+                                ResumeTest();
                             }
                         }
                     }

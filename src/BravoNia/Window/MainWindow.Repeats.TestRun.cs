@@ -29,9 +29,9 @@ namespace BravoNia.Window
                 {
                     // Clears the state of every row, not just the selected range, so earlier
                     // results are not left beside the new run.
-                    foreach (TestDataModel mes in ThisTestDataModels)
+                    foreach (TestDataModel testDataRow in testData)
                     {
-                        mes.State = "";
+                        testDataRow.State = "";
                     }
                     TestDataGrid.Items.Refresh();
                     // The three fields are normalised in place before they are parsed, so the
@@ -50,10 +50,10 @@ namespace BravoNia.Window
                     // resumed. Pause accepts 1 or 3, and resume accepts only 4.
                     nowStatus = 1;
                     // When isAutoMode is not set, starting goes through
-                    // SearchSignlePortAndChange(true) rather than calling StartTestRun directly.
+                    // LoadComInterface(true) rather than calling StartTestRun directly.
                     if (!isAutoMode)
                     {
-                        SearchSignlePortAndChange(true);
+                        LoadComInterface(true);
                     }
                     else
                     {
@@ -78,30 +78,30 @@ namespace BravoNia.Window
         }
 
         /// <summary>
-        /// Begins the sequence at the start step. NowSteps is 1-based, so row index is NowSteps -
-        /// 1; a start of 3 sends row index 2.
+        /// Begins the sequence at the start step. currentStep is 1-based, so row index is
+        /// currentStep - 1; a start of 3 sends row index 2.
         /// </summary>
         private void StartTestRun()
         {
             try
             {
-                AllCycleTimes = int.Parse(CycleTimesText.Text);
+                remainingCycles = int.Parse(CycleTimesText.Text);
                 NowCycleText.Text = GetJudgeValue("0", 200, 0, 0, 3);
-                NowSteps = int.Parse(TestStartText.Text);
+                currentStep = int.Parse(TestStartText.Text);
                 // Marks rows start..stop inclusive as waiting. For example, 3..5 marks indices 2,
                 // 3 and 4.
                 MarkStepsWaiting(int.Parse(TestStartText.Text), int.Parse(TestStopText.Text));
-                if (isMultipleRefresh)
+                if (IsWifiOver)
                 {
-                    RefreshModelGridData(this.FindResource("TestStatus_Working").ToString());
+                    ShowWifiStatusMessage(this.FindResource("TestStatus_Working").ToString());
                 }
                 else
                 {
-                    RefreshSignleModelGridData(this.FindResource("TestStatus_Working").ToString());
+                    ShowStatusMessage(this.FindResource("TestStatus_Working").ToString());
                 }
                 // Locks the other controls and swaps the lamps: Start goes grey, End and Pause
                 // turn blue.
-                ThisCutOutButton(false);
+                SetControlsEnabled(false);
                 AutomaticStartBorder.IsEnabled = false;
                 AutomaticStartBorder.Background = ChangeSignalLamp("#FF828282");
                 TestEndBorder1.IsEnabled = true;
@@ -114,13 +114,13 @@ namespace BravoNia.Window
                 isPollRunning = false;
                 // Delayed must parse as an integer, or the exception ends the start here, after
                 // the buttons have already been switched; the catch starts the timer again.
-                ThisTestDataModels[NowSteps - 1].State = int.Parse(ThisTestDataModels[NowSteps - 1].Delayed) + this.FindResource("TestDataState_DelayTime").ToString();
+                testData[currentStep - 1].State = int.Parse(testData[currentStep - 1].Delayed) + this.FindResource("TestDataState_DelayTime").ToString();
                 TestDataGrid.Items.Refresh();
-                TestDataGrid.SelectedIndex = NowSteps - 1;
-                NowStepsText.Text = GetJudgeValue(NowSteps.ToString(), 200, 0, 0, 3);
-                TestDataGrid.ScrollIntoView(ThisTestDataModels[NowSteps - 1]);
+                TestDataGrid.SelectedIndex = currentStep - 1;
+                NowStepsText.Text = GetJudgeValue(currentStep.ToString(), 200, 0, 0, 3);
+                TestDataGrid.ScrollIntoView(testData[currentStep - 1]);
                 // The set-point frame carries the current row's voltage and current.
-                byte[] bytes = BuildSetPointFrame(ThisTestDataModels[NowSteps - 1].Voltage, ThisTestDataModels[NowSteps - 1].Current);
+                byte[] bytes = BuildSetPointFrame(testData[currentStep - 1].Voltage, testData[currentStep - 1].Current);
                 SendPortData(bytes, false, true);
                 pollTimer.Start();
                 isPollRunning = true;
@@ -152,18 +152,18 @@ namespace BravoNia.Window
                         CarryOnBorder.IsEnabled = true;
                         CarryOnBorder.Background = ChangeSignalLamp("#FF1BA1E2");
                         System.Windows.Style style = new System.Windows.Style();
-                        if (isMultipleRefresh)
+                        if (IsWifiOver)
                         {
-                            RefreshModelGridData(this.FindResource("TestStatus_Pausing").ToString());
+                            ShowWifiStatusMessage(this.FindResource("TestStatus_Pausing").ToString());
                         }
                         else
                         {
-                            RefreshSignleModelGridData(this.FindResource("TestStatus_Pausing").ToString());
+                            ShowStatusMessage(this.FindResource("TestStatus_Pausing").ToString());
                         }
                         // Only with isAutoMode set is it told to stop.
                         if (isAutoMode)
                         {
-                            SearchSignlePortAndChange(false);
+                            LoadComInterface(false);
                         }
                         // The timer keeps running while paused, so readings continue during the
                         // pause.
@@ -196,13 +196,13 @@ namespace BravoNia.Window
                     {
                         if (!isAutoMode)
                         {
-                            SearchSignlePortAndChange(true);
+                            LoadComInterface(true);
                         }
                         else
                         {
                             // Resumes with isAutoMode already set; the current step is sent
                             // again.
-                            EnterPausedState();
+                            ResumeTest();
                         }
                     }
                     else
@@ -218,7 +218,7 @@ namespace BravoNia.Window
         }
 
         //继续测量
-        private void EnterPausedState()
+        private void ResumeTest()
         {
             try
             {
@@ -227,21 +227,21 @@ namespace BravoNia.Window
                 TestStartPauseBorder.Background = ChangeSignalLamp("#FF1BA1E2");
                 CarryOnBorder.IsEnabled = false;
                 CarryOnBorder.Background = ChangeSignalLamp("#FF828282");
-                if (isMultipleRefresh)
+                if (IsWifiOver)
                 {
-                    RefreshModelGridData(this.FindResource("TestStatus_Continuous").ToString());
+                    ShowWifiStatusMessage(this.FindResource("TestStatus_Continuous").ToString());
                 }
                 else
                 {
-                    RefreshSignleModelGridData(this.FindResource("TestStatus_Continuous").ToString());
+                    ShowStatusMessage(this.FindResource("TestStatus_Continuous").ToString());
                 }
                 pollTimer.Stop();
                 isPollRunning = false;
                 TestDataGrid.Items.Refresh();
-                TestDataGrid.SelectedIndex = NowSteps - 1;
-                NowStepsText.Text = GetJudgeValue(NowSteps.ToString(), 200, 0, 0, 3);
-                TestDataGrid.ScrollIntoView(ThisTestDataModels[NowSteps - 1]);
-                byte[] bytes = BuildSetPointFrame(ThisTestDataModels[NowSteps - 1].Voltage, ThisTestDataModels[NowSteps - 1].Current);
+                TestDataGrid.SelectedIndex = currentStep - 1;
+                NowStepsText.Text = GetJudgeValue(currentStep.ToString(), 200, 0, 0, 3);
+                TestDataGrid.ScrollIntoView(testData[currentStep - 1]);
+                byte[] bytes = BuildSetPointFrame(testData[currentStep - 1].Voltage, testData[currentStep - 1].Current);
                 SendPortData(bytes, false, true);
                 pollTimer.Start();
                 isPollRunning = true;
@@ -253,11 +253,11 @@ namespace BravoNia.Window
         }
 
         //重新加载
-        private void OnReloadClick(object sender, RoutedEventArgs e)
+        private void OnEndTestClick(object sender, RoutedEventArgs e)
         {
             try
             {
-                ReloadTestData();
+                StopTestRun();
             }
             catch (Exception ex)
             {
@@ -266,14 +266,14 @@ namespace BravoNia.Window
         }
 
         /// <summary>
-        /// a is a 1-based start and b is an inclusive 1-based end. a must be at least 1 and b no
+        /// start and end are 1-based and end is inclusive. start must be at least 1 and end no
         /// more than the row count, or indexing throws.
         /// </summary>
-        private void MarkStepsWaiting(int a, int b)
+        private void MarkStepsWaiting(int start, int end)
         {
-            for (int i = a - 1; i < b; i++)
+            for (int i = start - 1; i < end; i++)
             {
-                ThisTestDataModels[i].State = this.FindResource("TestValueType_Wait").ToString();
+                testData[i].State = this.FindResource("TestValueType_Wait").ToString();
             }
             TestDataGrid.Items.Refresh();
         }
@@ -283,7 +283,7 @@ namespace BravoNia.Window
         {
             try
             {
-                string ser = ThisTestDataModels.ToString();
+                string ser = testData.ToString();
                 string pathFolder = DataDirectory + @"Data\";
                 string path = DataDirectory + @"Data\TempData.xml";
 
@@ -304,7 +304,7 @@ namespace BravoNia.Window
                 // one.
                 var xmlser = new XmlSerializer(typeof(List<TestDataModel>));
                 StreamWriter sw = new StreamWriter(path, true);
-                xmlser.Serialize(sw, ThisTestDataModels);
+                xmlser.Serialize(sw, testData);
                 sw.Close();
                 ShowMsgBox("Tips-title1", "Tips-content18");
             }
@@ -320,51 +320,51 @@ namespace BravoNia.Window
         /// （编辑多路数据状态）
         /// </summary>
         /// <param name="GridNum"></param>
-        /// <param name="b"></param>
-        private void UpdateGridRowColor(int GridNum, string b = "#FF1BA1E2")
+        /// <param name="color"></param>
+        private void UpdateGridRowColor(int GridNum, string color = "#FF1BA1E2")
         {
             // Dispatcher.Invoke at Send priority blocks the calling thread until the UI thread has
             // run the delegate. The same pattern is used in the three wrappers below.
-            Dispatcher.Invoke(DispatcherPriority.Send, new UpdateGridRowDelegate(HighlightRow), GridNum, b);
+            Dispatcher.Invoke(DispatcherPriority.Send, new UpdateGridRowDelegate(HighlightRow), GridNum, color);
         }
         /// <summary>
         /// 外部线程调用（编辑多路数据）
         /// </summary>
-        /// <param name="mes"></param>
-        /// <param name="b"></param>
-        private void UpdatePortModelOnUi(MultiplePortModel mes, string b = "#FF1BA1E2")
+        /// <param name="model"></param>
+        /// <param name="color"></param>
+        private void UpdatePortModelOnUi(MultiplePortModel model, string color = "#FF1BA1E2")
         {
-            Dispatcher.Invoke(DispatcherPriority.Send, new UpdatePortModelDelegate(RefreshPortRow), mes, b);
+            Dispatcher.Invoke(DispatcherPriority.Send, new UpdatePortModelDelegate(RefreshPortRow), model, color);
         }
         /// <summary>
         /// （编辑多路设备状态）
         /// </summary>
-        /// <param name="value"></param>
-        /// <param name="Brus"></param>
-        /// <param name="brush"></param>
-        /// <param name="Burs"></param>
-        /// <param name="IsChange"></param>
-        private void UpdatePortStatus(int value, string Brus, Brush brush, string Burs = "#FF1BA1E2", bool IsChange = false)
+        /// <param name="gridNum"></param>
+        /// <param name="statusStr"></param>
+        /// <param name="statusColor"></param>
+        /// <param name="foreColor"></param>
+        /// <param name="updateRowColor"></param>
+        private void UpdatePortStatus(int gridNum, string statusStr, Brush statusColor, string foreColor = "#FF1BA1E2", bool updateRowColor = false)
         {
-            Dispatcher.Invoke(DispatcherPriority.Send, new UpdatePortStatusDelegate(SetStatusLabel), value, Brus, brush, Burs, IsChange);
+            Dispatcher.Invoke(DispatcherPriority.Send, new UpdatePortStatusDelegate(SetStatusLabel), gridNum, statusStr, statusColor, foreColor, updateRowColor);
         }
-        private void StopMultipleOnUi(bool IsChange = false)
+        private void StopMultipleOnUi(bool clearPorts = false)
         {
-            Dispatcher.Invoke(DispatcherPriority.Send, new StopMultipleDelegate(ResetMultipleState), IsChange);
+            Dispatcher.Invoke(DispatcherPriority.Send, new StopMultipleDelegate(ResetMultipleState), clearPorts);
         }
 
         //多路操作===============================================================================
         /// <summary>
         /// 多路单击按钮状态
         /// </summary>
-        /// <param name="a">状态码</param>
-        private void ProcessMultipleStage(int a)
+        /// <param name="stage">状态码</param>
+        private void ProcessMultipleStage(int stage)
         {
             try
             {
-                NowMultiStatus = a;
-                IsMultiMeasure = true;
-                IsChangeQuickSet = false;
+                NowMultiStatus = stage;
+                isMultiBusy = true;
+                isPollingActive = false;
                 QuickSetCanvas.IsEnabled = false;
                 CustomSetCanvas.IsEnabled = false;
                 FeaturesCanvas.IsEnabled = false;
@@ -374,52 +374,52 @@ namespace BravoNia.Window
                 MultipleOnlineBorder.IsEnabled = false;
                 MultipleOpenBorder.IsEnabled = false;
                 MultipleCloseBorder.IsEnabled = false;
-                MulMONETtingsTimer01.Stop();
+                onlineTimer.Stop();
                 PollTimer.Stop();
                 // The scroll position is reset before the grid is rebuilt or refreshed.
                 if (AutoScrollEnabled)
                 {
                     MultScrollViewer.ScrollToVerticalOffset(0);
                 }
-                switch (a)
+                switch (stage)
                 {
                     case 0:
                         // The search only starts if the baud-rate text passes the check. If it
                         // fails, the controls stay disabled.
-                        if (CheckSerialPortBaundRate(baudRateCombobox.Text))
+                        if (CheckSerialPortBaudRate(baudRateCombobox.Text))
                         {
                             if (AutoScrollEnabled)
                             {
                                 MultScrollViewer.ScrollToHorizontalOffset(0);
                             }
-                            CheckSerialPortSearchMultiple = false;
+                            IsConnected = false;
                             MultipleLoading.Visibility = Visibility.Visible;
                             // The counter is reset so row numbers (GridNum) restart at 001 for the
                             // new search.
-                            ALLMulPortNums = 0;
+                            multiplePortCount = 0;
                             IndicatorLabels = new List<System.Windows.Controls.Label>();
                             PortModels.Clear();
                             ClearGrid();
-                            ThisSerialPorts.Clear();
+                            productCategories.Clear();
                             SearchBorder.Background = ChangeSignalLamp("Im1");
-                            // This frame is kept in PendingCommand while MulToSingleTestTimer
+                            // This frame is kept in PendingCommand while commandTimer
                             // works through the address list.
-                            byte[] ThisSearchs = { 0x00, 0x03, 0x00, 0x00, 0x00, 0x01, 0x00, 0x00 };
-                            PendingCommand = ThisSearchs;
+                            byte[] searchFrame = { 0x00, 0x03, 0x00, 0x00, 0x00, 0x01, 0x00, 0x00 };
+                            PendingCommand = searchFrame;
                             SetAddressList = new List<int>();
                             // Candidate slave addresses are 1 through 32 inclusive.
                             for (int i = 1; i <= 32; i++)
                             {
                                 SetAddressList.Add(i);
                             }
-                            MulToSingleTestTimer.Start();
+                            commandTimer.Start();
                         }
                         break;
                     case 1:
                         // Case 1 acts only when multi-port running is already set.
                         if (IsMultiPortRunning)
                         {
-                            if (CheckSerialPortBaundRate(baudRateCombobox.Text))
+                            if (CheckSerialPortBaudRate(baudRateCombobox.Text))
                             {
                                 MultipleOnlineBorder.IsEnabled = false;
                                 MultipleOnlineBorder.Background = ChangeSignalLamp("Im1");
@@ -430,22 +430,22 @@ namespace BravoNia.Window
                         break;
                     case 2:
                         MultipleOpenBorder.Background = ChangeSignalLamp("Im1");
-                        MulToSingleTestTimer.Start();
+                        commandTimer.Start();
                         break;
                     case 3:
                         MultipleSetVoltageBorder.Background = ChangeSignalLamp("Im1");
-                        MulToSingleTestTimer.Start();
+                        commandTimer.Start();
                         break;
                     case 4:
                         MultipleSetCurrentBorder.Background = ChangeSignalLamp("Im1");
-                        MulToSingleTestTimer.Start();
+                        commandTimer.Start();
                         break;
                     case 5:
-                        MulToSingleTestTimer.Start();
+                        commandTimer.Start();
                         break;
                     case 6:
                         MultipleCloseBorder.Background = ChangeSignalLamp("Im1");
-                        MulToSingleTestTimer.Start();
+                        commandTimer.Start();
                         break;
                     default:
                         break;
@@ -461,14 +461,14 @@ namespace BravoNia.Window
         /// <summary>
         /// 多路单击开启在线状态
         /// </summary>
-        /// <param name="a">状态码</param>
-        private void HandleMultipleOnlineState(int a)
+        /// <param name="code">状态码</param>
+        private void HandleMultipleOnlineState(int code)
         {
             // Case 1 toggles online measuring on IsMultiPortRunning; every other code starts
-            // BtnClickedMOZeroTime.
+            // retryTimer.
             try
             {
-                switch (a)
+                switch (code)
                 {
                     case 1:
                         if (!IsMultiPortRunning)
@@ -476,11 +476,11 @@ namespace BravoNia.Window
                             // Stopping resets all multi-port state first; each row is then marked
                             // unchecked on the UI thread.
                             StopMultipleOnUi(false);
-                            foreach (var mes in PortModels)
+                            foreach (var port in PortModels)
                             {
-                                mes.StatusStr = this.FindResource("BuMulPort_NoCheck").ToString();
-                                mes.StatusStrColor = ChangeSignalLamp("Im4");
-                                UpdatePortStatus(int.Parse(mes.GridNum), mes.StatusStr, mes.StatusStrColor, "Im1", false);
+                                port.StatusStr = this.FindResource("BuMulPort_NoCheck").ToString();
+                                port.StatusStrColor = ChangeSignalLamp("Im4");
+                                UpdatePortStatus(int.Parse(port.GridNum), port.StatusStr, port.StatusStrColor, "Im1", false);
                             }
                             UpdateGridRowColor(1, "Im1");
                         }
@@ -492,16 +492,16 @@ namespace BravoNia.Window
                             MultipleOpenBorder.IsEnabled = true;
                             MultipleCloseBorder.IsEnabled = true;
                             MultipleOnlineBorder.IsEnabled = true;
-                            SetNowSearchMultipleInt = 0;
-                            IsChangeQuickSet = true;
-                            // The new list is replaced at once by GetMultiplePort.
-                            MultiplePorts = new List<int>();
-                            MultiplePorts = GetMultiplePort();
-                            MulMONETtingsTimer01.Start();
+                            pollIndex = 0;
+                            isPollingActive = true;
+                            // The new list is replaced at once by GetReadAddresses.
+                            onlinePorts = new List<int>();
+                            onlinePorts = GetReadAddresses();
+                            onlineTimer.Start();
                         }
                         break;
                     default:
-                        BtnClickedMOZeroTime.Start();
+                        retryTimer.Start();
                         break;
                 }
             }
@@ -515,22 +515,22 @@ namespace BravoNia.Window
         /// All timers are stopped before state is cleared, so no tick runs against half-reset
         /// fields.
         /// </summary>
-        private void ResetMultipleState(bool IsBoderBackground = false)
+        private void ResetMultipleState(bool clearPorts = false)
         {
             try
             {
-                StopSingleRun();
-                MulMONETtingsTimer01.Stop();
-                MulToSingleTestTimer.Stop();
+                StopMultipleScan();
+                onlineTimer.Stop();
+                commandTimer.Stop();
                 PollTimer.Stop();
-                BtnClickedMOZeroTime.Stop();
+                retryTimer.Stop();
                 // Rows and ports are only cleared when requested; otherwise the grid keeps its
                 // last contents.
-                if (IsBoderBackground)
+                if (clearPorts)
                 {
                     PortModels.Clear();
                     ClearGrid();
-                    ThisSerialPorts.Clear();
+                    productCategories.Clear();
                 }
 
                 MultipleOnlineBorder.IsEnabled = true;
@@ -546,16 +546,16 @@ namespace BravoNia.Window
                 CustomSetCanvas.IsEnabled = true;
                 FeaturesCanvas.IsEnabled = true;
                 IsMultiPortRunning = false;
-                CheckSerialPortSearchMultiple = true;
-                IsChangeQuickSet = false;
+                IsConnected = true;
+                isPollingActive = false;
                 // -1 means no multi-port stage is active.
                 NowMultiStatus = -1;
                 SetAddressList = new List<int>();
                 // PendingCommand is reset to 64 zero bytes rather than to null.
                 PendingCommand = new byte[64];
-                SetNowSearchMultipleInt = 0;
-                MultiplePorts = new List<int>();
-                GetDataGridMOStatus = 0;
+                pollIndex = 0;
+                onlinePorts = new List<int>();
+                foundCount = 0;
                 SlaveAddresses = new List<int>();
                 MultipleLoading.Visibility = Visibility.Hidden;
                 SearchBorder.IsEnabled = true;

@@ -15,7 +15,7 @@ namespace BravoNia.Window
         /// <summary>
         /// 自动测试
         /// </summary>
-        private void StartTestRun2()
+        private void StopTestRun()
         {
             try
             {
@@ -44,7 +44,7 @@ namespace BravoNia.Window
 					TestDataGrid.Items.Refresh();
 					AutomaticStartBorder.IsEnabled = true;
 					AutomaticStartBorder.Background = ChangeSignalLamp(StringResources.StringLookup.ReturnString(600));
-					PanelSwitch(true);
+					SetControlsEnabled(true);
 					TestStartPauseBorder.IsEnabled = false;
 					TestStartPauseBorder.Background = ChangeSignalLamp(StringResources.StringLookup.ReturnString(3364));
 					TestEndBorder1.IsEnabled = false;
@@ -65,7 +65,7 @@ namespace BravoNia.Window
 					TestDataGrid.ScrollIntoView(testDataList[int.Parse(TestStartText.Text) - 1]);
 					if (isNetworkMode)
 					{
-						WebsiteDataModel(this.FindResource(StringResources.StringLookup.ReturnString(6354)).ToString());
+						ShowWifiStatusMessage(this.FindResource(StringResources.StringLookup.ReturnString(6354)).ToString());
 					}
 					else
 					{
@@ -191,19 +191,19 @@ namespace BravoNia.Window
         {
             try
             {
-                int num = CycleTimesText.Text.Length;
-                int selectioncount = CycleTimesText.SelectionStart;
-                string str = MainWindow_Chunck(CycleTimesText.Text.ToString(), selectioncount, 0, 999, 1, 1, 3);
+                int length = CycleTimesText.Text.Length;
+                int selectionStart = CycleTimesText.SelectionStart;
+                string str = GetStepValue(CycleTimesText.Text.ToString(), selectionStart, 0, 999, 1, 1, 3);
                 CycleTimesText.Text = str;
                 // When the text length changes because a digit was added, the caret moves one
                 // place to the right so it stays on the same digit.
-                if (num != CycleTimesText.Text.Length)
+                if (length != CycleTimesText.Text.Length)
                 {
-                    CycleTimesText.SelectionStart = selectioncount + 1;
+                    CycleTimesText.SelectionStart = selectionStart + 1;
                 }
                 else
                 {
-                    CycleTimesText.SelectionStart = selectioncount;
+                    CycleTimesText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception)
@@ -214,19 +214,19 @@ namespace BravoNia.Window
         {
             try
             {
-                int num = CycleTimesText.Text.Length;
-                int selectioncount = CycleTimesText.SelectionStart;
-                string str = MainWindow_Chunck(CycleTimesText.Text.ToString(), selectioncount, 0, 999, 1, -1, 3);
+                int length = CycleTimesText.Text.Length;
+                int selectionStart = CycleTimesText.SelectionStart;
+                string str = GetStepValue(CycleTimesText.Text.ToString(), selectionStart, 0, 999, 1, -1, 3);
                 CycleTimesText.Text = str;
                 // When a digit is lost, for example going from 10 down to 9, the caret moves one
                 // place to the left.
-                if (num != CycleTimesText.Text.Length)
+                if (length != CycleTimesText.Text.Length)
                 {
-                    CycleTimesText.SelectionStart = selectioncount - 1;
+                    CycleTimesText.SelectionStart = selectionStart - 1;
                 }
                 else
                 {
-                    CycleTimesText.SelectionStart = selectioncount;
+                    CycleTimesText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception)
@@ -237,17 +237,17 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				int num = TestStartText.Text.Length;
-				int selectioncount = TestStartText.SelectionStart;
-				string str = MainWindow_Chunck(TestStartText.Text.ToString(), selectioncount, 0, 200, 1, 1, 3);
+				int length = TestStartText.Text.Length;
+				int selectionStart = TestStartText.SelectionStart;
+				string str = GetStepValue(TestStartText.Text.ToString(), selectionStart, 0, 200, 1, 1, 3);
 				TestStartText.Text = str;
-				if (num != TestStartText.Text.Length)
+				if (length != TestStartText.Text.Length)
 				{
-					TestStartText.SelectionStart = selectioncount + 1;
+					TestStartText.SelectionStart = selectionStart + 1;
 				}
 				else
 				{
-					TestStartText.SelectionStart = selectioncount;
+					TestStartText.SelectionStart = selectionStart;
 				}
 			}
 			catch (Exception)
@@ -258,17 +258,17 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				int num = TestStartText.Text.Length;
-				int selectioncount = TestStartText.SelectionStart;
-				string str = MainWindow_Chunck(TestStartText.Text.ToString(), selectioncount, 0, 200, 1, -1, 3);
+				int length = TestStartText.Text.Length;
+				int selectionStart = TestStartText.SelectionStart;
+				string str = GetStepValue(TestStartText.Text.ToString(), selectionStart, 0, 200, 1, -1, 3);
 				TestStartText.Text = str;
-				if (num != TestStartText.Text.Length)
+				if (length != TestStartText.Text.Length)
 				{
-					TestStartText.SelectionStart = selectioncount - 1;
+					TestStartText.SelectionStart = selectionStart - 1;
 				}
 				else
 				{
-					TestStartText.SelectionStart = selectioncount;
+					TestStartText.SelectionStart = selectionStart;
 				}
 			}
 			catch (Exception)
@@ -279,17 +279,17 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				int num = TestStopText.Text.Length;
-				int selectioncount = TestStopText.SelectionStart;
-				string str = MainWindow_Chunck(TestStopText.Text.ToString(), selectioncount, 0, 200, 1, 1, 3);
+				int length = TestStopText.Text.Length;
+				int selectionStart = TestStopText.SelectionStart;
+				string str = GetStepValue(TestStopText.Text.ToString(), selectionStart, 0, 200, 1, 1, 3);
 				TestStopText.Text = str;
-				if (num != TestStopText.Text.Length)
+				if (length != TestStopText.Text.Length)
 				{
-					TestStopText.SelectionStart = selectioncount + 1;
+					TestStopText.SelectionStart = selectionStart + 1;
 				}
 				else
 				{
-					TestStopText.SelectionStart = selectioncount;
+					TestStopText.SelectionStart = selectionStart;
 				}
 			}
 			catch (Exception)
@@ -300,17 +300,17 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				int num = TestStopText.Text.Length;
-				int selectioncount = TestStopText.SelectionStart;
-				string str = MainWindow_Chunck(TestStopText.Text.ToString(), selectioncount, 0, 200, 1, -1, 3);
+				int length = TestStopText.Text.Length;
+				int selectionStart = TestStopText.SelectionStart;
+				string str = GetStepValue(TestStopText.Text.ToString(), selectionStart, 0, 200, 1, -1, 3);
 				TestStopText.Text = str;
-				if (num != TestStopText.Text.Length)
+				if (length != TestStopText.Text.Length)
 				{
-					TestStopText.SelectionStart = selectioncount - 1;
+					TestStopText.SelectionStart = selectionStart - 1;
 				}
 				else
 				{
-					TestStopText.SelectionStart = selectioncount;
+					TestStopText.SelectionStart = selectionStart;
 				}
 			}
 			catch (Exception)
@@ -423,7 +423,7 @@ namespace BravoNia.Window
 					max = maxVoltageValue;
 				}
 				VoltageSetText.Text = GetJudgeValue(VoltageSetText.Text, max, minVoltageValue, voltageDecimal, SignificantDigits);
-				VoltmeterZhiZheng.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
+				voltageNeedleRotate.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
 				SendVoltageSetting();
 				isVoltageEdited = false;
 			}
@@ -472,7 +472,7 @@ namespace BravoNia.Window
 				// maxVoltageValue is updated before the pointer angle is worked out from it.
 				DrawVoltmeterScale(minVoltageValue, double.Parse(VoltageMaxText.Text));
 				maxVoltageValue = double.Parse(VoltageMaxText.Text);
-				VoltmeterZhiZheng.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
+				voltageNeedleRotate.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
 			}
 			catch
 			{
@@ -484,7 +484,7 @@ namespace BravoNia.Window
 			try
 			{
 				CurrentSetText.Text = GetJudgeValue(CurrentSetText.Text, maxCurrentValue, minCurrentValue, currentDecimal, SignificantDigits);
-				Ammeterzhizhen.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
+				currentNeedleRotate.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
 				SendCurrentSetting();
 				pollTimer.Start();
 				isPollRunning = true;
@@ -512,7 +512,7 @@ namespace BravoNia.Window
 				CurrenterCanvas.Children.Clear();
 				DrawCurrentScale(minCurrentValue, double.Parse(CurrentMaxText.Text));
 				maxCurrentValue = double.Parse(CurrentMaxText.Text);
-				Ammeterzhizhen.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
+				currentNeedleRotate.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
 			}
 			catch
 			{
@@ -598,7 +598,7 @@ namespace BravoNia.Window
 				}
 				if (remainingCycles == 0)
 				{
-					MyScan_Stop();
+					StopTestRun();
 				}
 				else
 				{
@@ -619,7 +619,7 @@ namespace BravoNia.Window
 					NowStepsText.Text = GetJudgeValue(currentStep.ToString(), 200, 0, 0, 3);
 					TestDataGrid.ScrollIntoView(testDataList[currentStep - 1]);
 					// stepDelay and stepFrame hold the values for the step now running. The timer
-					// code reads them, and they are reset in StartTestRun2.
+					// code reads them, and they are reset in StopTestRun.
 					stepDelay = int.Parse(testDataList[currentStep - 1].Delayed);
 					stepFrame = BuildSetPointFrame(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
 					SendPortData(stepFrame, false, true);
@@ -651,36 +651,36 @@ namespace BravoNia.Window
 		}
 		#endregion
 		#region 自动测试界面手动测试调用
-        private void SwitchToManualMode(object sender, RoutedEventArgs e)
+        private void SwitchToAutomaticMode(object sender, RoutedEventArgs e)
         {
 			try
 			{
 				// The first click only increments the counter, so this handler takes effect from
 				// the second click onward.
-				if (manualModeClickCount >= 1)
+				if (modeSwitchCount >= 1)
 				{
 					AutomaticCanvas.Visibility = Visibility.Visible;
 					ManualCanvas.Visibility = Visibility.Hidden;
-					stepEditTextBox.IsReadOnly = false;
-					stepEditTextBox.Foreground = ChangeSignalLamp(StringResources.StringLookup.ReturnString(6434));
+					SetValueColumn.IsReadOnly = false;
+					SetValueColumn.Foreground = ChangeSignalLamp(StringResources.StringLookup.ReturnString(6434));
 				}
 				else
 				{
-					manualModeClickCount++;
+					modeSwitchCount++;
 				}
 			}
 			catch
 			{
 			}
 		}
-		private void SwitchToAutomaticMode(object sender, RoutedEventArgs e)
+		private void SwitchToManualMode(object sender, RoutedEventArgs e)
 		{
 			try
 			{
 				AutomaticCanvas.Visibility = Visibility.Hidden;
 				ManualCanvas.Visibility = Visibility.Visible;
-				stepEditTextBox.IsReadOnly = true;
-				stepEditTextBox.Foreground = ChangeSignalLamp(StringResources.StringLookup.ReturnString(600));
+				SetValueColumn.IsReadOnly = true;
+				SetValueColumn.Foreground = ChangeSignalLamp(StringResources.StringLookup.ReturnString(600));
 			}
 			catch
 			{
@@ -698,7 +698,7 @@ namespace BravoNia.Window
 					// itself runs on a later click.
 					if (!isAutoMode)
 					{
-						SetScanState(true);
+						LoadComInterface(true);
 					}
 					else
 					{
@@ -727,7 +727,7 @@ namespace BravoNia.Window
 			{
 				TestEndBorder2.IsEnabled = true;
 				TestEndBorder2.Background = ChangeSignalLamp(StringResources.StringLookup.ReturnString(600));
-				byte[] senData;
+				byte[] sendData;
 				if (isNewTestRun)
 				{
 					foreach (TestDataModel testdatamodel in testDataList)
@@ -749,7 +749,7 @@ namespace BravoNia.Window
 					MarkStepsWaiting(int.Parse(TestStartText.Text), int.Parse(TestStopText.Text));
 					if (isNetworkMode)
 					{
-						WebsiteDataModel(this.FindResource(StringResources.StringLookup.ReturnString(6522)).ToString());
+						ShowWifiStatusMessage(this.FindResource(StringResources.StringLookup.ReturnString(6522)).ToString());
 					}
 					else
 					{
@@ -779,7 +779,7 @@ namespace BravoNia.Window
 				if (isNewTestRun)
 				{
 					isNewTestRun = false;
-					PanelSwitch(false);
+					SetControlsEnabled(false);
 					currentStep = int.Parse(TestStartText.Text);
 					testDataList[currentStep - 1].State = this.FindResource(StringResources.StringLookup.ReturnString(6568)).ToString();
 					TestDataGrid.Items.Refresh();
@@ -805,8 +805,8 @@ namespace BravoNia.Window
 				TestDataGrid.SelectedIndex = currentStep - 1;
 				NowStepsText.Text = GetJudgeValue(currentStep.ToString(), 200, 0, 0, 3);
 				TestDataGrid.ScrollIntoView(testDataList[currentStep - 1]);
-				senData = BuildSetPointFrame(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
-				SendPortData(senData, false, true);
+				sendData = BuildSetPointFrame(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
+				SendPortData(sendData, false, true);
 				pollTimer.Start();
 				isPollRunning = true;
 				// The cursor moves one step past the step just sent, so on the next call

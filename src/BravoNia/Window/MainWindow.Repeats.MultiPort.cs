@@ -136,21 +136,21 @@ namespace BravoNia.Window
                 // highlighted yet.
                 if (PreviousRow > 0)
                 {
-                    List<Label> cLLabelList = IndicatorLabels.Where(a => a.Name == "NO" + PreviousRow).ToList();
-                    List<CheckBox> cCheckBoxList = CheckBoxes.Where(a => a.Name == "NO" + PreviousRow).ToList();
+                    List<Label> previousLabels = IndicatorLabels.Where(a => a.Name == "NO" + PreviousRow).ToList();
+                    List<CheckBox> previousCheckBoxes = CheckBoxes.Where(a => a.Name == "NO" + PreviousRow).ToList();
                     // Remark boxes are matched with the prefix "No", while labels and check boxes
                     // use "NO". Names must keep these exact prefixes or the row will not recolour.
-                    List<TextBox> cTextBoxList = RemarkBoxes.Where(a => a.Name == "No" + PreviousRow).ToList();
+                    List<TextBox> previousTextBoxes = RemarkBoxes.Where(a => a.Name == "No" + PreviousRow).ToList();
 
-                    foreach (Label item in cLLabelList)
+                    foreach (Label item in previousLabels)
                     {
                         item.Background = ChangeSignalLamp("#FF1F1A1A");
                     }
-                    foreach (CheckBox item in cCheckBoxList)
+                    foreach (CheckBox item in previousCheckBoxes)
                     {
                         item.Background = ChangeSignalLamp("#FF1F1A1A");
                     }
-                    foreach (TextBox item in cTextBoxList)
+                    foreach (TextBox item in previousTextBoxes)
                     {
                         item.Background = ChangeSignalLamp("#FF1F1A1A");
                     }
@@ -158,18 +158,18 @@ namespace BravoNia.Window
 
                 PreviousRow = id;
 
-                List<Label> LLabelList = IndicatorLabels.Where(a => a.Name == "NO" + PreviousRow).ToList();
-                List<CheckBox> CheckBoxList1 = CheckBoxes.Where(a => a.Name == "NO" + PreviousRow).ToList();
-                List<TextBox> TextBoxList1 = RemarkBoxes.Where(a => a.Name == "No" + PreviousRow).ToList();
-                foreach (Label item in LLabelList)
+                List<Label> labels = IndicatorLabels.Where(a => a.Name == "NO" + PreviousRow).ToList();
+                List<CheckBox> checkBoxes = CheckBoxes.Where(a => a.Name == "NO" + PreviousRow).ToList();
+                List<TextBox> textBoxes = RemarkBoxes.Where(a => a.Name == "No" + PreviousRow).ToList();
+                foreach (Label item in labels)
                 {
                     item.Background = ChangeSignalLamp(color);
                 }
-                foreach (CheckBox item in CheckBoxList1)
+                foreach (CheckBox item in checkBoxes)
                 {
                     item.Background = ChangeSignalLamp(color);
                 }
-                foreach (TextBox item in TextBoxList1)
+                foreach (TextBox item in textBoxes)
                 {
 
                     item.Background = ChangeSignalLamp(color);
@@ -192,15 +192,15 @@ namespace BravoNia.Window
         {
             try
             {
-                System.Windows.Controls.CheckBox ch = sender as System.Windows.Controls.CheckBox;
+                System.Windows.Controls.CheckBox checkBox = sender as System.Windows.Controls.CheckBox;
                 // The row number is taken from the control's name and is 1-based. Subtracting 1
                 // gives the PortModels index. A name with no number is expected to yield 0, so it
                 // is ignored by the check below. An index past the end throws and is swallowed.
-                int ms = GetNumberInt(ch.Name);
-                ms = ms - 1;
-                if (ms >= 0)
+                int index = GetNumberInt(checkBox.Name);
+                index = index - 1;
+                if (index >= 0)
                 {
-                    PortModels[ms].isRead = true;
+                    PortModels[index].isRead = true;
                 }
             }
             catch
@@ -218,12 +218,12 @@ namespace BravoNia.Window
         {
             try
             {
-                System.Windows.Controls.CheckBox ch = sender as System.Windows.Controls.CheckBox;
-                int ms = GetNumberInt(ch.Name);
-                ms = ms - 1;
-                if (ms >= 0)
+                System.Windows.Controls.CheckBox checkBox = sender as System.Windows.Controls.CheckBox;
+                int index = GetNumberInt(checkBox.Name);
+                index = index - 1;
+                if (index >= 0)
                 {
-                    PortModels[ms].isRead = false;
+                    PortModels[index].isRead = false;
                 }
             }
             catch
@@ -239,13 +239,13 @@ namespace BravoNia.Window
         {
             try
             {
-                System.Windows.Controls.CheckBox ch = sender as System.Windows.Controls.CheckBox;
+                System.Windows.Controls.CheckBox checkBox = sender as System.Windows.Controls.CheckBox;
 
-                int ms = GetNumberInt(ch.Name);
-                ms = ms - 1;
-                if (ms >= 0)
+                int index = GetNumberInt(checkBox.Name);
+                index = index - 1;
+                if (index >= 0)
                 {
-                    PortModels[ms].isSet = true;
+                    PortModels[index].isSet = true;
                 }
             }
             catch 
@@ -261,12 +261,12 @@ namespace BravoNia.Window
         {
             try
             {
-                System.Windows.Controls.CheckBox ch = sender as System.Windows.Controls.CheckBox;
-                int ms = GetNumberInt(ch.Name);
-                ms = ms - 1;
-                if (ms >= 0)
+                System.Windows.Controls.CheckBox checkBox = sender as System.Windows.Controls.CheckBox;
+                int index = GetNumberInt(checkBox.Name);
+                index = index - 1;
+                if (index >= 0)
                 {
-                    PortModels[ms].isSet = false;
+                    PortModels[index].isSet = false;
                 }
             }
             catch 
@@ -283,14 +283,14 @@ namespace BravoNia.Window
         {
             try
             {
-                System.Windows.Controls.TextBox ch = sender as System.Windows.Controls.TextBox;
-                int ms = GetNumberInt(ch.Name);
-                ms = ms - 1;
-                if (ms >= 0)
+                System.Windows.Controls.TextBox textBox = sender as System.Windows.Controls.TextBox;
+                int index = GetNumberInt(textBox.Name);
+                index = index - 1;
+                if (index >= 0)
                 {
                     // The remark is stored on the model as it is typed, so the remark is kept with
                     // that row's data.
-                    PortModels[ms].RemarksString = ch.Text.ToString();
+                    PortModels[index].RemarksString = textBox.Text.ToString();
 
                 }
             }
@@ -317,7 +317,7 @@ namespace BravoNia.Window
             }
             catch
             {
-                Error_MessageBox("Error", "CheckV_A");
+                ShowMessage("Error", "CheckV_A");
             }
 
         }
@@ -331,23 +331,23 @@ namespace BravoNia.Window
         {
             try
             {
-                int ssLegth = MultipleSetVoltageText.Text.Length;
-                int ssPosition = MultipleSetVoltageText.SelectionStart;
+                int length = MultipleSetVoltageText.Text.Length;
+                int selectionStart = MultipleSetVoltageText.SelectionStart;
                 // The digit at the caret is stepped by +1. If the text gets longer (for example,
                 // 9.99 becomes 10.00), the caret moves one place right so it stays on the same
                 // digit.
-                string strTransitValue = ConvertNumbers(MultipleSetVoltageText.Text.ToString(), ssPosition
+                string text = GetStepValue(MultipleSetVoltageText.Text.ToString(), selectionStart
                     , voltageDecimal, maxVoltageValue0, minVoltageValue0, 1, SignificantDigits);
 
-                MultipleSetVoltageText.Text = strTransitValue;
+                MultipleSetVoltageText.Text = text;
 
-                if (ssLegth != MultipleSetVoltageText.Text.Length)
+                if (length != MultipleSetVoltageText.Text.Length)
                 {
-                    MultipleSetVoltageText.SelectionStart = (ssPosition + 1);
+                    MultipleSetVoltageText.SelectionStart = (selectionStart + 1);
                 }
                 else
                 {
-                    MultipleSetVoltageText.SelectionStart = ssPosition;
+                    MultipleSetVoltageText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception ex)
@@ -364,21 +364,21 @@ namespace BravoNia.Window
         {
             try
             {
-                int ssLegth = MultipleSetVoltageText.Text.Length;
-                int ssPosition = MultipleSetVoltageText.SelectionStart;
-                string strTransitValue = ConvertNumbers(MultipleSetVoltageText.Text.ToString(), ssPosition
+                int length = MultipleSetVoltageText.Text.Length;
+                int selectionStart = MultipleSetVoltageText.SelectionStart;
+                string text = GetStepValue(MultipleSetVoltageText.Text.ToString(), selectionStart
                     , voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
 
-                MultipleSetVoltageText.Text = strTransitValue;
-                if (ssLegth != MultipleSetVoltageText.Text.Length)
+                MultipleSetVoltageText.Text = text;
+                if (length != MultipleSetVoltageText.Text.Length)
                 {
                     // When decrementing shortens the text, the caret moves one place left to keep
                     // it over the same digit.
-                    MultipleSetVoltageText.SelectionStart = (ssPosition - 1);
+                    MultipleSetVoltageText.SelectionStart = (selectionStart - 1);
                 }
                 else
                 {
-                    MultipleSetVoltageText.SelectionStart = ssPosition;
+                    MultipleSetVoltageText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception ex)
@@ -399,7 +399,7 @@ namespace BravoNia.Window
             }
             catch
             {
-                Error_MessageBox("Error", "CheckV_A");
+                ShowMessage("Error", "CheckV_A");
             }
 
         }
@@ -413,19 +413,19 @@ namespace BravoNia.Window
         {
             try
             {
-                int ssLegth = MultipleSetCurrentText.Text.Length;
-                int ssPosition = MultipleSetCurrentText.SelectionStart;
-                string strTransitValue = ConvertNumbers(MultipleSetCurrentText.Text.ToString(), ssPosition
+                int length = MultipleSetCurrentText.Text.Length;
+                int selectionStart = MultipleSetCurrentText.SelectionStart;
+                string text = GetStepValue(MultipleSetCurrentText.Text.ToString(), selectionStart
                     , currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
-                MultipleSetCurrentText.Text = strTransitValue;
+                MultipleSetCurrentText.Text = text;
 
-                if (ssLegth != MultipleSetCurrentText.Text.Length)
+                if (length != MultipleSetCurrentText.Text.Length)
                 {
-                    MultipleSetCurrentText.SelectionStart = (ssPosition + 1);
+                    MultipleSetCurrentText.SelectionStart = (selectionStart + 1);
                 }
                 else
                 {
-                    MultipleSetCurrentText.SelectionStart = ssPosition;
+                    MultipleSetCurrentText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception ex)
@@ -443,19 +443,19 @@ namespace BravoNia.Window
         {
             try
             {
-                int ssLegth = MultipleSetCurrentText.Text.Length;
-                int ssPosition = MultipleSetCurrentText.SelectionStart;
-                string strTransitValue = ConvertNumbers(MultipleSetCurrentText.Text.ToString(), ssPosition
+                int length = MultipleSetCurrentText.Text.Length;
+                int selectionStart = MultipleSetCurrentText.SelectionStart;
+                string text = GetStepValue(MultipleSetCurrentText.Text.ToString(), selectionStart
                      , currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
-                MultipleSetCurrentText.Text = strTransitValue;
+                MultipleSetCurrentText.Text = text;
 
-                if (ssLegth != MultipleSetCurrentText.Text.Length)
+                if (length != MultipleSetCurrentText.Text.Length)
                 {
-                    MultipleSetCurrentText.SelectionStart = (ssPosition - 1);
+                    MultipleSetCurrentText.SelectionStart = (selectionStart - 1);
                 }
                 else
                 {
-                    MultipleSetCurrentText.SelectionStart = ssPosition;
+                    MultipleSetCurrentText.SelectionStart = selectionStart;
                 }
 
 
@@ -528,12 +528,12 @@ namespace BravoNia.Window
                     }
                     else
                     {
-                        Error_MessageBox("Error", "请选择端口");
+                        ShowMessage("Error", "请选择端口");
                     }
                 }
                 else
                 {
-                    Error_MessageBox("Error", "请先断开设备连接");
+                    ShowMessage("Error", "请先断开设备连接");
                 }
             }
             catch (Exception ex)
@@ -556,7 +556,7 @@ namespace BravoNia.Window
                     SelectedPortName = MultiplePortComBox.Text;
                     if (SelectedPortName.Length <= 0)
                     {
-                        Error_MessageBox("Error", "请选择端口");
+                        ShowMessage("Error", "请选择端口");
                         return;
                     }
 
@@ -566,7 +566,7 @@ namespace BravoNia.Window
                     // ticked.
                     if (CheckBoxModelList.Count > 32)
                     {
-                        Error_MessageBox("Error", "设备一次最多32个");
+                        ShowMessage("Error", "设备一次最多32个");
                         return;
                     }
 
@@ -574,7 +574,7 @@ namespace BravoNia.Window
 
                     if (CheckBoxModelList.Count <= 0)
                     {
-                        Error_MessageBox("Error", "请勾选设备");
+                        ShowMessage("Error", "请勾选设备");
                         return;
                     }
 
@@ -583,7 +583,7 @@ namespace BravoNia.Window
                     {
                         //先将当前的RUN关闭
                         PollTimer.Stop();
-                        SongModelList(CheckBoxModelList);   //给串口打开使用
+                        UpdateModelName(CheckBoxModelList);   //给串口打开使用
                         ApplyProductModel(ModelConfig);
                         IsMultiPortRunning = true;//成功创建
                         IsPollingEnabled = true;
@@ -712,35 +712,35 @@ namespace BravoNia.Window
                         // The command frame is eight bytes: index 0 is left as 0 here, index 1 is
                         // 0x06, indexes 2–3 hold register 0x0008, and indexes 4–5 take the value
                         // high byte first. The last two bytes stay zero at this point.
-                        byte[] byte_Order = new byte[] { 0, 0x06, 0x00, 0x08, 0, 0x00, 0x00, 0x00 };//拼装指令 发送电压
+                        byte[] frame = new byte[] { 0, 0x06, 0x00, 0x08, 0, 0x00, 0x00, 0x00 };//拼装指令 发送电压
                         // The decimal separator is stripped so the text becomes a scaled integer.
                         // For example, "12.34" becomes 1234, which is 0x04D2. The cast to short
                         // wraps values above 32767, and double.Parse throws on empty or
                         // non-numeric text; the catch below swallows that silently.
-                        Byte[] vsetBytes = BitConverter.GetBytes((short)(double.Parse(MultipleSetVoltageText.Text.ToString().Replace(DecimalSeparator, ""))));
-                        if (vsetBytes.Length == 2)
+                        Byte[] valueBytes = BitConverter.GetBytes((short)(double.Parse(MultipleSetVoltageText.Text.ToString().Replace(DecimalSeparator, ""))));
+                        if (valueBytes.Length == 2)
                         {
                             // BitConverter gives little-endian bytes on this platform, so the
                             // bytes are swapped here to put the high byte first. With 1234, byte 4
                             // gets 0x04 and byte 5 gets 0xD2.
-                            byte_Order[4] = vsetBytes[1];
-                            byte_Order[5] = vsetBytes[0];
+                            frame[4] = valueBytes[1];
+                            frame[5] = valueBytes[0];
                         }
 
                         // The frame is handed to the stage machine through PendingCommand. Stage
                         // numbers are 3 for voltage, 4 for current, 2 for on and 6 for off.
-                        PendingCommand = byte_Order;
+                        PendingCommand = frame;
                         ProcessMultipleStage(3);
                     }
                     else
                     {
-                        Error_MessageBox("Error", "先勾选打开机型");
+                        ShowMessage("Error", "先勾选打开机型");
                     }
 
                 }
                 else
                 {
-                    Error_MessageBox("Error", "先打开设备");
+                    ShowMessage("Error", "先打开设备");
                 }
             }
             catch (Exception ex)
@@ -766,25 +766,25 @@ namespace BravoNia.Window
                         // This frame has the same layout as the voltage frame but writes register
                         // 0x0009. The current value is scaled the same way, by stripping the
                         // decimal separator.
-                        byte[] byte_Order = new byte[] { 0, 0x06, 0x00, 0x09, 0, 0x00, 0x00, 0x00 };//拼装指令 发送电流
-                        Byte[] vsetBytes = BitConverter.GetBytes((short)(double.Parse(MultipleSetCurrentText.Text.ToString().Replace(DecimalSeparator, ""))));
-                        if (vsetBytes.Length == 2)
+                        byte[] frame = new byte[] { 0, 0x06, 0x00, 0x09, 0, 0x00, 0x00, 0x00 };//拼装指令 发送电流
+                        Byte[] valueBytes = BitConverter.GetBytes((short)(double.Parse(MultipleSetCurrentText.Text.ToString().Replace(DecimalSeparator, ""))));
+                        if (valueBytes.Length == 2)
                         {
-                            byte_Order[4] = vsetBytes[1];
-                            byte_Order[5] = vsetBytes[0];
+                            frame[4] = valueBytes[1];
+                            frame[5] = valueBytes[0];
                         }
-                        PendingCommand = byte_Order;
+                        PendingCommand = frame;
                         ProcessMultipleStage(4);
                     }
                     else
                     {
-                        Error_MessageBox("Error", "先勾选打开机型");
+                        ShowMessage("Error", "先勾选打开机型");
                     }
 
                 }
                 else
                 {
-                    Error_MessageBox("Error", "先打开设备");
+                    ShowMessage("Error", "先打开设备");
                 }
             }
             catch (Exception ex)
@@ -810,19 +810,19 @@ namespace BravoNia.Window
                         // This writes 1 to register 0x0012, which the summary describes as
                         // switching output on. The off handler uses the same frame with 0 in byte
                         // 5.
-                        byte[] byte_Order = new byte[] { 0, 0x06, 0x00, 0x12, 0, 0x01, 0x00, 0x00 };//拼装指令 发送打开
-                        PendingCommand = byte_Order;
+                        byte[] frame = new byte[] { 0, 0x06, 0x00, 0x12, 0, 0x01, 0x00, 0x00 };//拼装指令 发送打开
+                        PendingCommand = frame;
                         ProcessMultipleStage(2);
                     }
                     else
                     {
-                        Error_MessageBox("Error", "先勾选打开机型");
+                        ShowMessage("Error", "先勾选打开机型");
                     }
 
                 }
                 else
                 {
-                    Error_MessageBox("Error", "先打开设备");
+                    ShowMessage("Error", "先打开设备");
                 }
             }
             catch (Exception ex)
@@ -848,19 +848,19 @@ namespace BravoNia.Window
                         // This writes 0 to register 0x0012, which the summary describes as
                         // switching output off. Only the stage number passed below differs from
                         // the on handler besides this value.
-                        byte[] byte_Order = new byte[] { 0, 0x06, 0x00, 0x12, 0, 0x00, 0x00, 0x00 };//拼装指令 发送关闭
-                        PendingCommand = byte_Order;
+                        byte[] frame = new byte[] { 0, 0x06, 0x00, 0x12, 0, 0x00, 0x00, 0x00 };//拼装指令 发送关闭
+                        PendingCommand = frame;
                         ProcessMultipleStage(6);
                     }
                     else
                     {
-                        Error_MessageBox("Error", "先勾选打开机型");
+                        ShowMessage("Error", "先勾选打开机型");
                     }
 
                 }
                 else
                 {
-                    Error_MessageBox("Error", "先打开设备");
+                    ShowMessage("Error", "先打开设备");
                 }
             }
             catch (Exception ex)

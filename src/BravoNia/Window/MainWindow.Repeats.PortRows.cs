@@ -6,56 +6,56 @@ namespace BravoNia.Window
       {
          try
          {
-            BravoNia.Model.ProductModel val;
+            BravoNia.Model.ProductModel product;
             // Model limits and decimal places are applied only when a ProductModel with exactly
             // this serialNum exists; with no match every field keeps its previous value.
-            if((val=wNIKOFE28d.Find((BravoNia.Model.ProductModel productModel)=>productModel.serialNum==serialNumStr))!=null)
+            if((product=productList.Find((BravoNia.Model.ProductModel productModel)=>productModel.serialNum==serialNumStr))!=null)
             {
-               currentDecimal=val.currentDecimal;
-               voltageDecimal=val.voltageDecimal;
-               powerDecimal=val.powerDecimal;
+               currentDecimal=product.currentDecimal;
+               voltageDecimal=product.voltageDecimal;
+               powerDecimal=product.powerDecimal;
                double num;
                // Both the 0-suffixed limit and the plain limit get the model's maximum, so later
                // range checks and the quick-set boxes start from the same ceiling.
-               maxCurrentValue0=(num=val.maxCurrentValue);
+               maxCurrentValue0=(num=product.maxCurrentValue);
                maxCurrentValue=num;
-               maxVoltageValue0=(num=val.maxVoltageValue);
+               maxVoltageValue0=(num=product.maxVoltageValue);
                maxVoltageValue=num;
-               minCurrentValue0=val.minCurrentValue;
-               minVoltageValue0=val.minVoltageValue;
-               SignificantDigits=val.significantDigits;
+               minCurrentValue0=product.minCurrentValue;
+               minVoltageValue0=product.minVoltageValue;
+               SignificantDigits=product.significantDigits;
                // Zero-valued template for the multi-set text boxes: SignificantDigits zeros with
                // the separator inserted voltageDecimal or currentDecimal digits from the right.
                // With 4 significant digits and 2 decimals, "0000" becomes "00" + separator + "00".
-               string text=0.ToString().PadLeft(SignificantDigits,'0');
-               MultipleSetVoltageText.Text=text.Insert(SignificantDigits-voltageDecimal,DecimalSeparator);
-               MultipleSetCurrentText.Text=text.Insert(SignificantDigits-currentDecimal,DecimalSeparator);
-               System.Collections.Generic.List<System.Windows.Controls.TextBox> childs=FindVisualChild<System.Windows.Controls.TextBox>(MultiQuickCanvas);
+               string zeros=0.ToString().PadLeft(SignificantDigits,'0');
+               MultipleSetVoltageText.Text=zeros.Insert(SignificantDigits-voltageDecimal,DecimalSeparator);
+               MultipleSetCurrentText.Text=zeros.Insert(SignificantDigits-currentDecimal,DecimalSeparator);
+               System.Collections.Generic.List<System.Windows.Controls.TextBox> boxes=FindVisualChild<System.Windows.Controls.TextBox>(MultiQuickCanvas);
                // The text boxes are picked by name substring and kept in visual-tree order. The
                // code relies on that order matching Num 1..6.
-               System.Windows.Controls.TextBox[] array=System.Linq.Enumerable.ToArray<System.Windows.Controls.TextBox>(System.Linq.Enumerable.Where<System.Windows.Controls.TextBox>(childs, (System.Windows.Controls.TextBox _tbx)=>_tbx.Name.IndexOf("txtVoltage")!=-1));
-               System.Windows.Controls.TextBox[] array2=System.Linq.Enumerable.ToArray<System.Windows.Controls.TextBox>(System.Linq.Enumerable.Where<System.Windows.Controls.TextBox>(childs, (System.Windows.Controls.TextBox _tbx)=>_tbx.Name.IndexOf("txtCurrent")!=-1));
+               System.Windows.Controls.TextBox[] voltageBoxes=System.Linq.Enumerable.ToArray<System.Windows.Controls.TextBox>(System.Linq.Enumerable.Where<System.Windows.Controls.TextBox>(boxes, (System.Windows.Controls.TextBox box)=>box.Name.IndexOf("txtVoltage")!=-1));
+               System.Windows.Controls.TextBox[] currentBoxes=System.Linq.Enumerable.ToArray<System.Windows.Controls.TextBox>(System.Linq.Enumerable.Where<System.Windows.Controls.TextBox>(boxes, (System.Windows.Controls.TextBox box)=>box.Name.IndexOf("txtCurrent")!=-1));
                // The quick-set rows are reformatted only when exactly six items exist, because Num
                // is used as a 1-based index into the voltage and current text boxes below.
                if(QuickDataItems.Count==6)
                {
                   for(int i=0;i<6;i++)
                   {
-                     int num2=int.Parse(QuickDataItems[i].Num);
+                     int slot=int.Parse(QuickDataItems[i].Num);
                      // Num must be 1..6 to index the six boxes. A Num outside that range is
                      // skipped, and a non-numeric Num throws and is swallowed by the outer catch.
-                     if(num2>=1&&num2<=6)
+                     if(slot>=1&&slot<=6)
                      {
                         BravoNia.Model.MultiQuickData multiQuickData=QuickDataItems[i];
-                        string text2;
+                        string judged;
                         // The value is reformatted against the new limits and decimals, then
                         // written to both the text box and the stored item so the screen and the
                         // data agree.
-                        array[num2-1].Text=(text2=GetJudgeValue(QuickDataItems[i].Voltage,maxVoltageValue0,minVoltageValue0,voltageDecimal,SignificantDigits));
-                        multiQuickData.Voltage=text2;
+                        voltageBoxes[slot-1].Text=(judged=GetJudgeValue(QuickDataItems[i].Voltage,maxVoltageValue0,minVoltageValue0,voltageDecimal,SignificantDigits));
+                        multiQuickData.Voltage=judged;
                         BravoNia.Model.MultiQuickData multiQuickData2=QuickDataItems[i];
-                        array2[num2-1].Text=(text2=GetJudgeValue(QuickDataItems[i].Current,maxCurrentValue0,minCurrentValue0,currentDecimal,SignificantDigits));
-                        multiQuickData2.Current=text2;
+                        currentBoxes[slot-1].Text=(judged=GetJudgeValue(QuickDataItems[i].Current,maxCurrentValue0,minCurrentValue0,currentDecimal,SignificantDigits));
+                        multiQuickData2.Current=judged;
                      }
                   }
                }
@@ -71,26 +71,26 @@ namespace BravoNia.Window
       /// digits to match SlaveAddress. Bytes 2-3 form a big-endian code: 8 and 9 show the closed
       /// status, and 18 shows powering-on only when bytes 4-5 equal 1.
       /// </summary>
-      private void HandleStatusFrame(byte[] rBT)
+      private void HandleStatusFrame(byte[] frame)
       {
          try
          {
-            if(rBT.Length==8)
+            if(frame.Length==8)
             {
                // With no matching port, multiplePortModel is null; the following member access
                // throws and the outer catch drops the frame.
-               BravoNia.Model.MultiplePortModel multiplePortModel=System.Linq.Enumerable.FirstOrDefault<BravoNia.Model.MultiplePortModel>(System.Linq.Enumerable.Where<BravoNia.Model.MultiplePortModel>(PortModels, (BravoNia.Model.MultiplePortModel _t)=>(_t.SlaveAddress??"")==rBT[0].ToString().PadLeft(3,'0')));
-               if((rBT[2]<<8|rBT[3])==8)
+               BravoNia.Model.MultiplePortModel multiplePortModel=System.Linq.Enumerable.FirstOrDefault<BravoNia.Model.MultiplePortModel>(System.Linq.Enumerable.Where<BravoNia.Model.MultiplePortModel>(PortModels, (BravoNia.Model.MultiplePortModel item)=>(item.SlaveAddress??"")==frame[0].ToString().PadLeft(3,'0')));
+               if((frame[2]<<8|frame[3])==8)
                {
                   multiplePortModel.StatusStr=FindResource("MULTIPLECLOSE").ToString();
                }
-               else if((rBT[2]<<8|rBT[3])==9)
+               else if((frame[2]<<8|frame[3])==9)
                {
                   multiplePortModel.StatusStr=FindResource("MULTIPLECLOSE").ToString();
                }
-               else if((rBT[2]<<8|rBT[3])==18)
+               else if((frame[2]<<8|frame[3])==18)
                {
-                  if((rBT[4]<<8|rBT[5])==1)
+                  if((frame[4]<<8|frame[5])==1)
                   {
                      multiplePortModel.StatusStr=FindResource("MULTIPLEPOWWERONING").ToString();
                   }
@@ -114,13 +114,13 @@ namespace BravoNia.Window
       /// Every 8-byte reply from a known slave address sets the row to the closed status; nothing
       /// past the address byte is checked.
       /// </summary>
-      private void HandleAckFrame(byte[] rBT)
+      private void HandleAckFrame(byte[] frame)
       {
          try
          {
-            if(rBT.Length==8)
+            if(frame.Length==8)
             {
-               BravoNia.Model.MultiplePortModel multiplePortModel=System.Linq.Enumerable.FirstOrDefault<BravoNia.Model.MultiplePortModel>(System.Linq.Enumerable.Where<BravoNia.Model.MultiplePortModel>(PortModels, (BravoNia.Model.MultiplePortModel _t)=>(_t.SlaveAddress??"")==rBT[0].ToString().PadLeft(3,'0')));
+               BravoNia.Model.MultiplePortModel multiplePortModel=System.Linq.Enumerable.FirstOrDefault<BravoNia.Model.MultiplePortModel>(System.Linq.Enumerable.Where<BravoNia.Model.MultiplePortModel>(PortModels, (BravoNia.Model.MultiplePortModel item)=>(item.SlaveAddress??"")==frame[0].ToString().PadLeft(3,'0')));
                multiplePortModel.StatusStr=FindResource("MULTIPLECLOSE").ToString();
                multiplePortModel.StatusStrColor=ChangeSignalLamp("#FF1BA1E2");
                UpdatePortStatus(int.Parse(multiplePortModel.GridNum),multiplePortModel.StatusStr,multiplePortModel.StatusStrColor,"FF3E3A39",true);
@@ -137,46 +137,46 @@ namespace BravoNia.Window
       /// 37-38 the output state. All 16-bit fields are big-endian. A frame shorter than 39 bytes
       /// throws, and the catch skips it.
       /// </summary>
-      private void ParseFullStatusFrame(byte[] rBT)
+      private void ParseFullStatusFrame(byte[] frame)
       {
          try
          {
-            byte b=rBT[0];
-            string text=ThreeEight2Double(rBT[3],rBT[4],rBT[5],rBT[6]).ToString().PadLeft(8,'0');
-            int num=rBT[7]<<8|rBT[8];
-            int num2=rBT[17]<<8|rBT[18];
-            int num3=rBT[19]<<8|rBT[20];
-            int num4=rBT[21]<<8|rBT[22];
-            int num5=rBT[23]<<8|rBT[24];
-            double value=ThreeEight2Double(rBT[25],rBT[26],rBT[27],rBT[28]);
-            int num6=rBT[29]<<8|rBT[30];
-            _=rBT[31]<<8|rBT[32];
-            int num7=rBT[37]<<8|rBT[38];
-            string text2=b.ToString().PadLeft(3,'0');
-            BravoNia.Model.MultiplePortModel multiplePortModel=System.Linq.Enumerable.FirstOrDefault<BravoNia.Model.MultiplePortModel>(System.Linq.Enumerable.Where<BravoNia.Model.MultiplePortModel>(PortModels, (BravoNia.Model.MultiplePortModel _t)=>(_t.SlaveAddress??"")==text2));
+            byte address=frame[0];
+            string serialNumber=PowerNum(frame[3],frame[4],frame[5],frame[6]).ToString().PadLeft(8,'0');
+            int firmware=frame[7]<<8|frame[8];
+            int voltageSet=frame[17]<<8|frame[18];
+            int currentSet=frame[19]<<8|frame[20];
+            int outputVoltage=frame[21]<<8|frame[22];
+            int outputCurrent=frame[23]<<8|frame[24];
+            double outputPower=PowerNum(frame[25],frame[26],frame[27],frame[28]);
+            int inputVoltage=frame[29]<<8|frame[30];
+            _=frame[31]<<8|frame[32];
+            int outputState=frame[37]<<8|frame[38];
+            string slaveAddress=address.ToString().PadLeft(3,'0');
+            BravoNia.Model.MultiplePortModel multiplePortModel=System.Linq.Enumerable.FirstOrDefault<BravoNia.Model.MultiplePortModel>(System.Linq.Enumerable.Where<BravoNia.Model.MultiplePortModel>(PortModels, (BravoNia.Model.MultiplePortModel item)=>(item.SlaveAddress??"")==slaveAddress));
             // The address is recorded even when no port row matches it, so SlaveAddresses collects
             // every responding unit, duplicates included.
-            SlaveAddresses.Add(int.Parse(text2));
+            SlaveAddresses.Add(int.Parse(slaveAddress));
             if(multiplePortModel!=null)
             {
-               multiplePortModel.SlaveAddress=text2;
-               multiplePortModel.SerialNumber=text.PadLeft(8,'0');
-               multiplePortModel.Vset=NoTwoString(num2,System.Math.Pow(10.0,voltageDecimal),voltageDecimal,SignificantDigits,1);
-               multiplePortModel.Iset=NoTwoString(num3,System.Math.Pow(10.0,currentDecimal),currentDecimal,SignificantDigits,1);
+               multiplePortModel.SlaveAddress=slaveAddress;
+               multiplePortModel.SerialNumber=serialNumber.PadLeft(8,'0');
+               multiplePortModel.Vset=FormatValue(voltageSet,System.Math.Pow(10.0,voltageDecimal),voltageDecimal,SignificantDigits,1);
+               multiplePortModel.Iset=FormatValue(currentSet,System.Math.Pow(10.0,currentDecimal),currentDecimal,SignificantDigits,1);
                // Input voltage always uses 2 decimals and 4 digits, independent of the selected
                // model. For example, raw 2400 shows as 24.00.
-               multiplePortModel.InputVoltage=NoTwoString(num6,System.Math.Pow(10.0,2.0),2,4,1);
-               multiplePortModel.OutputVoltage=NoTwoString(num4,System.Math.Pow(10.0,voltageDecimal),voltageDecimal,SignificantDigits,1);
-               multiplePortModel.OutputCurrent=NoTwoString(num5,System.Math.Pow(10.0,currentDecimal),currentDecimal,SignificantDigits,1);
-               multiplePortModel.OutputPower=NoTwoString(value,System.Math.Pow(10.0,powerDecimal),powerDecimal,SignificantDigits,1);
+               multiplePortModel.InputVoltage=FormatValue(inputVoltage,System.Math.Pow(10.0,2.0),2,4,1);
+               multiplePortModel.OutputVoltage=FormatValue(outputVoltage,System.Math.Pow(10.0,voltageDecimal),voltageDecimal,SignificantDigits,1);
+               multiplePortModel.OutputCurrent=FormatValue(outputCurrent,System.Math.Pow(10.0,currentDecimal),currentDecimal,SignificantDigits,1);
+               multiplePortModel.OutputPower=FormatValue(outputPower,System.Math.Pow(10.0,powerDecimal),powerDecimal,SignificantDigits,1);
                // Firmware is the raw value divided by 100 with two decimals. For example, raw 110
                // gives "V1.10".
-               multiplePortModel.FirmwareVersion="V"+(num/100.0).ToString("F2");
+               multiplePortModel.FirmwareVersion="V"+(firmware/100.0).ToString("F2");
                multiplePortModel.StatusStr=FindResource("FFF42HO_CONNECT").ToString();
                multiplePortModel.StatusStrColor=ChangeSignalLamp("#FF1BA1E2");
                // IsOpen holds the raw 16-bit state. RefreshPortRow colours the lamp for 1 and 0
                // and shows grey for any other value.
-               multiplePortModel.IsOpen=num7;
+               multiplePortModel.IsOpen=outputState;
                UpdatePortModelOnUi(multiplePortModel,"FF3E3A39");
             }
          }
@@ -197,36 +197,36 @@ namespace BravoNia.Window
             for(int i=0;i<15;i++)
             {
                System.Windows.Controls.Label label=new System.Windows.Controls.Label();
-               System.Windows.Controls.Label label2=new System.Windows.Controls.Label();
+               System.Windows.Controls.Label lamp=new System.Windows.Controls.Label();
                System.Windows.Controls.CheckBox checkBox=new System.Windows.Controls.CheckBox();
                System.Windows.Controls.TextBox textBox=new System.Windows.Controls.TextBox();
-               System.Windows.Style resource=new System.Windows.Style();
+               System.Windows.Style style=new System.Windows.Style();
                switch(i)
                {
                // The first switch picks a style per column, and the second fills content and
                // names. Column 11 uses two labels, a status text and a lamp.
                case 1:
                case 2:
-                  resource=(System.Windows.Style)FindResource("tabelChkBox");
-                  checkBox.Style=resource;
+                  style=(System.Windows.Style)FindResource("tabelChkBox");
+                  checkBox.Style=style;
                   break;
                case 0:
-                  resource=(System.Windows.Style)FindResource("tabelIdLabelStyle");
-                  label.Style=resource;
+                  style=(System.Windows.Style)FindResource("tabelIdLabelStyle");
+                  label.Style=style;
                   break;
                case 4:
-                  resource=(System.Windows.Style)FindResource("tabelTxbStyle");
-                  textBox.Style=resource;
+                  style=(System.Windows.Style)FindResource("tabelTxbStyle");
+                  textBox.Style=style;
                   break;
                case 11:
-                  resource=(System.Windows.Style)FindResource("tabelLabelStyle");
-                  label.Style=resource;
-                  resource=(System.Windows.Style)FindResource("tabelStatusLabelStyle");
-                  label2.Style=resource;
+                  style=(System.Windows.Style)FindResource("tabelLabelStyle");
+                  label.Style=style;
+                  style=(System.Windows.Style)FindResource("tabelStatusLabelStyle");
+                  lamp.Style=style;
                   break;
                default:
-                  resource=(System.Windows.Style)FindResource("tabelLabelStyle");
-                  label.Style=resource;
+                  style=(System.Windows.Style)FindResource("tabelLabelStyle");
+                  label.Style=style;
                   break;
                }
                switch(i)
@@ -303,13 +303,13 @@ namespace BravoNia.Window
                   IndicatorLabels.Add(label);
                   break;
                case 11:
-                  label2.Name="labCurrentStatusLamp"+model.GridNum;
-                  label2.Width=35.0;
-                  label2.Background=ChangeSignalLamp("#FFB2B2B2");
+                  lamp.Name="labCurrentStatusLamp"+model.GridNum;
+                  lamp.Width=35.0;
+                  lamp.Background=ChangeSignalLamp("#FFB2B2B2");
                   label.Name="labCurrentStatus"+model.GridNum;
                   label.Width=55.0;
                   IndicatorLabels.Add(label);
-                  LampLabels.Add(label2);
+                  LampLabels.Add(lamp);
                   break;
                case 12:
                   label.Name="labStatus"+model.GridNum;
@@ -359,9 +359,9 @@ namespace BravoNia.Window
                   MultipleDataGrid.Children.Add(label);
                   System.Windows.Controls.Grid.SetColumn(label,i);
                   System.Windows.Controls.Grid.SetRow(label,int.Parse(model.GridNum));
-                  MultipleDataGrid.Children.Add(label2);
-                  System.Windows.Controls.Grid.SetColumn(label2,i);
-                  System.Windows.Controls.Grid.SetRow(label2,int.Parse(model.GridNum));
+                  MultipleDataGrid.Children.Add(lamp);
+                  System.Windows.Controls.Grid.SetColumn(lamp,i);
+                  System.Windows.Controls.Grid.SetRow(lamp,int.Parse(model.GridNum));
                   break;
                }
             }
@@ -376,10 +376,10 @@ namespace BravoNia.Window
          try
          {
             // Labels are filtered by GridNum appearing after the start of the name. A substring
-            // test also matches other rows, for example "1" inside "12", so within labs the prefix
-            // lookups below take the first label in list order.
-            System.Collections.Generic.List<System.Windows.Controls.Label> labs=System.Linq.Enumerable.ToList<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(IndicatorLabels, (System.Windows.Controls.Label _lab)=>_lab.Name.IndexOf(model.GridNum)>0));
-            System.Collections.Generic.List<System.Windows.Controls.Label> labs2=System.Linq.Enumerable.ToList<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(LampLabels, (System.Windows.Controls.Label _lab)=>_lab.Name.IndexOf(model.GridNum)>0));
+            // test also matches other rows, for example "1" inside "12", so within rowLabels the
+            // prefix lookups below take the first label in list order.
+            System.Collections.Generic.List<System.Windows.Controls.Label> rowLabels=System.Linq.Enumerable.ToList<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(IndicatorLabels, (System.Windows.Controls.Label item)=>item.Name.IndexOf(model.GridNum)>0));
+            System.Collections.Generic.List<System.Windows.Controls.Label> rowLamps=System.Linq.Enumerable.ToList<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(LampLabels, (System.Windows.Controls.Label item)=>item.Name.IndexOf(model.GridNum)>0));
             // Ten fixed updates, one per column label. First() throws when a prefix is missing,
             // which aborts the rest, including the row colour.
             for(int i=0;i<10;i++)
@@ -388,83 +388,83 @@ namespace BravoNia.Window
                {
                case 0:
                {
-                  System.Windows.Controls.Label label10=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(labs,(System.Windows.Controls.Label _label)=>_label.Name.IndexOf("labVset")==0));
-                  if(label10!=null)
+                  System.Windows.Controls.Label label=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(rowLabels,(System.Windows.Controls.Label item)=>item.Name.IndexOf("labVset")==0));
+                  if(label!=null)
                   {
-                     label10.Content=model.Vset;
+                     label.Content=model.Vset;
                   }
                   break;
                }
                case 1:
                {
-                  System.Windows.Controls.Label label9=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(labs,(System.Windows.Controls.Label _label)=>_label.Name.IndexOf("labIset")==0));
-                  if(label9!=null)
+                  System.Windows.Controls.Label label=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(rowLabels,(System.Windows.Controls.Label item)=>item.Name.IndexOf("labIset")==0));
+                  if(label!=null)
                   {
-                     label9.Content=model.Iset;
+                     label.Content=model.Iset;
                   }
                   break;
                }
                case 2:
                {
-                  System.Windows.Controls.Label label8=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(labs,(System.Windows.Controls.Label _label)=>_label.Name.IndexOf("labOutputVoltage")==0));
-                  if(label8!=null)
+                  System.Windows.Controls.Label label=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(rowLabels,(System.Windows.Controls.Label item)=>item.Name.IndexOf("labOutputVoltage")==0));
+                  if(label!=null)
                   {
-                     label8.Content=model.OutputVoltage;
+                     label.Content=model.OutputVoltage;
                   }
                   break;
                }
                case 3:
                {
-                  System.Windows.Controls.Label label7=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(labs,(System.Windows.Controls.Label _label)=>_label.Name.IndexOf("labOutputCurrent")==0));
-                  if(label7!=null)
+                  System.Windows.Controls.Label label=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(rowLabels,(System.Windows.Controls.Label item)=>item.Name.IndexOf("labOutputCurrent")==0));
+                  if(label!=null)
                   {
-                     label7.Content=model.OutputCurrent;
+                     label.Content=model.OutputCurrent;
                   }
                   break;
                }
                case 4:
                {
-                  System.Windows.Controls.Label label6=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(labs,(System.Windows.Controls.Label _label)=>_label.Name.IndexOf("labOutputPower")==0));
-                  if(label6!=null)
+                  System.Windows.Controls.Label label=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(rowLabels,(System.Windows.Controls.Label item)=>item.Name.IndexOf("labOutputPower")==0));
+                  if(label!=null)
                   {
-                     label6.Content=model.OutputPower;
+                     label.Content=model.OutputPower;
                   }
                   break;
                }
                case 5:
                {
-                  System.Windows.Controls.Label label5=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(labs,(System.Windows.Controls.Label _label)=>_label.Name.IndexOf("labInputVoltage")==0));
-                  if(label5!=null)
+                  System.Windows.Controls.Label label=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(rowLabels,(System.Windows.Controls.Label item)=>item.Name.IndexOf("labInputVoltage")==0));
+                  if(label!=null)
                   {
-                     label5.Content=model.InputVoltage;
+                     label.Content=model.InputVoltage;
                   }
                   break;
                }
                case 6:
                {
-                  System.Windows.Controls.Label label4=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(labs,(System.Windows.Controls.Label _label)=>_label.Name.IndexOf("labSerialNumber")==0));
-                  if(label4!=null)
+                  System.Windows.Controls.Label label=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(rowLabels,(System.Windows.Controls.Label item)=>item.Name.IndexOf("labSerialNumber")==0));
+                  if(label!=null)
                   {
-                     label4.Content=model.SerialNumber;
+                     label.Content=model.SerialNumber;
                   }
                   break;
                }
                case 7:
                {
-                  System.Windows.Controls.Label label3=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(labs,(System.Windows.Controls.Label _label)=>_label.Name.IndexOf("labFirmwareVersion")==0));
-                  if(label3!=null)
+                  System.Windows.Controls.Label label=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(rowLabels,(System.Windows.Controls.Label item)=>item.Name.IndexOf("labFirmwareVersion")==0));
+                  if(label!=null)
                   {
-                     label3.Content=model.FirmwareVersion;
+                     label.Content=model.FirmwareVersion;
                   }
                   break;
                }
                case 8:
                {
-                  System.Windows.Controls.Label label2=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(labs,(System.Windows.Controls.Label _label)=>_label.Name.IndexOf("labStatus")==0));
-                  if(label2!=null)
+                  System.Windows.Controls.Label label=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(rowLabels,(System.Windows.Controls.Label item)=>item.Name.IndexOf("labStatus")==0));
+                  if(label!=null)
                   {
-                     label2.Foreground=model.StatusStrColor;
-                     label2.Content=model.StatusStr;
+                     label.Foreground=model.StatusStrColor;
+                     label.Content=model.StatusStr;
                   }
                   break;
                }
@@ -472,7 +472,7 @@ namespace BravoNia.Window
                {
                   // The lamp label is named labCurrentStatusLamp, so the "labCurrentStatus" prefix
                   // search in LampLabels finds it.
-                  System.Windows.Controls.Label label=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(labs2,(System.Windows.Controls.Label _label)=>_label.Name.IndexOf("labCurrentStatus")==0));
+                  System.Windows.Controls.Label label=System.Linq.Enumerable.First<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(rowLamps,(System.Windows.Controls.Label item)=>item.Name.IndexOf("labCurrentStatus")==0));
                   if(label!=null)
                   {
                      if(model.IsOpen==1)
@@ -505,7 +505,7 @@ namespace BravoNia.Window
          {
             // The status label is found by grid row rather than by name suffix, which avoids the
             // substring ambiguity of RefreshPortRow.
-            System.Windows.Controls.Label label=System.Linq.Enumerable.FirstOrDefault<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(IndicatorLabels, (System.Windows.Controls.Label _lab)=>_lab.Name.IndexOf("labStatus")==0&&System.Windows.Controls.Grid.GetRow(_lab)==gridNum));
+            System.Windows.Controls.Label label=System.Linq.Enumerable.FirstOrDefault<System.Windows.Controls.Label>(System.Linq.Enumerable.Where<System.Windows.Controls.Label>(IndicatorLabels, (System.Windows.Controls.Label item)=>item.Name.IndexOf("labStatus")==0&&System.Windows.Controls.Grid.GetRow(item)==gridNum));
             if(label!=null)
             {
                label.Foreground=statusColor;

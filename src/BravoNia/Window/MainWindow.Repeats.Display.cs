@@ -34,7 +34,7 @@ namespace BravoNia.Window
                 Style buttonStyle = new Style();
                 buttonStyle = (Style)this.FindResource("ButtonStyle");
                 FirmUpgradeButton.Style = buttonStyle;
-                isFirmUpButton = false;
+                isFirmDialogShown = false;
             }
             catch (Exception ex)
             { }
@@ -54,9 +54,9 @@ namespace BravoNia.Window
                 // The flag blocks re-entry while the dialog is open. ShowDialog blocks until the
                 // window closes, and the flag is cleared by ResetLogoUpgradeButtonStyle through
                 // the window's changeButtonStyle event.
-                if (isLogoUpButton == false)
+                if (isLogoDialogShown == false)
                 {
-                    isLogoUpButton = true;
+                    isLogoDialogShown = true;
                     buttonStyle = (Style)this.FindResource("ButtonStyle_Down");
                     LogoUpgradeButton.Style = buttonStyle;
                     logoUpgradeWindow.ShowDialog();
@@ -81,7 +81,7 @@ namespace BravoNia.Window
                 Style buttonStyle = new Style();
                 buttonStyle = (Style)this.FindResource("ButtonStyle");
                 LogoUpgradeButton.Style = buttonStyle;
-                isLogoUpButton = false;
+                isLogoDialogShown = false;
             }
             catch (Exception ex)
             { }
@@ -91,39 +91,39 @@ namespace BravoNia.Window
         /// <summary>
         /// 检查最新软件版本（开窗）
         /// </summary>
-        private void CheckLatestSoftwareVersion(object a, System.Windows.RoutedEventArgs b)
+        private void CheckLatestSoftwareVersion(object sender, System.Windows.RoutedEventArgs e)
         {
             try
             {
                 // Fields are cleared first, so a failed fetch or parse leaves them blank instead
                 // of showing stale data. The dialog is still shown after the catch.
-                versionUpdateWindow.versionData.Text = "";
-                versionUpdateWindow.DownloadAddressText.Text = "";
+                softWindow.versionData.Text = "";
+                softWindow.DownloadAddressText.Text = "";
                 string url = "https://updates.example/softversion";
-                versionUpdateWindow.LatestSoftVersionText.Text = "FindOutVersion";
-                string str = GetHTML(url);
+                softWindow.LatestSoftVersionText.Text = "FindOutVersion";
+                string str = HttpGet(url);
                 JavaScriptSerializer jsonser = new JavaScriptSerializer();
-                latestFirmVersionModel = jsonser.Deserialize<LatestFirmVersionModel>(str);
-                versionUpdateWindow.LatestSoftVersionText.Text = "FindVersion" + latestFirmVersionModel.Version.ToString();
-                versionUpdateWindow.DownloadAddressText.Text = latestFirmVersionModel.DownloadUri.ToString();
-                versionUpdateWindow.versionData.Text = latestFirmVersionModel.UpdateContent.ToString() + "\n";
+                latestSoftVersion = jsonser.Deserialize<LatestFirmVersionModel>(str);
+                softWindow.LatestSoftVersionText.Text = "FindVersion" + latestSoftVersion.Version.ToString();
+                softWindow.DownloadAddressText.Text = latestSoftVersion.DownloadUri.ToString();
+                softWindow.versionData.Text = latestSoftVersion.UpdateContent.ToString() + "\n";
             }
             catch (Exception ex)
             { }
-            versionUpdateWindow.Owner = this;
-            versionUpdateWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            versionUpdateWindow.ShowDialog();
+            softWindow.Owner = this;
+            softWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            softWindow.ShowDialog();
         }
 
-        private void AppendPatternText(string a)
+        private void AppendPatternText(string text)
         {
             try
             {
                 // An empty string clears the pattern log, and any other text is appended on a new
                 // line and scrolled into view.
-                if (a != "")
+                if (text != "")
                 {
-                    PatternText.AppendText(a + "\r");
+                    PatternText.AppendText(text + "\r");
                     PatternText.ScrollToEnd();
                 }
                 else
@@ -137,18 +137,18 @@ namespace BravoNia.Window
         /// <summary>
         /// 通信成功可获得仪器信息
         /// </summary>
-        /// <param name="word">电源固件版本</param>
-        private void UpdateDeviceInfo(string word = "V0.00")
+        /// <param name="firmwareVersion">电源固件版本</param>
+        private void UpdateDeviceInfo(string firmwareVersion = "V0.00")
         {
             try
             {
                 // Over Wi-Fi, only the Wi-Fi info fields are filled. The protocol-dependent
                 // controls and upgrade buttons are left untouched.
-                if (isWifi == false)
+                if (IsWifiOver == false)
                 {
-                    ProductNameText.Text = powerSupplyModel.name;
+                    ProductNameText.Text = selectedProduct.name;
                     SerialNumberText.Text = firmwareDeviceSn;
-                    FirmVersionNumberText.Text = word;
+                    FirmVersionNumberText.Text = firmwareVersion;
                     CheckFirmwareUpdate();
                     // The Modbus branch returns early. The current-range controls keep their
                     // earlier visibility, and the upgrade buttons are enabled only when
@@ -196,9 +196,9 @@ namespace BravoNia.Window
                 }
                 else
                 {
-                    WifiProductNameText.Text = powerSupplyModel.name;
+                    WifiProductNameText.Text = selectedProduct.name;
                     WifiSerialNumberText.Text = firmwareDeviceSn;
-                    WifiFirmVersionNumberText.Text = word;
+                    WifiFirmVersionNumberText.Text = firmwareVersion;
                 }
             }
             catch (Exception ex)
@@ -239,9 +239,9 @@ namespace BravoNia.Window
                 shortcutArrayWindow.shortcProcessingDataValue += new ShortcutArrayWindow.ShortcProcessingDataValue(OnShortcProcessingDataValue);
                 portInfoWindow.yesCloseProcess += new PortInfoWindow.YesCloseProcess(OnYesCloseProcess);
                 portInfoWindow.noCloseProcess += new PortInfoWindow.NoCloseProcess(OnNoCloseProcess);
-                wifiNetWorkWindow.sendLocalIp += new WifiNetWorkWindow.SendLocalIp(OnSendLocalIp);
-                wifiNetWorkWindow.sendWifiMsg += new WifiNetWorkWindow.SendWifiMsg(OnSendWifiMsg);
-                wifiNetWorkWindow.unConfigure += new WifiNetWorkWindow.UnConfigure(OnUnConfigure);
+                wifiNetworkWindow.sendLocalIp += new WifiNetWorkWindow.SendLocalIp(OnSendLocalIp);
+                wifiNetworkWindow.sendWifiMsg += new WifiNetWorkWindow.SendWifiMsg(OnSendWifiMsg);
+                wifiNetworkWindow.unConfigure += new WifiNetWorkWindow.UnConfigure(OnUnConfigure);
             }
             catch (Exception ex)
             { }
@@ -250,21 +250,21 @@ namespace BravoNia.Window
         /// <summary>
         /// 显示选中的图片
         /// </summary>
-        /// <param name="a">图片路径</param>
-        private void ShowSelectedImage(string a)
+        /// <param name="fileName">图片路径</param>
+        private void ShowSelectedImage(string fileName)
         {
             try
             {
                 // The image element is sized to the file's pixel dimensions and placed at a fixed
                 // (35, 183) position in the logo window.
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(a);
+                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(fileName);
                 logoUpgradeWindow.imageImage.SetValue(Canvas.LeftProperty, 35d);
                 logoUpgradeWindow.imageImage.SetValue(Canvas.TopProperty, 183d);
                 logoUpgradeWindow.imageImage.Width = bitmap.Width;
                 logoUpgradeWindow.imageImage.Height = bitmap.Height;
                 bitmap.Dispose();
-                logoUpgradeWindow.imageImage.Source = new BitmapImage(new Uri(a));
-                logoUpgradeWindow.SelectFileName.Text = a.ToString();
+                logoUpgradeWindow.imageImage.Source = new BitmapImage(new Uri(fileName));
+                logoUpgradeWindow.SelectFileName.Text = fileName.ToString();
                 imageProcessWindow.Hide();
             }
             catch (Exception ex)
@@ -291,8 +291,8 @@ namespace BravoNia.Window
                 CurrentSetText.Text = zeroCurrent;
                 BatteryVoltageText.Text = "0.0" + DecimalSeparator + "0.0";
                 // An angle of 40 is the dial's minimum stop, which matches the zero target texts.
-                voltageRotateTransform.Angle = 40;
-                currentRotateTransform.Angle = 40;
+                voltageNeedleRotate.Angle = 40;
+                currentNeedleRotate.Angle = 40;
                 BrightSlider.Value = 0;
 
                 VScanStopVoltageText.Text = zeroVoltage;
@@ -320,10 +320,10 @@ namespace BravoNia.Window
                 MultipleSetCurrentText.Text = zeroCurrent;
                 // Existing test rows are re-run through GetJudgeValue against the model's limits,
                 // not cleared.
-                for (int i = 0; i < testDataList.Count; i++)
+                for (int i = 0; i < testData.Count; i++)
                 {
-                    testDataList[i].Voltage = GetJudgeValue(testDataList[i].Voltage, maxVoltageValue0, minVoltageValue0, voltageDecimal, SignificantDigits);
-                    testDataList[i].Current = GetJudgeValue(testDataList[i].Current, maxCurrentValue0, minCurrentValue0, currentDecimal, SignificantDigits);
+                    testData[i].Voltage = GetJudgeValue(testData[i].Voltage, maxVoltageValue0, minVoltageValue0, voltageDecimal, SignificantDigits);
+                    testData[i].Current = GetJudgeValue(testData[i].Current, maxCurrentValue0, minCurrentValue0, currentDecimal, SignificantDigits);
                 }
                 TestDataGrid.Items.Refresh();
                 TestDataGrid.SelectedIndex = 0;
@@ -344,26 +344,26 @@ namespace BravoNia.Window
         /// <summary>
         ///  串口打开成功时不可操作控件
         /// </summary>
-        private void SetNavigationButtonsEnabled(bool a)
+        private void SetNavigationButtonsEnabled(bool enabled)
         {
             try
             {
-                firmWareWindow.NowButton.IsEnabled = a;
-                firmWareWindow.NextButton.IsEnabled = a;
-                firmWareWindow.ExitButton.IsEnabled = a;
+                firmWareWindow.NowButton.IsEnabled = enabled;
+                firmWareWindow.NextButton.IsEnabled = enabled;
+                firmWareWindow.ExitButton.IsEnabled = enabled;
             }
             catch (Exception ex)
             { }
         }
-        private void SetLogoButtonsEnabled(bool a)
+        private void SetLogoButtonsEnabled(bool enabled)
         {
             try
             {
-                logoUpgradeWindow.SelectFileButton.IsEnabled = a;
-                logoUpgradeWindow.LogoImportButton.IsEnabled = a;
-                logoUpgradeWindow.ImageProcessingButton.IsEnabled = a;
-                logoUpgradeWindow.CancelButton.IsEnabled = a;
-                logoUpgradeWindow.ExitButton.IsEnabled = a;
+                logoUpgradeWindow.SelectFileButton.IsEnabled = enabled;
+                logoUpgradeWindow.LogoImportButton.IsEnabled = enabled;
+                logoUpgradeWindow.ImageProcessingButton.IsEnabled = enabled;
+                logoUpgradeWindow.CancelButton.IsEnabled = enabled;
+                logoUpgradeWindow.ExitButton.IsEnabled = enabled;
             }
             catch (Exception ex)
             { }
@@ -371,29 +371,29 @@ namespace BravoNia.Window
         /// <summary>
         /// 更改固件进度条显示值（更新中）（升级退出碼）
         /// </summary>
-        /// <param name="a">进度条值</param>
-        /// <param name="b">是升级固件窗口还是升级Logo窗口</param>
-        private void UpdateFirmwareProgress(double a, string b)
+        /// <param name="value">进度条值</param>
+        /// <param name="target">是升级固件窗口还是升级Logo窗口</param>
+        private void UpdateUpgradeProgress(double value, string target)
         {
             try
             {
                 // The window is chosen by exact match on these literal strings, so callers must
                 // pass them unchanged. Any other string updates nothing.
-                if (b == "升级固件窗口")
+                if (target == "升级固件窗口")
                 {
-                    firmWareWindow.UpProgressBar.Value = a;
-                    firmWareWindow.UpFirmUpPercent.Content = a.ToString("0.0") + "%";
+                    firmWareWindow.UpProgressBar.Value = value;
+                    firmWareWindow.UpFirmUpPercent.Content = value.ToString("0.0") + "%";
                     // 100 shows success and 0 clears the state label. A negative value shows 0.0%
                     // in the label, though the bar receives the raw value.
-                    if (a == 100)
+                    if (value == 100)
                     {
                         firmWareWindow.UpStateLable.Content = this.FindResource("FirmwareUpprogramSucceed");
                     }
-                    else if (a == 0)
+                    else if (value == 0)
                     {
                         firmWareWindow.UpStateLable.Content = "";
                     }
-                    else if (a < 0)
+                    else if (value < 0)
                     {
                         firmWareWindow.UpFirmUpPercent.Content = 0.0.ToString("0.0") + "%";
                         firmWareWindow.UpStateLable.Content = "";
@@ -403,19 +403,19 @@ namespace BravoNia.Window
                         firmWareWindow.UpStateLable.Content = this.FindResource("FirmwareUpprografamming");
                     }
                 }
-                else if (b == "升级Logo窗口")
+                else if (target == "升级Logo窗口")
                 {
-                    logoUpgradeWindow.UpProgressBar.Value = a;
-                    logoUpgradeWindow.UpFirmUpPercent.Content = a.ToString("0.0") + "%";
-                    if (a == 100)
+                    logoUpgradeWindow.UpProgressBar.Value = value;
+                    logoUpgradeWindow.UpFirmUpPercent.Content = value.ToString("0.0") + "%";
+                    if (value == 100)
                     {
                         logoUpgradeWindow.UpStateLable.Content = this.FindResource("FirmwareUpprogramSucceed");
                     }
-                    else if (a == 0)
+                    else if (value == 0)
                     {
                         logoUpgradeWindow.UpStateLable.Content = "";
                     }
-                    else if (a < 0)
+                    else if (value < 0)
                     {
                         logoUpgradeWindow.UpFirmUpPercent.Content = 0.0.ToString("0.0") + "%";
                         logoUpgradeWindow.UpStateLable.Content = "";
@@ -457,7 +457,7 @@ namespace BravoNia.Window
         {
             try
             {
-                int ss = 0;
+                int labelIndex = 0;
                 // The angle runs from -45 in 5.4-degree steps. That gives 51 ticks (index 0 to 50)
                 // over a 270-degree arc ending near 225. The 230 bound leaves slack for
                 // floating-point drift in the running sum.
@@ -467,9 +467,9 @@ namespace BravoNia.Window
                     line.Stroke = new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 255, 255));
                     // This index recovers the tick number from the angle. Rounding keeps it an
                     // integer despite the accumulated 5.4 steps.
-                    double a = Math.Round((i + 45) / 5.4);
+                    double tickIndex = Math.Round((i + 45) / 5.4);
                     //主刻度及数值
-                    if (((a) % 5) == 0)
+                    if (((tickIndex) % 5) == 0)
                     {
                         line.StrokeThickness = 1;
                         // Major ticks reach radius 73 and minor ticks reach 70. All ticks start at
@@ -482,7 +482,7 @@ namespace BravoNia.Window
                         // Every fifth tick is major, so there are 11 labels. Each label step is a
                         // tenth of the range: 0..30 gives labels 0, 3, …, 30.
                         double step = (max_set - min_set) / 50 * 5;
-                        scaleText.Text = (min_set + ss * step).ToString("F" + voltageDecimal.ToString());
+                        scaleText.Text = (min_set + labelIndex * step).ToString("F" + voltageDecimal.ToString());
                         scaleText.FontSize = 10;
                         scaleText.Foreground = ChangeSignalLamp("White");
                         VoltmeterCanvas.Children.Add(scaleText);
@@ -490,7 +490,7 @@ namespace BravoNia.Window
                         // near its tick.
                         Canvas.SetLeft(scaleText, 40 - 90 * Math.Cos(i * Math.PI / 180) + 66 - 3);
                         Canvas.SetTop(scaleText, 40 - 90 * Math.Sin(i * Math.PI / 180) + 50 + 5);
-                        ss++;
+                        labelIndex++;
                     }
                     else
                     {
@@ -517,16 +517,16 @@ namespace BravoNia.Window
         {
             try
             {
-                int ss = 0;
+                int labelIndex = 0;
                 // Same 51-tick, 270-degree layout as the voltmeter scale. The centre x offset here
                 // is 67.
                 for (double i = -45; i <= 230.0; i = i + 5.4)
                 {
                     Line line = new Line();
                     line.Stroke = new SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 255, 255));
-                    double a = Math.Round((i + 45) / 5.4);
+                    double tickIndex = Math.Round((i + 45) / 5.4);
                     //主刻度及数值
-                    if (((a) % 5) == 0)
+                    if (((tickIndex) % 5) == 0)
                     {
                         line.StrokeThickness = 1;
                         line.X2 = 50 - 73 * Math.Cos(i * Math.PI / 180) + 67;
@@ -537,13 +537,13 @@ namespace BravoNia.Window
                         double step = (max_set - min_set) / 50 * 5;
                         // Current labels count up from zero in tenth-of-range steps; min_set only
                         // enters through the step size.
-                        scaleText.Text = (ss * step).ToString("F" + currentDecimal.ToString());
+                        scaleText.Text = (labelIndex * step).ToString("F" + currentDecimal.ToString());
                         scaleText.FontSize = 10;
                         scaleText.Foreground = ChangeSignalLamp("White");
                         Canvas.SetLeft(scaleText, 40 - 90 * Math.Cos(i * Math.PI / 180) + 67 - 3);
                         Canvas.SetTop(scaleText, 40 - 90 * Math.Sin(i * Math.PI / 180) + 50 + 5);
                         CurrenterCanvas.Children.Add(scaleText);
-                        ss++;
+                        labelIndex++;
                     }
                     else
                     {
@@ -592,7 +592,7 @@ namespace BravoNia.Window
             {
                 if (e.LeftButton == MouseButtonState.Pressed)
                 {
-                    isVoltageEllipseDown = true;
+                    voltageSetPending = true;
                     double max_voltage = maxVoltageValue;
                     // The target voltage is capped at the input voltage minus 1.010. For example,
                     // an input of 24.000 gives a cap of 22.990. When the input is 1.010 or lower,
@@ -613,7 +613,7 @@ namespace BravoNia.Window
                     // The pointer angle is measured from the dial centre, taken as the ellipse's
                     // top-left corner plus 45 on each axis. Atan2 gives degrees in (-180, 180].
                     double Angle_load = Math.Atan2(current_load_point.Y + 45 - new_load_point.Y, (current_load_point.X + 45) - new_load_point.X) * 180 / Math.PI;
-                    double last_angle_load = voltageRotateTransform.Angle;
+                    double last_angle_load = voltageNeedleRotate.Angle;
                     double cur_angle_load = Angle_load;
                     // This shifts the Atan2 result into a 0–360 dial angle. Values at or below -90
                     // get +450 and the rest get +90, so -100 becomes 350 and 0 becomes 90.
@@ -630,11 +630,11 @@ namespace BravoNia.Window
                     // the nearest stop before the value is worked out.
                     if (cur_angle_load <= 40)
                     {
-                        voltageRotateTransform.Angle = 40;
+                        voltageNeedleRotate.Angle = 40;
                     }
                     else if (cur_angle_load >= 320)
                     {
-                        voltageRotateTransform.Angle = 320;
+                        voltageNeedleRotate.Angle = 320;
                     }
                     // The 280-degree sweep maps linearly onto min..max. With min 0 and max 30 the
                     // scale is 30/280 ≈ 0.107 per degree, so an angle of 180 gives (180-40)*0.107
@@ -644,7 +644,7 @@ namespace BravoNia.Window
                     if (cur_load <= minVoltageValue)
                     {
                         cur_angle_load = 40;
-                        voltageRotateTransform.Angle = cur_angle_load;
+                        voltageNeedleRotate.Angle = cur_angle_load;
                         cur_load = minVoltageValue;
                         VoltageSetText.Text = FormatDialValue(cur_load, voltageDecimal, SignificantDigits);
                     }
@@ -654,7 +654,7 @@ namespace BravoNia.Window
                         // the angle matching that cap rather than at 320, so the dial never shows
                         // a target the input cannot supply.
                         cur_angle_load = GetDialAngle(maxVoltageValue, minVoltageValue, max_voltage);
-                        voltageRotateTransform.Angle = cur_angle_load;
+                        voltageNeedleRotate.Angle = cur_angle_load;
                         cur_load = max_voltage;
                         VoltageSetText.Text = FormatDialValue(cur_load, voltageDecimal, SignificantDigits);
                     }
@@ -663,12 +663,12 @@ namespace BravoNia.Window
                     // the value is rebuilt from that angle.
                     if ((last_angle_load - cur_angle_load) <= -140)
                     {
-                        voltageRotateTransform.Angle = last_angle_load;
+                        voltageNeedleRotate.Angle = last_angle_load;
                         cur_load = minVoltageValue + (last_angle_load - 40) * scal_load;
                     }
                     else
                     {
-                        voltageRotateTransform.Angle = cur_angle_load;
+                        voltageNeedleRotate.Angle = cur_angle_load;
                     }
                     // This always runs last, so the text matches whichever angle branch won above.
                     VoltageSetText.Text = FormatDialValue(cur_load, voltageDecimal, SignificantDigits);
@@ -687,14 +687,14 @@ namespace BravoNia.Window
             {
                 if (e.LeftButton == MouseButtonState.Pressed)
                 {
-                    isCurrentEllipseDown = true;
+                    currentSetPending = true;
                     Point new_load_point = Mouse.GetPosition(CurrenterCanvas);
                     Point current_load_point = CurrentEllipse.TranslatePoint(new Windows.Point(), CurrenterCanvas);
                     // Same angle conversion as the voltage dial: the centre is the ellipse's
                     // top-left corner plus 45, and the Atan2 result is shifted into a 0–360 dial
                     // angle.
                     double Angle_load = Math.Atan2(current_load_point.Y + 45 - new_load_point.Y, (current_load_point.X + 45) - new_load_point.X) * 180 / Math.PI;
-                    double last_angle_load = currentRotateTransform.Angle;
+                    double last_angle_load = currentNeedleRotate.Angle;
                     double cur_angle_load = Angle_load;
                     if (Angle_load <= -90)
                     {
@@ -707,11 +707,11 @@ namespace BravoNia.Window
                     }
                     if (cur_angle_load <= 40)
                     {
-                        currentRotateTransform.Angle = 40;
+                        currentNeedleRotate.Angle = 40;
                     }
                     else if (cur_angle_load >= 320)
                     {
-                        currentRotateTransform.Angle = 320;
+                        currentNeedleRotate.Angle = 320;
                     }
                     // Linear map of the 40–320 degree sweep onto the current range, the same as
                     // the voltage dial but without an input-derived cap.
@@ -721,26 +721,26 @@ namespace BravoNia.Window
                     {
                         cur_angle_load = 40;
                         cur_load = minCurrentValue;
-                        currentRotateTransform.Angle = cur_angle_load;
+                        currentNeedleRotate.Angle = cur_angle_load;
                         CurrentSetText.Text = FormatDialValue(cur_load, currentDecimal, SignificantDigits);
                     }
                     if (cur_load >= maxCurrentValue)
                     {
                         cur_angle_load = 320;
                         cur_load = maxCurrentValue;
-                        currentRotateTransform.Angle = 320;
+                        currentNeedleRotate.Angle = 320;
                         CurrentSetText.Text = FormatDialValue(cur_load, currentDecimal, SignificantDigits);
                     }
                     // A jump of 140 degrees or more upward in one move is treated as a wrap across
                     // the dead zone, so the previous angle is kept.
                     if ((last_angle_load - cur_angle_load) <= -140)
                     {
-                        currentRotateTransform.Angle = last_angle_load;
+                        currentNeedleRotate.Angle = last_angle_load;
                         cur_load = minCurrentValue + (last_angle_load - 40) * scal_load;
                     }
                     else
                     {
-                        currentRotateTransform.Angle = cur_angle_load;
+                        currentNeedleRotate.Angle = cur_angle_load;
                     }
                     CurrentSetText.Text = FormatDialValue(cur_load, currentDecimal, SignificantDigits);
                 }

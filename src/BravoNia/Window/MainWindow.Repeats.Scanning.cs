@@ -60,20 +60,20 @@ namespace BravoNia.Window
             {
                 // The length and caret position are taken before the text changes, so the caret
                 // can be put back on the same digit afterwards.
-                int textLength0 = VScanOutCurrentText.Text.Length;
-                int textLength1 = VScanOutCurrentText.SelectionStart;
+                int length = VScanOutCurrentText.Text.Length;
+                int selectionStart = VScanOutCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(VScanOutCurrentText.Text.ToString(), textLength1, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(VScanOutCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 VScanOutCurrentText.Text = nextText;
                 //设置光标点
-                if (textLength0 != VScanOutCurrentText.Text.Length)
+                if (length != VScanOutCurrentText.Text.Length)
                 {
-                    VScanOutCurrentText.SelectionStart = textLength1 + 1;
+                    VScanOutCurrentText.SelectionStart = selectionStart + 1;
                 }
                 else
                 {
-                    VScanOutCurrentText.SelectionStart = textLength1;
+                    VScanOutCurrentText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -90,22 +90,22 @@ namespace BravoNia.Window
             try
             {
                 // Same caret bookkeeping as the increase handler, but the step direction is -1.
-                int textLength0 = VScanOutCurrentText.Text.Length;
-                int textLength1 = VScanOutCurrentText.SelectionStart;
+                int length = VScanOutCurrentText.Text.Length;
+                int selectionStart = VScanOutCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(VScanOutCurrentText.Text.ToString(), textLength1, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(VScanOutCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 VScanOutCurrentText.Text = nextText;
                 //设置光标点
-                if (textLength0 != VScanOutCurrentText.Text.Length)
+                if (length != VScanOutCurrentText.Text.Length)
                 {
                     // When a decrease drops a digit (10.00 to 9.99), the digits shift left by one,
                     // so the caret shifts left to stay on the same digit.
-                    VScanOutCurrentText.SelectionStart = textLength1 - 1;
+                    VScanOutCurrentText.SelectionStart = selectionStart - 1;
                 }
                 else
                 {
-                    VScanOutCurrentText.SelectionStart = textLength1;
+                    VScanOutCurrentText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -139,23 +139,23 @@ namespace BravoNia.Window
                     }
                 }
                 //本来长度
-                int textLength0 = VScanStartVoltageText.Text.Length;
+                int length = VScanStartVoltageText.Text.Length;
                 //本来位置
-                int textLength1 = VScanStartVoltageText.SelectionStart;
+                int selectionStart = VScanStartVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(VScanStartVoltageText.Text.ToString(), textLength1, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(VScanStartVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 VScanStartVoltageText.Text = nextText;
                 //设置光标点
-                if (textLength0 != VScanStartVoltageText.Text.Length)
+                if (length != VScanStartVoltageText.Text.Length)
                 {
                     //长度不相符
-                    VScanStartVoltageText.SelectionStart = textLength1 + 1;
+                    VScanStartVoltageText.SelectionStart = selectionStart + 1;
                 }
                 else
                 {
                     //长度相符
-                    VScanStartVoltageText.SelectionStart = textLength1;
+                    VScanStartVoltageText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -171,23 +171,23 @@ namespace BravoNia.Window
             try
             {
                 //本来长度
-                int textLength0 = VScanStartVoltageText.Text.Length;
+                int length = VScanStartVoltageText.Text.Length;
                 //本来位置
-                int textLength1 = VScanStartVoltageText.SelectionStart;
+                int selectionStart = VScanStartVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(VScanStartVoltageText.Text.ToString(), textLength1, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(VScanStartVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 VScanStartVoltageText.Text = nextText;
                 //设置光标点
-                if (textLength0 != VScanStartVoltageText.Text.Length)
+                if (length != VScanStartVoltageText.Text.Length)
                 {
                     //长度不相符
-                    VScanStartVoltageText.SelectionStart = textLength1 - 1;
+                    VScanStartVoltageText.SelectionStart = selectionStart - 1;
                 }
                 else
                 {
                     //长度相符
-                    VScanStartVoltageText.SelectionStart = textLength1;
+                    VScanStartVoltageText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -217,23 +217,23 @@ namespace BravoNia.Window
                     }
                 }
                 //本来长度
-                int textLength0 = VScanStopVoltageText.Text.Length;
+                int length = VScanStopVoltageText.Text.Length;
                 //本来位置
-                int textLength1 = VScanStopVoltageText.SelectionStart;
+                int selectionStart = VScanStopVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(VScanStopVoltageText.Text.ToString(), textLength1, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(VScanStopVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 VScanStopVoltageText.Text = nextText;
                 //设置光标点
-                if (textLength0 != VScanStopVoltageText.Text.Length)
+                if (length != VScanStopVoltageText.Text.Length)
                 {
                     //长度不相符
-                    VScanStopVoltageText.SelectionStart = textLength1 + 1;
+                    VScanStopVoltageText.SelectionStart = selectionStart + 1;
                 }
                 else
                 {
                     //长度相符
-                    VScanStopVoltageText.SelectionStart = textLength1;
+                    VScanStopVoltageText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -249,23 +249,23 @@ namespace BravoNia.Window
             try
             {
                 //本来长度
-                int textLength0 = VScanStopVoltageText.Text.Length;
+                int length = VScanStopVoltageText.Text.Length;
                 //本来位置
-                int textLength1 = VScanStopVoltageText.SelectionStart;
+                int selectionStart = VScanStopVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(VScanStopVoltageText.Text.ToString(), textLength1, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(VScanStopVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 VScanStopVoltageText.Text = nextText;
                 //设置光标点
-                if (textLength0 != VScanStopVoltageText.Text.Length)
+                if (length != VScanStopVoltageText.Text.Length)
                 {
                     //长度不相符
-                    VScanStopVoltageText.SelectionStart = textLength1 - 1;
+                    VScanStopVoltageText.SelectionStart = selectionStart - 1;
                 }
                 else
                 {
                     //长度相符
-                    VScanStopVoltageText.SelectionStart = textLength1;
+                    VScanStopVoltageText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -295,23 +295,23 @@ namespace BravoNia.Window
                     }
                 }
                 //本来长度
-                int textLength0 = VScanProgressVoltageText.Text.Length;
+                int length = VScanProgressVoltageText.Text.Length;
                 //本来位置
-                int textLength1 = VScanProgressVoltageText.SelectionStart;
+                int selectionStart = VScanProgressVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(VScanProgressVoltageText.Text.ToString(), textLength1, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(VScanProgressVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 VScanProgressVoltageText.Text = nextText;
                 //设置光标点
-                if (textLength0 != VScanProgressVoltageText.Text.Length)
+                if (length != VScanProgressVoltageText.Text.Length)
                 {
                     //长度不相符
-                    VScanProgressVoltageText.SelectionStart = textLength1 + 1;
+                    VScanProgressVoltageText.SelectionStart = selectionStart + 1;
                 }
                 else
                 {
                     //长度相符
-                    VScanProgressVoltageText.SelectionStart = textLength1;
+                    VScanProgressVoltageText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -327,23 +327,23 @@ namespace BravoNia.Window
             try
             {
                 //本来长度
-                int textLength0 = VScanProgressVoltageText.Text.Length;
+                int length = VScanProgressVoltageText.Text.Length;
                 //本来位置
-                int textLength1 = VScanProgressVoltageText.SelectionStart;
+                int selectionStart = VScanProgressVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(VScanProgressVoltageText.Text.ToString(), textLength1, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(VScanProgressVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 VScanProgressVoltageText.Text = nextText;
                 //设置光标点
-                if (textLength0 != VScanProgressVoltageText.Text.Length)
+                if (length != VScanProgressVoltageText.Text.Length)
                 {
                     //长度不相符
-                    VScanProgressVoltageText.SelectionStart = textLength1 - 1;
+                    VScanProgressVoltageText.SelectionStart = selectionStart - 1;
                 }
                 else
                 {
                     //长度相符
-                    VScanProgressVoltageText.SelectionStart = textLength1;
+                    VScanProgressVoltageText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -361,23 +361,23 @@ namespace BravoNia.Window
             try
             {
                 //本来长度
-                int textLength0 = VScanDelayText.Text.Length;
+                int length = VScanDelayText.Text.Length;
                 //本来位置
-                int textLength1 = VScanDelayText.SelectionStart;
+                int selectionStart = VScanDelayText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(VScanDelayText.Text.ToString(), textLength1, 0, 9999.0, 1.0, 1, SignificantDigits);
+                string nextText = GetStepValue(VScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, 1, SignificantDigits);
                 //进行赋值给文本框
                 VScanDelayText.Text = nextText;
                 //设置光标点
-                if (textLength0 != VScanDelayText.Text.Length)
+                if (length != VScanDelayText.Text.Length)
                 {
                     //长度不相符
-                    VScanDelayText.SelectionStart = textLength1 + 1;
+                    VScanDelayText.SelectionStart = selectionStart + 1;
                 }
                 else
                 {
                     //长度相符
-                    VScanDelayText.SelectionStart = textLength1;
+                    VScanDelayText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -395,23 +395,23 @@ namespace BravoNia.Window
             try
             {
                 //本来长度
-                int textLength0 = VScanDelayText.Text.Length;
+                int length = VScanDelayText.Text.Length;
                 //本来位置
-                int textLength1 = VScanDelayText.SelectionStart;
+                int selectionStart = VScanDelayText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(VScanDelayText.Text.ToString(), textLength1, 0, 9999.0, 1.0, -1, SignificantDigits);
+                string nextText = GetStepValue(VScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, -1, SignificantDigits);
                 //进行赋值给文本框
                 VScanDelayText.Text = nextText;
                 //设置光标点
-                if (textLength0 != VScanDelayText.Text.Length)
+                if (length != VScanDelayText.Text.Length)
                 {
                     //长度不相符
-                    VScanDelayText.SelectionStart = textLength1 - 1;
+                    VScanDelayText.SelectionStart = selectionStart - 1;
                 }
                 else
                 {
                     //长度相符
-                    VScanDelayText.SelectionStart = textLength1;
+                    VScanDelayText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -444,23 +444,23 @@ namespace BravoNia.Window
                     }
                 }
                 //本来长度
-                int textLength0 = CScanOutVoltageText.Text.Length;
+                int length = CScanOutVoltageText.Text.Length;
                 //本来位置
-                int textLength1 = CScanOutVoltageText.SelectionStart;
+                int selectionStart = CScanOutVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(CScanOutVoltageText.Text.ToString(), textLength1, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(CScanOutVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 CScanOutVoltageText.Text = nextText;
                 //设置光标点
-                if (textLength0 != CScanOutVoltageText.Text.Length)
+                if (length != CScanOutVoltageText.Text.Length)
                 {
                     //长度不相符
-                    CScanOutVoltageText.SelectionStart = textLength1 + 1;
+                    CScanOutVoltageText.SelectionStart = selectionStart + 1;
                 }
                 else
                 {
                     //长度相符
-                    CScanOutVoltageText.SelectionStart = textLength1;
+                    CScanOutVoltageText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -476,23 +476,23 @@ namespace BravoNia.Window
             try
             {
                 //本来长度
-                int textLength0 = CScanOutVoltageText.Text.Length;
+                int length = CScanOutVoltageText.Text.Length;
                 //本来位置
-                int textLength1 = CScanOutVoltageText.SelectionStart;
+                int selectionStart = CScanOutVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(CScanOutVoltageText.Text.ToString(), textLength1, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(CScanOutVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 CScanOutVoltageText.Text = nextText;
                 //设置光标点
-                if (textLength0 != CScanOutVoltageText.Text.Length)
+                if (length != CScanOutVoltageText.Text.Length)
                 {
                     //长度不相符
-                    CScanOutVoltageText.SelectionStart = textLength1 - 1;
+                    CScanOutVoltageText.SelectionStart = selectionStart - 1;
                 }
                 else
                 {
                     //长度相符
-                    CScanOutVoltageText.SelectionStart = textLength1;
+                    CScanOutVoltageText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -511,23 +511,23 @@ namespace BravoNia.Window
             try
             {
                 //本来长度
-                int textLength0 = CScanStartCurrentText.Text.Length;
+                int length = CScanStartCurrentText.Text.Length;
                 //本来位置
-                int textLength1 = CScanStartCurrentText.SelectionStart;
+                int selectionStart = CScanStartCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(CScanStartCurrentText.Text.ToString(), textLength1, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(CScanStartCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 CScanStartCurrentText.Text = nextText;
                 //设置光标点
-                if (textLength0 != CScanStartCurrentText.Text.Length)
+                if (length != CScanStartCurrentText.Text.Length)
                 {
                     //长度不相符
-                    CScanStartCurrentText.SelectionStart = textLength1 + 1;
+                    CScanStartCurrentText.SelectionStart = selectionStart + 1;
                 }
                 else
                 {
                     //长度相符
-                    CScanStartCurrentText.SelectionStart = textLength1;
+                    CScanStartCurrentText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -544,23 +544,23 @@ namespace BravoNia.Window
             try
             {
                 //本来长度
-                int textLength0 = CScanStartCurrentText.Text.Length;
+                int length = CScanStartCurrentText.Text.Length;
                 //本来位置
-                int textLength1 = CScanStartCurrentText.SelectionStart;
+                int selectionStart = CScanStartCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(CScanStartCurrentText.Text.ToString(), textLength1, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(CScanStartCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 CScanStartCurrentText.Text = nextText;
                 //设置光标点
-                if (textLength0 != CScanStartCurrentText.Text.Length)
+                if (length != CScanStartCurrentText.Text.Length)
                 {
                     //长度不相符
-                    CScanStartCurrentText.SelectionStart = textLength1 - 1;
+                    CScanStartCurrentText.SelectionStart = selectionStart - 1;
                 }
                 else
                 {
                     //长度相符
-                    CScanStartCurrentText.SelectionStart = textLength1;
+                    CScanStartCurrentText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -576,23 +576,23 @@ namespace BravoNia.Window
             try
             {
                 //本来长度
-                int textLength0 = CScanStopCurrentText.Text.Length;
+                int length = CScanStopCurrentText.Text.Length;
                 //本来位置
-                int textLength1 = CScanStopCurrentText.SelectionStart;
+                int selectionStart = CScanStopCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(CScanStopCurrentText.Text.ToString(), textLength1, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(CScanStopCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 CScanStopCurrentText.Text = nextText;
                 //设置光标点
-                if (textLength0 != CScanStopCurrentText.Text.Length)
+                if (length != CScanStopCurrentText.Text.Length)
                 {
                     //长度不相符
-                    CScanStopCurrentText.SelectionStart = textLength1 + 1;
+                    CScanStopCurrentText.SelectionStart = selectionStart + 1;
                 }
                 else
                 {
                     //长度相符
-                    CScanStopCurrentText.SelectionStart = textLength1;
+                    CScanStopCurrentText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -609,23 +609,23 @@ namespace BravoNia.Window
             try
             {
                 //本来长度
-                int textLength0 = CScanStopCurrentText.Text.Length;
+                int length = CScanStopCurrentText.Text.Length;
                 //本来位置
-                int textLength1 = CScanStopCurrentText.SelectionStart;
+                int selectionStart = CScanStopCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(CScanStopCurrentText.Text.ToString(), textLength1, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(CScanStopCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 CScanStopCurrentText.Text = nextText;
                 //设置光标点
-                if (textLength0 != CScanStopCurrentText.Text.Length)
+                if (length != CScanStopCurrentText.Text.Length)
                 {
                     //长度不相符
-                    CScanStopCurrentText.SelectionStart = textLength1 - 1;
+                    CScanStopCurrentText.SelectionStart = selectionStart - 1;
                 }
                 else
                 {
                     //长度相符
-                    CScanStopCurrentText.SelectionStart = textLength1;
+                    CScanStopCurrentText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -642,23 +642,23 @@ namespace BravoNia.Window
             try
             {
                 //本来长度
-                int textLength0 = CScanProgressCurrentText.Text.Length;
+                int length = CScanProgressCurrentText.Text.Length;
                 //本来位置
-                int textLength1 = CScanProgressCurrentText.SelectionStart;
+                int selectionStart = CScanProgressCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(CScanProgressCurrentText.Text.ToString(), textLength1, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(CScanProgressCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 CScanProgressCurrentText.Text = nextText;
                 //设置光标点
-                if (textLength0 != CScanProgressCurrentText.Text.Length)
+                if (length != CScanProgressCurrentText.Text.Length)
                 {
                     //长度不相符
-                    CScanProgressCurrentText.SelectionStart = textLength1 + 1;
+                    CScanProgressCurrentText.SelectionStart = selectionStart + 1;
                 }
                 else
                 {
                     //长度相符
-                    CScanProgressCurrentText.SelectionStart = textLength1;
+                    CScanProgressCurrentText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -675,23 +675,23 @@ namespace BravoNia.Window
             try
             {
                 //本来长度
-                int textLength0 = CScanProgressCurrentText.Text.Length;
+                int length = CScanProgressCurrentText.Text.Length;
                 //本来位置
-                int textLength1 = CScanProgressCurrentText.SelectionStart;
+                int selectionStart = CScanProgressCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(CScanProgressCurrentText.Text.ToString(), textLength1, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(CScanProgressCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 CScanProgressCurrentText.Text = nextText;
                 //设置光标点
-                if (textLength0 != CScanProgressCurrentText.Text.Length)
+                if (length != CScanProgressCurrentText.Text.Length)
                 {
                     //长度不相符
-                    CScanProgressCurrentText.SelectionStart = textLength1 - 1;
+                    CScanProgressCurrentText.SelectionStart = selectionStart - 1;
                 }
                 else
                 {
                     //长度相符
-                    CScanProgressCurrentText.SelectionStart = textLength1;
+                    CScanProgressCurrentText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -710,23 +710,23 @@ namespace BravoNia.Window
             try
             {
                 //本来长度
-                int textLength0 = CScanDelayText.Text.Length;
+                int length = CScanDelayText.Text.Length;
                 //本来位置
-                int textLength1 = CScanDelayText.SelectionStart;
+                int selectionStart = CScanDelayText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(CScanDelayText.Text.ToString(), textLength1, 0, 9999.0, 1.0, 1, SignificantDigits);
+                string nextText = GetStepValue(CScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, 1, SignificantDigits);
                 //进行赋值给文本框
                 CScanDelayText.Text = nextText;
                 //设置光标点
-                if (textLength0 != CScanDelayText.Text.Length)
+                if (length != CScanDelayText.Text.Length)
                 {
                     //长度不相符
-                    CScanDelayText.SelectionStart = textLength1 + 1;
+                    CScanDelayText.SelectionStart = selectionStart + 1;
                 }
                 else
                 {
                     //长度相符
-                    CScanDelayText.SelectionStart = textLength1;
+                    CScanDelayText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -743,23 +743,23 @@ namespace BravoNia.Window
             try
             {
                 //本来长度
-                int textLength0 = CScanDelayText.Text.Length;
+                int length = CScanDelayText.Text.Length;
                 //本来位置
-                int textLength1 = CScanDelayText.SelectionStart;
+                int selectionStart = CScanDelayText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetNextIncreaseOrDecrease(CScanDelayText.Text.ToString(), textLength1, 0, 9999.0, 1.0, -1, SignificantDigits);
+                string nextText = GetStepValue(CScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, -1, SignificantDigits);
                 //进行赋值给文本框
                 CScanDelayText.Text = nextText;
                 //设置光标点
-                if (textLength0 != CScanDelayText.Text.Length)
+                if (length != CScanDelayText.Text.Length)
                 {
                     //长度不相符
-                    CScanDelayText.SelectionStart = textLength1 - 1;
+                    CScanDelayText.SelectionStart = selectionStart - 1;
                 }
                 else
                 {
                     //长度相符
-                    CScanDelayText.SelectionStart = textLength1;
+                    CScanDelayText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception) { }
@@ -784,7 +784,7 @@ namespace BravoNia.Window
             }
             catch
             {
-                Show(StringLookup.PeCew8rt4g(1882), StringLookup.PeCew8rt4g(5396));
+                ShowMessage(StringLookup.PeCew8rt4g(1882), StringLookup.PeCew8rt4g(5396));
             }
         }
 

@@ -25,14 +25,14 @@ namespace BravoNia.Window
             checkWindow = new CheckWindow();
             firmWareWindow = new FirmWareWindow();
             informationWindow = new InformationWindow();
-            LanguagePopup = new LanguageWindow();
-            LogoPopup = new LogoUpgradeWindow();
+            languageWindow = new LanguageWindow();
+            logoUpgradeWindow = new LogoUpgradeWindow();
             softWindow = new SoftWindow();
             shortcutArrayWindow = new ShortcutArrayWindow();
             imageProcessWindow = new ImageProcessWindow();
             DpsWindow = new WindowDPS.MainWindowDPS();
             StartupWindow = new WindowDPS.StartWindow();
-            infoPopup = new PortInfoWindow();
+            portInfoWindow = new PortInfoWindow();
             wifiNetworkWindow = new WifiNetWorkWindow();
             OnlineButtonIsChecked = true;
             isSeniorMode = false;
@@ -323,31 +323,31 @@ namespace BravoNia.Window
                     useCommaSeparator = false;
                     languageCode = "zh-CN.xaml";
                     //修改语言界面的复选框的状态
-                    LanguagePopup.Chinese.IsChecked = true;
+                    languageWindow.Chinese.IsChecked = true;
                 }
                 else if (cultureName == "en-US" || cultureName.Contains("zh"))
                 {
                     useCommaSeparator = true;
                     languageCode = "en.xaml";
-                    LanguagePopup.English.IsChecked = true;
+                    languageWindow.English.IsChecked = true;
                 }
                 else if (cultureName == "fr-FR" || cultureName.Contains("fr"))
                 {
                     useCommaSeparator = false;
                     languageCode = "fr.xaml";
-                    LanguagePopup.French.IsChecked = true;
+                    languageWindow.French.IsChecked = true;
                 }
                 else if (cultureName == "de-DE" || cultureName.Contains("de"))
                 {
                     useCommaSeparator = false;
                     languageCode = "de.xaml";
-                    LanguagePopup.German.IsChecked = true;
+                    languageWindow.German.IsChecked = true;
                 }
                 else
                 {
                     useCommaSeparator = false;
                     languageCode = "en.xaml";
-                    LanguagePopup.English.IsChecked = true;
+                    languageWindow.English.IsChecked = true;
                 }
 
 

@@ -26,7 +26,7 @@ namespace BravoNia.Window
 					// is the stop step.
 					if (currentStep == int.Parse(TestStartText.Text) && remainingCycles == 0)
 					{
-						testDataList[int.Parse(TestStopText.Text) - 1].State = StringResources.StringLookup.ReturnString(4310);
+						testData[int.Parse(TestStopText.Text) - 1].State = StringResources.StringLookup.ReturnString(4310);
 					}
 					else
 					{
@@ -34,11 +34,11 @@ namespace BravoNia.Window
 						// the cursor itself is marked instead.
 						if (currentStep - 2 < 0)
 						{
-							testDataList[currentStep - 1].State = StringResources.StringLookup.ReturnString(4310);
+							testData[currentStep - 1].State = StringResources.StringLookup.ReturnString(4310);
 						}
 						else
 						{
-							testDataList[currentStep - 2].State = StringResources.StringLookup.ReturnString(4310);
+							testData[currentStep - 2].State = StringResources.StringLookup.ReturnString(4310);
 						}
 					}
 					TestDataGrid.Items.Refresh();
@@ -62,7 +62,7 @@ namespace BravoNia.Window
 					runMode = -1;
 					NowCycleText.Text = NowStepsText.Text = StringResources.StringLookup.ReturnString(1450);
 					TestDataGrid.SelectedIndex = int.Parse(TestStartText.Text) - 1;
-					TestDataGrid.ScrollIntoView(testDataList[int.Parse(TestStartText.Text) - 1]);
+					TestDataGrid.ScrollIntoView(testData[int.Parse(TestStartText.Text) - 1]);
 					if (isNetworkMode)
 					{
 						ShowWifiStatusMessage(this.FindResource(StringResources.StringLookup.ReturnString(6354)).ToString());
@@ -604,24 +604,24 @@ namespace BravoNia.Window
 				{
 					// This row shows the full delay of the new step, followed by a suffix taken
 					// from the lookup table.
-					testDataList[currentStep - 1].State = int.Parse(testDataList[currentStep - 1].Delayed) + StringResources.StringLookup.ReturnString(6428);
+					testData[currentStep - 1].State = int.Parse(testData[currentStep - 1].Delayed) + StringResources.StringLookup.ReturnString(6428);
 					if (currentStep == int.Parse(TestStartText.Text))
 					{
-						testDataList[int.Parse(TestStopText.Text) - 1].State = StringResources.StringLookup.ReturnString(4310);
+						testData[int.Parse(TestStopText.Text) - 1].State = StringResources.StringLookup.ReturnString(4310);
 						MarkStepsWaiting(int.Parse(TestStartText.Text), int.Parse(TestStopText.Text));
 					}
 					else
 					{
-						testDataList[currentStep - 2].State = StringResources.StringLookup.ReturnString(4310);
+						testData[currentStep - 2].State = StringResources.StringLookup.ReturnString(4310);
 					}
 					TestDataGrid.Items.Refresh();
 					TestDataGrid.SelectedIndex = currentStep - 1;
 					NowStepsText.Text = GetJudgeValue(currentStep.ToString(), 200, 0, 0, 3);
-					TestDataGrid.ScrollIntoView(testDataList[currentStep - 1]);
+					TestDataGrid.ScrollIntoView(testData[currentStep - 1]);
 					// stepDelay and stepFrame hold the values for the step now running. The timer
 					// code reads them, and they are reset in StopTestRun.
-					stepDelay = int.Parse(testDataList[currentStep - 1].Delayed);
-					stepFrame = BuildSetPointFrame(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
+					stepDelay = int.Parse(testData[currentStep - 1].Delayed);
+					stepFrame = BuildSetPointFrame(testData[currentStep - 1].Voltage, testData[currentStep - 1].Current);
 					SendPortData(stepFrame, false, true);
 					pollTimer.Start();
 					isPollRunning = true;
@@ -641,7 +641,7 @@ namespace BravoNia.Window
 				// This shows the time left in the selected step, which is its Delayed value minus
 				// elapsedTime. It relies on SelectedIndex following the running step, as set in
 				// AdvanceToNextStep and RunTestSequence.
-				testDataList[index].State = (int.Parse(testDataList[index].Delayed) - elapsedTime).ToString() + StringResources.StringLookup.ReturnString(6428);
+				testData[index].State = (int.Parse(testData[index].Delayed) - elapsedTime).ToString() + StringResources.StringLookup.ReturnString(6428);
 				TestDataGrid.Items.Refresh();
 			}
 			catch (Exception)
@@ -730,7 +730,7 @@ namespace BravoNia.Window
 				byte[] sendData;
 				if (isNewTestRun)
 				{
-					foreach (TestDataModel testdatamodel in testDataList)
+					foreach (TestDataModel testdatamodel in testData)
 					{
 						testdatamodel.State = "";
 					}
@@ -740,7 +740,7 @@ namespace BravoNia.Window
 					TestStopText.Text = GetJudgeValue(TestStopText.Text, 200, 1, 0, 3);
 					// The start and stop values are clamped to 1..200 first, but each is still
 					// checked only against the other. A value above the number of rows in
-					// testDataList would throw when the list is indexed.
+					// testData would throw when the list is indexed.
 					if (int.Parse(TestStartText.Text) > int.Parse(TestStopText.Text))
 					{
 						OpenADialogBox(StringResources.StringLookup.ReturnString(1136), StringResources.StringLookup.ReturnString(6486));
@@ -781,7 +781,7 @@ namespace BravoNia.Window
 					isNewTestRun = false;
 					SetControlsEnabled(false);
 					currentStep = int.Parse(TestStartText.Text);
-					testDataList[currentStep - 1].State = this.FindResource(StringResources.StringLookup.ReturnString(6568)).ToString();
+					testData[currentStep - 1].State = this.FindResource(StringResources.StringLookup.ReturnString(6568)).ToString();
 					TestDataGrid.Items.Refresh();
 					remainingCycles = int.Parse(CycleTimesText.Text);
 					NowCycleText.Text = StringResources.StringLookup.ReturnString(6586);
@@ -792,20 +792,20 @@ namespace BravoNia.Window
 					// that row is marked done and the range is reset to waiting.
 					if (currentStep == int.Parse(TestStartText.Text))
 					{
-						testDataList[int.Parse(TestStopText.Text) - 1].State = StringResources.StringLookup.ReturnString(4310);
+						testData[int.Parse(TestStopText.Text) - 1].State = StringResources.StringLookup.ReturnString(4310);
 						MarkStepsWaiting(int.Parse(TestStartText.Text), int.Parse(TestStopText.Text));
 					}
 					else
 					{
-						testDataList[currentStep - 2].State = StringResources.StringLookup.ReturnString(4310);
+						testData[currentStep - 2].State = StringResources.StringLookup.ReturnString(4310);
 					}
-					testDataList[currentStep - 1].State = this.FindResource(StringResources.StringLookup.ReturnString(6568)).ToString();
+					testData[currentStep - 1].State = this.FindResource(StringResources.StringLookup.ReturnString(6568)).ToString();
 					TestDataGrid.Items.Refresh();
 				}
 				TestDataGrid.SelectedIndex = currentStep - 1;
 				NowStepsText.Text = GetJudgeValue(currentStep.ToString(), 200, 0, 0, 3);
-				TestDataGrid.ScrollIntoView(testDataList[currentStep - 1]);
-				sendData = BuildSetPointFrame(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
+				TestDataGrid.ScrollIntoView(testData[currentStep - 1]);
+				sendData = BuildSetPointFrame(testData[currentStep - 1].Voltage, testData[currentStep - 1].Current);
 				SendPortData(sendData, false, true);
 				pollTimer.Start();
 				isPollRunning = true;

@@ -30,37 +30,37 @@ namespace BravoNia.Window
                     ShowMessage("Error", "The device is not connected!");
                     return;
                 }
-                UpgradeTimer.Stop();
-                string strolSet = BytesToHexString(bytes);
-                if (strolSet == "040101000004" && FirmwareOffset == 0)
+                responseTimer.Stop();
+                string nowRec = BytesToHexString(bytes);
+                if (nowRec == "040101000004" && parameterFileOffset == 0)
                 {
-                    UpgradeTimer.Interval = TimeSpan.FromSeconds(5);
+                    responseTimer.Interval = TimeSpan.FromSeconds(5);
                     ShowUpgradeStatus(FindResource("TheFirmwareIsBeingUpgraded").ToString() + FindResource("RestartTheDevice").ToString() + "."
                         + FindResource("WaitingForResponse").ToString() + "...");
-                    byte[] bytes1 = new byte[64];
-                    Buffer.BlockCopy(FirmwareData, FirmwareOffset, bytes1, 0, 64);
-                    FirmwareOffset += 64;
-                    double progressValue = ((64.0) / FirmwareLength) * 100;
+                    byte[] buffer = new byte[64];
+                    Buffer.BlockCopy(parameterFileBytes, parameterFileOffset, buffer, 0, 64);
+                    parameterFileOffset += 64;
+                    double progressValue = ((64.0) / parameterFileLength) * 100;
                     UpProgressBar(progressValue, "Device reset");
-                    SendPortData(bytes1, true, false);
+                    SendPortData(buffer, true, false);
                 }
-                else if (strolSet == "040101950045" && FirmwareOffset < FirmwareLength)
+                else if (nowRec == "040101950045" && parameterFileOffset < parameterFileLength)
                 {
-                    UpgradeTimer.Interval = TimeSpan.FromSeconds(5);
+                    responseTimer.Interval = TimeSpan.FromSeconds(5);
                     Thread.Sleep(1);
-                    byte[] bytes1 = new byte[64];
-                    Buffer.BlockCopy(FirmwareData, FirmwareOffset, bytes1, 0, 64);
-                    double progressValue = ((FirmwareOffset * 1.0) / FirmwareLength) * 100;
+                    byte[] buffer = new byte[64];
+                    Buffer.BlockCopy(parameterFileBytes, parameterFileOffset, buffer, 0, 64);
+                    double progressValue = ((parameterFileOffset * 1.0) / parameterFileLength) * 100;
                     UpProgressBar(progressValue, "Device reset");
-                    SendPortData(bytes1, true, false);
-                    if (FirmwareOffset >= FirmwareLength - 64) { UpProgressBar(100, "Device reset"); }
-                    FirmwareOffset += 64;
+                    SendPortData(buffer, true, false);
+                    if (parameterFileOffset >= parameterFileLength - 64) { UpProgressBar(100, "Device reset"); }
+                    parameterFileOffset += 64;
                     return;
 
                 }
-                else  if(FirmwareOffset >= FirmwareLength)
+                else  if(parameterFileOffset >= parameterFileLength)
                 {
-                    IsUpgrading = false;
+                    parameterTransferActive = false;
                     double progressValue = 100;
                     UpProgressBar(progressValue, "Device reset");
                     FinishUpgrade(true);
@@ -71,7 +71,7 @@ namespace BravoNia.Window
             }
             catch (System.Exception)
             {
-                UpgradeTimer.Start();
+                responseTimer.Start();
             }
         }
         private List<Model.ProductModel> BuildProductModels()
@@ -185,7 +185,7 @@ namespace BravoNia.Window
         }
         private List<Model.TestDataModel> LoadTestData()
         {
-            TestDataList = new List<Model.TestDataModel>();
+            testData = new List<Model.TestDataModel>();
             try
             {
                 if (!File.Exists(DataDirectory + @"TestData.xml"))
@@ -199,7 +199,7 @@ namespace BravoNia.Window
                         dataModel.Current = "0" + DecimalSeparator + "00";
                         dataModel.Delayed = "0.00";
                         dataModel.State = "";
-                        TestDataList.Add(dataModel);
+                        testData.Add(dataModel);
 
                         switch (n)
                         {
@@ -228,7 +228,7 @@ namespace BravoNia.Window
                         dataModel.Current = element.Element("Current").Value;
                         dataModel.Delayed = element.Element("Delayed").Value;
                         dataModel.State = "";
-                        TestDataList.Add(dataModel);
+                        testData.Add(dataModel);
                     }
                 }
             }
@@ -236,7 +236,7 @@ namespace BravoNia.Window
             {
                 ;
             }
-            return TestDataList;
+            return testData;
         }
         private void CheckFirmwareVersion()
         {
@@ -247,16 +247,16 @@ namespace BravoNia.Window
                     string url = @"http://updates.example/upLoadFile/versionCfg/softwareVersion/RPS002/" + DeviceModelId + @"/" + DeviceModelId + @"/latestSoftVersion.json";
                     try
                     {
-                        FirmwareUpgradeWindow.versionData.Text = "";
+                        firmWareWindow.versionData.Text = "";
                         //固件版本
-                        FirmwareUpgradeWindow.CurrentFirmwareVersionText.Text = CurrentFirmwareVersion;
+                        firmWareWindow.CurrentFirmwareVersionText.Text = CurrentFirmwareVersion;
                         string strPostData = HttpGet(url);
 
                         JavaScriptSerializer js = new JavaScriptSerializer();
 
-                        LatestFirmwareVersion = js.Deserialize<LatestFirmVersionModel>(strPostData);
-                        FirmwareUpgradeWindow.LatestFirmwareVersionText.Text = "V" + LatestFirmwareVersion.Version.ToString();
-                        FirmwareUpgradeWindow.versionData.AppendText(LatestFirmwareVersion.UpdateContent.ToString() + "\r\n");
+                        latestFirmVersion = js.Deserialize<LatestFirmVersionModel>(strPostData);
+                        firmWareWindow.LatestFirmwareVersionText.Text = "V" + latestFirmVersion.Version.ToString();
+                        firmWareWindow.versionData.AppendText(latestFirmVersion.UpdateContent.ToString() + "\r\n");
                     }
                     catch (Exception)
                     {
@@ -281,25 +281,25 @@ namespace BravoNia.Window
 
                     try
                     {
-                        FirmwareUpgradeWindow.versionData.Text = "";
+                        firmWareWindow.versionData.Text = "";
                         string strPostData = HttpGet(url);
                         if (strPostData.Length > 0)
                         {
                             JavaScriptSerializer js = new JavaScriptSerializer();
-                            LatestFirmwareVersion = js.Deserialize<LatestFirmVersionModel>(strPostData);
-                            FirmwareUpgradeWindow.CurrentFirmwareVersionText.Text = CurrentFirmwareVersion;
-                            FirmwareUpgradeWindow.LatestFirmwareVersionText.Text = "V" + LatestFirmwareVersion.Version.ToString();
-                            FirmwareUpgradeWindow.versionData.AppendText(LatestFirmwareVersion.UpdateContent.ToString() + "\r\n");
+                            latestFirmVersion = js.Deserialize<LatestFirmVersionModel>(strPostData);
+                            firmWareWindow.CurrentFirmwareVersionText.Text = CurrentFirmwareVersion;
+                            firmWareWindow.LatestFirmwareVersionText.Text = "V" + latestFirmVersion.Version.ToString();
+                            firmWareWindow.versionData.AppendText(latestFirmVersion.UpdateContent.ToString() + "\r\n");
 
-                            if (FirmwareUpgradeWindow.CurrentFirmwareVersionText.Text != FirmwareUpgradeWindow.LatestFirmwareVersionText.Text && FirmwareUpgradeWindow.LatestFirmwareVersionText.Text != "Error")
+                            if (firmWareWindow.CurrentFirmwareVersionText.Text != firmWareWindow.LatestFirmwareVersionText.Text && firmWareWindow.LatestFirmwareVersionText.Text != "Error")
                             {
-                                FirmwareUpgradeWindow.Owner = this;
-                                FirmwareUpgradeWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                                firmWareWindow.Owner = this;
+                                firmWareWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                                 Style style = new Style();
-                                IsFirmwareUpgradeShown = true;
+                                isFirmDialogShown = true;
                                 style = (Style)FindResource("StopButtonStyle");
                                 FirmUpgradeButton.Style = style;
-                                FirmwareUpgradeWindow.ShowDialog();
+                                firmWareWindow.ShowDialog();
                             }
                         }
                     }
@@ -322,23 +322,23 @@ namespace BravoNia.Window
 
             try
             {
-                SoftwareUpdateWindow.versionData.Text = "";
-                SoftwareUpdateWindow.DownloadAddressText.Text = "";
-                SoftwareUpdateWindow.LatestSoftVersionText.Text = "Error";
+                softWindow.versionData.Text = "";
+                softWindow.DownloadAddressText.Text = "";
+                softWindow.LatestSoftVersionText.Text = "Error";
                 string strPostData = HttpGet(url);
                 if (strPostData.Length > 0)
                 {
                     JavaScriptSerializer js = new JavaScriptSerializer();
-                    LatestSoftwareVersion = js.Deserialize<LatestFirmVersionModel>(strPostData);
-                    SoftwareUpdateWindow.LatestSoftVersionText.Text = "V" + LatestSoftwareVersion.Version.ToString();
-                    SoftwareUpdateWindow.DownloadAddressText.Text = LatestSoftwareVersion.DownloadUri.ToString();
-                    SoftwareUpdateWindow.versionData.Text = LatestSoftwareVersion.UpdateContent.ToString() + "\r\n";
+                    latestSoftVersion = js.Deserialize<LatestFirmVersionModel>(strPostData);
+                    softWindow.LatestSoftVersionText.Text = "V" + latestSoftVersion.Version.ToString();
+                    softWindow.DownloadAddressText.Text = latestSoftVersion.DownloadUri.ToString();
+                    softWindow.versionData.Text = latestSoftVersion.UpdateContent.ToString() + "\r\n";
 
-                    if (SoftwareUpdateWindow.LatestSoftVersionText.Text != SoftwareUpdateWindow.CurrentSoftVersionText.Text && SoftwareUpdateWindow.LatestSoftVersionText.Text != "Error")
+                    if (softWindow.LatestSoftVersionText.Text != softWindow.CurrentSoftVersionText.Text && softWindow.LatestSoftVersionText.Text != "Error")
                     {
-                        SoftwareUpdateWindow.Owner = this;
-                        SoftwareUpdateWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                        SoftwareUpdateWindow.ShowDialog();
+                        softWindow.Owner = this;
+                        softWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                        softWindow.ShowDialog();
                     }
                 }
             }
@@ -348,7 +348,7 @@ namespace BravoNia.Window
                 ;
             }
         }
-        private void ShowBasicMode(object a, RoutedEventArgs b)
+        private void ShowBasicMode(object sender, RoutedEventArgs e)
         {
             if (!IsBasicMode)
             {
@@ -362,14 +362,14 @@ namespace BravoNia.Window
                 MultiplePortCanvas.Visibility = Visibility.Hidden;
                 SeniorCanvas.Visibility = Visibility.Hidden;
                 BasicCanvas.Visibility = Visibility.Visible;
-                IsSeniorMode = false;
+                isSeniorMode = false;
                 IsBasicMode = true;
-                IsMultiplePortMode = false;
+                isMoreMode = false;
             }
         }
-        private void ShowSeniorMode(object a, RoutedEventArgs b)
+        private void ShowSeniorMode(object sender, RoutedEventArgs e)
         {
-            if (!IsSeniorMode)
+            if (!isSeniorMode)
             {
                 Style style = new Style();
                 style = (Style)FindResource("GreenButtonStyle");
@@ -381,18 +381,18 @@ namespace BravoNia.Window
                 MultiplePortCanvas.Visibility = Visibility.Hidden;
                 SeniorCanvas.Visibility = Visibility.Visible;
                 BasicCanvas.Visibility = Visibility.Hidden;
-                IsSeniorMode = true;
+                isSeniorMode = true;
                 IsBasicMode = false;
-                IsMultiplePortMode = false;
+                isMoreMode = false;
             }
         }
-        private void ShowMultiplePortMode(object a, RoutedEventArgs b)
+        private void ShowMultiplePortMode(object sender, RoutedEventArgs e)
         {
             try
             {
-                if (!IsMultiplePortMode)
+                if (!isMoreMode)
                 {
-                    IsMultiplePortMode = true;
+                    isMoreMode = true;
                     LoadMultipleConfiguration();
                     RefreshPorts();
                     Style style = new Style();
@@ -403,7 +403,7 @@ namespace BravoNia.Window
                     BasicButton.Style = style;
                     SinglePortCanvas.Visibility = Visibility.Hidden;
                     MultiplePortCanvas.Visibility = Visibility.Visible;
-                    IsSeniorMode = false;
+                    isSeniorMode = false;
                     IsBasicMode = false;
                     ShowMessage("Error", "The serial port in use cannot be scanned");
                 }
@@ -418,7 +418,7 @@ namespace BravoNia.Window
         {
             try
             {
-                IsProcessCheckPending = false;
+                isProcessCheckPending = false;
             }
             catch (Exception)
             {
@@ -430,36 +430,36 @@ namespace BravoNia.Window
         {
             try
             {
-                if (IsProcessCheckPending)
+                if (isProcessCheckPending)
                 {
-                    IsProcessCheckPending = false;
+                    isProcessCheckPending = false;
                     if (IsPortOccupied(8080))
                     {
-                        int judge = int.Parse(OccupyingProcessId);
-                        OccupyingProcess = System.Diagnostics.Process.GetProcessById(judge);
-                        if (OccupyingProcess.ProcessName.Contains("WinISP"))
+                        int processId = int.Parse(processIdText);
+                        targetProcess = System.Diagnostics.Process.GetProcessById(processId);
+                        if (targetProcess.ProcessName.Contains("WinISP"))
                         {
                             System.Diagnostics.Process current = System.Diagnostics.Process.GetCurrentProcess();
-                            if (judge == current.Id)
+                            if (processId == current.Id)
                             {
                                 return;
                             }
                         }
-                        OccupiedDialog.Owner = this;
-                        OccupiedDialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                        OccupiedDialog.TitleLable.Content = FindResource("DeviceOccupied").ToString();
-                        OccupiedDialog.showText.Text = "";
-                        OccupiedDialog.Show();
+                        portInfoWindow.Owner = this;
+                        portInfoWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                        portInfoWindow.TitleLable.Content = FindResource("DeviceOccupied").ToString();
+                        portInfoWindow.showText.Text = "";
+                        portInfoWindow.Show();
                         SetOccupiedDialogText(FindResource("CauseOfOccupancy").ToString());
-                        AppendOccupiedDialogText(FindResource("OccupiedProcessName").ToString() + OccupyingProcessId);
-                        AppendOccupiedDialogText(FindResource("OccupyingProcessName").ToString() + OccupyingProcess.ProcessName);
+                        AppendOccupiedDialogText(FindResource("OccupiedProcessName").ToString() + processIdText);
+                        AppendOccupiedDialogText(FindResource("OccupyingProcessName").ToString() + targetProcess.ProcessName);
                         AppendOccupiedDialogText(FindResource("DoYouWantToTerminateTheProcess").ToString());
-                        OccupiedDialog.Title = FindResource("DeviceOccupied").ToString();
-                        OccupiedDialog.YesButton.Content = FindResource("Yes").ToString();
-                        OccupiedDialog.NoButton.Content = FindResource("No").ToString();
-                        OccupiedDialog.isCloseCanvas.Visibility = Visibility.Visible;
+                        portInfoWindow.Title = FindResource("DeviceOccupied").ToString();
+                        portInfoWindow.YesButton.Content = FindResource("Yes").ToString();
+                        portInfoWindow.NoButton.Content = FindResource("No").ToString();
+                        portInfoWindow.isCloseCanvas.Visibility = Visibility.Visible;
                     }
-                    if (OccupyingProcessId == "Scan completed")
+                    if (processIdText == "Scan completed")
                     {
                         OnScanCompleted();
                     }
@@ -478,7 +478,7 @@ namespace BravoNia.Window
                 Style style = new Style();
                 style = (Style)FindResource("GreenButtonStyle");
                 MoreButton.Style = style;
-                IsMultiplePortMode = false;
+                isMoreMode = false;
             }
             catch (Exception)
             {
@@ -486,13 +486,13 @@ namespace BravoNia.Window
                 ;
             }
         }
-        private void ShowAboutDialog(object a, RoutedEventArgs b)
+        private void ShowAboutDialog(object sender, RoutedEventArgs e)
         {
             try
             {
-                AboutWindow.Owner = this;
-                AboutWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                AboutWindow.ShowDialog();
+                aboutWindow.Owner = this;
+                aboutWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                aboutWindow.ShowDialog();
             }
             catch (Exception)
             {
@@ -500,13 +500,13 @@ namespace BravoNia.Window
                 ;
             }
         }
-        private void ShowLanguageDialog(object a, RoutedEventArgs b)
+        private void ShowLanguageDialog(object sender, RoutedEventArgs e)
         {
             try
             {
-                LanguageWindow.Owner = this;
-                LanguageWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                LanguageWindow.ShowDialog();
+                languageWindow.Owner = this;
+                languageWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                languageWindow.ShowDialog();
             }
             catch (Exception)
             {
@@ -518,9 +518,9 @@ namespace BravoNia.Window
         {
             try
             {
-                LanguageWindow.Owner = this;
-                LanguageWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                LanguageWindow.ShowDialog();
+                languageWindow.Owner = this;
+                languageWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                languageWindow.ShowDialog();
                 SyncLanguageSelection();
             }
             catch (Exception)
@@ -536,19 +536,19 @@ namespace BravoNia.Window
                 string currentLanguage = DpsWindow.currentLang;
                 if (currentLanguage.Contains("zh-"))
                 {
-                    LanguageWindow.Chinese.IsChecked = true;
+                    languageWindow.Chinese.IsChecked = true;
                 }
                 else if (currentLanguage.Contains("fr-"))
                 {
-                    LanguageWindow.French.IsChecked = true;
+                    languageWindow.French.IsChecked = true;
                 }
                 else if (currentLanguage.Contains("de-"))
                 {
-                    LanguageWindow.German.IsChecked = true;
+                    languageWindow.German.IsChecked = true;
                 }
                 else
                 {
-                    LanguageWindow.English.IsChecked = true;
+                    languageWindow.English.IsChecked = true;
                 }
             }
             catch (Exception)
@@ -557,25 +557,25 @@ namespace BravoNia.Window
                 ;
             }
         }
-        private void ShowFirmwareUpgrade(object a, RoutedEventArgs b)
+        private void ShowFirmwareUpgrade(object sender, RoutedEventArgs e)
         {
             try
             {
                 if (DeviceModelId != "")
                 {
 
-                    FirmwareUpgradeWindow.Owner = this;
-                    FirmwareUpgradeWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                    firmWareWindow.Owner = this;
+                    firmWareWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
                     Style style = new Style();
 
-                    if (!IsFirmwareUpgradeShown)
+                    if (!isFirmDialogShown)
                     {
-                        IsFirmwareUpgradeShown = true;
+                        isFirmDialogShown = true;
                         style = (Style)FindResource("StopButtonStyle");
                         FirmUpgradeButton.Style = style;
                         CheckFirmwareVersion();
-                        FirmwareUpgradeWindow.ShowDialog();
+                        firmWareWindow.ShowDialog();
                     }
                 }
             }

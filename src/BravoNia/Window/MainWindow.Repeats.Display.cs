@@ -31,8 +31,7 @@ namespace BravoNia.Window
                     pollTimer.Start();
                     isPollRunning = true;
                 }
-                Style buttonStyle = new Style();
-                buttonStyle = (Style)this.FindResource("ButtonStyle");
+                Style buttonStyle = (Style)this.FindResource("ButtonStyle");
                 FirmUpgradeButton.Style = buttonStyle;
                 isFirmDialogShown = false;
             }
@@ -50,14 +49,13 @@ namespace BravoNia.Window
             {
                 logoUpgradeWindow.Owner = this;
                 logoUpgradeWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                Style buttonStyle = new Style();
                 // The flag blocks re-entry while the dialog is open. ShowDialog blocks until the
                 // window closes, and the flag is cleared by ResetLogoUpgradeButtonStyle through
                 // the window's changeButtonStyle event.
                 if (isLogoDialogShown == false)
                 {
                     isLogoDialogShown = true;
-                    buttonStyle = (Style)this.FindResource("ButtonStyle_Down");
+                    Style buttonStyle = (Style)this.FindResource("ButtonStyle_Down");
                     LogoUpgradeButton.Style = buttonStyle;
                     logoUpgradeWindow.ShowDialog();
                 }
@@ -78,8 +76,7 @@ namespace BravoNia.Window
                     pollTimer.Start();
                     isPollRunning = true;
                 }
-                Style buttonStyle = new Style();
-                buttonStyle = (Style)this.FindResource("ButtonStyle");
+                Style buttonStyle = (Style)this.FindResource("ButtonStyle");
                 LogoUpgradeButton.Style = buttonStyle;
                 isLogoDialogShown = false;
             }
@@ -158,8 +155,7 @@ namespace BravoNia.Window
                         DebugInfo(this.FindResource("Modbus").ToString() + "\r" + this.FindResource("FirmWare").ToString() + "\r");
                         if (timerStatus == -1)
                         {
-                            Style buttonStyle1 = new Style();
-                            buttonStyle1 = (Style)this.FindResource("ButtonStyle");
+                            Style buttonStyle1 = (Style)this.FindResource("ButtonStyle");
                             FirmUpgradeButton.Style = buttonStyle1;
                             LogoUpgradeButton.Style = buttonStyle1;
                             FirmUpgradeButton.IsEnabled = true;
@@ -187,8 +183,7 @@ namespace BravoNia.Window
                         OutCurrentScale12AGrid.Visibility = Windows.Visibility.Hidden;
                         OutCurrentScale12ACanvas.Visibility = Windows.Visibility.Hidden;
                     }
-                    Style buttonStyle = new Style();
-                    buttonStyle = (Style)this.FindResource("ButtonStyle");
+                    Style buttonStyle = (Style)this.FindResource("ButtonStyle");
                     FirmUpgradeButton.Style = buttonStyle;
                     LogoUpgradeButton.Style = buttonStyle;
                     FirmUpgradeButton.IsEnabled = true;
@@ -264,7 +259,7 @@ namespace BravoNia.Window
                 logoUpgradeWindow.imageImage.Height = bitmap.Height;
                 bitmap.Dispose();
                 logoUpgradeWindow.imageImage.Source = new BitmapImage(new Uri(fileName));
-                logoUpgradeWindow.SelectFileName.Text = fileName.ToString();
+                logoUpgradeWindow.SelectFileName.Text = fileName;
                 imageProcessWindow.Hide();
             }
             catch (Exception ex)

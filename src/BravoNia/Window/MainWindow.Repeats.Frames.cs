@@ -18,7 +18,6 @@ namespace BravoNia.Window
                 // and 3, and the value is in bytes 4 and 5.
                 if (buff.Length == 8)
                 {
-                    Style basicStyle = new Style();
                     if ((UInt16)((buff[2] << 8) + buff[3]) == 0x13)
                     {
                         //u更新LED最新状态
@@ -57,7 +56,7 @@ namespace BravoNia.Window
 
                             OpenBorder.Background = ChangeSignalLamp(LorneroStringLibrary.statuCtrlOff);
                             //u设置指令按键样式为绿色
-                            basicStyle = (Style)this.FindResource("GreenButton");
+                            Style basicStyle = (Style)this.FindResource("GreenButton");
                             OpenButton.Style = basicStyle;
                         }
                         else
@@ -66,7 +65,7 @@ namespace BravoNia.Window
 
                             OpenBorder.Background = ChangeSignalLamp(LorneroStringLibrary.statuDigit);
                             //u设置指令按键样式为红色
-                            basicStyle = (Style)this.FindResource("RedButton");
+                            Style basicStyle = (Style)this.FindResource("RedButton");
                             OpenButton.Style = basicStyle;
 
                             if (activeScanKind == 1)
@@ -234,13 +233,13 @@ namespace BravoNia.Window
                 // The X coordinate is the frame counter sampleIndex, which goes up by one for
                 // every frame parsed. The voltage and current plots and the exported rows therefore
                 // share the same index.
-                System.Windows.Point p0 = new System.Windows.Point(sampleIndex, Convert.ToDouble(this.outVoltage.Text.ToString()));
+                System.Windows.Point p0 = new System.Windows.Point(sampleIndex, Convert.ToDouble(this.outVoltage.Text));
                 this.voltagePoints.Add(p0);
                 this.chartVLine.Points = this.voltagePoints;
                 this.chartVLine1.Points = this.voltagePoints;
 
                 excelData.ReadNum = sampleIndex;
-                excelData.OutVoltage = outVoltage.Text.ToString();
+                excelData.OutVoltage = outVoltage.Text;
 
                 UInt16 outCurrentNum = (UInt16)(buff[17] << 8 | buff[18]);
 
@@ -272,8 +271,7 @@ namespace BravoNia.Window
                 {
                     isAutoMode = false;
 
-                    Style basicStyle = new Style();
-                    basicStyle = (Style)this.FindResource("GreenButton");
+                    Style basicStyle = (Style)this.FindResource("GreenButton");
                     OpenButton.Style = basicStyle;
                     OpenBorder.Background = ChangeSignalLamp(LorneroStringLibrary.statuCtrlOff);
                 }
@@ -281,21 +279,20 @@ namespace BravoNia.Window
                 {
                     isAutoMode = true;
 
-                    Style basicStyle = new Style();
                     //u设置指令按键样式为红色
-                    basicStyle = (Style)this.FindResource("RedButton");
+                    Style basicStyle = (Style)this.FindResource("RedButton");
                     OpenButton.Style = basicStyle;
                     OpenBorder.Background = ChangeSignalLamp(LorneroStringLibrary.statuDigit);
                 }
 
                 // Bytes 17 and 18 hold the output current, scaled by the current decimal places.
                 outCurrent.Text = GetValueByDecimal(outCurrentNum, Math.Pow(10, currentDecimal), currentDecimal, SignificantDigits, 1);
-                System.Windows.Point p1 = new System.Windows.Point(sampleIndex, Convert.ToDouble(this.outCurrent.Text.ToString()));
+                System.Windows.Point p1 = new System.Windows.Point(sampleIndex, Convert.ToDouble(this.outCurrent.Text));
                 this.currentPoints.Add(p1);
                 this.chartALine.Points = this.currentPoints;
                 this.chartALine1.Points = this.currentPoints;
 
-                excelData.OutCurrent = outCurrent.Text.ToString();
+                excelData.OutCurrent = outCurrent.Text;
 
                 outPower.Text = GetValueByDecimal(outputPower, Math.Pow(10, powerDecimal), powerDecimal, SignificantDigits, 1);
                 // Input voltage is in hundredths; for example, 1234 becomes 12.34.
@@ -462,8 +459,8 @@ namespace BravoNia.Window
                 BatteryAhText.Text = GetValueByDecimal(system_batt_ah, 1000, 3, 6, 1);
                 BatteryWhText.Text = GetValueByDecimal(system_batt_wh, 1000, 3, 6, 1);
 
-                excelData.OutAh = BatteryAhText.Text.ToString();
-                excelData.OutWh = BatteryWhText.Text.ToString();
+                excelData.OutAh = BatteryAhText.Text;
+                excelData.OutWh = BatteryWhText.Text;
 
                 // The timestamp holds only minutes, seconds and tenths, so it wraps every hour.
                 excelData.ReadTime = DateTime.Now.ToString("mm:ss.f");
@@ -594,7 +591,7 @@ namespace BravoNia.Window
                 // buffered, so the returned array can be any length rather than 64.
                 int length = ComPort.BytesToRead;
                 byte[] buf = new byte[length];
-                ComPort.Read(buf, 0, (int)length);
+                ComPort.Read(buf, 0, length);
                 return buf;
             }
             catch (Exception)

@@ -27,8 +27,7 @@ namespace BravoNia.Window
                 for (int i = 0; i < 14; i++)
                 {
                     Label label = new Label();
-                    Style style = new Style();
-                    style = (Style)FindResource("OutborderLabel");
+                    Style style = (Style)FindResource("OutborderLabel");
                     label.Style = style;
                     switch (i)
                     {
@@ -290,7 +289,7 @@ namespace BravoNia.Window
                 {
                     // The remark is stored on the model as it is typed, so the remark is kept with
                     // that row's data.
-                    PortModels[index].RemarksString = textBox.Text.ToString();
+                    PortModels[index].RemarksString = textBox.Text;
 
                 }
             }
@@ -336,7 +335,7 @@ namespace BravoNia.Window
                 // The digit at the caret is stepped by +1. If the text gets longer (for example,
                 // 9.99 becomes 10.00), the caret moves one place right so it stays on the same
                 // digit.
-                string text = GetStepValue(MultipleSetVoltageText.Text.ToString(), selectionStart
+                string text = GetStepValue(MultipleSetVoltageText.Text, selectionStart
                     , voltageDecimal, maxVoltageValue0, minVoltageValue0, 1, SignificantDigits);
 
                 MultipleSetVoltageText.Text = text;
@@ -366,7 +365,7 @@ namespace BravoNia.Window
             {
                 int length = MultipleSetVoltageText.Text.Length;
                 int selectionStart = MultipleSetVoltageText.SelectionStart;
-                string text = GetStepValue(MultipleSetVoltageText.Text.ToString(), selectionStart
+                string text = GetStepValue(MultipleSetVoltageText.Text, selectionStart
                     , voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
 
                 MultipleSetVoltageText.Text = text;
@@ -415,7 +414,7 @@ namespace BravoNia.Window
             {
                 int length = MultipleSetCurrentText.Text.Length;
                 int selectionStart = MultipleSetCurrentText.SelectionStart;
-                string text = GetStepValue(MultipleSetCurrentText.Text.ToString(), selectionStart
+                string text = GetStepValue(MultipleSetCurrentText.Text, selectionStart
                     , currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
                 MultipleSetCurrentText.Text = text;
 
@@ -445,7 +444,7 @@ namespace BravoNia.Window
             {
                 int length = MultipleSetCurrentText.Text.Length;
                 int selectionStart = MultipleSetCurrentText.SelectionStart;
-                string text = GetStepValue(MultipleSetCurrentText.Text.ToString(), selectionStart
+                string text = GetStepValue(MultipleSetCurrentText.Text, selectionStart
                      , currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
                 MultipleSetCurrentText.Text = text;
 
@@ -717,7 +716,7 @@ namespace BravoNia.Window
                         // For example, "12.34" becomes 1234, which is 0x04D2. The cast to short
                         // wraps values above 32767, and double.Parse throws on empty or
                         // non-numeric text; the catch below swallows that silently.
-                        Byte[] valueBytes = BitConverter.GetBytes((short)(double.Parse(MultipleSetVoltageText.Text.ToString().Replace(DecimalSeparator, ""))));
+                        Byte[] valueBytes = BitConverter.GetBytes((short)(double.Parse(MultipleSetVoltageText.Text.Replace(DecimalSeparator, ""))));
                         if (valueBytes.Length == 2)
                         {
                             // BitConverter gives little-endian bytes on this platform, so the
@@ -767,7 +766,7 @@ namespace BravoNia.Window
                         // 0x0009. The current value is scaled the same way, by stripping the
                         // decimal separator.
                         byte[] frame = new byte[] { 0, 0x06, 0x00, 0x09, 0, 0x00, 0x00, 0x00 };//拼装指令 发送电流
-                        Byte[] valueBytes = BitConverter.GetBytes((short)(double.Parse(MultipleSetCurrentText.Text.ToString().Replace(DecimalSeparator, ""))));
+                        Byte[] valueBytes = BitConverter.GetBytes((short)(double.Parse(MultipleSetCurrentText.Text.Replace(DecimalSeparator, ""))));
                         if (valueBytes.Length == 2)
                         {
                             frame[4] = valueBytes[1];

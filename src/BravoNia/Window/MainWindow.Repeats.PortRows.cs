@@ -14,13 +14,12 @@ namespace BravoNia.Window
                currentDecimal=product.currentDecimal;
                voltageDecimal=product.voltageDecimal;
                powerDecimal=product.powerDecimal;
-               double num;
                // Both the 0-suffixed limit and the plain limit get the model's maximum, so later
                // range checks and the quick-set boxes start from the same ceiling.
-               maxCurrentValue0=(num=product.maxCurrentValue);
-               maxCurrentValue=num;
-               maxVoltageValue0=(num=product.maxVoltageValue);
-               maxVoltageValue=num;
+               maxCurrentValue0=product.maxCurrentValue;
+               maxCurrentValue=maxCurrentValue0;
+               maxVoltageValue0=product.maxVoltageValue;
+               maxVoltageValue=maxVoltageValue0;
                minCurrentValue0=product.minCurrentValue;
                minVoltageValue0=product.minVoltageValue;
                SignificantDigits=product.significantDigits;
@@ -150,7 +149,6 @@ namespace BravoNia.Window
             int outputCurrent=frame[23]<<8|frame[24];
             double outputPower=PowerNum(frame[25],frame[26],frame[27],frame[28]);
             int inputVoltage=frame[29]<<8|frame[30];
-            _=frame[31]<<8|frame[32];
             int outputState=frame[37]<<8|frame[38];
             string slaveAddress=address.ToString().PadLeft(3,'0');
             BravoNia.Model.MultiplePortModel multiplePortModel=System.Linq.Enumerable.FirstOrDefault<BravoNia.Model.MultiplePortModel>(System.Linq.Enumerable.Where<BravoNia.Model.MultiplePortModel>(PortModels, (BravoNia.Model.MultiplePortModel item)=>(item.SlaveAddress??"")==slaveAddress));
@@ -200,7 +198,7 @@ namespace BravoNia.Window
                System.Windows.Controls.Label lamp=new System.Windows.Controls.Label();
                System.Windows.Controls.CheckBox checkBox=new System.Windows.Controls.CheckBox();
                System.Windows.Controls.TextBox textBox=new System.Windows.Controls.TextBox();
-               System.Windows.Style style=new System.Windows.Style();
+               System.Windows.Style style;
                switch(i)
                {
                // The first switch picks a style per column, and the second fills content and
@@ -236,7 +234,7 @@ namespace BravoNia.Window
                   label.FontSize=11.0;
                   label.Content=model.GridNum;
                   MultScrolCanvas.Children.Add(label);
-                  System.Windows.Controls.Canvas.SetTop(label,(double)int.Parse(model.GridNum)*30.0);
+                  System.Windows.Controls.Canvas.SetTop(label,int.Parse(model.GridNum)*30.0);
                   break;
                case 1:
                   checkBox.Name="chkRead"+model.GridNum;

@@ -63,7 +63,7 @@ namespace BravoNia.Window
                 int length = VScanOutCurrentText.Text.Length;
                 int selectionStart = VScanOutCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(VScanOutCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(VScanOutCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 VScanOutCurrentText.Text = nextText;
                 //设置光标点
@@ -93,7 +93,7 @@ namespace BravoNia.Window
                 int length = VScanOutCurrentText.Text.Length;
                 int selectionStart = VScanOutCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(VScanOutCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(VScanOutCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 VScanOutCurrentText.Text = nextText;
                 //设置光标点
@@ -143,7 +143,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = VScanStartVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(VScanStartVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(VScanStartVoltageText.Text, selectionStart, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 VScanStartVoltageText.Text = nextText;
                 //设置光标点
@@ -175,7 +175,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = VScanStartVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(VScanStartVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(VScanStartVoltageText.Text, selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 VScanStartVoltageText.Text = nextText;
                 //设置光标点
@@ -221,7 +221,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = VScanStopVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(VScanStopVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(VScanStopVoltageText.Text, selectionStart, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 VScanStopVoltageText.Text = nextText;
                 //设置光标点
@@ -253,7 +253,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = VScanStopVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(VScanStopVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(VScanStopVoltageText.Text, selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 VScanStopVoltageText.Text = nextText;
                 //设置光标点
@@ -299,7 +299,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = VScanProgressVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(VScanProgressVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(VScanProgressVoltageText.Text, selectionStart, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 VScanProgressVoltageText.Text = nextText;
                 //设置光标点
@@ -331,7 +331,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = VScanProgressVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(VScanProgressVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(VScanProgressVoltageText.Text, selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 VScanProgressVoltageText.Text = nextText;
                 //设置光标点
@@ -365,7 +365,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = VScanDelayText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(VScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, 1, SignificantDigits);
+                string nextText = GetStepValue(VScanDelayText.Text, selectionStart, 0, 9999.0, 1.0, 1, SignificantDigits);
                 //进行赋值给文本框
                 VScanDelayText.Text = nextText;
                 //设置光标点
@@ -399,7 +399,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = VScanDelayText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(VScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, -1, SignificantDigits);
+                string nextText = GetStepValue(VScanDelayText.Text, selectionStart, 0, 9999.0, 1.0, -1, SignificantDigits);
                 //进行赋值给文本框
                 VScanDelayText.Text = nextText;
                 //设置光标点
@@ -448,7 +448,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = CScanOutVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(CScanOutVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(CScanOutVoltageText.Text, selectionStart, voltageDecimal, maxSetValue, minVoltageValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 CScanOutVoltageText.Text = nextText;
                 //设置光标点
@@ -480,7 +480,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = CScanOutVoltageText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(CScanOutVoltageText.Text.ToString(), selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(CScanOutVoltageText.Text, selectionStart, voltageDecimal, maxVoltageValue0, minVoltageValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 CScanOutVoltageText.Text = nextText;
                 //设置光标点
@@ -515,7 +515,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = CScanStartCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(CScanStartCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(CScanStartCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 CScanStartCurrentText.Text = nextText;
                 //设置光标点
@@ -548,7 +548,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = CScanStartCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(CScanStartCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(CScanStartCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 CScanStartCurrentText.Text = nextText;
                 //设置光标点
@@ -580,7 +580,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = CScanStopCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(CScanStopCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(CScanStopCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 CScanStopCurrentText.Text = nextText;
                 //设置光标点
@@ -613,7 +613,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = CScanStopCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(CScanStopCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(CScanStopCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 CScanStopCurrentText.Text = nextText;
                 //设置光标点
@@ -646,7 +646,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = CScanProgressCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(CScanProgressCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
+                string nextText = GetStepValue(CScanProgressCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, 1, SignificantDigits);
                 //进行赋值给文本框
                 CScanProgressCurrentText.Text = nextText;
                 //设置光标点
@@ -679,7 +679,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = CScanProgressCurrentText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(CScanProgressCurrentText.Text.ToString(), selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
+                string nextText = GetStepValue(CScanProgressCurrentText.Text, selectionStart, currentDecimal, maxCurrentValue0, minCurrentValue0, -1, SignificantDigits);
                 //进行赋值给文本框
                 CScanProgressCurrentText.Text = nextText;
                 //设置光标点
@@ -714,7 +714,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = CScanDelayText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(CScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, 1, SignificantDigits);
+                string nextText = GetStepValue(CScanDelayText.Text, selectionStart, 0, 9999.0, 1.0, 1, SignificantDigits);
                 //进行赋值给文本框
                 CScanDelayText.Text = nextText;
                 //设置光标点
@@ -747,7 +747,7 @@ namespace BravoNia.Window
                 //本来位置
                 int selectionStart = CScanDelayText.SelectionStart;
                 //直接调用增加减少按钮判断模块
-                string nextText = GetStepValue(CScanDelayText.Text.ToString(), selectionStart, 0, 9999.0, 1.0, -1, SignificantDigits);
+                string nextText = GetStepValue(CScanDelayText.Text, selectionStart, 0, 9999.0, 1.0, -1, SignificantDigits);
                 //进行赋值给文本框
                 CScanDelayText.Text = nextText;
                 //设置光标点

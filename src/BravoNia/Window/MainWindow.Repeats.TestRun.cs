@@ -151,7 +151,6 @@ namespace BravoNia.Window
                         TestStartPauseBorder.Background = ChangeSignalLamp("#FF828282");
                         CarryOnBorder.IsEnabled = true;
                         CarryOnBorder.Background = ChangeSignalLamp("#FF1BA1E2");
-                        System.Windows.Style style = new System.Windows.Style();
                         if (IsWifiOver)
                         {
                             ShowWifiStatusMessage(this.FindResource("TestStatus_Pausing").ToString());
@@ -283,7 +282,6 @@ namespace BravoNia.Window
         {
             try
             {
-                string ser = testData.ToString();
                 string pathFolder = DataDirectory + @"Data\";
                 string path = DataDirectory + @"Data\TempData.xml";
 
@@ -454,7 +452,6 @@ namespace BravoNia.Window
             }
             catch (Exception er)
             {
-                string s = er.Message;
             }
         }
 

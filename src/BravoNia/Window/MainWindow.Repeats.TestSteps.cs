@@ -71,11 +71,10 @@ namespace BravoNia.Window
 					{
 						ShowStatusMessage(this.FindResource(StringResources.StringLookup.ReturnString(6354)).ToString());
 					}
-					Style styMainText = new Style();
 					pollTimer.Stop();
 					isPollRunning = false;
-					styMainText = (Style)this.FindResource(StringResources.StringLookup.ReturnString(1628));
-					OpenButton.Style = styMainText;
+					Style style = (Style)this.FindResource(StringResources.StringLookup.ReturnString(1628));
+					OpenButton.Style = style;
 					OpenBorder.Background = ChangeSignalLamp(StringResources.StringLookup.ReturnString(600));
 					isAutoMode = false;
 					// This frame is sent on its own, without going through BuildSetPointFrame. The
@@ -161,7 +160,6 @@ namespace BravoNia.Window
                 FirmUpgradeButton.IsEnabled = openPanel;
                 LogoUpgradeButton.IsEnabled = openPanel;
             }
-            Style styPage = new Style();
             if (openPanel)
             {
                 SaveToLocalBorder.IsEnabled = true;
@@ -193,7 +191,7 @@ namespace BravoNia.Window
             {
                 int length = CycleTimesText.Text.Length;
                 int selectionStart = CycleTimesText.SelectionStart;
-                string str = GetStepValue(CycleTimesText.Text.ToString(), selectionStart, 0, 999, 1, 1, 3);
+                string str = GetStepValue(CycleTimesText.Text, selectionStart, 0, 999, 1, 1, 3);
                 CycleTimesText.Text = str;
                 // When the text length changes because a digit was added, the caret moves one
                 // place to the right so it stays on the same digit.
@@ -216,7 +214,7 @@ namespace BravoNia.Window
             {
                 int length = CycleTimesText.Text.Length;
                 int selectionStart = CycleTimesText.SelectionStart;
-                string str = GetStepValue(CycleTimesText.Text.ToString(), selectionStart, 0, 999, 1, -1, 3);
+                string str = GetStepValue(CycleTimesText.Text, selectionStart, 0, 999, 1, -1, 3);
                 CycleTimesText.Text = str;
                 // When a digit is lost, for example going from 10 down to 9, the caret moves one
                 // place to the left.
@@ -239,7 +237,7 @@ namespace BravoNia.Window
 			{
 				int length = TestStartText.Text.Length;
 				int selectionStart = TestStartText.SelectionStart;
-				string str = GetStepValue(TestStartText.Text.ToString(), selectionStart, 0, 200, 1, 1, 3);
+				string str = GetStepValue(TestStartText.Text, selectionStart, 0, 200, 1, 1, 3);
 				TestStartText.Text = str;
 				if (length != TestStartText.Text.Length)
 				{
@@ -260,7 +258,7 @@ namespace BravoNia.Window
 			{
 				int length = TestStartText.Text.Length;
 				int selectionStart = TestStartText.SelectionStart;
-				string str = GetStepValue(TestStartText.Text.ToString(), selectionStart, 0, 200, 1, -1, 3);
+				string str = GetStepValue(TestStartText.Text, selectionStart, 0, 200, 1, -1, 3);
 				TestStartText.Text = str;
 				if (length != TestStartText.Text.Length)
 				{
@@ -281,7 +279,7 @@ namespace BravoNia.Window
 			{
 				int length = TestStopText.Text.Length;
 				int selectionStart = TestStopText.SelectionStart;
-				string str = GetStepValue(TestStopText.Text.ToString(), selectionStart, 0, 200, 1, 1, 3);
+				string str = GetStepValue(TestStopText.Text, selectionStart, 0, 200, 1, 1, 3);
 				TestStopText.Text = str;
 				if (length != TestStopText.Text.Length)
 				{
@@ -302,7 +300,7 @@ namespace BravoNia.Window
 			{
 				int length = TestStopText.Text.Length;
 				int selectionStart = TestStopText.SelectionStart;
-				string str = GetStepValue(TestStopText.Text.ToString(), selectionStart, 0, 200, 1, -1, 3);
+				string str = GetStepValue(TestStopText.Text, selectionStart, 0, 200, 1, -1, 3);
 				TestStopText.Text = str;
 				if (length != TestStopText.Text.Length)
 				{
@@ -498,7 +496,6 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				double maxCurrentValue1 = maxCurrentValue0;
 				// This is the same zero-span guard as for the voltage maximum.
 				if (double.Parse(CurrentMaxText.Text) == minCurrentValue0)
 				{
@@ -507,7 +504,7 @@ namespace BravoNia.Window
 				}
 				else
 				{
-					CurrentMaxText.Text = GetJudgeValue(CurrentMaxText.Text, maxCurrentValue1, minCurrentValue, currentDecimal, SignificantDigits);
+					CurrentMaxText.Text = GetJudgeValue(CurrentMaxText.Text, maxCurrentValue0, minCurrentValue, currentDecimal, SignificantDigits);
 				}
 				CurrenterCanvas.Children.Clear();
 				DrawCurrentScale(minCurrentValue, double.Parse(CurrentMaxText.Text));
@@ -521,10 +518,9 @@ namespace BravoNia.Window
 		}
 		private void RecordEditingColumn(object sender, System.Windows.Controls.DataGridBeginningEditEventArgs e)
 		{
-			DataGrid Gri = TestDataGrid;
 			try
 			{
-				editingColumnIndex = Gri.CurrentColumn.DisplayIndex;
+				editingColumnIndex = TestDataGrid.CurrentColumn.DisplayIndex;
 			}
 			catch (Exception)
 			{

@@ -295,9 +295,8 @@ namespace BravoNia.Window
                             {
                                 firmWareWindow.Owner = this;
                                 firmWareWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                                Style style = new Style();
                                 isFirmDialogShown = true;
-                                style = (Style)FindResource("StopButtonStyle");
+                                Style style = (Style)FindResource("StopButtonStyle");
                                 FirmUpgradeButton.Style = style;
                                 firmWareWindow.ShowDialog();
                             }
@@ -352,8 +351,7 @@ namespace BravoNia.Window
         {
             if (!IsBasicMode)
             {
-                Style style = new Style();
-                style = (Style)FindResource("StopButtonStyle");
+                Style style = (Style)FindResource("StopButtonStyle");
                 BasicButton.Style = style;
                 style = (Style)FindResource("GreenButtonStyle");
                 SeniorButton.Style = style;
@@ -371,8 +369,7 @@ namespace BravoNia.Window
         {
             if (!isSeniorMode)
             {
-                Style style = new Style();
-                style = (Style)FindResource("GreenButtonStyle");
+                Style style = (Style)FindResource("GreenButtonStyle");
                 BasicButton.Style = style;
                 MoreButton.Style = style;
                 style = (Style)FindResource("StopButtonStyle");
@@ -395,8 +392,7 @@ namespace BravoNia.Window
                     isMoreMode = true;
                     LoadMultipleConfiguration();
                     RefreshPorts();
-                    Style style = new Style();
-                    style = (Style)FindResource("StopButtonStyle");
+                    Style style = (Style)FindResource("StopButtonStyle");
                     MoreButton.Style = style;
                     style = (Style)FindResource("GreenButtonStyle");
                     SeniorButton.Style = style;
@@ -475,8 +471,7 @@ namespace BravoNia.Window
         {
             try
             {
-                Style style = new Style();
-                style = (Style)FindResource("GreenButtonStyle");
+                Style style = (Style)FindResource("GreenButtonStyle");
                 MoreButton.Style = style;
                 isMoreMode = false;
             }
@@ -567,12 +562,10 @@ namespace BravoNia.Window
                     firmWareWindow.Owner = this;
                     firmWareWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
-                    Style style = new Style();
-
                     if (!isFirmDialogShown)
                     {
                         isFirmDialogShown = true;
-                        style = (Style)FindResource("StopButtonStyle");
+                        Style style = (Style)FindResource("StopButtonStyle");
                         FirmUpgradeButton.Style = style;
                         CheckFirmwareVersion();
                         firmWareWindow.ShowDialog();

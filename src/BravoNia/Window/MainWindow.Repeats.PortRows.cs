@@ -52,9 +52,8 @@ namespace BravoNia.Window
                         // data agree.
                         voltageBoxes[slot-1].Text=(judged=GetJudgeValue(QuickDataItems[i].Voltage,maxVoltageValue0,minVoltageValue0,voltageDecimal,SignificantDigits));
                         multiQuickData.Voltage=judged;
-                        BravoNia.Model.MultiQuickData multiQuickData2=QuickDataItems[i];
                         currentBoxes[slot-1].Text=(judged=GetJudgeValue(QuickDataItems[i].Current,maxCurrentValue0,minCurrentValue0,currentDecimal,SignificantDigits));
-                        multiQuickData2.Current=judged;
+                        multiQuickData.Current=judged;
                      }
                   }
                }

@@ -57,8 +57,8 @@ namespace BravoNia.Window
             DataDirectory = AppDomain.CurrentDomain.BaseDirectory;
             latestFirmVersion = new LatestFirmVersionModel();
             latestSoftVersion = new LatestFirmVersionModel();
-            // Both upgrade buffers are fixed at 262144 bytes (256 KiB). Upgrade data longer than
-            // that does not fit.
+            // The parameter-file and upgrade buffers are both fixed at 262144 bytes (256 KiB).
+            // Data longer than that does not fit.
             parameterFileBytes = new byte[262144];
             parameterFileLength = 0;
             parameterFileOffset = 0;
@@ -111,7 +111,7 @@ namespace BravoNia.Window
             SelectedPortName = "";
             // The slave address defaults to 1 until a connection reads it from the address field.
             DeviceAddress = int.Parse("1");
-            productModels = new List<ProductModel>();
+            productList = new List<ProductModel>();
             selectedProduct = new ProductModel();
             IsDeviceOpened = false;
             headArray = new byte[13];
@@ -203,8 +203,8 @@ namespace BravoNia.Window
                 messageTimer.Tick += OnMessageTick;
                 countdownTimer.Interval = new TimeSpan(0, 0, 0, 1);
                 countdownTimer.Tick += OnCountdownTick;
-                // The logo timer ticks every 3 seconds. The group add and group timers tick every
-                // 300 ms. The rest tick every second.
+                // The reconnect timer ticks every 3 seconds. The command and online timers tick
+                // every 300 ms. The rest tick every second.
                 reconnectTimer.Interval = new TimeSpan(0, 0, 0, 3);
                 reconnectTimer.Tick += OnReconnectTick;
                 commandTimer.Interval = new TimeSpan(0, 0, 0, 0, 300);
@@ -287,7 +287,7 @@ namespace BravoNia.Window
             ShowMessage("");
             ShowMessage(this.FindResource("C_Header_Language").ToString());
 
-            productModels = BuildProductModels();
+            productList = BuildProductModels();
             testData = LoadTestData();
             TestDataGrid.ItemsSource = testData;
             TestDataGrid.Items.Refresh();

@@ -159,7 +159,7 @@ namespace BravoNia.Window
                         {
                             ShowStatusMessage(this.FindResource("TestStatus_Pausing").ToString());
                         }
-                        // Only with isAutoMode set is it told to stop.
+                        // Only with isAutoMode set does LoadComInterface(false) run.
                         if (isAutoMode)
                         {
                             LoadComInterface(false);
@@ -252,11 +252,11 @@ namespace BravoNia.Window
         }
 
         //重新加载
-        private void OnEndTestClick(object sender, RoutedEventArgs e)
+        private void OnReloadClick(object sender, RoutedEventArgs e)
         {
             try
             {
-                StopTestRun();
+                ReloadTestData();
             }
             catch (Exception ex)
             {

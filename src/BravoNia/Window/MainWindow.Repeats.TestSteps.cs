@@ -682,7 +682,7 @@ namespace BravoNia.Window
 			{
 			}
 		}
-		private void ToggleTestRun(object sender, RoutedEventArgs e)
+		private void OnStepTestClick(object sender, RoutedEventArgs e)
 		{
 			try
 			{
@@ -690,7 +690,7 @@ namespace BravoNia.Window
 				if (ComPort.IsOpen || isDemoMode)
 				{
 					runMode = 2;
-					// If isAutoMode is not set, it is switched on here first. The test sequence
+					// If isAutoMode is not set, LoadComInterface(true) runs first. The test sequence
 					// itself runs on a later click.
 					if (!isAutoMode)
 					{

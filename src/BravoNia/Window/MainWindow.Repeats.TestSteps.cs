@@ -15,7 +15,7 @@ namespace BravoNia.Window
         /// <summary>
         /// 自动测试
         /// </summary>
-        private void StartTestRun2()
+        private void StopTestRun()
         {
             try
             {
@@ -26,7 +26,7 @@ namespace BravoNia.Window
 					// is the stop step.
 					if (currentStep == int.Parse(TestStartText.Text) && remainingCycles == 0)
 					{
-						testDataList[int.Parse(TestStopText.Text) - 1].State = StringResources.StringLookup.ReturnString(4310);
+						testData[int.Parse(TestStopText.Text) - 1].State = StringResources.StringLookup.ReturnString(4310);
 					}
 					else
 					{
@@ -34,17 +34,17 @@ namespace BravoNia.Window
 						// the cursor itself is marked instead.
 						if (currentStep - 2 < 0)
 						{
-							testDataList[currentStep - 1].State = StringResources.StringLookup.ReturnString(4310);
+							testData[currentStep - 1].State = StringResources.StringLookup.ReturnString(4310);
 						}
 						else
 						{
-							testDataList[currentStep - 2].State = StringResources.StringLookup.ReturnString(4310);
+							testData[currentStep - 2].State = StringResources.StringLookup.ReturnString(4310);
 						}
 					}
 					TestDataGrid.Items.Refresh();
 					AutomaticStartBorder.IsEnabled = true;
 					AutomaticStartBorder.Background = ChangeSignalLamp(StringResources.StringLookup.ReturnString(600));
-					PanelSwitch(true);
+					SetControlsEnabled(true);
 					TestStartPauseBorder.IsEnabled = false;
 					TestStartPauseBorder.Background = ChangeSignalLamp(StringResources.StringLookup.ReturnString(3364));
 					TestEndBorder1.IsEnabled = false;
@@ -62,28 +62,27 @@ namespace BravoNia.Window
 					runMode = -1;
 					NowCycleText.Text = NowStepsText.Text = StringResources.StringLookup.ReturnString(1450);
 					TestDataGrid.SelectedIndex = int.Parse(TestStartText.Text) - 1;
-					TestDataGrid.ScrollIntoView(testDataList[int.Parse(TestStartText.Text) - 1]);
+					TestDataGrid.ScrollIntoView(testData[int.Parse(TestStartText.Text) - 1]);
 					if (isNetworkMode)
 					{
-						WebsiteDataModel(this.FindResource(StringResources.StringLookup.ReturnString(6354)).ToString());
+						ShowWifiStatusMessage(this.FindResource(StringResources.StringLookup.ReturnString(6354)).ToString());
 					}
 					else
 					{
 						ShowStatusMessage(this.FindResource(StringResources.StringLookup.ReturnString(6354)).ToString());
 					}
-					Style styMainText = new Style();
-					scanTimer.Stop();
-					isScanActive = false;
-					styMainText = (Style)this.FindResource(StringResources.StringLookup.ReturnString(1628));
-					OpenButton.Style = styMainText;
+					pollTimer.Stop();
+					isPollRunning = false;
+					Style style = (Style)this.FindResource(StringResources.StringLookup.ReturnString(1628));
+					OpenButton.Style = style;
 					OpenBorder.Background = ChangeSignalLamp(StringResources.StringLookup.ReturnString(600));
-					isScanRunning = false;
+					isAutoMode = false;
 					// This frame is sent on its own, without going through BuildSetPointFrame. The
-					// scan timer is stopped around the send and restarted afterwards.
+					// poll timer is stopped around the send and restarted afterwards.
 					byte[] sendData = new byte[8] { 1, 6, 0, 18, 0, 0, 0, 0 };
 					SendPortData(sendData, false, true);
-					scanTimer.Start();
-					isScanActive = true;
+					pollTimer.Start();
+					isPollRunning = true;
 				}
 				else
 				{
@@ -150,7 +149,7 @@ namespace BravoNia.Window
             {
 				// The upgrade buttons are enabled only on a live port and for a model other than
 				// the one in the lookup table. Disabling the panel always turns them off.
-				if (ComPort.IsOpen && productModel != StringResources.StringLookup.ReturnString(4430))
+				if (ComPort.IsOpen && productCode != StringResources.StringLookup.ReturnString(4430))
 				{
 					FirmUpgradeButton.IsEnabled = openPanel;
 					LogoUpgradeButton.IsEnabled = openPanel;
@@ -161,7 +160,6 @@ namespace BravoNia.Window
                 FirmUpgradeButton.IsEnabled = openPanel;
                 LogoUpgradeButton.IsEnabled = openPanel;
             }
-            Style styPage = new Style();
             if (openPanel)
             {
                 SaveToLocalBorder.IsEnabled = true;
@@ -191,19 +189,19 @@ namespace BravoNia.Window
         {
             try
             {
-                int num = CycleTimesText.Text.Length;
-                int selectioncount = CycleTimesText.SelectionStart;
-                string str = MainWindow_Chunck(CycleTimesText.Text.ToString(), selectioncount, 0, 999, 1, 1, 3);
+                int length = CycleTimesText.Text.Length;
+                int selectionStart = CycleTimesText.SelectionStart;
+                string str = GetStepValue(CycleTimesText.Text, selectionStart, 0, 999, 1, 1, 3);
                 CycleTimesText.Text = str;
                 // When the text length changes because a digit was added, the caret moves one
                 // place to the right so it stays on the same digit.
-                if (num != CycleTimesText.Text.Length)
+                if (length != CycleTimesText.Text.Length)
                 {
-                    CycleTimesText.SelectionStart = selectioncount + 1;
+                    CycleTimesText.SelectionStart = selectionStart + 1;
                 }
                 else
                 {
-                    CycleTimesText.SelectionStart = selectioncount;
+                    CycleTimesText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception)
@@ -214,19 +212,19 @@ namespace BravoNia.Window
         {
             try
             {
-                int num = CycleTimesText.Text.Length;
-                int selectioncount = CycleTimesText.SelectionStart;
-                string str = MainWindow_Chunck(CycleTimesText.Text.ToString(), selectioncount, 0, 999, 1, -1, 3);
+                int length = CycleTimesText.Text.Length;
+                int selectionStart = CycleTimesText.SelectionStart;
+                string str = GetStepValue(CycleTimesText.Text, selectionStart, 0, 999, 1, -1, 3);
                 CycleTimesText.Text = str;
                 // When a digit is lost, for example going from 10 down to 9, the caret moves one
                 // place to the left.
-                if (num != CycleTimesText.Text.Length)
+                if (length != CycleTimesText.Text.Length)
                 {
-                    CycleTimesText.SelectionStart = selectioncount - 1;
+                    CycleTimesText.SelectionStart = selectionStart - 1;
                 }
                 else
                 {
-                    CycleTimesText.SelectionStart = selectioncount;
+                    CycleTimesText.SelectionStart = selectionStart;
                 }
             }
             catch (Exception)
@@ -237,17 +235,17 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				int num = TestStartText.Text.Length;
-				int selectioncount = TestStartText.SelectionStart;
-				string str = MainWindow_Chunck(TestStartText.Text.ToString(), selectioncount, 0, 200, 1, 1, 3);
+				int length = TestStartText.Text.Length;
+				int selectionStart = TestStartText.SelectionStart;
+				string str = GetStepValue(TestStartText.Text, selectionStart, 0, 200, 1, 1, 3);
 				TestStartText.Text = str;
-				if (num != TestStartText.Text.Length)
+				if (length != TestStartText.Text.Length)
 				{
-					TestStartText.SelectionStart = selectioncount + 1;
+					TestStartText.SelectionStart = selectionStart + 1;
 				}
 				else
 				{
-					TestStartText.SelectionStart = selectioncount;
+					TestStartText.SelectionStart = selectionStart;
 				}
 			}
 			catch (Exception)
@@ -258,17 +256,17 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				int num = TestStartText.Text.Length;
-				int selectioncount = TestStartText.SelectionStart;
-				string str = MainWindow_Chunck(TestStartText.Text.ToString(), selectioncount, 0, 200, 1, -1, 3);
+				int length = TestStartText.Text.Length;
+				int selectionStart = TestStartText.SelectionStart;
+				string str = GetStepValue(TestStartText.Text, selectionStart, 0, 200, 1, -1, 3);
 				TestStartText.Text = str;
-				if (num != TestStartText.Text.Length)
+				if (length != TestStartText.Text.Length)
 				{
-					TestStartText.SelectionStart = selectioncount - 1;
+					TestStartText.SelectionStart = selectionStart - 1;
 				}
 				else
 				{
-					TestStartText.SelectionStart = selectioncount;
+					TestStartText.SelectionStart = selectionStart;
 				}
 			}
 			catch (Exception)
@@ -279,17 +277,17 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				int num = TestStopText.Text.Length;
-				int selectioncount = TestStopText.SelectionStart;
-				string str = MainWindow_Chunck(TestStopText.Text.ToString(), selectioncount, 0, 200, 1, 1, 3);
+				int length = TestStopText.Text.Length;
+				int selectionStart = TestStopText.SelectionStart;
+				string str = GetStepValue(TestStopText.Text, selectionStart, 0, 200, 1, 1, 3);
 				TestStopText.Text = str;
-				if (num != TestStopText.Text.Length)
+				if (length != TestStopText.Text.Length)
 				{
-					TestStopText.SelectionStart = selectioncount + 1;
+					TestStopText.SelectionStart = selectionStart + 1;
 				}
 				else
 				{
-					TestStopText.SelectionStart = selectioncount;
+					TestStopText.SelectionStart = selectionStart;
 				}
 			}
 			catch (Exception)
@@ -300,17 +298,17 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				int num = TestStopText.Text.Length;
-				int selectioncount = TestStopText.SelectionStart;
-				string str = MainWindow_Chunck(TestStopText.Text.ToString(), selectioncount, 0, 200, 1, -1, 3);
+				int length = TestStopText.Text.Length;
+				int selectionStart = TestStopText.SelectionStart;
+				string str = GetStepValue(TestStopText.Text, selectionStart, 0, 200, 1, -1, 3);
 				TestStopText.Text = str;
-				if (num != TestStopText.Text.Length)
+				if (length != TestStopText.Text.Length)
 				{
-					TestStopText.SelectionStart = selectioncount - 1;
+					TestStopText.SelectionStart = selectionStart - 1;
 				}
 				else
 				{
-					TestStopText.SelectionStart = selectioncount;
+					TestStopText.SelectionStart = selectionStart;
 				}
 			}
 			catch (Exception)
@@ -423,7 +421,7 @@ namespace BravoNia.Window
 					max = maxVoltageValue;
 				}
 				VoltageSetText.Text = GetJudgeValue(VoltageSetText.Text, max, minVoltageValue, voltageDecimal, SignificantDigits);
-				VoltmeterZhiZheng.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
+				voltageNeedleRotate.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
 				SendVoltageSetting();
 				isVoltageEdited = false;
 			}
@@ -472,7 +470,7 @@ namespace BravoNia.Window
 				// maxVoltageValue is updated before the pointer angle is worked out from it.
 				DrawVoltmeterScale(minVoltageValue, double.Parse(VoltageMaxText.Text));
 				maxVoltageValue = double.Parse(VoltageMaxText.Text);
-				VoltmeterZhiZheng.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
+				voltageNeedleRotate.Angle = CalculatePointerAngle(maxVoltageValue, minVoltageValue, double.Parse(VoltageSetText.Text));
 			}
 			catch
 			{
@@ -484,10 +482,10 @@ namespace BravoNia.Window
 			try
 			{
 				CurrentSetText.Text = GetJudgeValue(CurrentSetText.Text, maxCurrentValue, minCurrentValue, currentDecimal, SignificantDigits);
-				Ammeterzhizhen.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
+				currentNeedleRotate.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
 				SendCurrentSetting();
-				scanTimer.Start();
-				isScanActive = true;
+				pollTimer.Start();
+				isPollRunning = true;
 			}
 			catch (Exception)
 			{
@@ -498,7 +496,6 @@ namespace BravoNia.Window
 		{
 			try
 			{
-				double maxCurrentValue1 = maxCurrentValue0;
 				// This is the same zero-span guard as for the voltage maximum.
 				if (double.Parse(CurrentMaxText.Text) == minCurrentValue0)
 				{
@@ -507,12 +504,12 @@ namespace BravoNia.Window
 				}
 				else
 				{
-					CurrentMaxText.Text = GetJudgeValue(CurrentMaxText.Text, maxCurrentValue1, minCurrentValue, currentDecimal, SignificantDigits);
+					CurrentMaxText.Text = GetJudgeValue(CurrentMaxText.Text, maxCurrentValue0, minCurrentValue, currentDecimal, SignificantDigits);
 				}
 				CurrenterCanvas.Children.Clear();
 				DrawCurrentScale(minCurrentValue, double.Parse(CurrentMaxText.Text));
 				maxCurrentValue = double.Parse(CurrentMaxText.Text);
-				Ammeterzhizhen.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
+				currentNeedleRotate.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
 			}
 			catch
 			{
@@ -521,10 +518,9 @@ namespace BravoNia.Window
 		}
 		private void RecordEditingColumn(object sender, System.Windows.Controls.DataGridBeginningEditEventArgs e)
 		{
-			DataGrid Gri = TestDataGrid;
 			try
 			{
-				editingColumnIndex = Gri.CurrentColumn.DisplayIndex;
+				editingColumnIndex = TestDataGrid.CurrentColumn.DisplayIndex;
 			}
 			catch (Exception)
 			{
@@ -577,8 +573,8 @@ namespace BravoNia.Window
 			{
 				// The timer is stopped while the step changes so that no tick sees a half-updated
 				// cursor. It is restarted only after the new frame has been sent.
-				scanTimer.Stop();
-				isScanActive = false;
+				pollTimer.Stop();
+				isPollRunning = false;
 				elapsedTime = 0;
 				// Going past the stop step ends one cycle and wraps the cursor to the start step.
 				// When remainingCycles reaches zero, the run stops instead of sending another
@@ -598,33 +594,33 @@ namespace BravoNia.Window
 				}
 				if (remainingCycles == 0)
 				{
-					MyScan_Stop();
+					StopTestRun();
 				}
 				else
 				{
 					// This row shows the full delay of the new step, followed by a suffix taken
 					// from the lookup table.
-					testDataList[currentStep - 1].State = int.Parse(testDataList[currentStep - 1].Delayed) + StringResources.StringLookup.ReturnString(6428);
+					testData[currentStep - 1].State = int.Parse(testData[currentStep - 1].Delayed) + StringResources.StringLookup.ReturnString(6428);
 					if (currentStep == int.Parse(TestStartText.Text))
 					{
-						testDataList[int.Parse(TestStopText.Text) - 1].State = StringResources.StringLookup.ReturnString(4310);
+						testData[int.Parse(TestStopText.Text) - 1].State = StringResources.StringLookup.ReturnString(4310);
 						MarkStepsWaiting(int.Parse(TestStartText.Text), int.Parse(TestStopText.Text));
 					}
 					else
 					{
-						testDataList[currentStep - 2].State = StringResources.StringLookup.ReturnString(4310);
+						testData[currentStep - 2].State = StringResources.StringLookup.ReturnString(4310);
 					}
 					TestDataGrid.Items.Refresh();
 					TestDataGrid.SelectedIndex = currentStep - 1;
 					NowStepsText.Text = GetJudgeValue(currentStep.ToString(), 200, 0, 0, 3);
-					TestDataGrid.ScrollIntoView(testDataList[currentStep - 1]);
+					TestDataGrid.ScrollIntoView(testData[currentStep - 1]);
 					// stepDelay and stepFrame hold the values for the step now running. The timer
-					// code reads them, and they are reset in StartTestRun2.
-					stepDelay = int.Parse(testDataList[currentStep - 1].Delayed);
-					stepFrame = BuildSetPointFrame(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
+					// code reads them, and they are reset in StopTestRun.
+					stepDelay = int.Parse(testData[currentStep - 1].Delayed);
+					stepFrame = BuildSetPointFrame(testData[currentStep - 1].Voltage, testData[currentStep - 1].Current);
 					SendPortData(stepFrame, false, true);
-					scanTimer.Start();
-					isScanActive = true;
+					pollTimer.Start();
+					isPollRunning = true;
 				}
 			}
 			catch (Exception)
@@ -641,7 +637,7 @@ namespace BravoNia.Window
 				// This shows the time left in the selected step, which is its Delayed value minus
 				// elapsedTime. It relies on SelectedIndex following the running step, as set in
 				// AdvanceToNextStep and RunTestSequence.
-				testDataList[index].State = (int.Parse(testDataList[index].Delayed) - elapsedTime).ToString() + StringResources.StringLookup.ReturnString(6428);
+				testData[index].State = (int.Parse(testData[index].Delayed) - elapsedTime).ToString() + StringResources.StringLookup.ReturnString(6428);
 				TestDataGrid.Items.Refresh();
 			}
 			catch (Exception)
@@ -651,42 +647,42 @@ namespace BravoNia.Window
 		}
 		#endregion
 		#region 自动测试界面手动测试调用
-        private void SwitchToManualMode(object sender, RoutedEventArgs e)
+        private void SwitchToAutomaticMode(object sender, RoutedEventArgs e)
         {
 			try
 			{
 				// The first click only increments the counter, so this handler takes effect from
 				// the second click onward.
-				if (manualModeClickCount >= 1)
+				if (modeSwitchCount >= 1)
 				{
 					AutomaticCanvas.Visibility = Visibility.Visible;
 					ManualCanvas.Visibility = Visibility.Hidden;
-					stepEditTextBox.IsReadOnly = false;
-					stepEditTextBox.Foreground = ChangeSignalLamp(StringResources.StringLookup.ReturnString(6434));
+					SetValueColumn.IsReadOnly = false;
+					SetValueColumn.Foreground = ChangeSignalLamp(StringResources.StringLookup.ReturnString(6434));
 				}
 				else
 				{
-					manualModeClickCount++;
+					modeSwitchCount++;
 				}
 			}
 			catch
 			{
 			}
 		}
-		private void SwitchToAutomaticMode(object sender, RoutedEventArgs e)
+		private void SwitchToManualMode(object sender, RoutedEventArgs e)
 		{
 			try
 			{
 				AutomaticCanvas.Visibility = Visibility.Hidden;
 				ManualCanvas.Visibility = Visibility.Visible;
-				stepEditTextBox.IsReadOnly = true;
-				stepEditTextBox.Foreground = ChangeSignalLamp(StringResources.StringLookup.ReturnString(600));
+				SetValueColumn.IsReadOnly = true;
+				SetValueColumn.Foreground = ChangeSignalLamp(StringResources.StringLookup.ReturnString(600));
 			}
 			catch
 			{
 			}
 		}
-		private void ToggleTestRun(object sender, RoutedEventArgs e)
+		private void OnStepTestClick(object sender, RoutedEventArgs e)
 		{
 			try
 			{
@@ -694,11 +690,11 @@ namespace BravoNia.Window
 				if (ComPort.IsOpen || isDemoMode)
 				{
 					runMode = 2;
-					// If scanning is not running it is started here first. The test sequence
+					// If isAutoMode is not set, LoadComInterface(true) runs first. The test sequence
 					// itself runs on a later click.
-					if (!isScanRunning)
+					if (!isAutoMode)
 					{
-						SetScanState(true);
+						LoadComInterface(true);
 					}
 					else
 					{
@@ -727,10 +723,10 @@ namespace BravoNia.Window
 			{
 				TestEndBorder2.IsEnabled = true;
 				TestEndBorder2.Background = ChangeSignalLamp(StringResources.StringLookup.ReturnString(600));
-				byte[] senData;
+				byte[] sendData;
 				if (isNewTestRun)
 				{
-					foreach (TestDataModel testdatamodel in testDataList)
+					foreach (TestDataModel testdatamodel in testData)
 					{
 						testdatamodel.State = "";
 					}
@@ -740,7 +736,7 @@ namespace BravoNia.Window
 					TestStopText.Text = GetJudgeValue(TestStopText.Text, 200, 1, 0, 3);
 					// The start and stop values are clamped to 1..200 first, but each is still
 					// checked only against the other. A value above the number of rows in
-					// testDataList would throw when the list is indexed.
+					// testData would throw when the list is indexed.
 					if (int.Parse(TestStartText.Text) > int.Parse(TestStopText.Text))
 					{
 						OpenADialogBox(StringResources.StringLookup.ReturnString(1136), StringResources.StringLookup.ReturnString(6486));
@@ -749,15 +745,15 @@ namespace BravoNia.Window
 					MarkStepsWaiting(int.Parse(TestStartText.Text), int.Parse(TestStopText.Text));
 					if (isNetworkMode)
 					{
-						WebsiteDataModel(this.FindResource(StringResources.StringLookup.ReturnString(6522)).ToString());
+						ShowWifiStatusMessage(this.FindResource(StringResources.StringLookup.ReturnString(6522)).ToString());
 					}
 					else
 					{
 						ShowStatusMessage(this.FindResource(StringResources.StringLookup.ReturnString(6522)).ToString());
 					}
 				}
-				scanTimer.Stop();
-				isScanActive = false;
+				pollTimer.Stop();
+				isPollRunning = false;
 				if (remainingCycles != 0)
 				{
 					// This is the cycle number shown to the user. With CycleTimes 5 and 3 cycles
@@ -765,12 +761,12 @@ namespace BravoNia.Window
 					NowCycleText.Text = GetJudgeValue((int.Parse(CycleTimesText.Text) - remainingCycles + 1).ToString(), 999, 0, 0, 3);
 				}
 				// The cursor has already wrapped to the start step with no cycles left, which
-				// means the sequence is complete. The timer is restarted so scanning goes on, and
+				// means the sequence is complete. The timer is restarted so polling goes on, and
 				// no frame is sent.
 				if (remainingCycles == 0 && currentStep == int.Parse(TestStartText.Text))
 				{
-					scanTimer.Start();
-					isScanActive = true;
+					pollTimer.Start();
+					isPollRunning = true;
 					OpenADialogBox(StringResources.StringLookup.ReturnString(1136), StringResources.StringLookup.ReturnString(6542));
 					return;
 				}
@@ -779,9 +775,9 @@ namespace BravoNia.Window
 				if (isNewTestRun)
 				{
 					isNewTestRun = false;
-					PanelSwitch(false);
+					SetControlsEnabled(false);
 					currentStep = int.Parse(TestStartText.Text);
-					testDataList[currentStep - 1].State = this.FindResource(StringResources.StringLookup.ReturnString(6568)).ToString();
+					testData[currentStep - 1].State = this.FindResource(StringResources.StringLookup.ReturnString(6568)).ToString();
 					TestDataGrid.Items.Refresh();
 					remainingCycles = int.Parse(CycleTimesText.Text);
 					NowCycleText.Text = StringResources.StringLookup.ReturnString(6586);
@@ -792,23 +788,23 @@ namespace BravoNia.Window
 					// that row is marked done and the range is reset to waiting.
 					if (currentStep == int.Parse(TestStartText.Text))
 					{
-						testDataList[int.Parse(TestStopText.Text) - 1].State = StringResources.StringLookup.ReturnString(4310);
+						testData[int.Parse(TestStopText.Text) - 1].State = StringResources.StringLookup.ReturnString(4310);
 						MarkStepsWaiting(int.Parse(TestStartText.Text), int.Parse(TestStopText.Text));
 					}
 					else
 					{
-						testDataList[currentStep - 2].State = StringResources.StringLookup.ReturnString(4310);
+						testData[currentStep - 2].State = StringResources.StringLookup.ReturnString(4310);
 					}
-					testDataList[currentStep - 1].State = this.FindResource(StringResources.StringLookup.ReturnString(6568)).ToString();
+					testData[currentStep - 1].State = this.FindResource(StringResources.StringLookup.ReturnString(6568)).ToString();
 					TestDataGrid.Items.Refresh();
 				}
 				TestDataGrid.SelectedIndex = currentStep - 1;
 				NowStepsText.Text = GetJudgeValue(currentStep.ToString(), 200, 0, 0, 3);
-				TestDataGrid.ScrollIntoView(testDataList[currentStep - 1]);
-				senData = BuildSetPointFrame(testDataList[currentStep - 1].Voltage, testDataList[currentStep - 1].Current);
-				SendPortData(senData, false, true);
-				scanTimer.Start();
-				isScanActive = true;
+				TestDataGrid.ScrollIntoView(testData[currentStep - 1]);
+				sendData = BuildSetPointFrame(testData[currentStep - 1].Voltage, testData[currentStep - 1].Current);
+				SendPortData(sendData, false, true);
+				pollTimer.Start();
+				isPollRunning = true;
 				// The cursor moves one step past the step just sent, so on the next call
 				// currentStep - 2 is the step that was running before. A wrap back to the start
 				// step also uses up one cycle.

@@ -231,7 +231,7 @@ namespace BravoNia.Window
                 DpsWindow.showLanguagePage += new MainWindowDPS.ChangLanguage(ShowLanguageSettings);
                 shortcutArrayWindow.sureWriteData += new ShortcutArrayWindow.SureWriteData(OnSureWriteData);
                 shortcutArrayWindow.getShortJudgeValue += new ShortcutArrayWindow.GetShortJudgeValue(OnGetShortJudgeValue);
-                shortcutArrayWindow.shortcProcessingDataValue += new ShortcutArrayWindow.ShortcProcessingDataValue(OnShortcProcessingDataValue);
+                shortcutArrayWindow.dataValueEntered += new ShortcutArrayWindow.DataValueEntered(OnGetShortJudgeValue);
                 portInfoWindow.yesCloseProcess += new PortInfoWindow.YesCloseProcess(OnYesCloseProcess);
                 portInfoWindow.noCloseProcess += new PortInfoWindow.NoCloseProcess(OnNoCloseProcess);
                 wifiNetworkWindow.sendLocalIp += new WifiNetWorkWindow.SendLocalIp(OnSendLocalIp);

@@ -52,7 +52,7 @@ namespace BravoNia.Window
                         // states 1, 2 and 3.
                         if ((UInt16)((buff[4] << 8) + buff[5]) == 0)
                         {
-                            isAutoMode = false;
+                            isOutputOn = false;
 
                             OpenBorder.Background = ChangeSignalLamp(LorneroStringLibrary.statuCtrlOff);
                             //u设置指令按键样式为绿色
@@ -61,7 +61,7 @@ namespace BravoNia.Window
                         }
                         else
                         {
-                            isAutoMode = true;
+                            isOutputOn = true;
 
                             OpenBorder.Background = ChangeSignalLamp(LorneroStringLibrary.statuDigit);
                             //u设置指令按键样式为红色
@@ -269,7 +269,7 @@ namespace BravoNia.Window
 
                 if (outState == 0)
                 {
-                    isAutoMode = false;
+                    isOutputOn = false;
 
                     Style basicStyle = (Style)this.FindResource("GreenButton");
                     OpenButton.Style = basicStyle;
@@ -277,7 +277,7 @@ namespace BravoNia.Window
                 }
                 else
                 {
-                    isAutoMode = true;
+                    isOutputOn = true;
 
                     //u设置指令按键样式为红色
                     Style basicStyle = (Style)this.FindResource("RedButton");
@@ -415,13 +415,13 @@ namespace BravoNia.Window
 
                 if (system_batt_sta == 0)
                 {
-                    this.PatteryState.Text = this.FindResource("BatteryReleasing").ToString();
+                    this.BatteryState.Text = this.FindResource("BatteryReleasing").ToString();
                     //关闭LED
                     this.BatteryLamp.Background = ChangeSignalLamp(LorneroStringLibrary.statuOff);
                 }
                 else
                 {
-                    this.PatteryState.Text = this.FindResource("BatteryCharging").ToString();
+                    this.BatteryState.Text = this.FindResource("BatteryCharging").ToString();
                     this.BatteryLamp.Background = ChangeSignalLamp(LorneroStringLibrary.statlowCtrlOn);
                 }
 

@@ -195,7 +195,7 @@ namespace BravoNia.Window
                 // The row number is taken from the control's name and is 1-based. Subtracting 1
                 // gives the PortModels index. A name with no number is expected to yield 0, so it
                 // is ignored by the check below. An index past the end throws and is swallowed.
-                int index = GetNumberInt(checkBox.Name);
+                int index = GetTrailingNumber(checkBox.Name);
                 index = index - 1;
                 if (index >= 0)
                 {
@@ -218,7 +218,7 @@ namespace BravoNia.Window
             try
             {
                 System.Windows.Controls.CheckBox checkBox = sender as System.Windows.Controls.CheckBox;
-                int index = GetNumberInt(checkBox.Name);
+                int index = GetTrailingNumber(checkBox.Name);
                 index = index - 1;
                 if (index >= 0)
                 {
@@ -240,7 +240,7 @@ namespace BravoNia.Window
             {
                 System.Windows.Controls.CheckBox checkBox = sender as System.Windows.Controls.CheckBox;
 
-                int index = GetNumberInt(checkBox.Name);
+                int index = GetTrailingNumber(checkBox.Name);
                 index = index - 1;
                 if (index >= 0)
                 {
@@ -261,7 +261,7 @@ namespace BravoNia.Window
             try
             {
                 System.Windows.Controls.CheckBox checkBox = sender as System.Windows.Controls.CheckBox;
-                int index = GetNumberInt(checkBox.Name);
+                int index = GetTrailingNumber(checkBox.Name);
                 index = index - 1;
                 if (index >= 0)
                 {
@@ -283,7 +283,7 @@ namespace BravoNia.Window
             try
             {
                 System.Windows.Controls.TextBox textBox = sender as System.Windows.Controls.TextBox;
-                int index = GetNumberInt(textBox.Name);
+                int index = GetTrailingNumber(textBox.Name);
                 index = index - 1;
                 if (index >= 0)
                 {
@@ -490,7 +490,7 @@ namespace BravoNia.Window
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void OnVoltageKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void OnRemarksKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == System.Windows.Input.Key.Return)
             {
@@ -581,7 +581,7 @@ namespace BravoNia.Window
                     if (CheckBoxModelList.Count > 0)
                     {
                         //先将当前的RUN关闭
-                        PollTimer.Stop();
+                        multiPollTimer.Stop();
                         UpdateModelName(CheckBoxModelList);   //给串口打开使用
                         ApplyProductModel(ModelConfig);
                         IsMultiPortRunning = true;//成功创建

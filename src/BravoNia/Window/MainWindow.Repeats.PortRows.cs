@@ -140,13 +140,13 @@ namespace BravoNia.Window
          try
          {
             byte address=frame[0];
-            string serialNumber=PowerNum(frame[3],frame[4],frame[5],frame[6]).ToString().PadLeft(8,'0');
+            string serialNumber=BytesToNumber(frame[3],frame[4],frame[5],frame[6]).ToString().PadLeft(8,'0');
             int firmware=frame[7]<<8|frame[8];
             int voltageSet=frame[17]<<8|frame[18];
             int currentSet=frame[19]<<8|frame[20];
             int outputVoltage=frame[21]<<8|frame[22];
             int outputCurrent=frame[23]<<8|frame[24];
-            double outputPower=PowerNum(frame[25],frame[26],frame[27],frame[28]);
+            double outputPower=BytesToNumber(frame[25],frame[26],frame[27],frame[28]);
             int inputVoltage=frame[29]<<8|frame[30];
             int outputState=frame[37]<<8|frame[38];
             string slaveAddress=address.ToString().PadLeft(3,'0');
@@ -257,7 +257,7 @@ namespace BravoNia.Window
                   break;
                case 4:
                   textBox.Name="txtRemarks"+model.GridNum;
-                  textBox.KeyDown+=OnVoltageKeyDown;
+                  textBox.KeyDown+=OnRemarksKeyDown;
                   textBox.LostFocus+=OnRemarkChanged;
                   textBox.MouseDoubleClick+=txtRemarks_MouseDoubleClick;
                   textBox.Text=model.RemarksString;

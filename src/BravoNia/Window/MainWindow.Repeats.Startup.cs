@@ -106,7 +106,7 @@ namespace BravoNia.Window
             socketList = new List<System.Net.Sockets.Socket>();
             isWifiLocked = false;
             isSerialConnected = false;
-            isAutoMode = false;
+            isOutputOn = false;
             ComPort = new SerialPort();
             SelectedPortName = "";
             // The slave address defaults to 1 until a connection reads it from the address field.
@@ -160,7 +160,7 @@ namespace BravoNia.Window
             QuickDataItems = new List<MultiQuickData>();
             onlineTimer = new DispatcherTimer();
             commandTimer = new DispatcherTimer();
-            PollTimer = new DispatcherTimer();
+            multiPollTimer = new DispatcherTimer();
             retryTimer = new DispatcherTimer();
             IndicatorLabels = new List<Label>();
             LampLabels = new List<Label>();
@@ -191,7 +191,7 @@ namespace BravoNia.Window
                 OutCurrentZero12ACanvas.Visibility = Visibility.Hidden;
                 OutCurrentScale12AGrid.Visibility = Visibility.Hidden;
                 OutCurrentScale12ACanvas.Visibility = Visibility.Hidden;
-                TestSerialPortName();
+                FillPortLists();
                 // Every timer here runs on the UI dispatcher, so its Tick handler can touch
                 // controls directly. The timers are configured here but not started.
                 responseTimer.Interval = TimeSpan.FromSeconds(1);
@@ -211,8 +211,8 @@ namespace BravoNia.Window
                 commandTimer.Tick += OnCommandTick;
                 onlineTimer.Interval = new TimeSpan(0, 0, 0, 0, 300);
                 onlineTimer.Tick += OnOnlineTick;
-                PollTimer.Interval = new TimeSpan(0, 0, 0, 1);
-                PollTimer.Tick += OnMultiPollTick;
+                multiPollTimer.Interval = new TimeSpan(0, 0, 0, 1);
+                multiPollTimer.Tick += OnMultiPollTick;
                 retryTimer.Interval = new TimeSpan(0, 0, 0, 1);
                 retryTimer.Tick += OnRetryTick;
                 // Binds the UDP socket to every local interface on port 18266. If another process

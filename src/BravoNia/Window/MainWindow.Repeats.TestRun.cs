@@ -49,11 +49,11 @@ namespace BravoNia.Window
                     // nowStatus values used here are 1 for started, 4 for paused and 3 for
                     // resumed. Pause accepts 1 or 3, and resume accepts only 4.
                     nowStatus = 1;
-                    // When isAutoMode is not set, starting goes through
-                    // LoadComInterface(true) rather than calling StartTestRun directly.
-                    if (!isAutoMode)
+                    // When isOutputOn is not set, starting goes through
+                    // SetOutput(true) rather than calling StartTestRun directly.
+                    if (!isOutputOn)
                     {
-                        LoadComInterface(true);
+                        SetOutput(true);
                     }
                     else
                     {
@@ -159,10 +159,10 @@ namespace BravoNia.Window
                         {
                             ShowStatusMessage(this.FindResource("TestStatus_Pausing").ToString());
                         }
-                        // Only with isAutoMode set does LoadComInterface(false) run.
-                        if (isAutoMode)
+                        // Only with isOutputOn set does SetOutput(false) run.
+                        if (isOutputOn)
                         {
-                            LoadComInterface(false);
+                            SetOutput(false);
                         }
                         // The timer keeps running while paused, so readings continue during the
                         // pause.
@@ -193,13 +193,13 @@ namespace BravoNia.Window
                     nowStatus = 3;
                     if (ComPort.IsOpen || isDemoMode)
                     {
-                        if (!isAutoMode)
+                        if (!isOutputOn)
                         {
-                            LoadComInterface(true);
+                            SetOutput(true);
                         }
                         else
                         {
-                            // Resumes with isAutoMode already set; the current step is sent
+                            // Resumes with isOutputOn already set; the current step is sent
                             // again.
                             ResumeTest();
                         }
@@ -373,7 +373,7 @@ namespace BravoNia.Window
                 MultipleOpenBorder.IsEnabled = false;
                 MultipleCloseBorder.IsEnabled = false;
                 onlineTimer.Stop();
-                PollTimer.Stop();
+                multiPollTimer.Stop();
                 // The scroll position is reset before the grid is rebuilt or refreshed.
                 if (AutoScrollEnabled)
                 {
@@ -519,7 +519,7 @@ namespace BravoNia.Window
                 StopMultipleScan();
                 onlineTimer.Stop();
                 commandTimer.Stop();
-                PollTimer.Stop();
+                multiPollTimer.Stop();
                 retryTimer.Stop();
                 // Rows and ports are only cleared when requested; otherwise the grid keeps its
                 // last contents.

@@ -76,7 +76,7 @@ namespace BravoNia.Window
 					Style style = (Style)this.FindResource(StringResources.StringLookup.ReturnString(1628));
 					OpenButton.Style = style;
 					OpenBorder.Background = ChangeSignalLamp(StringResources.StringLookup.ReturnString(600));
-					isAutoMode = false;
+					isOutputOn = false;
 					// This frame is sent on its own, without going through BuildSetPointFrame. The
 					// poll timer is stopped around the send and restarted afterwards.
 					byte[] sendData = new byte[8] { 1, 6, 0, 18, 0, 0, 0, 0 };
@@ -690,11 +690,11 @@ namespace BravoNia.Window
 				if (ComPort.IsOpen || isDemoMode)
 				{
 					runMode = 2;
-					// If isAutoMode is not set, LoadComInterface(true) runs first. The test sequence
+					// If isOutputOn is not set, SetOutput(true) runs first. The test sequence
 					// itself runs on a later click.
-					if (!isAutoMode)
+					if (!isOutputOn)
 					{
-						LoadComInterface(true);
+						SetOutput(true);
 					}
 					else
 					{

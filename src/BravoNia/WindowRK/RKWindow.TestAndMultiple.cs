@@ -460,6 +460,7 @@ namespace BravoNia.WindowRK
                             // GetReadSlaveAddresses.
                             readIndex = 0;
                             isReadRoundRunning = true;
+                            readAddresses = new List<int>();
                             readAddresses = GetReadSlaveAddresses();
                             readRoundTimer.Start();
                         }

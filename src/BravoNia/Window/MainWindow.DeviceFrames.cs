@@ -130,7 +130,7 @@ namespace BravoNia.Window
 
                 int outCurrentNum = a[17] << 8 | a[18];       //读取输出电流
                 double outputPower = BytesToNumber(a[19], a[20], a[21], a[22]);               //输出功率
-                int valueOfIN = a[23] << 8 | a[24];           //输入电压
+                int inputVoltageNum = a[23] << 8 | a[24];           //输入电压
                 int NORMAL_OR_STOP = a[25] << 8 | a[26];      //是否锁定
                 int Industry_Light_Flag = a[27] << 8 | a[28] ; //工作状态指示灯
                 int WORK_MODE = a[29] << 8 | a[30];           //工作模式
@@ -185,7 +185,7 @@ namespace BravoNia.Window
                 this.outPower.Text = FormatValue(outputPower, Math.Pow(10, powerDecimal), powerDecimal, displayDigits, 1);
                 // Input voltage always uses a scale of 100 and two decimals, independent of
                 // voltageDecimal. The same applies to battery voltage below.
-                this.inVoltage.Text = FormatValue(valueOfIN, Math.Pow(10, 2), 2, 4, 1);
+                this.inVoltage.Text = FormatValue(inputVoltageNum, Math.Pow(10, 2), 2, 4, 1);
 
                 //用于解决设置电压框数据校验的问题：设置最大电压 = 输入电压 - 1.01V
                 maxTextVoltageValue = maxVoltageValue0;  //动态设置校验标准值
@@ -512,10 +512,10 @@ namespace BravoNia.Window
                 // The timer stops on every reply. The branches that send a block set a 5 s
                 // interval and start it again; any other reply (an echo) leaves it waiting.
                 responseTimer.Stop();
-                string nowRec = ToHexString(a);
+                string reply = ToHexString(a);
                 // The start acknowledgement sends the first block only when nothing has been sent
                 // yet (offset 0).
-                if (nowRec == STRING_VALUES.DATA_WRITE_START && upgradeOffset == 0)
+                if (reply == STRING_VALUES.DATA_WRITE_START && upgradeOffset == 0)
                 {
                     responseTimer.Interval = TimeSpan.FromSeconds(5);
                     AppendPatternText(this.FindResource(STRING_VALUES.FIRMWARE_UPGRADING).ToString() + this.FindResource(STRING_VALUES.FIRMWARE_UP_DATA_RECOVER).ToString() + STRING_VALUES.DOT + this.FindResource(STRING_VALUES.WAITING_FOR_RESPONSE).ToString() + STRING_VALUES.ELLIPSIS);
@@ -531,7 +531,7 @@ namespace BravoNia.Window
 
                     SendPortData(buffer, true, false);
                 }
-                else if (nowRec == STRING_VALUES.DATA_WRITE_CONTINE && upgradeOffset < upgradeLength)
+                else if (reply == STRING_VALUES.DATA_WRITE_CONTINE && upgradeOffset < upgradeLength)
                 {
                     responseTimer.Interval = TimeSpan.FromSeconds(5);
                     Thread.Sleep(1);
@@ -598,9 +598,9 @@ namespace BravoNia.Window
                 }
 
                 responseTimer.Stop();
-                string nowRec = ToHexString(a);
+                string reply = ToHexString(a);
 
-                if (nowRec == STRING_VALUES.USERMCU_UPDATE_START && parameterFileOffset == 0)
+                if (reply == STRING_VALUES.USERMCU_UPDATE_START && parameterFileOffset == 0)
                 {
                     responseTimer.Interval = TimeSpan.FromSeconds(5);
                     AppendPatternText(this.FindResource(STRING_VALUES.FIRMWARE_UPGRADING).ToString() + this.FindResource(STRING_VALUES.UPDATA_USERMCU).ToString() + STRING_VALUES.DOT + this.FindResource(STRING_VALUES.WAITING_FOR_RESPONSE).ToString() + STRING_VALUES.ELLIPSIS);
@@ -614,7 +614,7 @@ namespace BravoNia.Window
 
                     SendPortData(buffer, true, false);
                 }
-                else if (nowRec == STRING_VALUES.USERMCU_UPDATE_CONTINE && parameterFileOffset < parameterFileLength)
+                else if (reply == STRING_VALUES.USERMCU_UPDATE_CONTINE && parameterFileOffset < parameterFileLength)
                 {
                     responseTimer.Interval = TimeSpan.FromSeconds(5);
                     Thread.Sleep(1);

@@ -234,12 +234,12 @@ namespace BravoNia.Window
             {
                 // The bitmap is loaded only to read its pixel size. The preview is placed at (35,
                 // 183) on the logo canvas and drawn 1:1 at that size.
-                System.Drawing.Bitmap bp = new System.Drawing.Bitmap(pathFileName);
+                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(pathFileName);
                 logoUpgradeWindow.imageImage.SetValue(Canvas.LeftProperty, 35.0);
                 logoUpgradeWindow.imageImage.SetValue(Canvas.TopProperty, 183.0);
-                logoUpgradeWindow.imageImage.Width = bp.Width;
-                logoUpgradeWindow.imageImage.Height = bp.Height;
-                bp.Dispose();
+                logoUpgradeWindow.imageImage.Width = bitmap.Width;
+                logoUpgradeWindow.imageImage.Height = bitmap.Height;
+                bitmap.Dispose();
                 // new Uri needs an absolute path. A relative one throws and is caught, and the
                 // picker window then stays open.
                 System.Uri uri = new Uri(pathFileName);
@@ -601,10 +601,10 @@ namespace BravoNia.Window
                             }
                         }
                     }
-                    System.Windows.Point _postion = Mouse.GetPosition(VoltmeterCanvas);
+                    System.Windows.Point _position = Mouse.GetPosition(VoltmeterCanvas);
                     // The ellipse's top-left corner plus 45 on each axis is taken as the pivot.
                     System.Windows.Point _center = VoltageEllipse.TranslatePoint(new System.Windows.Point(), VoltmeterCanvas);
-                    double _currentAngle = Math.Atan2(_center.Y + 45 - _postion.Y, _center.X + 45 - _postion.X) * 180 / Math.PI;
+                    double _currentAngle = Math.Atan2(_center.Y + 45 - _position.Y, _center.X + 45 - _position.X) * 180 / Math.PI;
                     double _oldAngle = voltageNeedleRotate.Angle;
                     double _newAngle = _currentAngle;
                     // Atan2 returns (-180, 180]. Adding 450 or 90 turns it into a clockwise needle
@@ -680,9 +680,9 @@ namespace BravoNia.Window
                 if (e.LeftButton == MouseButtonState.Pressed)
                 {
                     currentSetPending = true;
-                    System.Windows.Point _postion = Mouse.GetPosition(CurrenterCanvas);
+                    System.Windows.Point _position = Mouse.GetPosition(CurrenterCanvas);
                     System.Windows.Point _center = CurrentEllipse.TranslatePoint(new System.Windows.Point(), CurrenterCanvas);
-                    double _currentAngle = Math.Atan2(_center.Y + 45 - _postion.Y, _center.X + 45 - _postion.X) * 180 / Math.PI;
+                    double _currentAngle = Math.Atan2(_center.Y + 45 - _position.Y, _center.X + 45 - _position.X) * 180 / Math.PI;
                     double _oldAngle = currentNeedleRotate.Angle;
                     double _newAngle = _currentAngle;
                     if (_currentAngle <= -90)

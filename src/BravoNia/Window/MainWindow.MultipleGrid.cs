@@ -312,20 +312,20 @@ namespace BravoNia.Window
                     // Rows are matched by the "_" + GridNum suffix on control names (the row
                     // number in three digits, as BuildPortRow names them), and header labels are
                     // excluded by name.
-                    List<Label> tbModelList = SlaveLabels.Where(m => (!m.Name.Contains("multipleHeader_"))).ToList().Where(n => n.Name.EndsWith("_" + HighlightedRow.ToString("000"))).ToList();
-                    List<CheckBox> tbcheckList = RowCheckBoxes.Where(n => n.Name.EndsWith("_" + HighlightedRow.ToString("000"))).ToList();
-                    List<TextBox> tbtbList = RowTextBoxes.Where(n => n.Name.EndsWith("_" + HighlightedRow.ToString("000"))).ToList();
-                    foreach (Label label in tbModelList)
+                    List<Label> highlightedLabels = SlaveLabels.Where(m => (!m.Name.Contains("multipleHeader_"))).ToList().Where(n => n.Name.EndsWith("_" + HighlightedRow.ToString("000"))).ToList();
+                    List<CheckBox> highlightedCheckBoxes = RowCheckBoxes.Where(n => n.Name.EndsWith("_" + HighlightedRow.ToString("000"))).ToList();
+                    List<TextBox> highlightedTextBoxes = RowTextBoxes.Where(n => n.Name.EndsWith("_" + HighlightedRow.ToString("000"))).ToList();
+                    foreach (Label label in highlightedLabels)
                     {
                         label.Background = ChangeSignalLamp(_ColorLightBlue);
                     }
-                    foreach (CheckBox label in tbcheckList)
+                    foreach (CheckBox checkBox in highlightedCheckBoxes)
                     {
-                        label.Background = ChangeSignalLamp(_ColorLightBlue);
+                        checkBox.Background = ChangeSignalLamp(_ColorLightBlue);
                     }
-                    foreach (TextBox label in tbtbList)
+                    foreach (TextBox textBox in highlightedTextBoxes)
                     {
-                        label.Background = ChangeSignalLamp(_ColorLightBlue);
+                        textBox.Background = ChangeSignalLamp(_ColorLightBlue);
                     }
                 }
 
@@ -333,21 +333,21 @@ namespace BravoNia.Window
                 // Only Labels, CheckBoxes and TextBoxes held in the three row lists get
                 // recoloured. Other controls in the row keep their background.
                 HighlightedRow = numberIndex;
-                List<Label> modelList = SlaveLabels.Where(m => (!m.Name.Contains("multipleHeader_"))).ToList().Where(n => n.Name.EndsWith("_" + numberIndex.ToString("000"))).ToList();
-                List<CheckBox> checkList = RowCheckBoxes.Where(n => n.Name.EndsWith("_" + numberIndex.ToString("000"))).ToList();
-                List<TextBox> tbList = RowTextBoxes.Where(n => n.Name.EndsWith("_" + numberIndex.ToString("000"))).ToList();
+                List<Label> labels = SlaveLabels.Where(m => (!m.Name.Contains("multipleHeader_"))).ToList().Where(n => n.Name.EndsWith("_" + numberIndex.ToString("000"))).ToList();
+                List<CheckBox> checkBoxes = RowCheckBoxes.Where(n => n.Name.EndsWith("_" + numberIndex.ToString("000"))).ToList();
+                List<TextBox> textBoxes = RowTextBoxes.Where(n => n.Name.EndsWith("_" + numberIndex.ToString("000"))).ToList();
 
-                foreach (Label label in modelList)
+                foreach (Label label in labels)
                 {
                     label.Background = ChangeSignalLamp(colorString);
                 }
-                foreach (CheckBox label in checkList)
+                foreach (CheckBox checkBox in checkBoxes)
                 {
-                    label.Background = ChangeSignalLamp(colorString);
+                    checkBox.Background = ChangeSignalLamp(colorString);
                 }
-                foreach (TextBox label in tbList)
+                foreach (TextBox textBox in textBoxes)
                 {
-                    label.Background = ChangeSignalLamp(colorString);
+                    textBox.Background = ChangeSignalLamp(colorString);
                 }
             }
             catch (Exception exc)

@@ -193,9 +193,9 @@ namespace BravoNia.Window
                     currentStep++;
                 }
             }
-            catch (Exception ee)
+            catch (Exception ex)
             {
-                if (ee.ToString().Contains("System.FormatException"))
+                if (ex.ToString().Contains("System.FormatException"))
                 {
                     ModifyPromptDisplay("请先连接机器！", "Error01");
                     return;

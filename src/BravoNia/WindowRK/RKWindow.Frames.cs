@@ -306,7 +306,7 @@ namespace BravoNia.WindowRK
                 int tempFSign = data[7] << 8 | data[8];
                 int systemTempF = data[9] << 8 | data[10];//机器外壳温度(华氏度)
                 int voltageSetValue = data[11] << 8 | data[12];//电压设置值
-                int electricitySetValue = data[13] << 8 | data[14];//电流设置值
+                int currentSetValue = data[13] << 8 | data[14];//电流设置值
                 int outVoltageValue = data[15] << 8 | data[16];
                 SystemTempC.Text = ConversionString(systemTempC, 1, 0, 2, TemperatureSign(tempCSign));
                 SystemTempF.Text = ConversionString(systemTempF, 1, 0, 3, TemperatureSign(tempFSign));
@@ -351,9 +351,9 @@ namespace BravoNia.WindowRK
                 {
                     if (isCurrentSetChanged == true)
                     {
-                        if ((double.Parse(CurrentSetText.Text) - double.Parse(ConversionString(electricitySetValue, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1))) > (maxCurrentValue - minCurrentValue) * 0.5)
+                        if ((double.Parse(CurrentSetText.Text) - double.Parse(ConversionString(currentSetValue, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1))) > (maxCurrentValue - minCurrentValue) * 0.5)
                         {
-                            CurrentSetText.Text = ConversionString(electricitySetValue, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
+                            CurrentSetText.Text = ConversionString(currentSetValue, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
                             CurrentIndicator.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
                             ShowMessage("打开串口失败", "参数设置异常");
                         }
@@ -367,7 +367,7 @@ namespace BravoNia.WindowRK
                     {
                         if (isCurrentSetChanged == false)
                         {
-                            CurrentSetText.Text = ConversionString(electricitySetValue, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
+                            CurrentSetText.Text = ConversionString(currentSetValue, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
                             CurrentIndicator.Angle = CalculatePointerAngle(maxCurrentValue, minCurrentValue, double.Parse(CurrentSetText.Text));
                         }
                     }
@@ -384,7 +384,7 @@ namespace BravoNia.WindowRK
                 //用于实时表格保存的数据
                 excelData.ReadNum = readoutNumber;
                 excelData.OutVoltage = outVoltage.Text;
-                int electricity = data[17] << 8 | data[18];
+                int outCurrentValue = data[17] << 8 | data[18];
                 // Power is a 32-bit value from bytes 19 to 22, passed to CombineBytes in frame
                 // order. HandleModelFrame passes its bytes in reverse.
                 double outPowerUnit = CombineBytes(data[19], data[20], data[21], data[22]);
@@ -419,7 +419,7 @@ namespace BravoNia.WindowRK
                     OpenButton.Style = style;
                     OpenBorder.Background = ChangeSignalLamp("#FFE12121");
                 }
-                outCurrent.Text = ConversionString(electricity, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
+                outCurrent.Text = ConversionString(outCurrentValue, Math.Pow(10, currentDecimal), currentDecimal, significantDigits, 1);
                 //曲线图代码
                 System.Windows.Point currentReading = new System.Windows.Point(readoutNumber, double.Parse(outCurrent.Text));
                 currentPoints.Add(currentReading);

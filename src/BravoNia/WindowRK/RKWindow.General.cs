@@ -55,8 +55,8 @@ namespace BravoNia.WindowRK
         /// <summary>
         /// 升级固件
         /// </summary>
-        /// <param name="getBuff"></param>
-        private void ProcessFirmwareResponse(byte[] getBuff)
+        /// <param name="reply"></param>
+        private void ProcessFirmwareResponse(byte[] reply)
         {
             try
             {
@@ -64,7 +64,7 @@ namespace BravoNia.WindowRK
                 // The timer is stopped on every reply. Only the two branches that send a block set
                 // the 5-second interval for the next wait.
                 transferTimer.Stop();
-                string hexStr = BytesToHexStr(getBuff);
+                string hexStr = BytesToHexStr(reply);
                 // A "3300" reply while the offset is still 0 starts the firmware transfer: the
                 // first 64-byte block goes out here and the offset moves past it before any "3433"
                 // reply arrives. For example, with firmwareLength 6400 (100 blocks) the bar shows
@@ -116,7 +116,7 @@ namespace BravoNia.WindowRK
             }
         }
 
-        private void ProcessLogoResponse(byte[] getBuff)
+        private void ProcessLogoResponse(byte[] reply)
         {
             try
             {
@@ -128,7 +128,7 @@ namespace BravoNia.WindowRK
                     return;
                 }
                 transferTimer.Stop();
-                string hexStr = BytesToHexStr(getBuff);
+                string hexStr = BytesToHexStr(reply);
                 // A "3500" reply with the offset at 0 starts the logo transfer: the first 64-byte
                 // block is sent and the bar shows 64 / logoLength * 100.
                 if (hexStr == "3500" && logoOffset == 0)

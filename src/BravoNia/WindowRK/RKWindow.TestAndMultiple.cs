@@ -440,11 +440,11 @@ namespace BravoNia.WindowRK
                         if (!isMultiOnline)
                         {
                             ResetSearchUiAsync(false);
-                            foreach (Model.MultiplePortModel childMt in multiPorts)
+                            foreach (Model.MultiplePortModel port in multiPorts)
                             {
-                                childMt.StatusStr = this.FindResource("RcStr4offLineIsMsg1201").ToString();
-                                childMt.StatusStrColor = ChangeSignalLamp("#FF185292");
-                                SetLabelStatusAsync(int.Parse(childMt.GridNum), childMt.StatusStr, childMt.StatusStrColor, "#FFFF8C00", false);
+                                port.StatusStr = this.FindResource("RcStr4offLineIsMsg1201").ToString();
+                                port.StatusStrColor = ChangeSignalLamp("#FF185292");
+                                SetLabelStatusAsync(int.Parse(port.GridNum), port.StatusStr, port.StatusStrColor, "#FFFF8C00", false);
                             }
                             SetPortLabelColor(1, "#FFFF8C00");
                         }
@@ -556,18 +556,18 @@ namespace BravoNia.WindowRK
                 }
                 else
                 {
-                    XElement xele = XElement.Load(path);
+                    XElement root = XElement.Load(path);
 
-                    var items = from kk in xele.Elements("quickSetData")
-                                select kk;
+                    var items = from element in root.Elements("quickSetData")
+                                select element;
                     // A missing num, voltage or current element throws on .Value; entries read
                     // before it stay in the list and the rest are skipped.
-                    foreach (var ds in items)
+                    foreach (var item in items)
                     {
                         MultiQuickData data = new MultiQuickData();
-                        data.Num = ds.Element("num").Value;
-                        data.Voltage = ds.Element("voltage").Value;
-                        data.Current = ds.Element("current").Value;
+                        data.Num = item.Element("num").Value;
+                        data.Voltage = item.Element("voltage").Value;
+                        data.Current = item.Element("current").Value;
                         quickDataItems.Add(data);
                     }
                 }
@@ -625,36 +625,36 @@ namespace BravoNia.WindowRK
                             {
                                 MultScrollViewer.ScrollToVerticalOffset(0d);
                             }
-                            XElement xele = XElement.Load(dataDirectory + "MultiProDataController.xml");
-                            var items = from kk in xele.Elements("dataGridData")
-                                        select kk;
-                            foreach (var ds in items)
+                            XElement root = XElement.Load(dataDirectory + "MultiProDataController.xml");
+                            var items = from element in root.Elements("dataGridData")
+                                        select element;
+                            foreach (var item in items)
                             {
-                                Model.MultiplePortModel mt = new Model.MultiplePortModel();
+                                Model.MultiplePortModel port = new Model.MultiplePortModel();
                                 // Grid numbers are 1-based and padded to three digits;
                                 // multiPortIndex 0 gives "001" and 11 gives "012". The counter
                                 // continues from its current value instead of starting at 0.
-                                mt.GridNum = (multiPortIndex + 1).ToString().PadLeft(3, '0');
-                                mt.isRead = ParseBoolText(ds.Element("isReadSetting").Value);
-                                mt.isSet = ParseBoolText(ds.Element("isSetSetting").Value);
-                                mt.SlaveAddress = ds.Element("slaveAddress").Value;
-                                mt.RemarksString = ds.Element("remarks").Value;
+                                port.GridNum = (multiPortIndex + 1).ToString().PadLeft(3, '0');
+                                port.isRead = ParseBoolText(item.Element("isReadSetting").Value);
+                                port.isSet = ParseBoolText(item.Element("isSetSetting").Value);
+                                port.SlaveAddress = item.Element("slaveAddress").Value;
+                                port.RemarksString = item.Element("remarks").Value;
                                 // Every live reading starts as strArrays[48]; only address,
                                 // remarks, read and set flags and product name come from the file.
-                                mt.Vset = strArrays[48];
-                                mt.Iset = strArrays[48];
-                                mt.OutputVoltage = strArrays[48];
-                                mt.OutputCurrent = strArrays[48];
-                                mt.OutputPower = strArrays[48];
-                                mt.InputVoltage = strArrays[48];
-                                mt.StatusStr = this.FindResource("RcStr4offLineIsMsg1201").ToString();
-                                mt.StatusStrColor = ChangeSignalLamp("#FF185292");
-                                mt.SerialNumber = strArrays[48];
-                                mt.FirmwareVersion = strArrays[48];
-                                mt.ProductModelName = ds.Element("product").Value;
-                                mt.IsOpen = -1;
-                                multiPorts.Add(mt);
-                                ShowMultipleData(mt);
+                                port.Vset = strArrays[48];
+                                port.Iset = strArrays[48];
+                                port.OutputVoltage = strArrays[48];
+                                port.OutputCurrent = strArrays[48];
+                                port.OutputPower = strArrays[48];
+                                port.InputVoltage = strArrays[48];
+                                port.StatusStr = this.FindResource("RcStr4offLineIsMsg1201").ToString();
+                                port.StatusStrColor = ChangeSignalLamp("#FF185292");
+                                port.SerialNumber = strArrays[48];
+                                port.FirmwareVersion = strArrays[48];
+                                port.ProductModelName = item.Element("product").Value;
+                                port.IsOpen = -1;
+                                multiPorts.Add(port);
+                                ShowMultipleData(port);
                                 multiPortIndex++;
                             }
                         }

@@ -742,64 +742,64 @@ namespace BravoNia.Window
         /// </summary>
         private List<MultiplePortModel> GetReadPortModels()
         {
-            List<MultiplePortModel> NList = new List<MultiplePortModel>();
+            List<MultiplePortModel> readPorts = new List<MultiplePortModel>();
             for (int i = 0; i < multiplePorts.Count; i++)
             {
                 MultiplePortModel model = multiplePorts[i];
                 if (model.isRead)
                 {
-                    NList.Add(model);
+                    readPorts.Add(model);
                 }
             }
-            return NList;
+            return readPorts;
         }
         /// <summary>
         /// 获取读取列表地址
         /// </summary>
         private List<int> GetReadSlaveAddresses()
         {
-            List<int> NList = new List<int>();
+            List<int> readAddresses = new List<int>();
             for (int i = 0; i < multiplePorts.Count; i++)
             {
                 MultiplePortModel model = multiplePorts[i];
                 if (model.isRead)
                 {
-                    NList.Add(int.Parse(model.SlaveAddress));
+                    readAddresses.Add(int.Parse(model.SlaveAddress));
                 }
             }
-            return NList;
+            return readAddresses;
         }
         /// <summary>
         /// 获取设置列表
         /// </summary>
         private List<MultiplePortModel> GetSetPortModels()
         {
-            List<MultiplePortModel> WList = new List<MultiplePortModel>();
+            List<MultiplePortModel> setPorts = new List<MultiplePortModel>();
             for (int i = 0; i < multiplePorts.Count; i++)
             {
                 MultiplePortModel model = multiplePorts[i];
                 if (model.isSet)
                 {
-                    WList.Add(model);
+                    setPorts.Add(model);
                 }
             }
-            return WList;
+            return setPorts;
         }
         /// <summary>
         /// 获取设置列表地址
         /// </summary>
         private List<int> GetSetSlaveAddresses()
         {
-            List<int> WList = new List<int>();
+            List<int> setAddresses = new List<int>();
             for (int i = 0; i < multiplePorts.Count; i++)
             {
                 MultiplePortModel model = multiplePorts[i];
                 if (model.isSet)
                 {
-                    WList.Add(int.Parse(model.SlaveAddress));
+                    setAddresses.Add(int.Parse(model.SlaveAddress));
                 }
             }
-            return WList;
+            return setAddresses;
         }
         /// <summary>
         /// 电压设置

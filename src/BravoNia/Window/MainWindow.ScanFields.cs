@@ -1095,7 +1095,7 @@ namespace BravoNia.Window
         /// Clamps and formats the typed current when the field is checked. Unlike the other
         /// handlers, a failure here is reported to the user instead of being ignored.
         /// </summary>
-        private void JudgeVScanOutCurrent(object sender, RoutedEventArgs e)
+        private void VScanOutCurrentValidate(object sender, RoutedEventArgs e)
         {
             try
             {

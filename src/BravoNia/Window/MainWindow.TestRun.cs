@@ -715,26 +715,26 @@ namespace BravoNia.Window
                     for (int i = 0; i < 6; i++)
                     {
                         string maxCurrent = GetJudgeValue(maxCurrentValue0.ToString(), maxCurrentValue0, minCurrentValue0, currentDecimal, displayDigits);
-                        MultiQuickData MoreDxSetData = new MultiQuickData();
-                        MoreDxSetData.Num = (i + 1).ToString();
-                        MoreDxSetData.Voltage = "0" + decimalSeparator + "00";
-                        MoreDxSetData.Current = maxCurrent;
-                        quickDataItems.Add(MoreDxSetData);
+                        MultiQuickData preset = new MultiQuickData();
+                        preset.Num = (i + 1).ToString();
+                        preset.Voltage = "0" + decimalSeparator + "00";
+                        preset.Current = maxCurrent;
+                        quickDataItems.Add(preset);
                     }
                 }
                 else
                 {
                     // A Temp1 entry missing Num, Voltage or Current throws and stops loading the
                     // remaining entries.
-                    XElement xel = XElement.Load(dataFolder + @"Data\" + @"MoreDxSetData.xml");
-                    var entries = from a in xel.Elements("Temp1") select a;
-                    foreach (var xe in entries)
+                    XElement root = XElement.Load(dataFolder + @"Data\" + @"MoreDxSetData.xml");
+                    var entries = from element in root.Elements("Temp1") select element;
+                    foreach (var entry in entries)
                     {
-                        MultiQuickData mqus = new MultiQuickData();
-                        mqus.Num = xe.Element("Num").Value;
-                        mqus.Voltage = xe.Element("Voltage").Value;
-                        mqus.Current = xe.Element("Current").Value;
-                        quickDataItems.Add(mqus);
+                        MultiQuickData preset = new MultiQuickData();
+                        preset.Num = entry.Element("Num").Value;
+                        preset.Voltage = entry.Element("Voltage").Value;
+                        preset.Current = entry.Element("Current").Value;
+                        quickDataItems.Add(preset);
                     }
                 }
             }
@@ -754,9 +754,9 @@ namespace BravoNia.Window
                 if (quickDataItems.Count == 0)
                 {
                     LoadMultiQuickData();
-                    var textboxs = FindVisualChild<System.Windows.Controls.TextBox>(MultiQuickCanvas);
-                    var Voltagetextboxs = textboxs.Where(PredicateCache.ElementSelectors.IsVoltageBox).ToArray();
-                    var Currenttextboxs = textboxs.Where(PredicateCache.ElementSelectors.IsCurrentBox).ToArray();
+                    var textBoxes = FindVisualChild<System.Windows.Controls.TextBox>(MultiQuickCanvas);
+                    var voltageBoxes = textBoxes.Where(PredicateCache.ElementSelectors.IsVoltageBox).ToArray();
+                    var currentBoxes = textBoxes.Where(PredicateCache.ElementSelectors.IsCurrentBox).ToArray();
                     // Textboxes are only filled when exactly six presets were read. Num 1..6
                     // chooses the textbox by its position among the matching names; other numbers
                     // are skipped.
@@ -764,11 +764,11 @@ namespace BravoNia.Window
                     {
                         for (int i = 0; i < 6; i++)
                         {
-                            int a = int.Parse(quickDataItems[i].Num);
-                            if (a >= 1 && a <= 6)
+                            int slot = int.Parse(quickDataItems[i].Num);
+                            if (slot >= 1 && slot <= 6)
                             {
-                                Voltagetextboxs[a - 1].Text = quickDataItems[i].Voltage;
-                                Currenttextboxs[a - 1].Text = quickDataItems[i].Current;
+                                voltageBoxes[slot - 1].Text = quickDataItems[i].Voltage;
+                                currentBoxes[slot - 1].Text = quickDataItems[i].Current;
                             }
                         }
                     }
@@ -787,34 +787,34 @@ namespace BravoNia.Window
                             {
                                 MultScrollViewer.ScrollToVerticalOffset(0);
                             }
-                            XElement xel = XElement.Load(dataFolder + @"Data\" + @"MultipleMOModels.xml");
-                            var entries = from a in xel.Elements("Temp1") select a;
-                            foreach (var xe in entries)
+                            XElement root = XElement.Load(dataFolder + @"Data\" + @"MultipleMOModels.xml");
+                            var entries = from element in root.Elements("Temp1") select element;
+                            foreach (var entry in entries)
                             {
-                                MultiplePortModel mpm = new MultiplePortModel();
+                                MultiplePortModel port = new MultiplePortModel();
                                 // GridNum is the running count plus one, padded to three digits; a
                                 // count of 4 gives "005".
-                                mpm.GridNum = (multiplePortCount + 1).ToString().PadLeft(3, '0');
-                                mpm.isRead = ParseYesNoFlag(xe.Element("IsReadPort").Value);
-                                mpm.isSet = ParseYesNoFlag(xe.Element("IsSendOnlinePort").Value);
-                                mpm.SlaveAddress = xe.Element("SlaveAddress").Value;
-                                mpm.RemarksString = xe.Element("Remarks").Value;
-                                mpm.Vset = "--";
-                                mpm.Iset = "--";
-                                mpm.OutputVoltage = "--";
-                                mpm.OutputCurrent = "--";
-                                mpm.OutputPower = "--";
-                                mpm.InputVoltage = "--";
-                                mpm.StatusStr = this.FindResource("Offline").ToString();
-                                mpm.StatusStrColor = ChangeSignalLamp("#FFFF0000");
-                                mpm.SerialNumber = "--";
-                                mpm.FirmwareVersion = "--";
-                                mpm.ProductModelName = xe.Element("ProductModelName").Value;
-                                mpm.IsOpen = -1;
-                                multiplePorts.Add(mpm);
+                                port.GridNum = (multiplePortCount + 1).ToString().PadLeft(3, '0');
+                                port.isRead = ParseYesNoFlag(entry.Element("IsReadPort").Value);
+                                port.isSet = ParseYesNoFlag(entry.Element("IsSendOnlinePort").Value);
+                                port.SlaveAddress = entry.Element("SlaveAddress").Value;
+                                port.RemarksString = entry.Element("Remarks").Value;
+                                port.Vset = "--";
+                                port.Iset = "--";
+                                port.OutputVoltage = "--";
+                                port.OutputCurrent = "--";
+                                port.OutputPower = "--";
+                                port.InputVoltage = "--";
+                                port.StatusStr = this.FindResource("Offline").ToString();
+                                port.StatusStrColor = ChangeSignalLamp("#FFFF0000");
+                                port.SerialNumber = "--";
+                                port.FirmwareVersion = "--";
+                                port.ProductModelName = entry.Element("ProductModelName").Value;
+                                port.IsOpen = -1;
+                                multiplePorts.Add(port);
                                 // The grid row is built before the counter increments, so the next
                                 // entry gets the next number.
-                                BuildPortRow(mpm);
+                                BuildPortRow(port);
                                 multiplePortCount++;
                             }
                         }

@@ -99,12 +99,12 @@ namespace BravoNia.WindowRK
                 logoUpgradeWindow.openImageProcessWindow += new LogoUpgradeWindowRK.OpenImageProcessWindow(DealOpenImageProcessWindowRK);
 
                 shortcutArrayWindow.setGroupIoutRange += new ShortcutArrayWindowRK.SetGroupIoutRange(SetGroupIoutRangeWindowRK);
-                shortcutArrayWindow.setQuickdData += new ShortcutArrayWindowRK.SetQuickdData(SetQDWindowRK);
-                shortcutArrayWindow.exitQuickdData += new ShortcutArrayWindowRK.ExitQuickdData(ExitQDWindowRK);
+                shortcutArrayWindow.setQuickdData += new ShortcutArrayWindowRK.SetQuickdData(OnSetQuickData);
+                shortcutArrayWindow.exitQuickdData += new ShortcutArrayWindowRK.ExitQuickdData(OnExitQuickData);
 
                 checkWindow.writeSure += new Window.CheckWindow.WriteSure(DealWriteSureWindowRK);
 
-                languageWindow.changeWindowLanguage += new Window.LanguageWindow.ChangeWindowLanguage(LangueSetWindowRK);
+                languageWindow.changeWindowLanguage += new Window.LanguageWindow.ChangeWindowLanguage(OnChangeWindowLanguage);
 
                 imageProcessWindow.selectPicture += new ImageProcessWindowRK.SelectPicture(ShowSelectedImage);
 
